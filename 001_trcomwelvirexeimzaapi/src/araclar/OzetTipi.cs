@@ -1,0 +1,3 @@
+namespace tr.com.welvirex.eimza.api.araclar
+{
+}

@@ -1,0 +1,11 @@
+namespace BelmeTo.X509 {
+    using BelmeTo;
+    
+    
+    /// <remarks/>
+    public class TSAPolicyId : AsnOid {
+        
+        public TSAPolicyId() {
+        }
+    }
+}

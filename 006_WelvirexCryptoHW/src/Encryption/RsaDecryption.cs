@@ -1,0 +1,33 @@
+using System;
+using SeltaTo;
+using SeltaTo.Flags;
+using SeltaTo.DataTypes;
+using BelmeTo;
+using BelmeTo.Pkcs1;
+using BelmeTo.X509;
+
+namespace Welvirex.CryptoHW.Encryption
+{
+    public class RsaDecryption
+    {
+        Device device;
+
+        public RsaDecryption(Device device)
+        {
+            this.device = device;
+        }
+
+        public byte[] Decrypt(byte[] EncryptedData, RsaPublicKey rsaValuesOfPrivateKey)
+        {
+            uint privateKeyIndex = CapiHelper.GetRsaPrivateKey(device.capi, device.hSession, rsaValuesOfPrivateKey.Modulus.OctetString, rsaValuesOfPrivateKey.PublicExponent.OctetString);
+            if (privateKeyIndex == 0)
+            {
+                throw new Exception("Kapali anahtar bulunamadi.");
+            }
+
+            Mechanism rsaMec = new Mechanism(CKM.RSA_PKCS);
+            device.capi.DecryptInit(device.hSession, rsaMec, privateKeyIndex);
+            return device.capi.Decrypt(device.hSession, EncryptedData);
+        }
+    }
+}

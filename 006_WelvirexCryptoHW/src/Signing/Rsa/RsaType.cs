@@ -1,0 +1,4 @@
+namespace Welvirex.CryptoHW.Signing.Rsa
+{
+    internal enum RsaType { Pkcs1, Pss };
+}

@@ -1,0 +1,18 @@
+using ZalneRio;
+using ZalneRio.Base;
+using Welvirex.CryptoHW.Signing;
+
+namespace Welvirex.CryptoHW.XmlSigning
+{
+    public class XmlRsaSigner : RsaSigner, IXmlSignatureProvider
+    {
+        public XmlRsaSigner(Device device) : base(device) { }
+        /// <summary>
+        /// Returns the input unchanged, so the caller must pass an already-computed digest.
+        /// </summary>
+        protected override byte[] computeHashToBeEcrypted(byte[] data)
+        {
+            return data;
+        }
+    }
+}

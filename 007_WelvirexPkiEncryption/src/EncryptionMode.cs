@@ -1,0 +1,7 @@
+namespace Welvirex.Pki.Encryption
+{
+    public enum EncryptionMode
+    {
+        Store = 1, Device = 2
+    }
+}

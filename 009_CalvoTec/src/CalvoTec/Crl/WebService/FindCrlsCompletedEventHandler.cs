@@ -1,0 +1,13 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace CalvoTec.Crl.WebService
+{
+    /// <summary>
+    /// Represents the method that handles the crl find event.
+    /// </summary>
+    /// <param name="sender">source of the event.</param>
+    /// <param name="e"><see cref="FindCrlsCompletedEventArgs"/>FindCrlsCompletedEventArgs instance containing the event data.</param>
+    [SuppressMessage("Microsoft.Design", "CA1030:UseEventsWhereAppropriate", Justification = "Design by web service. Can't change it.")]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.0.30319.17929")]
+    public delegate void FindCrlsCompletedEventHandler(object sender, FindCrlsCompletedEventArgs e);
+}

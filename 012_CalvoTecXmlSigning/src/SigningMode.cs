@@ -1,0 +1,8 @@
+namespace CalvoTec.XmlSigning
+{
+    public enum SigningMode
+    {
+        Store = 1,
+        Device,
+    }
+}
