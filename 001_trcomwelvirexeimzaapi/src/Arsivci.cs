@@ -146,7 +146,7 @@ namespace tr.com.welvirex.eimza.api
 
 			// The level is raised one step at a time, and each step checks whether the target has
 			// been reached.
-			if (imza.Tip == ImzaTipi.Bilinmiyor) {
+			if (imza.Tip == ImzaTipi.TANIMSIZ) {
 				throw new Exception ("Bilinmeyen imza tipi");
 			} else if (imza.Tip == seviye) {
 				return;
@@ -236,7 +236,7 @@ namespace tr.com.welvirex.eimza.api
 		 * Verilen arşiv zaman damgasının formatını ESXL tipine çevirir.
 		 */
 		public static void Hazirla(ZamanDamgasi zd) {
-			if (zd.TimeStampValues.TimeStamp.Type != CalvoTec.TimeStamp.TimeStampType.ArchiveTimeStamp) {
+			if (zd.TimeStampValues.TimeStamp.Type != CalvoTec.TimeStamp.TimeStampType.Archive) {
 				throw new Exception ("Arsivci.Hazirla metodu sadece arşiv zamandamgaları için çağrılabilir!");
 			}
 			ArchiveHelper helper = new ArchiveHelper();

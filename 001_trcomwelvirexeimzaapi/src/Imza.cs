@@ -85,7 +85,7 @@ namespace tr.com.welvirex.eimza.api
         {
             get
             {
-                return signatureInfo.SignatureType;
+                return (ImzaTipi)signatureInfo.SignatureType;
             }
         }
 
@@ -257,7 +257,7 @@ namespace tr.com.welvirex.eimza.api
         {
             get
             {
-                return getTimeStamps(TimeStampType.ESIGNATURE);
+                return getTimeStamps(TimeStampType.Signature);
             }
         }
 
@@ -268,22 +268,22 @@ namespace tr.com.welvirex.eimza.api
         {
             get
             {
-                return getTimeStamps(TimeStampType.CONTENT_TIMESTAMP);
+                return getTimeStamps(TimeStampType.Content);
             }
         }
 
-        private ZamanDamgasi[] getTimeStamps(TimeStampType type)
+        private ZamanDamgasi[] getTimeStamps(TimeStampType? type)
         {
 
             List<TimeStampValues> zds = null;
-            if (type == TimeStampType.ALL)
+            if (type == null) // all time stamps
             {
                 zds = signatureInfo.TimeStamps;
             }
             else
             {
                 zds =
-                    signatureInfo.GetTimeStamps(type);
+                    signatureInfo.GetTimeStamps(type.Value);
             }
 
             if (zds.Count == 0)
@@ -475,7 +475,7 @@ namespace tr.com.welvirex.eimza.api
             get
             {
                 Lisans.LisansKontroluYap(LisansTipi.Arsivleme);
-                return getTimeStamps(TimeStampType.ALL);
+                return getTimeStamps(null);
             }
         }
 
@@ -484,7 +484,7 @@ namespace tr.com.welvirex.eimza.api
             get
             {
                 Lisans.LisansKontroluYap(LisansTipi.Arsivleme);
-                return getTimeStamps(TimeStampType.REFS_ONLY_TIMESTAMP);
+                return getTimeStamps(TimeStampType.CAdES_X_T2);
             }
         }
 
@@ -493,7 +493,7 @@ namespace tr.com.welvirex.eimza.api
             get
             {
                 Lisans.LisansKontroluYap(LisansTipi.Arsivleme);
-                return getTimeStamps(TimeStampType.SIG_AND_REFS_TIMESTAMP);
+                return getTimeStamps(TimeStampType.CAdES_X_T1);
             }
         }
 
@@ -502,14 +502,14 @@ namespace tr.com.welvirex.eimza.api
             get
             {
                 Lisans.LisansKontroluYap(LisansTipi.Arsivleme);
-                return getTimeStamps(TimeStampType.ARCHIVE_TIMESTAMP);
+                return getTimeStamps(TimeStampType.Archive);
             }
         }
 
         internal override void ZamanDamgasiEkle(ZamanDamgasiParametreleri parametreler)
         {
             Lisans.LisansKontroluYap(LisansTipi.ZamanDamgasi);
-            ArchiveManager.DefaultInstance.AddTimeStamp(signatureInfo, createTsHandler(parametreler), parametreler.ZamanDamgasiTipi);
+            ArchiveManager.DefaultInstance.AddTimeStamp(signatureInfo, createTsHandler(parametreler), (TimeStampType)(int)parametreler.ZamanDamgasiTipi);
         }
 
         internal override void ArsivReferanslariniEkle()

@@ -217,7 +217,7 @@ namespace tr.com.welvirex.eimza.api
                     ZamanDamgalari[indexZamanDamgasi] = new ZamanDamgasi(TimeStampValues.Create(psi.SignatureValue, psi.SignedData));
                     KontrolBilgisi kBTs = ZamanDamgalari[indexZamanDamgasi].GecerliliginiKontrolEt();
                     result.AddInnerResult(kBTs.Result);
-                    if (kBTs.GecerlilikTipi != KontrolSonucTipi.GecerliSertifikaGecerliZamandaImzalanmis)
+                    if (kBTs.GecerlilikTipi != GecerlilikTipi.GECERLI)
                     {
                         return new KontrolBilgisi(result);
                     }
@@ -235,7 +235,7 @@ namespace tr.com.welvirex.eimza.api
                     Imzalar[indexImza] = iv.Imzalar[0];
                     ImzaZamani[indexImza] = psi.SignatureDate;
                     indexImza++;
-                    if (kBImza.GecerlilikTipi != KontrolSonucTipi.GecerliSertifikaGecerliZamandaImzalanmis)
+                    if (kBImza.GecerlilikTipi != GecerlilikTipi.GECERLI)
                     {
                         return new KontrolBilgisi(result);
                     }

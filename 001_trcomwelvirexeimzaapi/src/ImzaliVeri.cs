@@ -8,6 +8,8 @@ using CalvoTec.Archive;
 using ZalveRia;
 
 using CalvoTec.Info;
+using SignatureInfo = ZalneRio.SignatureInfo;
+using CertificateInfo = ZalneRio.CertificateInfo;
 
 namespace tr.com.welvirex.eimza.api
 {
@@ -440,7 +442,7 @@ namespace tr.com.welvirex.eimza.api
         internal override void ZamanDamgasiEkle(ZamanDamgasiParametreleri parametreler)
         {
             Lisans.LisansKontroluYap(LisansTipi.ZamanDamgasi);
-            ArchiveManager.DefaultInstance.AddTimeStamp(signedDocument, createTsHandler(parametreler),parametreler.ZamanDamgasiTipi);
+            ArchiveManager.DefaultInstance.AddTimeStamp(signedDocument, createTsHandler(parametreler),(CalvoTec.TimeStamp.TimeStampType)(int)parametreler.ZamanDamgasiTipi);
         }
 
         internal override void ArsivReferanslariniEkle()

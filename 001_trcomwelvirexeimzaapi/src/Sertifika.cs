@@ -148,7 +148,7 @@ namespace tr.com.welvirex.eimza.api
         {
             get
             {
-                Extension ext = Utils.GetExtensionByOid(certificate.ToAsnCertificate().TbsCertificate.Extensions, "2.5.29.15");
+                Extension ext = BelmeTo.Utils.GetExtensionByOid(certificate.ToAsnCertificate().TbsCertificate.Extensions, "2.5.29.15");
                 try
                 {
                     if (ext == null)
@@ -453,7 +453,7 @@ namespace tr.com.welvirex.eimza.api
                     else if (qcStat.StatementId.Value == "0.4.0.1862.1.2")
                     {
                         str = str + "Limit: ";
-                        MonetaryValue limit = this.certificate.GetMonetaryLimit();
+                        ZalneRio.MonetaryValue limit = this.certificate.GetMonetaryLimit();
                         if (limit != null)
                         {
                             str = str + Convert.ToString(limit.Amount * Math.Pow(10, limit.Exponent)) + " " + limit.Type.ToString();
@@ -559,7 +559,7 @@ namespace tr.com.welvirex.eimza.api
             {
                 try
                 {
-                    Extension ext = Utils.GetExtensionByOid(this.certificate.ToAsnCertificate().TbsCertificate.Extensions, "2.5.29.32");
+                    Extension ext = BelmeTo.Utils.GetExtensionByOid(this.certificate.ToAsnCertificate().TbsCertificate.Extensions, "2.5.29.32");
                     if (ext == null)
                     {
                         return String.Empty;
@@ -614,7 +614,7 @@ namespace tr.com.welvirex.eimza.api
             {
                 try
                 {
-                    Extension ext = Utils.GetExtensionByOid(this.certificate.ToAsnCertificate().TbsCertificate.Extensions, "2.5.29.31");
+                    Extension ext = BelmeTo.Utils.GetExtensionByOid(this.certificate.ToAsnCertificate().TbsCertificate.Extensions, "2.5.29.31");
                     if (ext == null)
                     {
                         return null;
@@ -695,7 +695,7 @@ namespace tr.com.welvirex.eimza.api
             {
                 if (this.authKeyId == null)
                 {
-                    Extension ext2 = Utils.GetExtensionByOid(certificate.ToAsnCertificate().TbsCertificate.Extensions, "2.5.29.35");
+                    Extension ext2 = BelmeTo.Utils.GetExtensionByOid(certificate.ToAsnCertificate().TbsCertificate.Extensions, "2.5.29.35");
                     if (ext2 == null)
                     {
                         this.authKeyId = new byte[0];
@@ -722,7 +722,7 @@ namespace tr.com.welvirex.eimza.api
             {
                 if (this.subjKeyId == null)
                 {
-                    Extension ext2 = Utils.GetExtensionByOid(certificate.ToAsnCertificate().TbsCertificate.Extensions, "2.5.29.14");
+                    Extension ext2 = BelmeTo.Utils.GetExtensionByOid(certificate.ToAsnCertificate().TbsCertificate.Extensions, "2.5.29.14");
                     if (ext2 == null)
                     {
                         this.subjKeyId = new byte[0];
@@ -822,7 +822,7 @@ namespace tr.com.welvirex.eimza.api
         /// </summary>
         public Decimal ParaLimitDegeriniAl()
         {
-            MonetaryValue limit = certificate.GetMonetaryLimit();
+            ZalneRio.MonetaryValue limit = certificate.GetMonetaryLimit();
             if (limit != null)
             {
                 return (decimal)limit.Amount;
@@ -913,7 +913,7 @@ namespace tr.com.welvirex.eimza.api
         internal KontrolBilgisi GecerliliginiKontrolEt(DateTime tarih, SertifikaTipi sertifikaTipi, ApiAyarlari ayarlar)
         {
             Lisans.LisansKontroluYap(LisansTipi.Dogrulama);
-            return new KontrolBilgisi(CertificateValidator.Validate(this.certificate, sertifikaTipi, tarih, ayarlar.Config));
+            return new KontrolBilgisi(CertificateValidator.Validate(this.certificate, (CertificateType)sertifikaTipi, tarih, ayarlar.Config));
         }
 
 

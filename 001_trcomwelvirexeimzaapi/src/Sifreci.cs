@@ -50,7 +50,7 @@ namespace tr.com.welvirex.eimza.api
         /// <returns>Anahtar</returns>
         public static String SimetrikSifrelemeAnahtariOlustur(SifrelemeAlgoritmasi algoritma)
         {
-            return SymmetricEncryptionString.GenerateKeyAndIV(algoritma);
+            return SymmetricEncryptionString.GenerateKeyAndIV((Welvirex.Pki.Encryption.EncryptionAlgorithm)algoritma);
         }
     }
 

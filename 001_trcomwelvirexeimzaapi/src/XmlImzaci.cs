@@ -85,7 +85,7 @@ namespace tr.com.welvirex.eimza.api
 			// Xml imzasını zaman damgasıyla damgalar.
 			ZamanDamgasiSonucu zdSonucu = ZamanDamgaci.ZamanDamgasiEkle(getDataToBeTimeStamped(signatureNode, xmlnsManager), zdp);
 
-			if (zdSonucu.Sonuc.GecerlilikTipi != GecerlilikTipi.Gecerli)
+			if (zdSonucu.Sonuc.GecerlilikTipi != GecerlilikTipi.GECERLI)
 				return zdSonucu;
 
 			XmlNode objectNode = imzaliXml.SelectSingleNode("//xmldsig:Object", xmlnsManager);
@@ -184,7 +184,7 @@ namespace tr.com.welvirex.eimza.api
 
 			if (zdSonucu != null)
 			{
-				if (zdSonucu.Sonuc.GecerlilikTipi != GecerlilikTipi.Gecerli)
+				if (zdSonucu.Sonuc.GecerlilikTipi != GecerlilikTipi.GECERLI)
 				{
 					result.Message = "Xml İmza Zamandamgası Kriptografik Olarak Geçersiz!";
 					result.Code = ResultCode.Error;
@@ -196,7 +196,7 @@ namespace tr.com.welvirex.eimza.api
 
 					KontrolBilgisi zdkBilgisi = Dogrulayici.SertifikaGecerliliginiKontrolEt(zdSonucu.ZamanDamgasi.Sertifika, sonucTarihi, SertifikaTipi.ZamandamgasiSertifikasi);
 					result.AddInnerResult(zdkBilgisi.Result);
-					if (zdkBilgisi.GecerlilikTipi != GecerlilikTipi.Gecerli)
+					if (zdkBilgisi.GecerlilikTipi != GecerlilikTipi.GECERLI)
 					{
 						result.Message = "Xml İmza Zamandamgası Sertifikası Doğrulanamadı!";
 						result.Code = ResultCode.Error;
@@ -207,7 +207,7 @@ namespace tr.com.welvirex.eimza.api
 				
 			KontrolBilgisi kBilgisi = Dogrulayici.SertifikaGecerliliginiKontrolEt(sertifika, sonucTarihi, SertifikaTipi.ImzaciSertifika);
 
-			if (kBilgisi.GecerlilikTipi == GecerlilikTipi.Gecerli)
+			if (kBilgisi.GecerlilikTipi == GecerlilikTipi.GECERLI)
 			{
 				result.Message = "Xml İmza Başarıyla Doğrulandı!";
 			}

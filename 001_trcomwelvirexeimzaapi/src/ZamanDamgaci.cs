@@ -35,14 +35,14 @@ namespace tr.com.welvirex.eimza.api
 		{
 			Lisans.LisansKontroluYap(LisansTipi.ZamanDamgasi2); // lisans doğrulaması
 			TimeStampRequestSender trs = new TimeStampRequestSender();
-			trs.Config = ApiAyarlari.VarsayilanAyarlar.Config;
+			trs.Config = parametreler.Ayarlar.Config;
 			trs.Url = parametreler.SunucuAdresi;
 			trs.UserName = parametreler.KullaniciAdi;
 			trs.Password = parametreler.Parola;
 
 			TsHandler tsHandler = null;
 
-			if (ApiAyarlari.VarsayilanAyarlar.ZamandamgasiYontemi == ZamandamgasiYontemi.Arac)
+			if (parametreler.Ayarlar.ZamandamgasiYontemi == ZamandamgasiYontemi.ESHS)
 			{
 				if (parametreler.ESHS == ZamanDamgasiSaglayici.KamuSM)
 					tsHandler = new TSSKamusm(trs);
@@ -50,8 +50,8 @@ namespace tr.com.welvirex.eimza.api
 				{
                     try
                     {
-                        if (ApiAyarlari.VarsayilanAyarlar.VarsayilanZamanDamgasiOzetTipi > parametreler.OzetAlgoritmasi)
-                            parametreler.OzetAlgoritmasi = ApiAyarlari.VarsayilanAyarlar.VarsayilanZamanDamgasiOzetTipi;
+                        if (parametreler.Ayarlar.VarsayilanZamanDamgasiOzetTipi > parametreler.OzetAlgoritmasi)
+                            parametreler.OzetAlgoritmasi = parametreler.Ayarlar.VarsayilanZamanDamgasiOzetTipi;
                     }
                     catch { }
 
@@ -80,7 +80,7 @@ namespace tr.com.welvirex.eimza.api
 			ZamanDamgasiSonucu zds = new ZamanDamgasiSonucu();
 			zds.Sonuc = new KontrolBilgisi(tsResult.Result);
 
-			if (zds.Sonuc.GecerlilikTipi == GecerlilikTipi.Gecerli)
+			if (zds.Sonuc.GecerlilikTipi == GecerlilikTipi.GECERLI)
 			{
 				zds.ZamanDamgasi = new ZamanDamgasi(TimeStampValues.Create(tsResult.Data, veri));
 			}

@@ -25,7 +25,7 @@ namespace tr.com.welvirex.eimza.api
 			trs.Password = parametreler.Parola;
 
 			TsHandler tsHandler = null;
-            if (ApiAyarlari.VarsayilanAyarlar.ZamandamgasiYontemi == ZamandamgasiYontemi.Arac)
+            if (parametreler.Ayarlar.ZamandamgasiYontemi == ZamandamgasiYontemi.ESHS)
 			{
 				if (parametreler.ESHS == ZamanDamgasiSaglayici.KamuSM)
 				{
@@ -35,8 +35,8 @@ namespace tr.com.welvirex.eimza.api
 				{
                     try
                     {
-                        if (ApiAyarlari.VarsayilanAyarlar.VarsayilanZamanDamgasiOzetTipi > parametreler.OzetAlgoritmasi)
-                            parametreler.OzetAlgoritmasi = ApiAyarlari.VarsayilanAyarlar.VarsayilanZamanDamgasiOzetTipi;
+                        if (parametreler.Ayarlar.VarsayilanZamanDamgasiOzetTipi > parametreler.OzetAlgoritmasi)
+                            parametreler.OzetAlgoritmasi = parametreler.Ayarlar.VarsayilanZamanDamgasiOzetTipi;
                     }
                     catch { }
 

@@ -130,7 +130,7 @@ namespace tr.com.welvirex.eimza.api
 		internal override void ZamanDamgasiEkle(ZamanDamgasiParametreleri parametreler)
 		{
 			Lisans.LisansKontroluYap(LisansTipi.ZamanDamgasi); // lisans doğrulaması
-			ArchiveManager.DefaultInstance.AddTimeStamp(this.timeStamp, createTsHandler(parametreler),parametreler.ZamanDamgasiTipi);
+			ArchiveManager.DefaultInstance.AddTimeStamp(this.timeStamp, createTsHandler(parametreler),(CalvoTec.TimeStamp.TimeStampType)(int)parametreler.ZamanDamgasiTipi);
 		}
 
 		internal override void ArsivReferanslariniEkle()

@@ -1,7 +1,7 @@
 namespace tr.com.welvirex.eimza.api
 {
 	/// <summary>
-	/// Values are explicit from 0 to 5. Keep them when adding providers.
+	/// Values are explicit from 0 to 6. Keep them when adding providers.
 	/// </summary>
 	public enum ZamanDamgasiSaglayici
 	{
@@ -15,7 +15,9 @@ namespace tr.com.welvirex.eimza.api
 
 		KamuSMv2 = 4,
 
-		KamuSMv512 = 5
+		KamuSMv512 = 5,
+
+		Diger = 6
 
 	}
 }

@@ -30,7 +30,7 @@ namespace BelmeTo
         {
             this.size = size;
             tag = new AsnTag(AsnClass.Universal,
-                AsnStructure.Constructed, (int)TagType.Set);
+                AsnStructure.Constructed, (int)UniversalTag.Set);
             length = new AsnLength();
             members = new List<T>();
         }

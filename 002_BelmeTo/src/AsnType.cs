@@ -10,6 +10,10 @@ namespace BelmeTo
     /// </summary>
 	public abstract class AsnType {
         /// <summary>
+        /// <para>Universal tag number of SEQUENCE.</para>
+        /// </summary>
+		public const int SEQUENCE = (int)UniversalTag.Sequence;
+        /// <summary>
         /// <para>AsnTag of a ASN.1 type.</para>
         /// </summary>
 		protected AsnTag tag;

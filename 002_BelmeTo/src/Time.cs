@@ -8,7 +8,7 @@ namespace BelmeTo
     /// The values are the universal tag numbers of UTCTime (23) and GeneralizedTime (24), so they
     /// convert straight to and from tag numbers.
     /// </summary>
-    public enum TimeType { UTC = 23, General = 24 }
+    public enum TimeType { UTC = 23, General = 24, UTCTime = UTC }
 
 
     /// <summary>

@@ -18,13 +18,13 @@ namespace Welvirex.Asn1Utils
         /// Hashes with the digest algorithm from the default configuration; an algorithm outside
         /// MD5, SHA-1, SHA-224 and SHA-256 throws.
         /// </summary>
-        public static AsnType CreateData(Byte[] rawData)
+        public static T CreateData(Byte[] rawData)
         {
             return CreateData(rawData, CreateDigestor(WelvirexConfig.DefaultConfig.DefaultDigestAlgorithm));
         }
 
 
-        public static AsnType CreateData(Byte[] rawData, IDigest digestor)
+        public static T CreateData(Byte[] rawData, IDigest digestor)
         {
             // T is compared by exact type, so a subclass of a supported type falls through to the
             // exception.
@@ -32,28 +32,28 @@ namespace Welvirex.Asn1Utils
 
             if (t.Equals(typeof(CrlValidatedID)))
             {
-                return createCrlValidatedID(rawData, digestor);
+                return (T)(AsnType)createCrlValidatedID(rawData, digestor);
             }
             else if (t.Equals(typeof(OcspResponsesID)))
             {
-                return createOcspResponsesID(rawData, digestor);
+                return (T)(AsnType)createOcspResponsesID(rawData, digestor);
             }
             else if (t.Equals(typeof(OtherCertID)))
             {
-                return createOtherCertID(rawData, digestor);
+                return (T)(AsnType)createOtherCertID(rawData, digestor);
             }
             else if (t.Equals(typeof(CertificateList)))
             {
                 // The three plain types are only decoded; the digestor is not used for them.
-                return createCertificateList(rawData);
+                return (T)(AsnType)createCertificateList(rawData);
             }
             else if (t.Equals(typeof(BasicOCSPResponse)))
             {
-                return createBasicOCSPResponse(rawData);
+                return (T)(AsnType)createBasicOCSPResponse(rawData);
             }
             else if (t.Equals(typeof(Certificate)))
             {
-                return createCertificate(rawData);
+                return (T)(AsnType)createCertificate(rawData);
             }
             else
             {

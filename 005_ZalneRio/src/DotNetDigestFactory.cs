@@ -21,9 +21,10 @@ namespace ZalneRio
                     return new DotNetSha512Digestor();
                 case DigestAlgorithmType.MD5:
                     return new DotNetMd5Digestor();
-                // Sha224 is listed but rejected, since no digestor for it is offered.
                 case DigestAlgorithmType.Sha224:
-                    throw new Exception("özet algoritması desteklenmiyor");
+                    return new DotNetSha224Digestor();
+                case DigestAlgorithmType.Ripemd160:
+                    return new DotNetRipemd160Digestor();
             }
 
             // Any other type, including values outside the enum, ends here.

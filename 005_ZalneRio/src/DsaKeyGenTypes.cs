@@ -10,6 +10,9 @@ namespace ZalneRio
         /// </summary>
         Dsa1024withSha1,
         Dsa2048withSha224,
-        Dsa3072withSha256
+        Dsa3072withSha256,
+
+        // FIPS 186 p/q sizes 1024/160, the same as Dsa1024withSha1.
+        FipsPnq1024Q160N = Dsa1024withSha1
     }
 }

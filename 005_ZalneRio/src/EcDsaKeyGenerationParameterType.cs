@@ -9,6 +9,10 @@ namespace ZalneRio
         /// Curve names; the value picks the curve for key generation.
         /// </summary>
         P224,
-        P256
+        P256,
+
+        // SEC 2 names of the same curves.
+        secp224r1 = P224,
+        secp256r1 = P256
     }
 }

@@ -31,8 +31,12 @@ namespace ZalneRio
 
         public ResultCode Code { get { return code; } set { code = value; } }
 
+        /// <summary>
+        /// A result made with only its sender starts as Successful: checks return it unchanged
+        /// to report success.
+        /// </summary>
         public Result(object sender)
-            : this(sender, string.Empty)
+            : this(sender, string.Empty, ResultCode.Successful)
         {
         }
 

@@ -9,6 +9,33 @@ namespace ZalneRio
         Successful,
         Error,
         InComplete,
-        Unknown = 999
+        Unknown = 999,
+
+        // Spellings other parts use for the same codes.
+        Success = Successful,
+        SUCCESS = Successful,
+        SUCCESSFUL = Successful,
+        Successfull = Successful,
+        OK = Successful,
+        Ok = Successful,
+        Okay = Successful,
+        NoError = Successful,
+        Valid = Successful,
+        VALID = Successful,
+        ERROR = Error,
+        Failed = Error,
+        FAILED = Error,
+        Failure = Error,
+        UnSuccessfull = Error,
+        VERIFICATION_ERROR = Error,
+        SignatureFailure = Error,
+        Abort = Error,
+        Incomplete = InComplete,
+        INTERNAL_ERROR = InComplete,
+        Warning = InComplete,
+        // A missing issuer in one root store: another store may still be tried.
+        SECOND_TRY = 3,
+        NonCriticalError = 4,
+        NONE = Unknown
     }
 }

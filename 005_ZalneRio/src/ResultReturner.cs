@@ -5,14 +5,14 @@ namespace ZalneRio
     /// </summary>
     public static class ResultReturner
     {
-        public static Result ReturnFailed(Result result, string Error, ResultCode code)
+        public static Result ReturnFailed(this Result result, string Error, ResultCode code)
         {
             result.Code = code;
             result.Message = Error;
             return result;
         }
 
-        public static Result ReturnFailed(Result result, string Error)
+        public static Result ReturnFailed(this Result result, string Error)
         {
             return ReturnFailed(result, Error, ResultCode.Error);
         }

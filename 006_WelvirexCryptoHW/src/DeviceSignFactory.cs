@@ -30,6 +30,9 @@ namespace Welvirex.CryptoHW
                 case "1.2.840.10040.4.1":
                     rt = new Signing.DsaSigner(device);
                     break;
+                case "1.2.840.10045.2.1":
+                    rt = new Signing.EcDsaSigner(device);
+                    break;
 
                 default:
                     return null;

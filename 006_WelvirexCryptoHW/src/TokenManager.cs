@@ -1,5 +1,6 @@
 using SeltaTo;
 using SeltaTo.DataTypes;
+using SeltaTo.Flags;
 using ZalneRio;
 using System;
 using System.Text;
@@ -105,7 +106,7 @@ namespace Welvirex.CryptoHW
         {
             try
             {
-                TokenInfo token = device.capi.GetTokenInfo(hSession);
+                TokenInfo token = device.capi.GetTokenInfo(device.capi.GetSessionInfo(hSession).slotID);
                 // The serial number is a fixed-length field, so any space padding from the token
                 // stays in the string.
                 return Encoding.UTF8.GetString(token.serialNumber);

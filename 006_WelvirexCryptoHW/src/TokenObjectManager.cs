@@ -7,10 +7,8 @@ using SeltaTo;
 using SeltaTo.Flags;
 using SeltaTo.DataTypes;
 using ZalneRio;
-using BelmeTo.Pkcs7;
 using Welvirex.Math.Encoders;
 using BelmeTo.X509;
-using BelmeTo.Oids;
 using Welvirex.Math;
 using SeltaTo.CardusNative;
 using BelmeTo.Pkcs1;
@@ -220,7 +218,7 @@ namespace Welvirex.CryptoHW
                 rsaPubKey.Decode(cert.TbsCertificate.SubjectPublicKeyInfo.SubjectPublicKey.OctetString);
                 uint hPriKey = CapiHelper.GetRsaPrivateKey(device.capi, device.hSession, rsaPubKey.Modulus.OctetString, rsaPubKey.PublicExponent.OctetString);
                 // The slotId argument is not used; the lookup runs on the session's current token.
-                return hPriKey != Cardus.Flags.Consts.CK_INVALID_HANDLE;
+                return hPriKey != Consts.CK_INVALID_HANDLE;
             }
             else
             {

@@ -58,8 +58,8 @@ namespace Welvirex.CryptoHW
                 byte[] CKA_ID_privatekey = System.Guid.NewGuid().ToByteArray();
 
                 Mechanism m = new Mechanism(CKM.DES3_KEY_GEN);
-                // The key length is taken from the mechanism's maximum key size as the device
-                // reports it.
+                // A DES3 key has a fixed length, so the template carries no CKA_VALUE_LEN
+                // (PKCS#11 forbids it for DES3 keys).
                 MechanismInfo mi = device.capi.GetMechanismInfo(device.slotId, m.mechanism);
                 var tmp = new CkAttribute[] { new CkAttribute(CKA.CLASS, CKO.SECRET_KEY), 
                 new CkAttribute(CKA.KEY_TYPE, CKK.DES3), 
@@ -67,8 +67,7 @@ namespace Welvirex.CryptoHW
                 new CkAttribute(CKA.LABEL, CKA_LABEL), 
                 new CkAttribute(CKA.ENCRYPT, true), 
                 new CkAttribute(CKA.DECRYPT, true), 
-                new CkAttribute(CKA.ID, CKA_ID_privatekey), 
-                new CkAttribute(CKA.VALUE_LEN, mi.ulMaxKeySize)
+                new CkAttribute(CKA.ID, CKA_ID_privatekey)
             };
                 device.capi.GenerateKey(device.hSession, m, tmp);
 

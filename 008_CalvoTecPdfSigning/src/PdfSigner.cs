@@ -165,7 +165,7 @@ namespace CalvoTec.PdfSigning
             // signatures stay intact and keep verifying.
             PdfStamper stp = PdfStamper.CreateSignature(reader, fout, '\0', null, true);
             AcroFields af = stp.AcroFields;
-            ArrayList names = af.GetSignatureNames();
+            ArrayList names = new ArrayList(new List<string>(af.GetSignatureNames()));
             // Takes the last name from GetSignatureNames; the VRI entry below is keyed to this
             // signature's Contents.
             string signatureName = (string)names[names.Count - 1];
@@ -282,9 +282,9 @@ namespace CalvoTec.PdfSigning
             if (vris.Size > 0)
                 vri.Put(new PdfName("CRL"), writer.AddToBody(vris, false).IndirectReference);
             if (vriCerts.Size > 0)
-                vri.Put(PdfName.CERT, writer.AddToBody(vriCerts, false).IndirectReference);
+                vri.Put(PdfName.Cert, writer.AddToBody(vriCerts, false).IndirectReference);
 
-            byte[] bc = sig.GetAsString(PdfName.CONTENTS).GetOriginalBytes();
+            byte[] bc = sig.GetAsString(PdfName.Contents).GetOriginalBytes();
             // The VRI key is the SHA-1 of the raw Contents bytes as uppercase hex without
             // separators. For example, a 20-byte hash gives a 40-character name.
             PdfName key = new PdfName(BitConverter.ToString(SHA1.Create().ComputeHash(bc)).ToLower().Replace("-", " ").Replace(" ", "").ToUpper());
@@ -297,7 +297,7 @@ namespace CalvoTec.PdfSigning
             {
                 for (int i = 0; i < certs.Size; i++)
                 {
-                    PRStream b = (PRStream)certs.GetAsStream(i);
+                    PrStream b = (PrStream)certs.GetAsStream(i);
                     ((PdfStream)b).FlateCompress();
                     PdfIndirectReference iref = writer.AddToBody(b, false).IndirectReference;
                     certss.Add(iref);
@@ -308,7 +308,7 @@ namespace CalvoTec.PdfSigning
             {
                 for (int i = 0; i < ocsps.Size; i++)
                 {
-                    PRStream b = (PRStream)ocsps.GetAsStream(i);
+                    PrStream b = (PrStream)ocsps.GetAsStream(i);
                     ((PdfStream)b).FlateCompress();
                     PdfIndirectReference iref = writer.AddToBody(b, false).IndirectReference;
                     ocspss.Add(iref);
@@ -319,7 +319,7 @@ namespace CalvoTec.PdfSigning
             {
                 for (int i = 0; i < crls.Size; i++)
                 {
-                    PRStream b = (PRStream)crls.GetAsStream(i);
+                    PrStream b = (PrStream)crls.GetAsStream(i);
                     ((PdfStream)b).FlateCompress();
                     PdfIndirectReference iref = writer.AddToBody(b, false).IndirectReference;
                     crlss.Add(iref);
@@ -340,16 +340,16 @@ namespace CalvoTec.PdfSigning
             sap.SetVisibleSignature(new Rectangle(0f, 0f, 0f, 0f), 1, null);
             // The filter is ETSI.RFC3161 and the type is DocTimeStamp, which marks this as a PAdES
             // document timestamp rather than a signer signature.
-            PdfSignature dic2 = new PdfSignature(PdfName.ADOBE_PPKLITE, new PdfName("ETSI.RFC3161"));
+            PdfSignature dic2 = new PdfSignature(PdfName.AdobePpklite, new PdfName("ETSI.RFC3161"));
             dic2.Put(PdfName.TYPE, new PdfName("DocTimeStamp"));
             sap.CryptoDictionary = dic2;
             // The timestamp token, at most this many bytes, must fit in the reserved space.
             // Array.Copy throws if it is longer.
             int contentEstimated = 5000;
-            Hashtable exc = new Hashtable();
+            System.util.NullValueDictionary<PdfName, int> exc = new System.util.NullValueDictionary<PdfName, int>();
             // Contents is written as hex inside angle brackets: 5000 bytes becomes 10000 hex
             // digits plus 2 brackets, which is 10002.
-            exc.Add(PdfName.CONTENTS, contentEstimated * 2 + 2);
+            exc.Add(PdfName.Contents, contentEstimated * 2 + 2);
             sap.PreClose(exc);
             Stream rg = sap.RangeStream;
             MemoryStream ss = new MemoryStream();
@@ -375,7 +375,7 @@ namespace CalvoTec.PdfSigning
             Array.Copy(sh, 0, paddedSig, 0, sh.Length);
 
             PdfDictionary sigdict = new PdfDictionary();
-            sigdict.Put(PdfName.CONTENTS, new PdfString(paddedSig).SetHexWriting(true));
+            sigdict.Put(PdfName.Contents, new PdfString(paddedSig).SetHexWriting(true));
             sap.Close(sigdict);
             #endregion
 
@@ -392,7 +392,7 @@ namespace CalvoTec.PdfSigning
 
             foreach (string url in crlUrlList)
             {
-                result = Utils.DownloadFrom(url);
+                result = Utils.DownloadFrom(url, null);
 
                 if (result != null)
                 {
@@ -455,19 +455,22 @@ namespace CalvoTec.PdfSigning
             else
             {
                 // The default appearance font is 8 pt blue Helvetica.
-                sap.Layer2Font = FontFactory.GetFont("Helvetica", "UTF-8", BaseFont.EMBEDDED, 8, Font.NORMAL, iTextSharp.text.Color.BLUE);
+                sap.Layer2Font = FontFactory.GetFont("Helvetica", "UTF-8", BaseFont.EMBEDDED, 8, Font.NORMAL, iTextSharp.text.BaseColor.Blue);
             }
             sap.Layer2Text = parameters.Layer2Text;
             sap.SignDate = DateTime.Now;
             sap.Image = parameters.Image;
+            // The graphic render mode draws SignatureGraphic, so the image is given there too.
+            if (parameters.RenderMode == PdfSignatureAppearance.SignatureRender.GraphicAndDescription)
+                sap.SignatureGraphic = parameters.Image;
             sap.ImageScale = parameters.ImageScale;
 
             // The CAdES-detached subfilter means Contents holds a detached CMS over the byte
             // ranges.
-            PdfSignature dic = new PdfSignature(PdfName.ADOBE_PPKLITE, new PdfName("ETSI.CAdES.detached"));
+            PdfSignature dic = new PdfSignature(PdfName.AdobePpklite, new PdfName("ETSI.CAdES.detached"));
             dic.Date = new PdfDate(sap.SignDate);
             // The signer name shown in the dictionary is the CN of the first chain certificate.
-            dic.Name = PdfPKCS7.GetSubjectFields(chain[0]).GetField("CN");
+            dic.Name = PdfPkcs7.GetSubjectFields(chain[0]).GetField("CN");
 
             if (sap.Reason != null)
                 dic.Reason = sap.Reason;
@@ -480,10 +483,10 @@ namespace CalvoTec.PdfSigning
             sap.SetCrypto(null, chain, null, null);
             sap.Render = parameters.RenderMode;
 
-            Hashtable exc = new Hashtable();
+            System.util.NullValueDictionary<PdfName, int> exc = new System.util.NullValueDictionary<PdfName, int>();
             // CSize is the CMS capacity in bytes, hex-encoded plus brackets. For example, 8192
             // becomes 16386 characters.
-            exc[PdfName.CONTENTS] = parameters.CSize * 2 + 2;
+            exc[PdfName.Contents] = parameters.CSize * 2 + 2;
             sap.PreClose(exc);
 
             Stream rg = sap.RangeStream;
@@ -505,7 +508,7 @@ namespace CalvoTec.PdfSigning
             // Throws if the CMS, after the AfterSign handler runs, exceeds CSize bytes.
             Array.Copy(sh, 0, paddedSig, 0, sh.Length);
 
-            dic2.Put(PdfName.CONTENTS, new PdfString(paddedSig).SetHexWriting(true));
+            dic2.Put(PdfName.Contents, new PdfString(paddedSig).SetHexWriting(true));
             sap.Close(dic2);
 
             return new PdfSigningResult(fout.ToArray());
@@ -568,7 +571,7 @@ namespace CalvoTec.PdfSigning
             
             PdfReader reader = new PdfReader(pdfBytes);
             AcroFields af = reader.AcroFields;
-            ArrayList names = af.GetSignatureNames();
+            ArrayList names = new ArrayList(new List<string>(af.GetSignatureNames()));
 
             // The default comparer sorts alphabetically by field name, so the result order is by
             // name, not by revision.
@@ -595,7 +598,7 @@ namespace CalvoTec.PdfSigning
                 {
                     // GetStreamBytes returns the decoded stream content, so compressed entries
                     // come back as the original DER.
-                    byte[] b = PdfReader.GetStreamBytes((PRStream)crlss.GetAsStream(i));
+                    byte[] b = PdfReader.GetStreamBytes((PrStream)crlss.GetAsStream(i));
                     crls.Add(b);
                 }
             }
@@ -604,7 +607,7 @@ namespace CalvoTec.PdfSigning
             {
                 for (int i = 0; i < ocspss.Size; i++)
                 {
-                    byte[] b = PdfReader.GetStreamBytes((PRStream)ocspss.GetAsStream(i));
+                    byte[] b = PdfReader.GetStreamBytes((PrStream)ocspss.GetAsStream(i));
                     ocsps.Add(b); 
                 }
             }
@@ -616,10 +619,10 @@ namespace CalvoTec.PdfSigning
             {
                 result[k] = new PdfSignerInfo();               
 
-                PdfPKCS7 signerPkcs = af.VerifySignature(name);                
+                PdfPkcs7 signerPkcs = af.VerifySignature(name);                
 
                 PdfDictionary dictionary = af.GetSignatureDictionary(name);
-                ArrayList arrayList = (dictionary.Get(PdfName.BYTERANGE) as PdfArray).ArrayList;
+                IList<PdfObject> arrayList = (dictionary.Get(PdfName.Byterange) as PdfArray).ArrayList;
                 int num = (arrayList[0] as PdfNumber).IntValue;
                 int num2 = (arrayList[1] as PdfNumber).IntValue;
                 int num3 = (arrayList[2] as PdfNumber).IntValue;
@@ -634,7 +637,7 @@ namespace CalvoTec.PdfSigning
                 Array.Copy(pdfBytes, num3, array, num2, num4);
 
                 // Contents still includes the trailing zero padding from the reserved space.
-                byte[] signatureValue = (af.GetSignatureDictionary(name).Get(PdfName.CONTENTS) as PdfString).GetBytes();
+                byte[] signatureValue = (af.GetSignatureDictionary(name).Get(PdfName.Contents) as PdfString).GetBytes();
 
                 result[k].SignatureName = name;
                 result[k].SignedData = array;
@@ -682,7 +685,7 @@ namespace CalvoTec.PdfSigning
             PdfReader reader = new PdfReader(pdfBytes);
 
             AcroFields af = reader.AcroFields;
-            ArrayList names = af.GetSignatureNames();
+            ArrayList names = new ArrayList(new List<string>(af.GetSignatureNames()));
 
 
             foreach (string name in names)
@@ -690,7 +693,7 @@ namespace CalvoTec.PdfSigning
                 af.VerifySignature(name);
 
                 PdfDictionary dictionary = af.GetSignatureDictionary(name);
-                ArrayList arrayList = (dictionary.Get(PdfName.BYTERANGE) as PdfArray).ArrayList;
+                IList<PdfObject> arrayList = (dictionary.Get(PdfName.Byterange) as PdfArray).ArrayList;
                 int num = (arrayList[0] as PdfNumber).IntValue;
                 int num2 = (arrayList[1] as PdfNumber).IntValue;
                 int num3 = (arrayList[2] as PdfNumber).IntValue;
@@ -700,7 +703,7 @@ namespace CalvoTec.PdfSigning
                 Array.Copy(pdfBytes, num, array, 0, num2);
                 Array.Copy(pdfBytes, num3, array, num2, num4);
 
-                byte[] signatureValue = (af.GetSignatureDictionary(name).Get(PdfName.CONTENTS) as PdfString).GetBytes();
+                byte[] signatureValue = (af.GetSignatureDictionary(name).Get(PdfName.Contents) as PdfString).GetBytes();
 
                 // The third argument makes the CMS detached-with-content, combining the signed
                 // bytes with the signature value.

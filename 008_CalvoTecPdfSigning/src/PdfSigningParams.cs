@@ -67,7 +67,7 @@ namespace CalvoTec.PdfSigning
 
         public void SetRenderMode(PdfSignatureRenderMode renderMode)
         {
-            this.RenderMode = renderMode;
+            this.RenderMode = (PdfSignatureAppearance.SignatureRender)renderMode;
         }
 
       
@@ -100,7 +100,7 @@ namespace CalvoTec.PdfSigning
             public string Encoding { get; set; }
             public int FontSize { get; set; }
             public int FontStyle { get; set; }
-            public iTextSharp.text.Color FontColor { get; set; }
+            public iTextSharp.text.BaseColor FontColor { get; set; }
 
             
 
@@ -108,36 +108,36 @@ namespace CalvoTec.PdfSigning
             /// Matching is exact and case sensitive; a null or unknown name throws
             /// InvalidEnumArgumentException.
             /// </summary>
-            public static iTextSharp.text.Color GetColor(String colorName)
+            public static iTextSharp.text.BaseColor GetColor(String colorName)
             {
                 switch (colorName)
                 {
                     case "BLACK":
-                        return iTextSharp.text.Color.BLACK;
+                        return iTextSharp.text.BaseColor.Black;
                     case "BLUE":
-                        return iTextSharp.text.Color.BLUE;
+                        return iTextSharp.text.BaseColor.Blue;
                     case "CYAN":
-                        return iTextSharp.text.Color.CYAN;
+                        return iTextSharp.text.BaseColor.Cyan;
                     case "DARK_GRAY":
-                        return iTextSharp.text.Color.DARK_GRAY;
+                        return iTextSharp.text.BaseColor.DarkGray;
                     case "GRAY":
-                        return iTextSharp.text.Color.GRAY;
+                        return iTextSharp.text.BaseColor.Gray;
                     case "GREEN":
-                        return iTextSharp.text.Color.GREEN;
+                        return iTextSharp.text.BaseColor.Green;
                     case "LIGHT_GRAY":
-                        return iTextSharp.text.Color.LIGHT_GRAY;
+                        return iTextSharp.text.BaseColor.LightGray;
                     case "MAGENTA":
-                        return iTextSharp.text.Color.MAGENTA;
+                        return iTextSharp.text.BaseColor.Magenta;
                     case "ORANGE":
-                        return iTextSharp.text.Color.ORANGE;
+                        return iTextSharp.text.BaseColor.Orange;
                     case "PINK":
-                        return iTextSharp.text.Color.PINK;
+                        return iTextSharp.text.BaseColor.Pink;
                     case "RED":
-                        return iTextSharp.text.Color.RED;
+                        return iTextSharp.text.BaseColor.Red;
                     case "WHITE":
-                        return iTextSharp.text.Color.WHITE;
+                        return iTextSharp.text.BaseColor.White;
                     case "YELLOW":
-                        return iTextSharp.text.Color.YELLOW;
+                        return iTextSharp.text.BaseColor.Yellow;
                     default:
                         throw new InvalidEnumArgumentException(colorName+" is not defined");
                 }

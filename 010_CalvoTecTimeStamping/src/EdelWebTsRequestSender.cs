@@ -6,13 +6,21 @@ using System.Net;
 namespace CalvoTec.TimeStamping
 {
     /// <summary>
-    /// Sends to one fixed public test endpoint. RequestBytes must hold an encoded RFC 3161 request
-    /// before SendRequest is called.
+    /// Sends to Url, by default one fixed public test endpoint. RequestBytes must hold an encoded
+    /// RFC 3161 request before SendRequest is called.
     /// </summary>
     public class EdelWebTsRequestSender : ZalneRio.IRequestSender
     {
-        private string url;
-        
+        private string url = "http://www.edelweb.fr/cgi-bin/service-tsp";
+
+        /// <summary>
+        /// The TSA address; the public test endpoint unless set.
+        /// </summary>
+        public string Url
+        {
+            get { return url; }
+            set { url = value; }
+        }
 
         /// <summary>
         /// requeste bytearray'i olarak eklenmeli
@@ -21,7 +29,6 @@ namespace CalvoTec.TimeStamping
         {
             try
             {
-                url = "http://www.edelweb.fr/cgi-bin/service-tsp";
                 HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
                   
                 req.ContentType = "application/timestamp-query";

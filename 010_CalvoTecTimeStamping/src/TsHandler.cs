@@ -58,9 +58,23 @@ namespace CalvoTec.TimeStamping
                 // Reads the field, so the SHA-512 override in Digestor does not apply here.
                 builder.Digestor = digest;
                 sender.RequestBytes = builder.BuildRequest();
-                // Only an exception marks failure here; the bool returned by SendRequest is not
-                // read.
-                sender.SendRequest();
+                // A sender may report failure by returning false instead of throwing.
+                if (!sender.SendRequest())
+                {
+                    r.Code = ResultCode.FAILED;
+                    r.Message = "Zaman damgası sunucusundan cevap alınamadı.";
+                    return r;
+                }
+                // Only a granted response carries a token for GetAttributeValue.
+                TimeStampResp resp = new TimeStampResp();
+                resp.Decode(sender.ResponseBytes);
+                int status = resp.Status.Status.Value;
+                if (status != BelmeTo.X509.PKIStatus.Flags.Granted && status != BelmeTo.X509.PKIStatus.Flags.GrantedWithMods)
+                {
+                    r.Code = ResultCode.FAILED;
+                    r.Message = "Zaman damgası sunucusu isteği reddetti, durum: " + status;
+                    return r;
+                }
                 r.Code = ResultCode.OK;
                 r.Message = "Zaman damgası sunucusundan cevap alındı.";
             }

@@ -244,11 +244,11 @@ namespace tr.com.welvirex.eimza.api.araclar
         {
             get
             {
-                return Config.SigningTimeLevel;
+                return (ImzalamaZamaniTipi)Config.SigningTimeLevel;
             }
             set
             {
-                Config.SigningTimeLevel = value;
+                Config.SigningTimeLevel = (SigningTimeLevel)value;
             }
         }
 
@@ -256,11 +256,11 @@ namespace tr.com.welvirex.eimza.api.araclar
         {
             get
             {
-                return Config.RevocationCheck;
+                return (IptalKontrolYontemi)Config.RevocationCheck;
             }
             set
             {
-                Config.RevocationCheck = value;
+                Config.RevocationCheck = (RevocationCheckTypes)value;
             }
         }
 
@@ -268,11 +268,11 @@ namespace tr.com.welvirex.eimza.api.araclar
         {
             get
             {
-                return Config.DefaultDigestAlgorithm;
+                return (OzetTipi)Config.DefaultDigestAlgorithm;
             }
             set
             {
-                Config.DefaultDigestAlgorithm = value;
+                Config.DefaultDigestAlgorithm = (DigestAlgorithmTypes)value;
             }
         }
 
@@ -280,11 +280,11 @@ namespace tr.com.welvirex.eimza.api.araclar
         {
             get
             {
-                return Config.DefaultTimeStampDigestAlgorithm;
+                return (OzetTipi)Config.DefaultTimeStampDigestAlgorithm;
             }
             set
             {
-                Config.DefaultTimeStampDigestAlgorithm = value;
+                Config.DefaultTimeStampDigestAlgorithm = (DigestAlgorithmTypes)value;
             }
         }
 
@@ -300,7 +300,7 @@ namespace tr.com.welvirex.eimza.api.araclar
                 {
                     // Relies on a conversion from CrlCheckOption to SilIptalKontrolTipi; the
                     // setter relies on the reverse one.
-                    list.Add(o);
+                    list.Add((SilIptalKontrolTipi)o);
                 }
                 return list;
             }
@@ -310,7 +310,7 @@ namespace tr.com.welvirex.eimza.api.araclar
                 // A null value throws here before Config.CrlCheckOptions is touched.
                 foreach (SilIptalKontrolTipi o in value)
                 {
-                    list.Add(o);
+                    list.Add((CrlCheckOption)o);
                 }
                 // The option list is replaced as a whole, so the previous options are discarded
                 // rather than merged.
@@ -322,11 +322,11 @@ namespace tr.com.welvirex.eimza.api.araclar
         {
             get
             {
-                return Config.OcspCheckOptions;
+                return (OcspIptalKontrolTipi)Config.OcspCheckOptions;
             }
             set
             {
-                Config.OcspCheckOptions = value;
+                Config.OcspCheckOptions = (OcspCheckOption)value;
             }
         }
 
@@ -334,11 +334,11 @@ namespace tr.com.welvirex.eimza.api.araclar
         {
             get
             {
-                return Config.TimestampMethod;
+                return (ZamandamgasiYontemi)Config.TimestampMethod;
             }
             set
             {
-                Config.TimestampMethod = value;
+                Config.TimestampMethod = (TimestampMethod)value;
             }
         }
 

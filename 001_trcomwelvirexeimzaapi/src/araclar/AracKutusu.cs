@@ -12,15 +12,13 @@ using System.Xml;
 using BelmeTo;
 using BelmeTo.CMS;
 using BelmeTo.X509;
-using Welvirex.CardUs;
 using SeltaTo.DataTypes;
 using SeltaTo.Exceptions;
 using SeltaTo.Flags;
 using ZalneRio;
 using ZalneRio.Parsing;
 using Welvirex.CryptoHW;
-using Welvirex.CryptoHW.SlibWrapper;
-using Welvirex.Math;
+using Org.BouncyCastle.Math;
 using CalvoTec.Helper;
 using CalvoTec.Mobile;
 using CalvoTec.Validation.Root;
@@ -31,7 +29,6 @@ using Certificate = BelmeTo.X509.Certificate;
 using BelmeTo.Pkcs1;
 using SeltaTo;
 using SubjectPublicKeyInfo = BelmeTo.X509.SubjectPublicKeyInfo;
-using CalvoTec.Timestamping;
 using System.Linq;
 
 namespace tr.com.welvirex.eimza.api.araclar
@@ -691,13 +688,13 @@ namespace tr.com.welvirex.eimza.api.araclar
 
             foreach (SignerInfo si in signerInfos)
             {
-                if (Utils.AreEqual(si.Signature.Octet, signatureValue))
+                if (BelmeTo.Utils.AreEqual(si.Signature.Octet, signatureValue))
                 {
                     result = si;
                     break;
                 }
 
-                Attribute e = Utils.GetAttributeByOid(si.UnsignedAttrs, "1.2.840.113549.1.9.6");
+                Attribute e = BelmeTo.Utils.GetAttributeByOid(si.UnsignedAttrs, "1.2.840.113549.1.9.6");
                 if (e != null)
                 {
                     SignerInfos counterSigners = new SignerInfos();
@@ -750,7 +747,7 @@ namespace tr.com.welvirex.eimza.api.araclar
             bool alreadyContains = false;
             foreach (DigestAlgorithmIdentifier doid in result.DigestAlgorithms)
             {
-                if(Utils.AreEqual(doid.Encode(), oid.Encode()))
+                if(BelmeTo.Utils.AreEqual(doid.Encode(), oid.Encode()))
                 {
                     alreadyContains = true;
                     break;
@@ -768,7 +765,7 @@ namespace tr.com.welvirex.eimza.api.araclar
 
             foreach (BelmeTo.CMS.CertificateChoices item in result.Certificates)
             {
-                if(Utils.AreEqual(item.Encode(), tmpEnc))
+                if(BelmeTo.Utils.AreEqual(item.Encode(), tmpEnc))
                 {
                     alreadyContains = true;
                     break;

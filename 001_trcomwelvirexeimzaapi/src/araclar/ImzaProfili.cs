@@ -38,17 +38,17 @@ namespace tr.com.welvirex.eimza.api.araclar
 			
             switch (profil) {
                 case TanimliImzaProfilleri.P2:
-				    profilKonum = ApiAyarlari.VarsayilanAyarlar.ImzaProfilleriDizini + "\\cades_2_16_792_1_61_0_1_5070_3_1_1.xml";
+				    profilKonum = System.IO.Path.Combine (ApiAyarlari.VarsayilanAyarlar.ImzaProfilleriDizini, "cades_2_16_792_1_61_0_1_5070_3_1_1.xml");
 				    profilId = "2.16.792.1.61.0.1.5070.3.1.1";
 				    imzaPolitikaKodUrl = "http://www.eimza.gov.tr/EimzaPolitikalari/CMS_216792161015070311.xml";
                 break;
                 case TanimliImzaProfilleri.P3:
-				    profilKonum = ApiAyarlari.VarsayilanAyarlar.ImzaProfilleriDizini + "\\cades_2_16_792_1_61_0_1_5070_3_2_1.xml";
+				    profilKonum = System.IO.Path.Combine (ApiAyarlari.VarsayilanAyarlar.ImzaProfilleriDizini, "cades_2_16_792_1_61_0_1_5070_3_2_1.xml");
 				    profilId = "2.16.792.1.61.0.1.5070.3.2.1";
 				    imzaPolitikaKodUrl = "http://www.eimza.gov.tr/EimzaPolitikalari/CMS_216792161015070321.xml";
                 break;
                 case TanimliImzaProfilleri.P4:
-				    profilKonum = ApiAyarlari.VarsayilanAyarlar.ImzaProfilleriDizini + "\\cades_2_16_792_1_61_0_1_5070_3_3_1.xml";
+				    profilKonum = System.IO.Path.Combine (ApiAyarlari.VarsayilanAyarlar.ImzaProfilleriDizini, "cades_2_16_792_1_61_0_1_5070_3_3_1.xml");
 				    profilId = "2.16.792.1.61.0.1.5070.3.3.1";
 				    imzaPolitikaKodUrl = "http://www.eimza.gov.tr/EimzaPolitikalari/CMS_216792161015070331.xml";
                 break;

@@ -72,6 +72,9 @@ namespace tr.com.welvirex.eimza.api.araclar
 			    case OzetTipi.SHA256:
 				    return new ZalneRio.DotNetSha256Digestor ();
             
+                case OzetTipi.SHA384:
+				    return new ZalneRio.DotNetSha384Digestor ();
+
                 case OzetTipi.SHA512:
 				    return new ZalneRio.DotNetSha512Digestor ();
 

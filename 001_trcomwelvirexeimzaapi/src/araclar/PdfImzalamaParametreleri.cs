@@ -62,10 +62,10 @@ namespace tr.com.welvirex.eimza.api.araclar
 
 		public PdfImzaSertifikaSeviyesi SertifikaSeviyesi {
 			get {
-				return _params.CertificateLevel;
+				return (PdfImzaSertifikaSeviyesi)_params.CertificateLevel;
 			}
 			set {
-				_params.CertificateLevel = value;
+				_params.CertificateLevel = (PdfSignatureCertificateLevel)value;
 			}
 		}
 
@@ -147,7 +147,7 @@ namespace tr.com.welvirex.eimza.api.araclar
 
         public void ImzaCizimModuBelirle(PdfImzaCizimModu mod)
         {
-            _params.SetRenderMode(mod);
+            _params.SetRenderMode((PdfSignatureRenderMode)mod);
         }
 
         /// <summary>

@@ -104,7 +104,7 @@ namespace tr.com.welvirex.eimza.api.araclar
 			}
 			set {
 				sifrelemeYontemi = value;
-				parameters.EncryptionMode = value;
+				parameters.EncryptionMode = (Welvirex.Pki.Encryption.EncryptionMode)value;
 			}
 		}
 
@@ -114,7 +114,7 @@ namespace tr.com.welvirex.eimza.api.araclar
 			}
 			set {
 				sifrelemeAlgoritmasi = value;
-				parameters.EncryptionAlgorithm = value;
+				parameters.EncryptionAlgorithm = (Welvirex.Pki.Encryption.EncryptionAlgorithm)value;
 			}
 		}
 	}

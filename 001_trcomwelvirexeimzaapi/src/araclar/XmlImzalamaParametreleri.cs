@@ -37,10 +37,10 @@ namespace tr.com.welvirex.eimza.api.araclar
 
 		public XmlImzaYontemi ImzaYontemi {
 			get {
-				return _params.SigningMode;
+				return (XmlImzaYontemi)_params.SigningMode;
 			}
 			set {
-				_params.SigningMode = value;
+				_params.SigningMode = (CalvoTec.XmlSigning.SigningMode)value;
 			}
 		}
 

@@ -46,7 +46,7 @@ namespace tr.com.welvirex.eimza.api.pdfimza
         protected override List<CertificateListLite> getData()
         {
             DateTime signTime = signatureInfo.GetSigningTime();
-            String serialNo = Convert.ToBase64String(Utils.GetExtensionByOid(this.certificate.ToAsnCertificate().TbsCertificate.Extensions, "2.5.29.35").ExtnValue.Octet);
+            String serialNo = Convert.ToBase64String(BelmeTo.Utils.GetExtensionByOid(this.certificate.ToAsnCertificate().TbsCertificate.Extensions, "2.5.29.35").ExtnValue.Octet);
             List<byte[]> derCrls = this.padesCrls;
             List<CertificateListLite> crlList = new List<CertificateListLite>();
             if (derCrls == null) return crlList;

@@ -36,7 +36,7 @@ namespace tr.com.welvirex.eimza.api.pki
 
                 foreach (AnahtarKullanimi k in AnahtarKullanimlari)
                 {
-                    kub.KeyUsages.Add(k);
+                    kub.KeyUsages.Add((KeyUsageFlags)k);
                 }
 
                 return kub.ToExtension();
@@ -103,7 +103,7 @@ namespace tr.com.welvirex.eimza.api.pki
 
                 foreach (GelismisAnahtarKullanimi k in GelismisAnahtarKullanimlari)
                 {
-                    ekub.KeyUsages.Add(k);
+                    ekub.KeyUsages.Add((ExtendedKeyUsage)k);
                 }
 
                 return ekub.ToExtension();
@@ -192,14 +192,14 @@ namespace tr.com.welvirex.eimza.api.pki
             {
                 gecerli = true;
                 sub.AlternativeNames.Add(new AlternativeName(
-                    Welvirex.Asn1Utils.X509Extensions.AlternativeNameType.RFC822Name, EPosta));
+                    Welvirex.Asn1Utils.X509Extensions.AlternativeNameType.EMail, EPosta));
             }
 
             if (!string.IsNullOrEmpty(DNS))
             {
                 gecerli = true;
                 sub.AlternativeNames.Add(new AlternativeName(
-                    Welvirex.Asn1Utils.X509Extensions.AlternativeNameType.DNSName, DNS));
+                    Welvirex.Asn1Utils.X509Extensions.AlternativeNameType.DNS, DNS));
             }
 
             if (!string.IsNullOrEmpty(IP))
@@ -224,6 +224,34 @@ namespace tr.com.welvirex.eimza.api.pki
             {
                 return sub.ToExtension();
             }
+        }
+
+        /// <summary>
+        /// Reads the names back from a decoded extension: the first name of each kind fills its
+        /// field (as ToExtension writes at most one of each); other kinds are skipped.
+        /// </summary>
+        internal static KonuAlternatifAdiUzantisi FromSubjectAlternativeName(BelmeTo.X509.SubjectAlternativeName san)
+        {
+            KonuAlternatifAdiUzantisi kaa = new KonuAlternatifAdiUzantisi();
+            foreach (BelmeTo.X509.GeneralName gn in san)
+            {
+                switch (gn.Type)
+                {
+                    case BelmeTo.X509.GeneralNameType.rfc822Name:
+                        if (kaa.EPosta == null) kaa.EPosta = ((BelmeTo.AsnIA5String)gn.Value).Value;
+                        break;
+                    case BelmeTo.X509.GeneralNameType.dNSName:
+                        if (kaa.DNS == null) kaa.DNS = ((BelmeTo.AsnIA5String)gn.Value).Value;
+                        break;
+                    case BelmeTo.X509.GeneralNameType.uniformResourceIdentifier:
+                        if (kaa.URI == null) kaa.URI = ((BelmeTo.AsnIA5String)gn.Value).Value;
+                        break;
+                    case BelmeTo.X509.GeneralNameType.iPAddress:
+                        if (kaa.IP == null) kaa.IP = new System.Net.IPAddress(((BelmeTo.AsnOctetString)gn.Value).Octet).ToString();
+                        break;
+                }
+            }
+            return kaa;
         }
     }
 
@@ -334,7 +362,7 @@ namespace tr.com.welvirex.eimza.api.pki
                 AuthorityInfoAccessBuilder aiab = new AuthorityInfoAccessBuilder(Kritik);
                 foreach (ErisimTanimi e in ErisimTanimlari)
                 {
-                    aiab.AccessDescriptions.Add(new AccessDescription(e.Yontem, e.Uri));
+                    aiab.AccessDescriptions.Add(new AccessDescription((AccessMethod)e.Yontem, e.Uri));
                 }
 
                 return aiab.ToExtension();
@@ -382,7 +410,7 @@ namespace tr.com.welvirex.eimza.api.pki
                     // A policy with no qualifiers is encoded with its identifier only.
                     foreach (IlkeNiteleyici passesNiteleme in si.Niteliyiciler)
                     {
-                        policyInfo.AddQualifier(passesNiteleme.Tip, passesNiteleme.Aciklama);
+                        policyInfo.AddQualifier((PolicyQualifierType)passesNiteleme.Tip, passesNiteleme.Aciklama);
                     }
 
                     cpb.PolicyInfos.Add(policyInfo);

@@ -82,8 +82,8 @@ namespace tr.com.welvirex.eimza.api.pki
             cert.TbsCertificate.SubjectPublicKeyInfo.Decode(talep.Pkcs10Request.CertificationRequestInfo.SubjectPKInfo.Encode());
             // UTCTime holds two-digit years only, so validity dates must fall between 1950 and
             // 2049.
-            cert.TbsCertificate.Validity.NotBefore.SetTime(BelmeTo.TimeType.UTCTime, sub.BaslangicZamani);
-            cert.TbsCertificate.Validity.NotAfter.SetTime(BelmeTo.TimeType.UTCTime, sub.BitisZamani);
+            cert.TbsCertificate.Validity.NotBefore.SetTime(BelmeTo.TimeType.UTC, sub.BaslangicZamani);
+            cert.TbsCertificate.Validity.NotAfter.SetTime(BelmeTo.TimeType.UTC, sub.BitisZamani);
             // No issuer certificate is passed, so an authority key identifier here is built from
             // the subject's own key.
             cert.TbsCertificate.Extensions.AddRange(sub.GetExtensions(talep.Pkcs10Request.CertificationRequestInfo.SubjectPKInfo, null));
@@ -122,8 +122,8 @@ namespace tr.com.welvirex.eimza.api.pki
             cert.TbsCertificate.Issuer.Decode(rootCert.Subject.Encode());
             cert.TbsCertificate.SerialNumber.OctetString = sub.SeriNo;
             cert.TbsCertificate.SubjectPublicKeyInfo.Decode(talep.Pkcs10Request.CertificationRequestInfo.SubjectPKInfo.Encode());
-            cert.TbsCertificate.Validity.NotBefore.SetTime(BelmeTo.TimeType.UTCTime, sub.BaslangicZamani);
-            cert.TbsCertificate.Validity.NotAfter.SetTime(BelmeTo.TimeType.UTCTime, sub.BitisZamani);
+            cert.TbsCertificate.Validity.NotBefore.SetTime(BelmeTo.TimeType.UTC, sub.BaslangicZamani);
+            cert.TbsCertificate.Validity.NotAfter.SetTime(BelmeTo.TimeType.UTC, sub.BitisZamani);
             Extension ext = talep.Bilgi.KonuAlternatifAdi.ToExtension();
             if (ext != null)
                 cert.TbsCertificate.Extensions.Add(ext);

@@ -51,8 +51,8 @@ namespace tr.com.welvirex.eimza.api.pki
             crl.TbsCertList.Issuer.Decode(imzalayanSert.Subject.Encode());
             // UTCTime can only represent years 1950 through 2049. Both times are converted to UTC
             // first, so local times are accepted.
-            crl.TbsCertList.NextUpdate.SetTime(TimeType.UTCTime, sub.SonrakiGuncelleme.ToUniversalTime());
-            crl.TbsCertList.ThisUpdate.SetTime(TimeType.UTCTime, sub.Yayinlanma.ToUniversalTime());
+            crl.TbsCertList.NextUpdate.SetTime(TimeType.UTC, sub.SonrakiGuncelleme.ToUniversalTime());
+            crl.TbsCertList.ThisUpdate.SetTime(TimeType.UTC, sub.Yayinlanma.ToUniversalTime());
             // X.509 stores the version as value minus one, so 1 marks a v2 CRL. Version 2 is
             // required because CRL extensions are added below.
             crl.TbsCertList.Version.Value = 1; // v2

@@ -42,7 +42,7 @@ namespace tr.com.welvirex.eimza.api.xmlimza
         public void XadeXLongT1(XmlImza imza, ZamanDamgasiParametreleri parametreler)
         {
             Lisans.LisansKontroluYap(LisansTipi.Arsivleme);
-            if (imza.ImzaTipi == ImzaTipi.NONE)
+            if (imza.ImzaTipi == ImzaTipi.TANIMSIZ)
                 throw new Exception("Bilinmeyen imza tipi");
 
             if(imza.ImzaTipi == ImzaTipi.BES)
@@ -64,7 +64,7 @@ namespace tr.com.welvirex.eimza.api.xmlimza
         public void XadeXLongT2(XmlImza imza, ZamanDamgasiParametreleri parametreler)
         {
             Lisans.LisansKontroluYap(LisansTipi.Arsivleme);
-            if (imza.ImzaTipi == ImzaTipi.NONE)
+            if (imza.ImzaTipi == ImzaTipi.TANIMSIZ)
                 throw new Exception("Bilinmeyen imza tipi");
 
             if (imza.ImzaTipi == ImzaTipi.BES)
@@ -105,7 +105,7 @@ namespace tr.com.welvirex.eimza.api.xmlimza
         public System.DateTime ImzalamaZamani{ get; internal set; }
         public XmlImza[] SeriImzalar { get; private set; }
 
-        public ImzaTipi ImzaTipi { get { return new ZalneRio.XmlSignatureInfo(XmlElement).SignatureType; } }        
+        public ImzaTipi ImzaTipi { get { return (ImzaTipi)new ZalneRio.XmlSignatureInfo(XmlElement).SignatureType; } }        
 
         /// <summary>
         /// Verilen bir imza için seri imza ekler
@@ -597,7 +597,7 @@ namespace tr.com.welvirex.eimza.api.xmlimza
 
         private string getCertSerial( ZalneRio.CertificateInfo certificateInfo )
         {
-            Welvirex.Math.BigInteger bigInt = new Welvirex.Math.BigInteger( ( (BelmeTo.AsnBigInteger)certificateInfo.ToAsnCertificate().TbsCertificate.SerialNumber ).OctetString );
+            Org.BouncyCastle.Math.BigInteger bigInt = new Org.BouncyCastle.Math.BigInteger( ( (BelmeTo.AsnBigInteger)certificateInfo.ToAsnCertificate().TbsCertificate.SerialNumber ).OctetString );
             return bigInt.ToString( 10 );
         }
 

@@ -240,7 +240,7 @@ namespace tr.com.welvirex.eimza.api.xmlimza
 
             CalvoTec.TimeStamping.TsHandler tsHandler = null;
 
-            if (araclar.ApiAyarlari.VarsayilanAyarlar.ZamandamgasiYontemi == araclar.ZamanDamgasiYontem.UzakSunucu)
+            if (parametreler.Ayarlar.ZamandamgasiYontemi == araclar.ZamandamgasiYontemi.ESHS)
             {
                 if (parametreler.ESHS == ZamanDamgasiSaglayici.KamuSM)
                 {
@@ -253,9 +253,9 @@ namespace tr.com.welvirex.eimza.api.xmlimza
                         // The caller's digest algorithm is raised to the default when the default
                         // compares higher, and is never lowered. This writes back into the
                         // caller's parameters object, and any error in the comparison is ignored.
-                        if (araclar.ApiAyarlari.VarsayilanAyarlar.VarsayilanZamanDamgasiOzetTipi > parametreler.OzetAlgoritmasi)
+                        if (parametreler.Ayarlar.VarsayilanZamanDamgasiOzetTipi > parametreler.OzetAlgoritmasi)
                         {
-                            parametreler.OzetAlgoritmasi = araclar.ApiAyarlari.VarsayilanAyarlar.VarsayilanZamanDamgasiOzetTipi;
+                            parametreler.OzetAlgoritmasi = parametreler.Ayarlar.VarsayilanZamanDamgasiOzetTipi;
                         }
                     }
                     catch
@@ -266,7 +266,7 @@ namespace tr.com.welvirex.eimza.api.xmlimza
                 }
                 else
                 {
-                    if (parametreler.ESHS == ZamanDamgasiSaglayici.Stryker)
+                    if (parametreler.ESHS == ZamanDamgasiSaglayici.Diger)
                     {
                         // Only this provider forces authorization on requests; the others rely on
                         // whatever the sender's defaults are.

@@ -52,7 +52,7 @@ namespace BelmeTo.Extras
         {
             // The revoked entries keep the universal constructed SEQUENCE tag, so they are matched
             // as a sequence but stored undecoded.
-            revokedCertificates.SetImplicitTagged(AsnClass.Universal, AsnStructure.Constructed, (int)AsnType.UniversalTypes.Sequence);
+            revokedCertificates.SetImplicitTagged(AsnClass.Universal, AsnStructure.Constructed, (int)UniversalTag.Sequence);
             // Extensions are wrapped in explicit context tag 0.
             crlExtensions.SetExplicitTagged(AsnClass.Context_Specific, 0);
 

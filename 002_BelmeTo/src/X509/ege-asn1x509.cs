@@ -1,6 +1,5 @@
 using System;
 using BelmeTo.Exceptions;
-using BelmeTo.PkiTypes;
 
 namespace BelmeTo.X509
 {

@@ -15,7 +15,7 @@ namespace BelmeTo.pkcs10
         {
             get { return version; }
         }
-        private Name subject = new BelmeTo.pkcs10.Name();
+        private Name subject = new Name();
         public Name Subject
         {
             get { return subject; }

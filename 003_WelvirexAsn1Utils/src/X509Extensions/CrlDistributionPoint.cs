@@ -36,13 +36,13 @@ namespace Welvirex.Asn1Utils.X509Extensions
             ia5.Value = URI;
 
             GeneralName gn = new GeneralName();
-            gn.SetValueAndType(ia5, (int)GeneralTypes.uniformResourceIdentifier);
+            gn.SetValueAndType(ia5, (int)GeneralNameType.uniformResourceIdentifier);
 
             GeneralNames gns = new GeneralNames();
             gns.Add(gn);
 
             dp = new DistributionPoint();
-            dp.DistributionPoint_.SetValueAndType(gns, (int)DistributionPointNameOptions.fullName);
+            dp.DistributionPoint_.SetValueAndType(gns, (int)DistributionPointNameType.fullName);
 
             // The reason bits are written only when at least one flag is listed, so an empty list
             // means all reasons.

@@ -22,10 +22,16 @@ namespace ZalneRio.Config
         public const string ISO_8859_9 = "iso-8859-9";
 
         /// <summary>
-        /// Resolved once at type load; if the platform lacks this code page, the type initializer
-        /// fails and every member of this class becomes unusable.
+        /// Resolved once at type load, after registering the code-pages provider that .NET needs
+        /// for this code page.
         /// </summary>
-        public static readonly Encoding ISO_8859_9_ENCODING = Encoding.GetEncoding(ISO_8859_9);
+        public static readonly Encoding ISO_8859_9_ENCODING = getIso88599Encoding();
+
+        private static Encoding getIso88599Encoding()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            return Encoding.GetEncoding(ISO_8859_9);
+        }
 
         /// <summary>
         /// RevocationPoint.xml : indexDocument elementlı versiyonu 

@@ -8,6 +8,18 @@ namespace ZalneRio.Config
         LocalStore = 0,
         Eshs,
         Service,
-        Custom
+        Custom,
+
+        /// <summary>
+        /// CRLs already saved in the signature or archive, with no download.
+        /// </summary>
+        OfflineSavedData,
+
+        // Spellings other parts use for the same options.
+        Store = LocalStore,
+        ESHS = Eshs,
+        WebService = Service,
+        Offline = OfflineSavedData,
+        OFFLINE = OfflineSavedData
     }
 }

@@ -27,6 +27,13 @@ namespace ZalneRio.Config
         SHA384,
 
         /// SHA-512 alg.
-        SHA512
+        SHA512,
+
+        // Spellings other parts use for the same algorithms.
+        Md5 = MD5,
+        Sha1 = SHA1,
+        Sha224 = SHA224,
+        Sha256 = SHA256,
+        SHA2_512 = SHA512
     }
 }

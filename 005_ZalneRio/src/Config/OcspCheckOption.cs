@@ -8,6 +8,12 @@ namespace ZalneRio.Config
         OnlyLocalStore = 0,
         OnlyEshs,
         LocalStoreAndEshs,
-        EshsAndLocalStore
+        EshsAndLocalStore,
+
+        // Spellings other parts use for the same options.
+        LocalStoreOnly = OnlyLocalStore,
+        EshsOnly = OnlyEshs,
+        LocalFirst = LocalStoreAndEshs,
+        EshsFirst = EshsAndLocalStore
     }
 }

@@ -7,6 +7,14 @@ namespace ZalneRio.Config
         /// </summary>
         OcspCheck = 0,
         CrlCheck = 1,
-        OcspAndCrlCheck = 2
+        OcspAndCrlCheck = 2,
+
+        // Spellings other parts use for the same checks.
+        OCSP = OcspCheck,
+        Ocsp = OcspCheck,
+        CRL = CrlCheck,
+        Crl = CrlCheck,
+        CRL_OCSP = OcspAndCrlCheck,
+        OcspCrl = OcspAndCrlCheck
     }
 }

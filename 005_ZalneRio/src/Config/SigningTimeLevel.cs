@@ -10,6 +10,10 @@ namespace ZalneRio.Config
 
         TimeStampSigningTimeAttribute,
 
-        TimeStampSigningTimeAttributeNow
+        TimeStampSigningTimeAttributeNow,
+
+        // Names SignatureInfo reads for the same levels.
+        SigningTime = TimeStampSigningTimeAttribute,
+        SigningTime_And_GenTime = TimeStampSigningTimeAttributeNow
     }
 }

@@ -62,7 +62,8 @@ namespace ZalneRio.Config
                 // The path is based on whichever assembly calls this getter, so a caller from
                 // another assembly looks for the file in its own directory.
                 string filePath = Assembly.GetCallingAssembly().CodeBase;
-                filePath = filePath.Substring(8);
+                // "file:///C:/..." on Windows, "file:///tmp/..." here: keep the leading '/' of a Unix path.
+                filePath = filePath.Substring(Path.DirectorySeparatorChar == '/' ? 7 : 8);
                 // Keeps everything up to and including the last slash, so the file name is
                 // appended directly.
                 string directory = filePath.Substring(0, filePath.LastIndexOf("/", StringComparison.Ordinal) + 1);
@@ -358,7 +359,7 @@ namespace ZalneRio.Config
             // Saves the shared default instance, which may be the built-in defaults if the file
             // could not be read.
             string xml = ConfigSerializer.Serialize(DefaultConfig);
-            System.IO.File.WriteAllText(WelvirexConfig.ConfigFilePath, xml);
+            System.IO.File.WriteAllText(WelvirexConfig.ConfigFilePath, xml, ConfigSerializer.ISO_8859_9_ENCODING);
         }
 
         /// <summary>
@@ -442,6 +443,9 @@ namespace ZalneRio.Config
             // configs.
             to.BinaryRawRootCerts = from.BinaryRawRootCerts;
             to.DefaultTimeStampDigestAlgorithm = from.DefaultTimeStampDigestAlgorithm;
+            to.TimestampMethod = from.TimestampMethod;
+            to.CustomTimestampServerUrl = from.CustomTimestampServerUrl;
+            to.SignatureProfileFolder = from.SignatureProfileFolder;
 
             // Null stays null; otherwise a new list is built so later edits on one config do not
             // reach the other.
@@ -524,9 +528,8 @@ namespace ZalneRio.Config
         public void Serialize(string filePath)
         {
             string xml = ConfigSerializer.Serialize(this);
-            // WriteAllText writes UTF-8 here, while Deserialize reads with the ISO-8859-9 code
-            // page; characters outside ASCII may not survive the round trip.
-            System.IO.File.WriteAllText(filePath, xml);
+            // Written with the ISO-8859-9 code page that Deserialize reads with.
+            System.IO.File.WriteAllText(filePath, xml, ConfigSerializer.ISO_8859_9_ENCODING);
         }
 
         /// <summary>

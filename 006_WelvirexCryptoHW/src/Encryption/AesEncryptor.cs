@@ -76,7 +76,7 @@ namespace Welvirex.CryptoHW.Encryption
         {
             CkAttribute[] cksearch = new CkAttribute[2];
             cksearch[0] = new CkAttribute(CKA.CLASS, CKO.SECRET_KEY);
-            cksearch[1] = new CkAttribute(CKA.KEY_TYPE, 21u);
+            cksearch[1] = new CkAttribute(CKA.KEY_TYPE, CKK.AES);
 
             device.capi.FindObjectsInit(device.hSession, cksearch);
             uint[] foundObjects = device.capi.FindObjects(device.hSession, 10u);

@@ -27,7 +27,11 @@ namespace Welvirex.CryptoHW.Encryption
 
             Mechanism rsaMec = new Mechanism(CKM.RSA_PKCS);
             device.capi.DecryptInit(device.hSession, rsaMec, privateKeyIndex);
-            return device.capi.Decrypt(device.hSession, EncryptedData);
+            // The first call's length is only an upper bound; keep the bytes the second call wrote.
+            uint size = 0;
+            byte[] decrypted = device.capi.Decrypt(device.hSession, EncryptedData, ref size);
+            Array.Resize(ref decrypted, (int)size);
+            return decrypted;
         }
     }
 }

@@ -1,5 +1,4 @@
 using BelmeTo;
-using BelmeTo.Oids;
 using BelmeTo.X509;
 using ZalneRio;
 using ZalneRio.Base;

@@ -35,9 +35,10 @@ namespace Welvirex.Pki.Encryption.DotNet
                 throw new Exception("Sertifikaya ait kapalı anahtar bulunamadı");
             }
 
-            RSACryptoServiceProvider RSA = (RSACryptoServiceProvider)certificate.PrivateKey;
+            // The key type depends on the platform (RSAOpenSsl on Linux), so it is not cast to the CSP class.
+            System.Security.Cryptography.RSA RSA = certificate.GetRSAPrivateKey();
 
-            return RSA.Decrypt(dataToBeDecrypted, false);
+            return RSA.Decrypt(dataToBeDecrypted, RSAEncryptionPadding.Pkcs1);
         }
 
         #endregion

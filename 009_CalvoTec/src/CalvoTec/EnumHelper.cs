@@ -2,6 +2,8 @@ using System;
 using ZalneRio;
 using BelmeTo.X509;
 using CalvoTec.Resources;
+using KeyUsage = CalvoTec.Resources.KeyUsage;
+using OCSPResponseStatus = CalvoTec.Resources.OCSPResponseStatus;
 
 namespace CalvoTec
 {

@@ -2,7 +2,6 @@ using System;
 using ZalneRio;
 using BelmeTo;
 using BelmeTo.X509;
-using CalvoTec.Resources;
 
 namespace CalvoTec
 {

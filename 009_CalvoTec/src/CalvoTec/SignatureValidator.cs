@@ -1,7 +1,6 @@
 using System;
 using ZalneRio;
 using ZalneRio.Config;
-using CalvoTec.Validation.CertificateSource;
 
 namespace CalvoTec
 {

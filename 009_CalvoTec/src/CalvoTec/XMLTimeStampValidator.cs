@@ -3,7 +3,6 @@ using BelmeTo.ESF;
 
 using ZalneRio.Config;
 using ZalneRio;
-using ZalneRio.Ocsp;
 
 namespace CalvoTec
 {

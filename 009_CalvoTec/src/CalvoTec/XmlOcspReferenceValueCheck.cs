@@ -1,14 +1,10 @@
 using BelmeTo;
 using BelmeTo.X509;
 using BelmeTo.ESF;
-using BelmeTo.CAdES;
 using ZalneRio;
 using ZalneRio.Config;
-using ZalneRio.Ocsp;
 using CalvoTec.Validation;
 using CalvoTec.Validation.Ocsp.Check;
-using CalvoTec.Validation.Ocsp.Retrieve.Response;
-using CalvoTec.Validation.Ocsp.Retrieve.Request;
 using CalvoTec.Properties;
 
 namespace CalvoTec

@@ -100,7 +100,7 @@ namespace ZalneRio
             storeDirectory = Config.CrlBase;
 
             // Resolved settings
-            this.crlsSubDir = @"\CrlStore";
+            this.crlsSubDir = Path.DirectorySeparatorChar + "CrlStore";
             this.dataTableSchema = "CRLS.schema";
             this.dataTableXml = "CRLS.xml";
 
@@ -138,13 +138,13 @@ namespace ZalneRio
                 // that share the same string instance.
                 lock (dataTableSchema)
                 {
-                    sr = new StreamReader(storeDirectory + "\\" + dataTableSchema, Encoding.UTF8);
+                    sr = new StreamReader(storeDirectory + Path.DirectorySeparatorChar + dataTableSchema, Encoding.UTF8);
                     crlDataTable.ReadXmlSchema(sr);
                     sr.Close();
                 }
                 lock (dataTableXml)
                 {
-                    sr = new StreamReader(storeDirectory + "\\" + dataTableXml, Encoding.UTF8);
+                    sr = new StreamReader(storeDirectory + Path.DirectorySeparatorChar + dataTableXml, Encoding.UTF8);
                     crlDataTable.ReadXml(sr);
                 }
             }
@@ -185,11 +185,11 @@ namespace ZalneRio
             // Create schema
             lock (dataTableSchema)
             {
-                crlDataTable.WriteXmlSchema(storeDirectory + "\\" + dataTableSchema);
+                crlDataTable.WriteXmlSchema(storeDirectory + Path.DirectorySeparatorChar + dataTableSchema);
             }
             lock (dataTableXml)
             {
-                crlDataTable.WriteXml(storeDirectory + "\\" + dataTableXml);
+                crlDataTable.WriteXml(storeDirectory + Path.DirectorySeparatorChar + dataTableXml);
             }
         }
 
@@ -241,7 +241,7 @@ namespace ZalneRio
             foreach (DataRow row in rows)
             {
                 // Decode crl file in row:
-                string filePath = this.storeDirectory + this.crlsSubDir + "\\" + row[0].ToString() + ".crl";
+                string filePath = this.storeDirectory + this.crlsSubDir + Path.DirectorySeparatorChar + row[0].ToString() + ".crl";
                 // Rows whose file has been deleted are skipped without error.
                 if (File.Exists(filePath))
                 {
@@ -298,7 +298,7 @@ namespace ZalneRio
 
             // Decode first one:
             DataRow row = rows[0];
-            string filePath = this.storeDirectory + this.crlsSubDir + "\\" + row[0].ToString() + ".crl";
+            string filePath = this.storeDirectory + this.crlsSubDir + Path.DirectorySeparatorChar + row[0].ToString() + ".crl";
             if (!File.Exists(filePath))
                 return null;
 
@@ -347,7 +347,7 @@ namespace ZalneRio
                 // its file does not stop a new row being added.
                 foreach (DataRow row in crlDataTable.Select(selectString))
                 {
-                    if (File.Exists(storeDirectory + this.crlsSubDir + "\\" + row[0].ToString() + ".crl"))
+                    if (File.Exists(storeDirectory + this.crlsSubDir + Path.DirectorySeparatorChar + row[0].ToString() + ".crl"))
                     {
                         return;
                     }
@@ -372,11 +372,11 @@ namespace ZalneRio
                 {
                     // The index is written before the CRL file, so a failure between the two
                     // leaves a row whose file is missing. Lookups skip such rows.
-                    crlDataTable.WriteXml(storeDirectory + "\\" + dataTableXml);
+                    crlDataTable.WriteXml(storeDirectory + Path.DirectorySeparatorChar + dataTableXml);
                 }
 
                 // Write file to store directory.
-                File.WriteAllBytes(storeDirectory + this.crlsSubDir + "\\" + newRow[0].ToString() + ".crl", crlObj.Encode());
+                File.WriteAllBytes(storeDirectory + this.crlsSubDir + Path.DirectorySeparatorChar + newRow[0].ToString() + ".crl", crlObj.Encode());
             }
             catch
             {

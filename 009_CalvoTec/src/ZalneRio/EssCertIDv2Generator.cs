@@ -53,7 +53,7 @@ namespace ZalneRio
             essCertIdv2.IssuerSerial.Issuer.Add(generalName);
 
 
-            Welvirex.Math.BigInteger serial = new Welvirex.Math.BigInteger(certSerial, 10);
+            Org.BouncyCastle.Math.BigInteger serial = new Org.BouncyCastle.Math.BigInteger(certSerial, 10);
             essCertIdv2.IssuerSerial.SerialNumber.OctetString = serial.ToByteArray();
             return essCertIdv2;
         }

@@ -123,11 +123,11 @@ namespace ZalneRio
             {
                 lock (dataTableSchema)
                 {
-                    revocationDataTable.ReadXmlSchema(storeDirectory + "\\" + dataTableSchema);
+                    revocationDataTable.ReadXmlSchema(storeDirectory + Path.DirectorySeparatorChar + dataTableSchema);
                 }
                 lock (dataTableXml)
                 {
-                    revocationDataTable.ReadXml(storeDirectory + "\\" + dataTableXml);
+                    revocationDataTable.ReadXml(storeDirectory + Path.DirectorySeparatorChar + dataTableXml);
                 }
             }
             catch (Exception ex)
@@ -155,11 +155,11 @@ namespace ZalneRio
             // Create schema
             lock (dataTableSchema)
             {
-                revocationDataTable.WriteXmlSchema(storeDirectory + "\\" + dataTableSchema);
+                revocationDataTable.WriteXmlSchema(storeDirectory + Path.DirectorySeparatorChar + dataTableSchema);
             }
             lock (dataTableXml)
             {
-                revocationDataTable.WriteXml(storeDirectory + "\\" + dataTableXml);
+                revocationDataTable.WriteXml(storeDirectory + Path.DirectorySeparatorChar + dataTableXml);
             }
         }
 
@@ -199,7 +199,7 @@ namespace ZalneRio
                 {
                     // Only the data file is rewritten; the schema file stays as createSchema left
                     // it.
-                    revocationDataTable.WriteXml(storeDirectory + "\\" + dataTableXml);
+                    revocationDataTable.WriteXml(storeDirectory + Path.DirectorySeparatorChar + dataTableXml);
                 }
             }
         }

@@ -11,9 +11,7 @@ using ZalneRio.Config;
 using CalvoTec.TimeStamp;
 using BelmeTo.X509;
 using BelmeTo.CMS;
-using CalvoTec.Sign;
 using BelmeTo.ESF;
-using Welvirex.Math;
 using Welvirex.Asn1Utils;
 using Attribute = BelmeTo.X509.Attribute;
 

@@ -56,7 +56,7 @@ namespace CalvoTec.TimeStamping.Kamusm
             mAyar = ayar;
         }
 
-        public TimeStampResponse generateTimestamp(byte[] hash)
+        public TimeStampResponse generateTimestamp(byte[] hash, string digestAlgorithm)
         {
             HttpWebRequest m_objWebRqst;
 
@@ -64,7 +64,7 @@ namespace CalvoTec.TimeStamping.Kamusm
             {
                 // hazirla must run before getKimlikBilgisi, which returns null until then. A null
                 // password throws here, and the error is rewrapped below.
-                ZDHazirlayici z = new ZDHazirlayici(hash, mAyar.mKullaniciNo, mAyar.mParola.ToString());
+                ZDHazirlayici z = new ZDHazirlayici(hash, mAyar.mKullaniciNo, mAyar.mParola.ToString(), digestAlgorithm);
                 byte[] request = z.hazirla();
                 String identity = z.getKimlikBilgisi();
 

@@ -29,7 +29,8 @@ namespace CalvoTec.TimeStamping.Kamusm
                 // Reads the field, not Digestor, so the config SHA-512 choice does not reach this
                 // handler.
                 byte[] imprint = digest.Digest(data);
-                TimeStampResponse resp = st.generateTimestamp(imprint);
+                // The request names the digest that made the imprint.
+                TimeStampResponse resp = st.generateTimestamp(imprint, digest.Algorithm.Algorithm.Value);
                 tsRespBytes = resp.GetEncoded();
 
             }

@@ -23,8 +23,9 @@ namespace CalvoTec.TimeStamping.Kamusm
 {
     
     /// <summary>
-    /// Builds a SHA-1 RFC 3161 request for a hash that is already computed. As a side effect it
-    /// builds the hex Identity string from the password and that hash.
+    /// Builds an RFC 3161 request (SHA-1 unless another digest OID is given) for a hash that is
+    /// already computed. As a side effect it builds the hex Identity string from the password
+    /// and that hash.
     /// </summary>
     public class ZDHazirlayici
     {
@@ -37,15 +38,25 @@ namespace CalvoTec.TimeStamping.Kamusm
         private int mKullaniciNo;
         private string mParola;
         private string mKimlikBilgisi;
+        private string mOzetAlgoritmasi;
 
         private TimeStampRequest mTSRequest;
         public DerObjectIdentifier TSP_id_ts_policy = new DerObjectIdentifier("2.16.792.1.2.1.1.5.7.3.1");
 
         public ZDHazirlayici(byte[] aDamgalanacak, int aKullaniciNo, string aParola)
+            : this(aDamgalanacak, aKullaniciNo, aParola, TspAlgorithms.Sha1)
+        {
+        }
+
+        /// <summary>
+        /// aOzetAlgoritmasi is the OID of the digest that produced aDamgalanacak.
+        /// </summary>
+        public ZDHazirlayici(byte[] aDamgalanacak, int aKullaniciNo, string aParola, string aOzetAlgoritmasi)
         {
             mDamgalanacak = aDamgalanacak;
             mKullaniciNo = aKullaniciNo;
             mParola = aParola;
+            mOzetAlgoritmasi = aOzetAlgoritmasi;
         }
 
         public byte[] hazirla()
@@ -61,9 +72,9 @@ namespace CalvoTec.TimeStamping.Kamusm
                 // Requests the fixed policy OID held in TSP_id_ts_policy.
                 tsq.SetReqPolicy(TSP_id_ts_policy.ToString());               
 
-                // The input bytes are sent as the hashed message under the SHA-1 algorithm
-                // identifier.
-                mTSRequest = tsq.Generate(TspAlgorithms.Sha1, mDamgalanacak, BigInteger.ValueOf(20));
+                // The input bytes are sent as the hashed message under the identifier of the
+                // digest that produced them.
+                mTSRequest = tsq.Generate(mOzetAlgoritmasi, mDamgalanacak, BigInteger.ValueOf(20));
 
                 return mTSRequest.GetEncoded();
             }
@@ -103,7 +114,7 @@ namespace CalvoTec.TimeStamping.Kamusm
 
                 // PBKDF2 (HMAC-SHA1 by default) runs 100 iterations. 256 bits gives a 32-byte key,
                 // which replaces the initial 16-byte array.
-                KeyParameter cipherParameters = (KeyParameter)(Generator.GenerateDerivedParameters(mKeySize));
+                KeyParameter cipherParameters = (KeyParameter)(Generator.GenerateDerivedMacParameters(mKeySize));
 
                 // assign key to AES key array
                 key = cipherParameters.GetKey();
@@ -137,13 +148,10 @@ namespace CalvoTec.TimeStamping.Kamusm
                 Byte[] intermediate = out1.ToArray();
 
                 // The argument order fixes the field order of the encoded structure.
-                kamusm.imzager.asn.pkixtsp.ESYAReqEx eTsRequesrEx = new kamusm.imzager.asn.pkixtsp.ESYAReqEx(mKullaniciNo, salt, mIterationCount, iv, intermediate);
+                CalvoTec.TimeStamping.KamusmV2.ESYAReqExt eTsRequesrEx = new CalvoTec.TimeStamping.KamusmV2.ESYAReqExt(mKullaniciNo, salt, mIterationCount, iv, intermediate);
 
                 //****************************kodlama
-                Com.Objsys.Asn1.Runtime.Asn1BerEncodeBuffer encBuf1 = new Com.Objsys.Asn1.Runtime.Asn1BerEncodeBuffer();
-                eTsRequesrEx.Encode(encBuf1);
-                Byte[] msgBytes = new Byte[eTsRequesrEx.Encode(encBuf1)];
-                msgBytes = encBuf1.MsgCopy;
+                Byte[] msgBytes = eTsRequesrEx.Encode();
                 StringBuilder sb1 = new StringBuilder();
 
                 // convert

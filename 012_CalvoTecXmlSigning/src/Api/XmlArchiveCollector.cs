@@ -5,16 +5,13 @@ using System.Net;
 using System.Text;
 using BelmeTo.Extras;
 using BelmeTo.X509;
-using BelmeTo.X509.Enums;
 using ZalneRio;
 using ZalneRio.Config;
 using ZalneRio.Parsing;
 using ZalneRio.Temp;
 using CalvoTec.Crl;
 using CalvoTec.Crl.WebService;
-using CalvoTec.OCSP;
 using CalvoTec.Validation.Root;
-using CalvoTec.Validation.Utils;
 
 namespace CalvoTec.XmlSigning.Api
 {
@@ -133,7 +130,7 @@ namespace CalvoTec.XmlSigning.Api
 			// The issuer common name is looked up for an extra OCSP address, appended after the
 			// AIA addresses so those are tried first.
 			string subject = new NameParser(cert.TbsCertificate.Issuer).GetString("2.5.4.3")[0];
-			string revocationInfo = new RevocationPoint().FindRevocationInfo(subject, RevocationType.OCSP);
+			string revocationInfo = new RevocationPoint().FindRevocationInfo(subject, ZalneRio.RevocationType.OCSP);
 
 			if (revocationInfo != null)
 				urlList.Add(revocationInfo);

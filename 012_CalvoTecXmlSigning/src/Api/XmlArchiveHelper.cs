@@ -1354,7 +1354,7 @@ namespace CalvoTec.XmlSigning.Api
 
                 // The serial is read as hex with spaces removed and written in decimal. For
                 // example, "01 0A" becomes 266.
-                AppendElement(x509IssuerSerialNode, "X509SerialNumber", "http://www.w3.org/2000/09/xmldsig#").InnerText = new Welvirex.Math.BigInteger(ci.SerialNumber.Replace(" ", ""), 16).ToString(10);
+                AppendElement(x509IssuerSerialNode, "X509SerialNumber", "http://www.w3.org/2000/09/xmldsig#").InnerText = new Org.BouncyCastle.Math.BigInteger(ci.SerialNumber.Replace(" ", ""), 16).ToString(10);
 
             }
         }

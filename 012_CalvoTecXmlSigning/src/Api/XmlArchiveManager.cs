@@ -330,12 +330,12 @@ namespace CalvoTec.XmlSigning.Api
         /// <summary>
         /// Adds the RSA-SHA256 XML-DSig URI to CryptoConfig's internal name and OID tables by
         /// reflection, so SignedXml can check such signatures. The tables are Dictionary on a
-        /// runtime whose version starts with 4.0 and Hashtable otherwise, hence two branches.
+        /// runtime of version 4 or later (.NET Framework 4.x, .NET 5+) and Hashtable before, hence two branches.
         /// </summary>
         private static void ensureAlgorithms()
         {
             if (algorithmsEnsured) return;
-            if (Environment.Version.ToString().StartsWith("4.0"))
+            if (Environment.Version.Major >= 4)
             {
                 System.Collections.Generic.Dictionary<string, object> algorithms = null;
                 System.Collections.Generic.Dictionary<string, string> oidAlgorithms = null;
@@ -389,9 +389,10 @@ namespace CalvoTec.XmlSigning.Api
         /// <summary>
         /// Fills the placeholder in the signature with the given Id. It writes the signature value
         /// and replaces KeyInfo with only the certificate. Returns false when the signature
-        /// element, SignatureValue or KeyInfo is missing.
+        /// element, SignatureValue or KeyInfo is missing. It is the last step of the two-step
+        /// mobile signers, after calculateHash and GetUnsignedSignatureElement.
         /// </summary>
-        private static bool buildXmlSignature(XmlDocument originalDoc, string signatureId, byte[] signatureValue,
+        public static bool buildXmlSignature(XmlDocument originalDoc, string signatureId, byte[] signatureValue,
             CertificateInfo certificate)
         {
             var nsManager = new XmlNamespaceManager(originalDoc.NameTable);

@@ -38,14 +38,9 @@ namespace CalvoTec.XmlSigning.Api
 
             XmlDocument signedInfoDoc = null;
 
-            // By default the whole parent document is canonicalized. With MinimizeLargeXMLFiles
-            // on, only SignedInfo is copied into a small document, so large inputs are not
-            // processed again.
-            if (!Core.Config.WelvirexConfig.DefaultConfig.MinimizeLargeXMLFiles)
-            {
-                signedInfoDoc = parentDocument;
-            }
-            else
+            // Only SignedInfo is signed, so it is copied into a small document whatever
+            // MinimizeLargeXMLFiles says: canonicalizing the whole parent document here would sign
+            // the wrong bytes.
             {
                 signedInfoDoc = new XmlDocument();
                 signedInfoDoc.RemoveAll();

@@ -21,7 +21,7 @@ namespace CalvoTec.XmlSigning.Api
 				new XmlDeviceSignFactory(xsp.Device).GetInstance(xsp.SigningCertificate, xsp.DigestMethod);
 
 			SignedXml signedXml = new SignedXml();
-			signedXml.SignedInfo.CanonicalizationMethod = XmlDsigC14NTransform.kUri;
+			signedXml.SignedInfo.CanonicalizationMethod = SignedXml.XmlDsigCanonicalizationUrl;
 
 			if (signer is XmlRsaSigner)
 				signedXml.SignedInfo.SignatureMethod = xsp.DigestMethod == "http://www.w3.org/2000/09/xmldsig#sha1"

@@ -39,6 +39,18 @@ namespace CalvoTec.XmlSigning.Api
                 addSignedPropertiesReference(signedXml, xsp);
 
             XmlElement sigInfoElm = signedXml.SignedInfo.GetXml();
+            // The signature goes under the document root, so SignedInfo is canonicalized there with
+            // the root's prefixed namespace declarations in scope; they are copied on here so the
+            // bytes signed now are the bytes a verifier canonicalizes.
+            foreach (XmlAttribute attribute in parentDocument.DocumentElement.Attributes)
+            {
+                if (attribute.Name.StartsWith("xmlns") && attribute.Name != "xmlns")
+                {
+                    var xmlns = sigInfoElm.OwnerDocument.CreateAttribute(attribute.Name);
+                    xmlns.Value = attribute.Value;
+                    sigInfoElm.Attributes.Append(xmlns);
+                }
+            }
             var nsm = new XmlNamespaceManager(sigInfoElm.OwnerDocument.NameTable);
             nsm.AddNamespace("ds", "http://www.w3.org/2000/09/xmldsig#");
             // The XPath takes the element with all of its descendants and attributes, the node set

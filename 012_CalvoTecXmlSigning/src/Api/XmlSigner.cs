@@ -7,7 +7,7 @@ using System.Xml;
 using Welvirex.CryptoHW;
 using ZalneRio;
 using BelmeTo;
-using Welvirex.Math;
+using Org.BouncyCastle.Math;
 using System.Collections;
 using System.Security.Cryptography;
 
@@ -354,7 +354,7 @@ namespace CalvoTec.XmlSigning.Api
 
         protected string getCertSerial(CertificateInfo certificateInfo)
         {
-            Welvirex.Math.BigInteger asnBigInt = new BigInteger(
+            Org.BouncyCastle.Math.BigInteger asnBigInt = new BigInteger(
                 ((AsnBigInteger)certificateInfo.ToAsnCertificate().TbsCertificate.SerialNumber).OctetString);
 
             return asnBigInt.ToString(10);
@@ -367,6 +367,8 @@ namespace CalvoTec.XmlSigning.Api
             nsmgr21.AddNamespace("ds", "http://www.w3.org/2000/09/xmldsig#");
             XmlNode sigValueNode = this.SignatureHolderElement.
                 SelectSingleNode("./ds:Signature/ds:SignatureValue", nsmgr21);
+            // A cancelled mobile signature adds no Signature element.
+            if (sigValueNode == null) return;
 
             XmlAttribute attSigValue = this.xmlDocument.CreateAttribute("Id");
             attSigValue.Value = "SignatureValue_" + this.SignatureId;
@@ -443,7 +445,8 @@ namespace CalvoTec.XmlSigning.Api
                 return;
             }
 
-            if (Environment.Version.ToString().StartsWith("4.0"))
+            // The tables are Dictionary from runtime 4.0 on (.NET Framework 4.x and .NET 5+), Hashtable before.
+            if (Environment.Version.Major >= 4)
             { 
                 Dictionary<string, object> defaultNameHT = null;
                 Dictionary<string, string> defaultOidHT = null;

@@ -261,8 +261,8 @@ namespace CalvoTec.XmlSigning.Api
 			XmlDocument xmlDocID = null;
 			// The signed properties are rebuilt in their own document with the root's prefixed
 			// namespace declarations, so their canonical form and digest do not depend on the
-			// large parent document.
-			if (WelvirexConfig.DefaultConfig.MinimizeLargeXMLFiles)
+			// large parent document. This is done whatever MinimizeLargeXMLFiles says: the
+			// reference names SignedProperties, so a digest of the whole parent would not verify.
 			{
 				xmlDocID = new XmlDocument();
 				xmlDocID.RemoveAll();
@@ -282,12 +282,6 @@ namespace CalvoTec.XmlSigning.Api
 				}
 
 				xmlDocID.AppendChild(sp);
-			}
-			else
-			{
-				// In this branch the digest covers the whole canonicalized parent document, not
-				// just the SignedProperties element.
-				xmlDocID = parentDocument;
 			}
 
 			XmlDsigC14NTransform t1 = new XmlDsigC14NTransform();
@@ -548,7 +542,7 @@ namespace CalvoTec.XmlSigning.Api
 			if (xsp.SigningCertificate != null)
 			{
 				// serial number written as a decimal integer, as required by the Xmldsig standard
-				Welvirex.Math.BigInteger snAsBI = new Welvirex.Math.BigInteger(((BelmeTo.AsnBigInteger)xsp.SigningCertificate.ToAsnCertificate().TbsCertificate.SerialNumber).OctetString);
+				Org.BouncyCastle.Math.BigInteger snAsBI = new Org.BouncyCastle.Math.BigInteger(((BelmeTo.AsnBigInteger)xsp.SigningCertificate.ToAsnCertificate().TbsCertificate.SerialNumber).OctetString);
 
 		        return snAsBI.ToString(10);
 			}

@@ -1,6 +1,7 @@
 namespace BelmeTo.X509.Rfc3281 {
     using System;
     using BelmeTo;
+    using Attribute = BelmeTo.X509.Attribute;
     
     
     /// <remarks/>

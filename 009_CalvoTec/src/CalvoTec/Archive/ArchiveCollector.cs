@@ -8,9 +8,7 @@ using BelmeTo.X509;
 using BelmeTo.ESF;
 using Welvirex.Asn1Utils;
 using ZalneRio;
-using CalvoTec.Root;
 using ZalneRio.Config;
-using ZalneRio.OCSP;
 using CalvoTec.Crl;
 using CalvoTec.Validation.Root;
 using BelmeTo.Extras;
@@ -174,7 +172,7 @@ namespace CalvoTec.Archive
             string issuerName = parser.GetString("2.5.4.3")[0];
             RevocationPoint revocationPoint = new RevocationPoint();
 
-            string url = revocationPoint.FindRevocationInfo(issuerName, RevocationType.Ocsp);
+            string url = revocationPoint.FindRevocationInfo(issuerName, RevocationType.OCSP);
 
             if (url != null)
             {

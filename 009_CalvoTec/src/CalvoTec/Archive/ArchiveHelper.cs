@@ -284,7 +284,7 @@ namespace CalvoTec.Archive
 
             // A revocation-point OCSP address is appended after the certificate's own AIA
             // addresses, so it is tried last.
-            String ocspUrl = rp.FindRevocationInfo(issuerName, RevocationType.Ocsp);
+            String ocspUrl = rp.FindRevocationInfo(issuerName, RevocationType.OCSP);
             if (ocspUrl != null)
             {
                 ocspURLs.Add(ocspUrl);
@@ -386,7 +386,7 @@ namespace CalvoTec.Archive
             String issuerName = issuerParser.GetString("2.5.4.3")[0];
             RevocationPoint rp = new RevocationPoint();
 
-            String ocspUrl = rp.FindRevocationInfo(issuerName, RevocationType.Ocsp);
+            String ocspUrl = rp.FindRevocationInfo(issuerName, RevocationType.OCSP);
             if (ocspUrl != null)
             {
                 ocspURLs.Add(ocspUrl);

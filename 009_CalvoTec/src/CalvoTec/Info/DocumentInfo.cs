@@ -141,7 +141,7 @@ namespace CalvoTec.Info
             }
 
         }
-        private static readonly Encoding ISO_8859_9_ENCODING = Encoding.GetEncoding("iso-8859-9");
+        private static readonly Encoding ISO_8859_9_ENCODING = CodePagesEncodingProvider.Instance.GetEncoding("iso-8859-9");
 
         /// <summary>
         /// Xml serialize edilmis xml'i nesneye cevirir

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.IO;
 using System.Data;
-using System.Web.Services.Configuration;
 using BelmeTo.X509;
 using ZalneRio.Config;
 using ZalneRio;
@@ -71,7 +70,7 @@ namespace CalvoTec.Ocsp
             {
                 lock (dataTableSchema)
                 {
-                    reader = new StreamReader(storeDirectory + "\\" + dataTableSchema, Encoding.UTF8);
+                    reader = new StreamReader(storeDirectory + Path.DirectorySeparatorChar + dataTableSchema, Encoding.UTF8);
                     ocspDataTable.ReadXmlSchema(reader);
                     reader.Close();
                 }
@@ -79,7 +78,7 @@ namespace CalvoTec.Ocsp
                 {
                     lock (dataTableXml)
                     {
-                        reader = new StreamReader(storeDirectory + "\\" + dataTableXml, Encoding.UTF8);
+                        reader = new StreamReader(storeDirectory + Path.DirectorySeparatorChar + dataTableXml, Encoding.UTF8);
                         ocspDataTable.ReadXml(reader);
                     }
                 }
@@ -112,13 +111,13 @@ namespace CalvoTec.Ocsp
 
             lock (dataTableSchema)
             {
-                ocspDataTable.WriteXmlSchema(storeDirectory + "\\" + dataTableSchema);
+                ocspDataTable.WriteXmlSchema(storeDirectory + Path.DirectorySeparatorChar + dataTableSchema);
             }
             if (Config.StoreLevel != 0)
             {
                 lock (dataTableXml)
                 {
-                    ocspDataTable.WriteXml(storeDirectory + "\\" + dataTableXml);
+                    ocspDataTable.WriteXml(storeDirectory + Path.DirectorySeparatorChar + dataTableXml);
                 }
             }
         }
@@ -135,7 +134,7 @@ namespace CalvoTec.Ocsp
         {
             this.verificationProvider = verificationProvider;
             this.storeDirectory = Config.OcspBase;
-            this.ocspsSubDir = @"\OcspStore";
+            this.ocspsSubDir = Path.DirectorySeparatorChar + "OcspStore";
             this.dataTableSchema = "OCSPS.schema";
             this.dataTableXml = "OCSPS.xml";
 
@@ -173,7 +172,7 @@ namespace CalvoTec.Ocsp
             if (rows.Length > 0)
             {
                 DataRow row = rows[0];
-                String fileName = storeDirectory + ocspsSubDir + "\\" + row["FileName"].ToString() + ".ocsp";
+                String fileName = storeDirectory + ocspsSubDir + Path.DirectorySeparatorChar + row["FileName"].ToString() + ".ocsp";
                 if (!File.Exists(fileName))
                 {
                     return null;
@@ -200,7 +199,7 @@ namespace CalvoTec.Ocsp
                 return null;
             }
             DataRow row = rows[0];
-            String fileName = storeDirectory + ocspsSubDir + "\\" + row["FileName"].ToString() + ".ocsp";
+            String fileName = storeDirectory + ocspsSubDir + Path.DirectorySeparatorChar + row["FileName"].ToString() + ".ocsp";
             if (!File.Exists(fileName))
             {
                 return null;
@@ -238,9 +237,9 @@ namespace CalvoTec.Ocsp
                 {
                     // The table XML is saved before the response file is written, so a failed file
                     // write leaves a row whose file is missing; lookups then return null.
-                    ocspDataTable.WriteXml(storeDirectory + "\\" + dataTableXml);
+                    ocspDataTable.WriteXml(storeDirectory + Path.DirectorySeparatorChar + dataTableXml);
                 }
-                File.WriteAllBytes(storeDirectory + ocspsSubDir + "\\" + newRow["FileName"].ToString() + ".ocsp", resp.Encode());
+                File.WriteAllBytes(storeDirectory + ocspsSubDir + Path.DirectorySeparatorChar + newRow["FileName"].ToString() + ".ocsp", resp.Encode());
             }
             catch
             {

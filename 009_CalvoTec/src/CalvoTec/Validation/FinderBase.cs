@@ -4,7 +4,6 @@ using System.Linq;
 using BelmeTo.ESF;
 using ZalneRio;
 using ZalneRio.Config;
-using ZalneRio.Ocsp;
 using BelmeTo.X509;
 using BelmeTo;
 

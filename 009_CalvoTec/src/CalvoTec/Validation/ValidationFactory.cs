@@ -1,5 +1,4 @@
 using ZalneRio.Config;
-using ZalneRio.Ocsp;
 using ZalneRio;
 
 namespace CalvoTec.Validation

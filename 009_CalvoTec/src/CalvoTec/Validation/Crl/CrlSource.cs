@@ -5,7 +5,6 @@ using BelmeTo.ESF;
 using BelmeTo.Extras;
 using BelmeTo.X509;
 using ZalneRio;
-using ZalneRio.Logging;
 using CalvoTec.Validation.Crl.Find;
 using CalvoTec.Validation.Crl.Check;
 
@@ -35,7 +34,9 @@ namespace CalvoTec.Validation.Crl
         {
             if (!(this.finder is ExternalCrlFinder))
             {
-                this.finder = new ExternalCrlFinderFactory().CreateFinder(signatureInfo);
+                ExternalCrlFinderFactory factory = new ExternalCrlFinderFactory();
+                ZalneRio.Config.WelvirexConfig.CopyConfig(this, factory);
+                this.finder = factory.CreateFinder(signatureInfo);
             }
 
             List<IChecker> checkers = new List<IChecker>(this.checkers);
@@ -106,12 +107,15 @@ namespace CalvoTec.Validation.Crl
         #endregion
         #region Operations
         /// <summary>
-        /// Only an external finder can resolve a referenced CRL; any other finder returns null.
+        /// Only an external finder can resolve a referenced CRL, so an internal finder is first
+        /// replaced by the external chain.
         /// </summary>
         internal virtual CertificateList FindReferencedCrl(CrlValidatedID crlRef, CertificateInfo cert)
         {
+            SetAsExternal();
             if (finder is ExternalCrlFinder)
             {
+                ZalneRio.Config.WelvirexConfig.CopyConfig(this, finder);
                 // FindArg is set on the shared finder as a side effect and stays set for later
                 // searches.
                 finder.FindArg = cert == null ? null : cert.RawData;

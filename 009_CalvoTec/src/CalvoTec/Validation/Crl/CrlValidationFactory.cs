@@ -1,5 +1,4 @@
 using ZalneRio;
-using ZalneRio.Logging;
 using CalvoTec.Validation.Crl.Check;
 using CalvoTec.Validation.Crl.Find;
 

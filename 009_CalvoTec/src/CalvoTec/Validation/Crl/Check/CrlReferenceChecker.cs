@@ -2,8 +2,6 @@ using BelmeTo;
 using BelmeTo.ESF;
 using BelmeTo.X509;
 using ZalneRio;
-using ZalneRio.Logging;
-using BelmeTo.Areas.Pkix.TS;
 
 
 namespace CalvoTec.Validation.Crl.Check

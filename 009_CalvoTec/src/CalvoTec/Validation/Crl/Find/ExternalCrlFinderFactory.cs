@@ -40,7 +40,7 @@ namespace CalvoTec.Validation.Crl.Find
             return first;
         }
 
-        private static ExternalCrlFinder createFinder(SignatureInfo signatureInfo, CrlCheckOption rco)
+        private ExternalCrlFinder createFinder(SignatureInfo signatureInfo, CrlCheckOption rco)
         {
             ExternalCrlFinder ecf = null;
 
@@ -56,9 +56,9 @@ namespace CalvoTec.Validation.Crl.Find
                     ecf = new ServiceCrlFinder(signatureInfo);
                     break;
                 case CrlCheckOption.Custom:
-                    // The custom finder is always taken from the default config, not this
-                    // factory's config, and must derive from CustomCrlFinderBase.
-                    ecf = (WelvirexConfig.DefaultConfig.CustomCrlFinder as CustomCrlFinderBase).Clone();
+                    // The custom finder is taken from this factory's config and must derive
+                    // from CustomCrlFinderBase.
+                    ecf = (Config.CustomCrlFinder as CustomCrlFinderBase).Clone();
                     ecf.SignatureInfo = signatureInfo;
                     break;
                 // Unknown options fall back to the distribution-point download.

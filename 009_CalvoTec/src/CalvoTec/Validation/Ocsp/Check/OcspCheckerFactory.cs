@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using ZalneRio;
 using ZalneRio.Config;
-using ZalneRio.Logging;
 
 
 namespace CalvoTec.Validation.Ocsp.Check

@@ -2,9 +2,7 @@ using BelmeTo;
 using BelmeTo.ESF;
 using BelmeTo.X509;
 using ZalneRio;
-using ZalneRio.Logging;
 using System.Collections.Generic;
-using BelmeTo.Areas.Pkix.TS;
 
 
 namespace CalvoTec.Validation.Ocsp.Check

@@ -3,7 +3,6 @@ using BelmeTo.ESF;
 using BelmeTo.X509;
 using ZalneRio;
 using System.Collections.Generic;
-using BelmeTo.Areas.Pkix.TS;
 
 namespace CalvoTec.Validation.Ocsp.Check
 {

@@ -73,7 +73,7 @@ namespace CalvoTec.Validation.Ocsp.Find
             WelvirexConfig.CopyConfig(this, revocationPoint);
             // Looks up a configured responder address by the issuer's CN. Null means there is
             // none.
-            string eshsOcspURL = revocationPoint.FindRevocationInfo(cnValue, RevocationType.Ocsp);
+            string eshsOcspURL = revocationPoint.FindRevocationInfo(cnValue, RevocationType.OCSP);
             if (eshsOcspURL != null)
                 ocspAddresses.Add(eshsOcspURL);
 

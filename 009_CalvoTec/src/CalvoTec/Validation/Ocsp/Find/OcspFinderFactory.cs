@@ -1,6 +1,5 @@
 using ZalneRio;
 using ZalneRio.Config;
-using ZalneRio.Logging;
 
 
 namespace CalvoTec.Validation.Ocsp.Find

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using BelmeTo.X509;
 using ZalneRio;
-using ZalneRio.Http;
 using ZalneRio.Parsing;
 using BelmeTo;
 using ZalneRio.Config;
@@ -86,7 +85,7 @@ namespace CalvoTec.Validation.Ocsp.Find
             WelvirexConfig.CopyConfig(this, revPoint);
 
             // The configured revocation point for this issuer is appended last, as a fallback URL.
-            string ocspUrl = revPoint.FindRevocationInfo(issuerCN, RevocationType.Ocsp);
+            string ocspUrl = revPoint.FindRevocationInfo(issuerCN, RevocationType.OCSP);
             if (ocspUrl != null)
             {
                 urls.Add(ocspUrl);

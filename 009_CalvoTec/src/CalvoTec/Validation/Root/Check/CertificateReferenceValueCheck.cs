@@ -2,7 +2,6 @@ using ZalneRio;
 using ZalneRio.Config;
 using BelmeTo.Exceptions;
 using BelmeTo.X509;
-using CalvoTec.Resources;
 
 namespace CalvoTec.Validation.Root.Check
 {

@@ -43,9 +43,9 @@ namespace CalvoTec.Validation.Root.Store
             {
                 return;
             }
-            // When the directory is missing, the old map is kept and lastLoad is not updated, so
-            // every later call checks the directory again.
-            if (!Config.UseDLLStorageForRootCerts && !System.IO.Directory.Exists(Config.RootBase))
+            // When the roots come from the directory and it is missing, the old map is kept and
+            // lastLoad is not updated, so every later call checks the directory again.
+            if (!Config.UseDLLStorageForRootCerts && !Config.UseBinaryRawRootCerts && !System.IO.Directory.Exists(Config.RootBase))
             {
                 return;
             }

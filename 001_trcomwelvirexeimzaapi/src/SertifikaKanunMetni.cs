@@ -1,0 +1,49 @@
+using System;
+using BelmeTo;
+using BelmeTo.X509;
+
+namespace tr.com.welvirex.eimza.api
+{
+    public sealed partial class Sertifika
+    {
+        /// <summary>
+        /// Sertifika ilkelerindeki kullanıcı notunda (1.3.6.1.5.5.7.2.2) yer alan kanun metni: the
+        /// explicit text of the first user notice that has one; null if there is none.
+        /// </summary>
+        private String KanunMetniCertPolicies()
+        {
+            try
+            {
+                Extension ext = BelmeTo.Utils.GetExtensionByOid(this.certificate.ToAsnCertificate().TbsCertificate.Extensions, "2.5.29.32");
+                if (ext == null)
+                {
+                    return null;
+                }
+                CertificatePolicies policies = new CertificatePolicies();
+                policies.Decode(ext.ExtnValue.Octet);
+                foreach (PolicyInformation policyInfo in policies)
+                {
+                    foreach (PolicyQualifierInfo pqInfo in policyInfo.PolicyQualifiers)
+                    {
+                        if (pqInfo.PolicyQualifierId.Value != "1.3.6.1.5.5.7.2.2")
+                        {
+                            continue;
+                        }
+                        UserNotice notice = new UserNotice();
+                        notice.Decode(pqInfo.Qualifier.RawData);
+                        AsnString text = notice.ExplicitText.Value as AsnString;
+                        if (text != null && !String.IsNullOrEmpty(text.Value))
+                        {
+                            return text.Value;
+                        }
+                    }
+                }
+                return null;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace BelmeTo.CMS
+{
+    /// <summary>
+    /// SET OF CertificateChoices.
+    /// </summary>
+    public class CertificateSet : AsnSetOf<CertificateChoices>
+    {
+        public CertificateSet()
+            : base()
+        { }
+    }
+}

@@ -1,0 +1,12 @@
+namespace BelmeTo.CMS
+{
+    /// <summary>
+    /// Identifies a message digest algorithm and its parameters.
+    /// </summary>
+    public class DigestAlgorithmIdentifier : AlgorithmIdentifier
+    {
+        public DigestAlgorithmIdentifier()
+            : base()
+        { }
+    }
+}

@@ -1,0 +1,12 @@
+namespace BelmeTo.CMS
+{
+    /// <summary>
+    /// SET OF SignerInfo.
+    /// </summary>
+    public class SignerInfos : AsnSetOf<SignerInfo>
+    {
+        public SignerInfos()
+            : base()
+        { }
+    }
+}

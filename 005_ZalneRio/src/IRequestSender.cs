@@ -1,0 +1,35 @@
+using ZalneRio.Config;
+
+namespace ZalneRio
+{
+    /// <summary>
+    /// Sends RequestBytes to a server and keeps the answer in ResponseBytes.
+    /// </summary>
+    public abstract class IRequestSender : IConfigurable
+    {
+        private WelvirexConfig config;
+
+        public byte[] RequestBytes { get; set; }
+
+        public byte[] ResponseBytes { get; set; }
+
+        /// <summary>
+        /// An unset config falls back to the shared default.
+        /// </summary>
+        public WelvirexConfig Config
+        {
+            get
+            {
+                if (config == null)
+                    return WelvirexConfig.DefaultConfig;
+                return config;
+            }
+            set
+            {
+                config = value;
+            }
+        }
+
+        public abstract bool SendRequest();
+    }
+}

@@ -1,0 +1,6 @@
+namespace Welvirex.Pki.Encryption.Interfaces
+{
+    public interface ISymmetricEncryption : IEncryption
+    {
+    }
+}

@@ -1,0 +1,25 @@
+namespace CalvoTec.Crl.WebService
+{
+    /// <summary>
+    /// Event data of the asynchronous FindReferencedCrl call; Result throws the call's error, if any.
+    /// </summary>
+    public class FindReferencedCrlCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    {
+        private object[] results;
+
+        internal FindReferencedCrlCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState)
+            : base(exception, cancelled, userState)
+        {
+            this.results = results;
+        }
+
+        public byte[] Result
+        {
+            get
+            {
+                this.RaiseExceptionIfNecessary();
+                return ((byte[])(this.results[0]));
+            }
+        }
+    }
+}

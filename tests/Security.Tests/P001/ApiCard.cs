@@ -1,0 +1,140 @@
+using System;
+using System.IO;
+using Security.Tests.Helpers;
+using tr.com.welvirex.eimza.api;
+using tr.com.welvirex.eimza.api.araclar;
+using tr.com.welvirex.eimza.api.pki;
+using Xunit;
+
+namespace Security.Tests.P001
+{
+    /// <summary>
+    /// The public API on the stand-in token: the default settings point at the adapter, at local
+    /// store folders and at the stand-in server (and at a licence file that does not exist); a
+    /// root and a signer certificate are made on the card once by Sertifikaci, with their keys.
+    /// </summary>
+    internal static class ApiCard
+    {
+        internal const string RootName = "P001 Root";
+        internal const string SignerName = "P001 Signer";
+
+        private static ApiAyarlari ayarlar;
+        private static bool made;
+
+        internal static string Folder { get; private set; }
+
+        internal static ApiAyarlari Ayarlar
+        {
+            get
+            {
+                if (ayarlar == null)
+                {
+                    Folder = Path.Combine(Path.GetTempPath(), "p001-" + Environment.ProcessId);
+                    ApiAyarlari a = ApiAyarlari.VarsayilanAyarlar;
+                    a.KartKutuphaneleri = Token.AdapterPath;
+                    a.KokSertifikaDeposu = Dir("RootBase");
+                    a.SilDeposu = Dir("CrlBase");
+                    a.OcspDeposu = Dir("OcspBase");
+                    a.IptalNoktalariDeposu = Dir("RevocationPoint");
+                    a.KokSertifikaYuklemeAraligi = 0;
+                    a.LisansDosyasi = Path.Combine(Folder, "WelvirexApi.Lic");
+                    a.SilWebServisAdresi = StandInServerFixture.Shared.Server.CrlServiceUrl;
+                    a.ZamandamgasiOzelSunucuAdresi = StandInServerFixture.Shared.Server.XmlTsaUrl;
+                    ayarlar = a;
+                }
+                return ayarlar;
+            }
+        }
+
+        private static string Dir(string name)
+        {
+            string d = Path.Combine(Folder, name);
+            Directory.CreateDirectory(d);
+            return d;
+        }
+
+        /// <summary>The first card, logged in (each call opens the module afresh, as the API does).</summary>
+        internal static AkilliKart Card()
+        {
+            AkilliKart[] kartlar = AkilliKart.BilgisayaraTakiliAkilliKartlariAl(Ayarlar, false);
+            Assert.NotEmpty(kartlar);
+            Assert.True(kartlar[0].OturumAc(Token.UserPin), kartlar[0].OturumAcmaHatasi);
+            return kartlar[0];
+        }
+
+        internal static Sertifika Root(AkilliKart kart)
+        {
+            return Find(kart, RootName);
+        }
+
+        internal static Sertifika Signer(AkilliKart kart)
+        {
+            return Find(kart, SignerName);
+        }
+
+        private static Sertifika Find(AkilliKart kart, string name)
+        {
+            if (!made)
+            {
+                Make(kart);
+                made = true;
+            }
+            foreach (Sertifika s in kart.Sertifikalar ?? new Sertifika[0])
+            {
+                if (s.KonuDN.Contains(name))
+                    return s;
+            }
+            throw new InvalidOperationException(name + " is not on the card");
+        }
+
+        /// <summary>Key pairs, requests and certificates made through the API (job: the small CA).</summary>
+        private static void Make(AkilliKart kart)
+        {
+            Sertifikaci ca = new Sertifikaci(kart);
+            SertifikaTalebi kokTalebi = ca.SertifikaTalebiUret(new SertifikaTalepBilgisi { OrtakAd = RootName, Kurum = "P001", Ulke = "TR" },
+                OzetTipi.SHA256, SifrelemeAlgoritmasi.RSA, 2048);
+            Sertifika kok = ca.KokSertifikaUret(kokTalebi, Production(1, true));
+            File.WriteAllBytes(Path.Combine(Ayarlar.KokSertifikaDeposu, "p001-root.cer"), kok.Veri);
+
+            SertifikaTalepBilgisi bilgi = new SertifikaTalepBilgisi { OrtakAd = SignerName, KimlikNo = "12345678901", Ulke = "TR" };
+            bilgi.KonuAlternatifAdi.EPosta = "signer@p001.test";
+            SertifikaTalebi talep = ca.SertifikaTalebiUret(bilgi, OzetTipi.SHA256, SifrelemeAlgoritmasi.RSA, 2048);
+            ca.SertifikaUret(talep, Production(2, false), kok);
+        }
+
+        internal static SertifikaUretimBilgileri Production(byte serial, bool root)
+        {
+            SertifikaUretimBilgileri sub = new SertifikaUretimBilgileri
+            {
+                BaslangicZamani = DateTime.UtcNow.AddHours(-1),
+                BitisZamani = DateTime.UtcNow.AddYears(1),
+                SeriNo = new byte[] { serial },
+                OzetAlgoritmasi = OzetTipi.SHA256
+            };
+            AnahtarKullanimiUzantisi ku = new AnahtarKullanimiUzantisi();
+            if (root)
+            {
+                ku.AnahtarKullanimlari.Add(AnahtarKullanimi.SertifikaImzalama);
+                ku.AnahtarKullanimlari.Add(AnahtarKullanimi.SilImzalama);
+                sub.SertifikaUzantilari.Add(new TemelKisitUzantisi { KokSertifikaMi = true });
+            }
+            else
+            {
+                ku.AnahtarKullanimlari.Add(AnahtarKullanimi.SayisalImza);
+                ku.AnahtarKullanimlari.Add(AnahtarKullanimi.InkarEdilemezlik);
+                ku.AnahtarKullanimlari.Add(AnahtarKullanimi.AnahtarSifreleme);
+            }
+            sub.SertifikaUzantilari.Add(ku);
+            sub.SertifikaUzantilari.Add(new KonuAnahtarTanimlayiciUzantisi());
+            sub.SertifikaUzantilari.Add(new OtoriteAnahtarTanimlayiciUzantisi());
+            return sub;
+        }
+
+        /// <summary>A gated call refuses at the licence check: its message, possibly inside a type-initializer exception.</summary>
+        internal static void AssertRefused(Action call)
+        {
+            Exception e = Assert.ThrowsAny<Exception>(call);
+            Assert.StartsWith("Lisans", e.GetBaseException().Message);
+        }
+    }
+}

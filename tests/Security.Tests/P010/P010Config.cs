@@ -1,0 +1,42 @@
+// Settings of the 010 tests: stand-in roots in memory, data folders in a temporary directory,
+// the CRL web service and the XML time-stamp service on the stand-in server.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Security.Tests.Helpers;
+using ZalneRio.Config;
+
+namespace Security.Tests.P010
+{
+    internal static class P010Config
+    {
+        private static readonly Lazy<WelvirexConfig> config = new Lazy<WelvirexConfig>(make);
+
+        /// <summary>A copy of the shared settings: a test may change its copy.</summary>
+        public static WelvirexConfig Get()
+        {
+            return config.Value.Clone();
+        }
+
+        private static WelvirexConfig make()
+        {
+            var fx = StandInServerFixture.Shared;
+            string dir = Directory.CreateTempSubdirectory("p010-").FullName;
+            var cfg = new WelvirexConfig();
+            cfg.MakeDefaultSettings();
+            foreach (string sub in new[] { "RootBase", "CrlBase", "OcspBase", "RevocationPoint" })
+                Directory.CreateDirectory(Path.Combine(dir, sub));
+            cfg.RootBase = Path.Combine(dir, "RootBase");
+            cfg.CrlBase = Path.Combine(dir, "CrlBase");
+            cfg.OcspBase = Path.Combine(dir, "OcspBase");
+            cfg.RevocationPoint = Path.Combine(dir, "RevocationPoint");
+            cfg.UseBinaryRawRootCerts = true;
+            cfg.BinaryRawRootCerts = new List<byte[]>(fx.TrustedDer());
+            cfg.RootReload = 0;
+            cfg.CrlWebServiceUrl = fx.Server.CrlServiceUrl;
+            cfg.CustomTimestampServerUrl = fx.Server.XmlTsaUrl;
+            cfg.SetVerificationProvider(new ZalveRia.VerificationProvider());
+            return cfg;
+        }
+    }
+}
