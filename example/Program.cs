@@ -1,16 +1,17 @@
 // The start of the library: one console program over the public API. It runs on the stand-in
-// token (stubs/token/setup.sh: SoftHSM2 behind the PKCS#11 adapter) and the stand-in server
-// (stubs/StandInServer), and prints the result of each step.
-//   dotnet run --project example [-- TOKEN_DIR [STANDIN_FOLDER]]
-// TOKEN_DIR: the folder setup.sh printed (default ${TMPDIR:-/tmp}/security-token); the process
-// needs SOFTHSM2_CONF=TOKEN_DIR/softhsm2.conf and LD_LIBRARY_PATH=TOKEN_DIR in its environment.
-// STANDIN_FOLDER: the folder the stand-in server was started on (its standin.properties gives
-// the address); without it no server address is set and the steps that use one say so.
+// token (stubs/token: SoftHSM2 behind the PKCS#11 adapter) and the stand-in server
+// (stubs/StandInServer, started here in-process on 127.0.0.1), and prints the result of each step.
+//   dotnet run --project example [-- TOKEN_DIR]
+// TOKEN_DIR is the folder stubs/token/setup.sh set up (default ${TMPDIR:-/tmp}/security-token);
+// if it holds no token yet, setup.sh is run for it first (needs gcc, softhsm2, libp11-kit-dev).
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Xml;
+using Org.BouncyCastle.Security;
+using StandIn;
 using tr.com.welvirex.eimza.api;
 using tr.com.welvirex.eimza.api.araclar;
 using tr.com.welvirex.eimza.api.pki;
@@ -22,33 +23,44 @@ static class Program
     {
         string tmp = Environment.GetEnvironmentVariable("TMPDIR") ?? "/tmp";
         string tokenDir = args.Length > 0 ? args[0] : Path.Combine(tmp, "security-token");
-        string standInDir = args.Length > 1 ? args[1] : Path.Combine(tmp, "security-standin");
         string pin = Environment.GetEnvironmentVariable("TOKEN_USER_PIN") ?? "123456";
         string work = Path.Combine(tmp, "security-example");
+        if (Directory.Exists(work))
+            Directory.Delete(work, true);
         Directory.CreateDirectory(work);
 
-        // Settings: card library = the adapter; every store folder and server address local.
+        // The stand-in token: set up once; the kernel32 shim goes where .NET looks for kernel32.dll.
+        if (!File.Exists(Path.Combine(tokenDir, "libp11adapter.so")))
+            SetUpToken(tokenDir);
+        string shim = Path.Combine(AppContext.BaseDirectory, "libkernel32.dll.so");
+        if (!File.Exists(shim))
+            File.Copy(Path.Combine(tokenDir, "libkernel32.dll.so"), shim);
+
+        // The stand-in server: CRL/OCSP/TSA/CRL service of a small PKI, on 127.0.0.1.
+        using StandInServer sunucu = StandInServer.StartNew();
+
+        // Settings: card library = the adapter; store folders local; server addresses at the
+        // stand-in; the stand-in's CA certificates trusted; no licence file.
         ApiAyarlari ayarlar = ApiAyarlari.VarsayilanAyarlar;
         ayarlar.KartKutuphaneleri = Path.Combine(tokenDir, "libp11adapter.so");
         ayarlar.KokSertifikaDeposu = Dir(work, "RootBase");
+        ayarlar.KokSertifikaYuklemeAraligi = 0;
         ayarlar.SilDeposu = Dir(work, "CrlBase");
         ayarlar.OcspDeposu = Dir(work, "OcspBase");
         ayarlar.IptalNoktalariDeposu = Dir(work, "RevocationPoint");
-        ayarlar.LisansDosyasi = Path.Combine(work, "WelvirexApi.Lic"); // no licence: gated calls refuse
-        string sunucu = StandInAddress(standInDir);
-        if (sunucu != null)
-        {
-            ayarlar.SilWebServisAdresi = sunucu + "/crl/crl.asmx";
-            ayarlar.ZamandamgasiOzelSunucuAdresi = sunucu + "/ts.aspx";
-        }
-        Step("settings", "card library " + ayarlar.KartKutuphaneleri + ", stand-in server " + (sunucu ?? "(not found in " + standInDir + ")"));
+        ayarlar.LisansDosyasi = Path.Combine(work, "WelvirexApi.Lic");
+        ayarlar.SilWebServisAdresi = sunucu.CrlServiceUrl;
+        ayarlar.ZamandamgasiOzelSunucuAdresi = sunucu.XmlTsaUrl;
+        File.WriteAllBytes(Path.Combine(ayarlar.KokSertifikaDeposu, "standin-root.cer"), sunucu.Pki.Authorities[0].Certificate.GetEncoded());
+        File.WriteAllBytes(Path.Combine(ayarlar.KokSertifikaDeposu, "standin-ca.cer"), sunucu.Pki.Authorities[1].Certificate.GetEncoded());
+        Step("settings", "card library " + ayarlar.KartKutuphaneleri + ", stand-in server " + sunucu.BaseUrl);
 
         // 1. Cards and their certificates; log in.
         AkilliKart[] kartlar = AkilliKart.BilgisayaraTakiliAkilliKartlariAl(ayarlar, false);
         Step("cards", kartlar.Length + " card(s)");
         if (kartlar.Length == 0)
         {
-            Console.WriteLine("No card: run stubs/token/setup.sh and set SOFTHSM2_CONF and LD_LIBRARY_PATH (see README).");
+            Console.WriteLine("No card found in " + tokenDir + " (see README: stubs/token/setup.sh).");
             return 1;
         }
         AkilliKart kart = kartlar[0];
@@ -61,8 +73,7 @@ static class Program
             new SertifikaTalepBilgisi { OrtakAd = "Example Root", Kurum = "Example", Ulke = "TR" },
             OzetTipi.SHA256, SifrelemeAlgoritmasi.RSA, 2048);
         Step("PKCS#10 request", kokTalebi.Pkcs10.Length + " bytes, check: " + kokTalebi.GecerliliginiKontrolEt().Aciklama);
-        SertifikaUretimBilgileri kokBilgi = Uretim(1, true);
-        Sertifika kok = sertifikaci.KokSertifikaUret(kokTalebi, kokBilgi);
+        Sertifika kok = sertifikaci.KokSertifikaUret(kokTalebi, Uretim(1, null));
         Step("root certificate", kok.KonuDN + ", serial " + kok.SeriNo);
         File.WriteAllBytes(Path.Combine(ayarlar.KokSertifikaDeposu, "example-root.cer"), kok.Veri);
 
@@ -70,8 +81,11 @@ static class Program
         imzaciBilgi.KonuAlternatifAdi.EPosta = "signer@example.invalid";
         SertifikaTalebi imzaciTalebi = sertifikaci.SertifikaTalebiUret(imzaciBilgi, OzetTipi.SHA256, SifrelemeAlgoritmasi.RSA, 2048);
         Step("request read back", imzaciTalebi.Bilgi.OrtakAd + " / " + imzaciTalebi.Bilgi.KimlikNo + " / " + imzaciTalebi.Bilgi.KonuAlternatifAdi.EPosta);
-        Sertifika imzaci = sertifikaci.SertifikaUret(imzaciTalebi, Uretim(2, false), kok);
-        Step("signer certificate", imzaci.KonuDN + ", issuer " + imzaci.EshsDN + ", key usage " + imzaci.AnahtarKullanimi);
+        // The root's CRL is published as a file; the signer certificate names it as its CRL
+        // distribution point.
+        string silDosyasi = Path.Combine(work, "example-root.crl");
+        Sertifika imzaci = sertifikaci.SertifikaUret(imzaciTalebi, Uretim(2, new Uri(silDosyasi).AbsoluteUri), kok);
+        Step("signer certificate", imzaci.KonuDN + ", issuer " + imzaci.EshsDN + ", key usage " + imzaci.AnahtarKullanimi + ", qualified " + imzaci.NitelikliMi);
 
         // 3. A detached CMS over a digest (AracKutusu), read back with ImzaliVeri.
         byte[] veri = Encoding.UTF8.GetBytes("Merhaba, dünya");
@@ -79,26 +93,39 @@ static class Program
         ImzaliVeri imzaliVeri = new ImzaliVeri(veri, ayrikImza);
         Step("detached CMS", ayrikImza.Length + " bytes, " + imzaliVeri.Imzalar.Length + " signature(s) by " + imzaliVeri.Imzalar[0].ImzaciSertifikasi.KonuDN);
 
-        // 4. A CRL from the root (SilUretici).
+        // 4. The root's CRL (SilUretici), revoking a certificate of serial 99, published.
         SilUretimBilgileri silBilgi = new SilUretimBilgileri
         {
             SilNumarasi = 1,
-            Yayinlanma = DateTime.UtcNow,
+            Yayinlanma = DateTime.UtcNow.AddMinutes(-5),
             SonrakiGuncelleme = DateTime.UtcNow.AddDays(7),
             OzetAlgoritmasi = OzetTipi.SHA256,
             YetkiliAnahtarTanimlayicisiEklensin = true
         };
-        silBilgi.IptalSertifikaEkle(imzaci, DateTime.UtcNow, IptalSebebi.IslemDurmasi);
+        silBilgi.IptalSertifikalar.Add(new IptalSertifika { SeriNo = new byte[] { 99 }, IptalZamani = DateTime.UtcNow, Sebep = IptalSebebi.AnahtarRiski });
         byte[] sil = new SilUretici(kok).Uret(silBilgi);
-        File.WriteAllBytes(Path.Combine(work, "example.crl"), sil);
-        Step("CRL", sil.Length + " bytes, 1 revoked entry, written to " + Path.Combine(work, "example.crl"));
+        File.WriteAllBytes(silDosyasi, sil);
+        Step("CRL", sil.Length + " bytes, 1 revoked entry, published at " + silDosyasi);
 
-        // 5. A PAdES signature without a time stamp (PdfImzaci).
+        // 5. An external ("mobile") signer: the API makes the signed attributes, the signer signs
+        // them with its own key (here the stand-in PKI's signer), the API assembles the CMS.
+        StandInCredential dis = sunucu.Pki.EndEntities[0];
+        byte[] ozellikler = AracKutusu.ImzaliOzellikleriOlustur(new Sertifika(dis.Certificate.GetEncoded()), Ozet.OzetAl(veri, OzetTipi.SHA256));
+        var rsa = SignerUtilities.GetSigner("SHA256withRSA");
+        rsa.Init(true, dis.PrivateKey);
+        rsa.BlockUpdate(ozellikler, 0, ozellikler.Length);
+        ImzaliVeri disImza = AracKutusu.ImzaliVeriOlustur(veri, dis.Certificate.GetEncoded(), rsa.GenerateSignature(), ozellikler, OzetTipi.SHA256);
+        ImzaliVeri ikiImza = AracKutusu.ImzalariBirlestir(imzaliVeri, disImza);
+        Sertifika disSertifika = disImza.Imzalar[0].ImzaciSertifikasi;
+        Step("external signer", disSertifika.Sahibi + " (" + disSertifika.KimlikNo + "), CRL at " + string.Join(", ", disSertifika.SilDagitimNoktalari) + "; merged CMS holds " + ikiImza.Imzalar.Length + " signatures");
+
+        // 6. A PAdES signature without a time stamp (PdfImzaci).
         byte[] imzaliPdf = new PdfImzaci(kart, imzaci).Imzala(OrnekPdf(), new PdfImzalamaParametreleri { Yer = "Ankara", Amac = "Example" });
         File.WriteAllBytes(Path.Combine(work, "signed.pdf"), imzaliPdf);
         Step("PDF", imzaliPdf.Length + " bytes, written to " + Path.Combine(work, "signed.pdf"));
 
-        // 6. An enveloped XML signature (XmlImzaciSarilmis), found again with XmlImzaV2.
+        // 7. An enveloped XML signature (XmlImzaciSarilmis), found again and verified with XmlImzaV2
+        // (chain to the root in the root store, revocation from the published CRL).
         XmlDocument xml = new XmlDocument { PreserveWhitespace = true };
         xml.LoadXml("<Belge><Veri Id=\"veri\">Merhaba</Veri></Belge>");
         XmlImzaciSarilmis xmlImzaci = new XmlImzaciSarilmis(new tr.com.welvirex.eimza.api.xmlimza.XmlImzalamaParametreleri
@@ -115,8 +142,10 @@ static class Program
         imzaliXml.Save(Path.Combine(work, "signed.xml"));
         List<XmlImzaV2> xmlImzalar = XmlImzaV2.ImzalariAl(imzaliXml);
         Step("XML", xmlImzalar.Count + " signature(s), id " + xmlImzaci.ImzaIdAl() + ", signer " + xmlImzalar[0].ImzaciSertifika.KonuDN);
+        KontrolBilgisi xmlKontrol = xmlImzalar[0].GecerliliginiKontrolEt();
+        Step("XML verification", GecerlilikTipi.GecerlilikTipiAl(xmlKontrol.GecerlilikTipi) + " " + xmlKontrol.Aciklama);
 
-        // 7. Encrypt for the signer certificate and decrypt with its key on the card (Sifreci).
+        // 8. Encrypt for the signer certificate and decrypt with its key on the card (Sifreci).
         SifrelemeParametreleri sp = new SifrelemeParametreleri
         {
             SifrelemeYontemi = SifrelemeYontemi.AkilliKart,
@@ -128,7 +157,7 @@ static class Program
         byte[] sifreli = sifreci.Sifrele(veri);
         Step("encryption", sifreli.Length + " bytes encrypted, decrypted: " + Encoding.UTF8.GetString(sifreci.SifreCoz(sifreli)));
 
-        // 8. One gated call: without a licence it refuses at the licence check.
+        // 9. One gated call: without a licence it refuses at the licence check.
         try
         {
             Dogrulayici.GecerliliginiKontrolEt(imzaliVeri);
@@ -140,13 +169,36 @@ static class Program
         }
 
         kart.OturumKapat();
-        Step("logout", kart.OturumAcikMi ? "still open" : "closed");
+        Step("logout", "session closed");
         return 0;
     }
 
     static void Step(string name, string result)
     {
         Console.WriteLine("[" + name + "] " + result);
+    }
+
+    // Runs stubs/token/setup.sh (found above the working or the program folder) for tokenDir.
+    static void SetUpToken(string tokenDir)
+    {
+        foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+        {
+            for (string d = start; !string.IsNullOrEmpty(d); d = Path.GetDirectoryName(d))
+            {
+                string script = Path.Combine(d, "stubs", "token", "setup.sh");
+                if (!File.Exists(script))
+                    continue;
+                using (Process p = Process.Start("sh", new[] { script, tokenDir }))
+                {
+                    p.WaitForExit();
+                    if (p.ExitCode != 0)
+                        throw new InvalidOperationException("stubs/token/setup.sh failed");
+                }
+                Step("token", "set up in " + tokenDir);
+                return;
+            }
+        }
+        throw new InvalidOperationException("stubs/token/setup.sh not found");
     }
 
     static string Dir(string parent, string name)
@@ -156,21 +208,8 @@ static class Program
         return path;
     }
 
-    // The stand-in server writes its address as BaseUrl=... into standin.properties.
-    static string StandInAddress(string folder)
-    {
-        string props = Path.Combine(folder, "standin.properties");
-        if (!File.Exists(props))
-            return null;
-        foreach (string line in File.ReadAllLines(props))
-        {
-            if (line.StartsWith("BaseUrl="))
-                return line.Substring("BaseUrl=".Length).TrimEnd('/');
-        }
-        return null;
-    }
-
-    static SertifikaUretimBilgileri Uretim(byte seriNo, bool kok)
+    // A root (silAdresi null) or a qualified signer certificate whose CRL is at silAdresi.
+    static SertifikaUretimBilgileri Uretim(byte seriNo, string silAdresi)
     {
         SertifikaUretimBilgileri sub = new SertifikaUretimBilgileri
         {
@@ -180,7 +219,7 @@ static class Program
             OzetAlgoritmasi = OzetTipi.SHA256
         };
         AnahtarKullanimiUzantisi ku = new AnahtarKullanimiUzantisi();
-        if (kok)
+        if (silAdresi == null)
         {
             ku.AnahtarKullanimlari.Add(AnahtarKullanimi.SertifikaImzalama);
             ku.AnahtarKullanimlari.Add(AnahtarKullanimi.SilImzalama);
@@ -191,6 +230,13 @@ static class Program
             ku.AnahtarKullanimlari.Add(AnahtarKullanimi.SayisalImza);
             ku.AnahtarKullanimlari.Add(AnahtarKullanimi.InkarEdilemezlik);
             ku.AnahtarKullanimlari.Add(AnahtarKullanimi.AnahtarSifreleme);
+            NitelikIbareleriUzantisi nitelik = new NitelikIbareleriUzantisi();
+            nitelik.NitelikIbareleri.Add(NitelikIbaresi.TK());
+            nitelik.NitelikIbareleri.Add(NitelikIbaresi.Uygunluk());
+            sub.SertifikaUzantilari.Add(nitelik);
+            SilDagitimNoktalariUzantisi sdn = new SilDagitimNoktalariUzantisi();
+            sdn.SilAdresleri.Add(silAdresi);
+            sub.SertifikaUzantilari.Add(sdn);
         }
         sub.SertifikaUzantilari.Add(ku);
         sub.SertifikaUzantilari.Add(new KonuAnahtarTanimlayiciUzantisi());

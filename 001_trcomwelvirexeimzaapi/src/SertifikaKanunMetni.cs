@@ -30,7 +30,7 @@ namespace tr.com.welvirex.eimza.api
                             continue;
                         }
                         UserNotice notice = new UserNotice();
-                        notice.Decode(pqInfo.Qualifier.RawData);
+                        notice.Decode(pqInfo.Qualifier.Encode());
                         AsnString text = notice.ExplicitText.Value as AsnString;
                         if (text != null && !String.IsNullOrEmpty(text.Value))
                         {

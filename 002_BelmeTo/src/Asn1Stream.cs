@@ -30,9 +30,12 @@ namespace BelmeTo
 		/// </returns>
 		public byte ReadByte()
 		{
-			// At end of stream the base read returns -1, which Convert.ToByte rejects with an
-			// OverflowException, so reading past the data throws instead of returning a sentinel.
-			return Convert.ToByte(base.ReadByte());
+			// At end of stream the base read returns -1: reading past the data throws an
+			// AsnException (callers catch those) instead of returning a sentinel.
+			int b = base.ReadByte();
+			if (b < 0)
+				throw new Exceptions.AsnOutofRangeException();
+			return (byte)b;
 		}
 	}
 }

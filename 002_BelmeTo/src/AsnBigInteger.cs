@@ -44,7 +44,9 @@ namespace BelmeTo {
 		}
 		internal override bool AtDefault()
 		{
-			return this.integer.Equals(this.def);
+			// With no default (or nothing decoded yet) this is false rather than a null dereference,
+			// so a SEQUENCE can report the unmatched tag of a required integer.
+			return this.def != null && this.def.Equals(this.integer);
 		}
 
         /// <summary>

@@ -57,21 +57,42 @@ namespace BelmeTo
         {
             if (value == null)
                 throw new Exceptions.AsnUninitializedException();
-            return value.Encode();
+            return wrapExplicit(value.Encode());
 
+        }
+
+        /// <summary>
+        /// An explicit tag set on the choice itself (e.g. [0] EXPLICIT GeneralName) wraps the
+        /// chosen value's TLV.
+        /// </summary>
+        private byte[] wrapExplicit(byte[] encoded)
+        {
+            if (state != TagState.Explicit)
+                return encoded;
+            System.Collections.Generic.List<byte> l = new System.Collections.Generic.List<byte>(encoded);
+            explicitLength = new AsnLength(l.Count);
+            l.InsertRange(0, explicitLength.Encode());
+            l.InsertRange(0, explicitTag.Encode());
+            return l.ToArray();
         }
 
         public override byte[] BerEncode()
         {
             if (value == null)
                 throw new Exceptions.AsnUninitializedException();
-            return value.BerEncode();
+            return wrapExplicit(value.BerEncode());
         }
 
         internal override void Decode(Asn1Stream str)
         {
             try
             {
+                if (state == TagState.Explicit)
+                {
+                    explicitTag.MatchTag(str);
+                    explicitLength = new AsnLength();
+                    explicitLength.Decode(str);
+                }
                 AsnTag tmp = new AsnTag();
                 // Only peeks at the tag, so the chosen type can then read the whole element, tag
                 // included.

@@ -18,7 +18,7 @@ namespace Welvirex.CryptoHW
             DeviceSigner rt = null;
             switch (oid)
             {
-                // rsaEncryption, RSASSA-PSS and DSA are the only OIDs supported; any other OID
+                // rsaEncryption, RSASSA-PSS, DSA and id-ecPublicKey are the OIDs supported; any other OID
                 // returns null instead of throwing.
                 case "1.2.840.113549.1.1.1":
                     rt = new Signing.RsaSigner(device);

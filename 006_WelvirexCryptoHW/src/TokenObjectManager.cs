@@ -53,7 +53,7 @@ namespace Welvirex.CryptoHW
             {
                 // Only an exact byte match counts; the same certificate stored in another encoding
                 // is left in place.
-                if (Utils.AreEqual(CapiHelper.GetValue(device.capi, device.hSession, hCert), certInfo.RawData))
+                if (BelmeTo.Utils.AreEqual(CapiHelper.GetValue(device.capi, device.hSession, hCert), certInfo.RawData))
                 {
                     try
                     {
@@ -106,7 +106,7 @@ namespace Welvirex.CryptoHW
             int silinenCertSayisi = 0;
             foreach (uint hCert in hUserCertificateObjects)
             {
-                if (Utils.AreEqual(CapiHelper.GetValue(device.capi, device.hSession, hCert), certInfo.RawData))
+                if (BelmeTo.Utils.AreEqual(CapiHelper.GetValue(device.capi, device.hSession, hCert), certInfo.RawData))
                 {
                     try
                     {
@@ -139,7 +139,7 @@ namespace Welvirex.CryptoHW
 
             foreach (uint hCert in hUserCertificateObjects)
             {
-                if (Utils.AreEqual(CapiHelper.GetValue(device.capi, device.hSession, hCert), certInfo.RawData))
+                if (BelmeTo.Utils.AreEqual(CapiHelper.GetValue(device.capi, device.hSession, hCert), certInfo.RawData))
                 {
                     return true;
                 }

@@ -270,8 +270,23 @@ namespace tr.com.welvirex.eimza.api.araclar
             var sd = new SignedData();
             sd.SetExplicitTagged(AsnClass.CONTEXT_SPECIFIC, 0);
             sd.Decode(ci.Content.Encode());
+            // seriImza is a whole CMS (SeriImzala's result): its SignerInfo becomes the counter
+            // signature and its certificates join the signed data.
+            var seriCi = new ContentInfo();
+            seriCi.Decode(seriImza);
+            var seriSd = new SignedData();
+            seriSd.SetExplicitTagged(AsnClass.CONTEXT_SPECIFIC, 0);
+            seriSd.Decode(seriCi.Content.Encode());
+            foreach (CertificateChoices cc in seriSd.Certificates)
+            {
+                bool mevcut = false;
+                foreach (CertificateChoices c in sd.Certificates)
+                    mevcut |= BelmeTo.Utils.AreEqual(c.Encode(), cc.Encode());
+                if (!mevcut)
+                    sd.Certificates.Add(cc);
+            }
             var signedDataW = new SignedDataW(sd);
-            signedDataW.AddCounterSignature(imza.ImzaDegeri, seriImza);
+            signedDataW.AddCounterSignature(imza.ImzaDegeri, seriSd.SignerInfos[0].Encode());
             ci.Content.Decode(signedDataW.Encode());
             var imzaliVeri = new ImzaliVeri(ci.Encode());
             return imzaliVeri;

@@ -36,7 +36,7 @@ namespace tr.com.welvirex.eimza.api.pki
 
                 foreach (AnahtarKullanimi k in AnahtarKullanimlari)
                 {
-                    kub.KeyUsages.Add((KeyUsageFlags)k);
+                    kub.KeyUsages.Add((BelmeTo.X509.KeyUsageFlags)k);
                 }
 
                 return kub.ToExtension();

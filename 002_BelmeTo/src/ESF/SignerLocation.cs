@@ -42,16 +42,11 @@ namespace BelmeTo.ESF
         }
 
         /// <summary>
-        /// Before encoding, the same context tags are set again on the chosen values of the two
-        /// directory strings, so the value carries the tag too.
+        /// The explicit tags of the two directory strings are written by AsnChoice itself, so only
+        /// the postal address is tagged again here.
         /// </summary>
         public override byte[] Encode()
         {
-            if(countryName.Value!=null)
-                countryName.Value.SetExplicitTagged(AsnClass.Context_Specific, 0);
-           
-            if(localityName.Value!=null)
-                localityName.Value.SetExplicitTagged(AsnClass.Context_Specific, 1);
             if (postalAdddress != null)
                 postalAdddress.SetExplicitTagged(AsnClass.Context_Specific, 2);
 
@@ -68,14 +63,7 @@ namespace BelmeTo.ESF
             {
                 try
                 {
-                    // For a directory string, two bytes are consumed ahead of decoding, one for
-                    // the tag byte and one for the length byte, so the inner string is read bare;
-                    // a length needing more than one byte would break this.
-                    if (type is DirectoryString)
-                    {
-                        stream.ReadByte();
-                        stream.ReadByte();
-                    }
+                    // A directory string matches and strips its own explicit tag (AsnChoice).
                     type.Decode(stream);
                 }
                 catch (AsnUnmatchException exception)

@@ -1,6 +1,8 @@
 using BelmeTo.X509;
 using ZalneRio;
 using ZalneRio.Config;
+using CalvoTec.Validation;
+using CalvoTec.Validation.Root.Check;
 using System;
 using System.Collections.Generic;
 
@@ -288,10 +290,10 @@ namespace CalvoTec
             {
                 if (!(signatureInfo is XmlTimeStampSignatureInfo))
                 {
-                    if (signatureInfo.SignatureType == SignatureType.CADES_XADES ||
-                        signatureInfo.SignatureType == SignatureType.CADES_EXTENDED ||
-                        signatureInfo.SignatureType == SignatureType.CADES_EXTENDED_TIMESTAMP ||
-                        signatureInfo.SignatureType == SignatureType.CADES_EXTENDED_COMPLETE_TIMESTAMP)
+                    if (signatureInfo.SignatureType == SignatureType.ESX_L ||
+                        signatureInfo.SignatureType == SignatureType.ESX_L_T1 ||
+                        signatureInfo.SignatureType == SignatureType.ESX_L_T2 ||
+                        signatureInfo.SignatureType == SignatureType.ESA)
                     {
                         v.Add(new CertificateReferenceValueCheck());
                     }

@@ -1,6 +1,7 @@
 using BelmeTo.X509;
 using ZalneRio;
 using ZalneRio.Config;
+using CalvoTec.Validation;
 using System;
 using System.Collections.Generic;
 using System.Linq;

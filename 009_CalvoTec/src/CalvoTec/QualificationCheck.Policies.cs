@@ -1,3 +1,4 @@
+using System;
 using ZalneRio;
 using BelmeTo;
 using BelmeTo.X509;
@@ -7,9 +8,9 @@ namespace CalvoTec
 	partial class QualificationCheck
 	{
 		/// <summary>
-		/// Checks that the certificate policies extension names the TK qualified-certificate
-		/// identifier (2.16.792.1.61.0.1.5070.1.1); fails when the extension is missing or
-		/// unreadable or no policy carries it.
+		/// Checks that the certificate policies carry the TK qualified-certificate statement as the
+		/// explicit text of a user notice (1.3.6.1.5.5.7.2.2); fails when the extension is missing
+		/// or unreadable or no user notice has a text.
 		/// </summary>
 		private Result TKExistsInCertificatePolicies(Result result, Certificate cert)
 		{
@@ -18,21 +19,31 @@ namespace CalvoTec
 			{
 				return result.ReturnFailed("Sertifikada Sertifika İlkeleri eklentisi yer almıyor!");
 			}
-			CertificatePolicies policies = new CertificatePolicies();
 			try
 			{
+				CertificatePolicies policies = new CertificatePolicies();
 				policies.Decode(extension.ExtnValue.Octet);
+				foreach (PolicyInformation policyInfo in policies)
+				{
+					foreach (PolicyQualifierInfo pqInfo in policyInfo.PolicyQualifiers)
+					{
+						if (pqInfo.PolicyQualifierId.Value != "1.3.6.1.5.5.7.2.2")
+						{
+							continue;
+						}
+						UserNotice notice = new UserNotice();
+						notice.Decode(pqInfo.Qualifier.Encode());
+						AsnString text = notice.ExplicitText.Value as AsnString;
+						if (text != null && !String.IsNullOrEmpty(text.Value))
+						{
+							return result;
+						}
+					}
+				}
 			}
-			catch
+			catch (Exception)
 			{
 				return result.ReturnFailed("Sertifika İlkeleri eklentisi çözümlenemedi!");
-			}
-			foreach (PolicyInformation policyInfo in policies)
-			{
-				if (policyInfo.PolicyIdentifier.Value == "2.16.792.1.61.0.1.5070.1.1")
-				{
-					return result;
-				}
 			}
 			return result.ReturnFailed("Sertifika TK uyumlu değil! Sertifika İlkelerinde TK İbaresi Yok!");
 		}

@@ -29,7 +29,7 @@ namespace CalvoTec
         /// </summary>
         protected SignatureType signatureType
         {
-            get { return signatureInfo == null ? SignatureType.EIMZA : signatureInfo.SignatureType; }
+            get { return signatureInfo == null ? SignatureType.None : signatureInfo.SignatureType; }
         }
 
         internal virtual void SetSignatureInfo(SignatureInfo signatureInfo)

@@ -210,7 +210,7 @@ namespace ZalneRio
 
             // If auth id extension is there add related row to SQL:
             string authId = "";
-            Asn1.X509.Extension authorityKeyExt = Utils.GetExtensionByOid(certInfo.ToAsnCertificate().TbsCertificate.Extensions, "2.5.29.35");
+            Asn1.X509.Extension authorityKeyExt = BelmeTo.Utils.GetExtensionByOid(certInfo.ToAsnCertificate().TbsCertificate.Extensions, "2.5.29.35");
             if (null != authorityKeyExt)
             {
                 // The authority key identifier is stored as Base64 of the raw extension value. An
@@ -250,7 +250,7 @@ namespace ZalneRio
                     resultList.Decode(resultListBytes);
 
                     // If it is not verifiable, generate next one:
-                    if (!Sdk.Crl.CrlIntegrityChecker.CheckIntegrity(resultList, certInfo, verificationProvider))
+                    if (!CalvoTec.Crl.CrlIntegrityChecker.CheckIntegrity(resultList, certInfo, verificationProvider))
                     {
                         // A CRL that fails the integrity check is ignored and the next row is
                         // tried.
@@ -330,7 +330,7 @@ namespace ZalneRio
 
                 // If auth id extension is there add related row to SQL:
                 string authId = "";
-                Asn1.X509.Extension authorityKeyExt = Utils.GetExtensionByOid(crlObj.TbsCertList.CrlExtensions, "2.5.29.35");
+                Asn1.X509.Extension authorityKeyExt = BelmeTo.Utils.GetExtensionByOid(crlObj.TbsCertList.CrlExtensions, "2.5.29.35");
                 if (null != authorityKeyExt)
                 {
                     authId = Convert.ToBase64String(authorityKeyExt.ExtnValue.Octet);

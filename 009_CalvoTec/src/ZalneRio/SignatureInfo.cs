@@ -707,46 +707,46 @@ namespace ZalneRio
         {
             get
             {
-                SignatureType sigType = SignatureType.BasicSign;
+                SignatureType sigType = SignatureType.None;
 
                 if (hasAttribute("1.2.840.113549.1.9.4") &&
                    (hasAttribute("1.2.840.113549.1.9.16.2.12") || hasAttribute("1.2.840.113549.1.9.16.2.47")) &&
                    (level != 0 || hasAttribute("1.2.840.113549.1.9.3")))  //signing certificate uzerinde
                 {
-                    sigType = SignatureType.CAdES_BES;
+                    sigType = SignatureType.BES;
 
                     if (hasAttribute("1.2.840.113549.1.9.16.2.14"))
                     {
-                        sigType = SignatureType.CAdES_T;
+                        sigType = SignatureType.EST;
                     }
                     else if (!IsTimeStampSignatureInfo)  //BES den sonrasi icin T-Damgasi gerekli
                         return sigType;
 
                     if (hasAttribute("1.2.840.113549.1.9.16.2.22") && hasAttribute("1.2.840.113549.1.9.16.2.21")) //CAdES-C oluyor.
                     {
-                        sigType = SignatureType.CAdES_C;
+                        sigType = SignatureType.ESC;
                     }
                     else
                         return sigType;
 
                     if (hasAttribute("1.2.840.113549.1.9.16.2.25"))
                     {
-                        sigType = SignatureType.CAdES_X_Long_T1;
+                        sigType = SignatureType.ESX_T1;
                     }
                     else if (hasAttribute("1.2.840.113549.1.9.16.2.26"))
                     {
-                        sigType = SignatureType.CAdES_X_Long_T2;
+                        sigType = SignatureType.ESX_T2;
                     }
 
                     // X-Long
                     if (hasAttribute("1.2.840.113549.1.9.16.2.24") && hasAttribute("1.2.840.113549.1.9.16.2.23"))
                     {
-                        if (sigType == SignatureType.CAdES_X_Long_T1)							  // X-Long T1
-                            sigType = SignatureType.CAdES_X_Long_T3;
-                        else if (sigType == SignatureType.CAdES_X_Long_T2)						  // X-Long T2
-                            sigType = SignatureType.CAdES_X_Long_T4;
+                        if (sigType == SignatureType.ESX_T1)							  // X-Long T1
+                            sigType = SignatureType.ESX_L_T1;
+                        else if (sigType == SignatureType.ESX_T2)						  // X-Long T2
+                            sigType = SignatureType.ESX_L_T2;
                         else																	  // X-Long Type 1
-                            sigType = SignatureType.CAdES_X_Long_Type1;
+                            sigType = SignatureType.ESX_L;
                     }
                     else
                         return sigType;
@@ -754,7 +754,7 @@ namespace ZalneRio
                     // The archive level needs the X-Long values first, because the method has
                     // already returned when they were missing.
                     if (hasAttribute("1.2.840.113549.1.9.16.2.27") || hasAttribute("1.2.840.113549.1.9.16.2.48"))
-                        sigType = SignatureType.CAdES_A;
+                        sigType = SignatureType.ESA;
                 }
                 return sigType;
             }

@@ -173,7 +173,7 @@ namespace ZalneRio
         public override SignatureType SignatureType
         {
             // A fixed type is reported whatever the certificate belongs to.
-            get { return SignatureType.P7S_ASN1; }
+            get { return SignatureType.None; }
         }
 
         public override byte[] SignatureValue

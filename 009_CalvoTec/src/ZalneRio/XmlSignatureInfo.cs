@@ -331,37 +331,37 @@ namespace ZalneRio
                     return type;
                 }
                 else
-                    type = SignatureType.XES;
+                    type = SignatureType.BES;
                 if (nodeExists(xmlNode, "./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:SignatureTimeStamp/xades:EncapsulatedTimeStamp", nsMgr))
-                    type = SignatureType.X;//signaturetimestamp
+                    type = SignatureType.EST;//signaturetimestamp
                 else
                     return type;
                 if (
                     nodeExists(xmlNode, "./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CompleteCertificateRefs", nsMgr) &&
                     nodeExists(xmlNode, "./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CompleteRevocationRefs", nsMgr))
-                    type = SignatureType.C;
+                    type = SignatureType.ESC;
                 else
                     return type;
                 //7.4.2.3 refs and sigtst
                 if (nodeExists(xmlNode, "./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:SigAndRefsTimeStamp", nsMgr))
-                    type = SignatureType.XL2;
+                    type = SignatureType.ESX_T1;
                 else if (nodeExists(xmlNode, "./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:RefsOnlyTimeStamp", nsMgr))
-                    type = SignatureType.XL3;
+                    type = SignatureType.ESX_T2;
                 if (
                     nodeExists(xmlNode, "./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CertificateValues", nsMgr) &&
                     nodeExists(xmlNode, "./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:RevocationValues", nsMgr))
                 {
-                    if (type == SignatureType.XL2)//7.5.2.2 3 b lt2
-                        type = SignatureType.XL;
-                    else if (type == SignatureType.XL3)//7.5.2.2 3 b lt3
-                        type = SignatureType.XL4;
+                    if (type == SignatureType.ESX_T1)//7.5.2.2 3 b lt2
+                        type = SignatureType.ESX_L_T1;
+                    else if (type == SignatureType.ESX_T2)//7.5.2.2 3 b lt3
+                        type = SignatureType.ESX_L_T2;
                     else //7.5.2.2 3 a lt1
-                        type = SignatureType.XL1;
+                        type = SignatureType.ESX_L;
                 }
                 else
                     return type;
                 if (nodeExists(xmlNode, "./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades141:ArchiveTimeStamp", nsMgr))
-                    type = SignatureType.AXL1;
+                    type = SignatureType.ESA;
                 return type;
             }
         }

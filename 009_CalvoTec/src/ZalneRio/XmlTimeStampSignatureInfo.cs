@@ -415,10 +415,10 @@ namespace ZalneRio {
                     return XadesType;
                 }
 
-                XadesType = SignatureType.XadesBESEPES;
+                XadesType = SignatureType.BES;
 
                 if( nodeExists( xmlNode, "./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:SignatureTimeStamp/xades:EncapsulatedTimeStamp", nsMgr ) ) {
-                    XadesType = SignatureType.XadesT;
+                    XadesType = SignatureType.EST;
                 } else {
                     return XadesType;
                 }
@@ -426,7 +426,7 @@ namespace ZalneRio {
                 if( nodeExists( xmlNode, "./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CompleteCertificateRefs", nsMgr )
                     &&
                     nodeExists( xmlNode, "./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CompleteRevocationRefs", nsMgr ) ) {
-                    XadesType = SignatureType.XadesC;
+                    XadesType = SignatureType.ESC;
                 } else {
                     return XadesType;
                 }
@@ -434,19 +434,19 @@ namespace ZalneRio {
                 if( nodeExists( xmlNode, "./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CertificateValues", nsMgr )
                     &&
                     nodeExists( xmlNode, "./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:RevocationValues", nsMgr ) ) {
-                    XadesType = SignatureType.XadesX;
+                    XadesType = SignatureType.ESX_L;
                 } else {
                     return XadesType;
                 }
 
                 if( nodeExists( xmlNode, "./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:SigAndRefsTimeStamp", nsMgr ) ) {
-                    XadesType = SignatureType.XadesXLong;
+                    XadesType = SignatureType.ESX_L_T1;
                 } else if( nodeExists( xmlNode, "./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:RefsOnlyTimeStamp", nsMgr ) ) {
-                    XadesType = SignatureType.XadesXL;
+                    XadesType = SignatureType.ESX_L_T2;
                 }
 
                 if( nodeExists( xmlNode, "./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades141:ArchiveTimeStamp", nsMgr ) ) {
-                    XadesType = SignatureType.XadesA;
+                    XadesType = SignatureType.ESA;
                 }
 
                 return XadesType;

@@ -159,13 +159,13 @@ namespace CalvoTec.XmlSigning.Api
             var type = signatureInfo.SignatureType;
             // Plain XAdES first gets a signature timestamp and so becomes XAdES-T. Any other type
             // except XAdES-T is rejected before the conversion.
-            if (type == SignatureType.UNKNOWN) throw new Exception("Unknown SignatureType");
-            if (type == SignatureType.XADES_IMZA)
+            if (type == SignatureType.None) throw new Exception("Unknown SignatureType");
+            if (type == SignatureType.BES)
             {
                 xmlHelper.AddSignatureTimeStamp(this, tsHandler);
-                type = SignatureType.XADES_T;
+                type = SignatureType.EST;
             }
-            if (type != SignatureType.XADES_T)
+            if (type != SignatureType.EST)
                 throw new Exception("Only Xades ya da Xades-T accepted");
             xmlHelper.XadesTToXadesXL(this);
             // Rebuilt because the helper changed the element, and the stored type and values would
@@ -187,13 +187,13 @@ namespace CalvoTec.XmlSigning.Api
         {
             var xmlHelper = new XmlArchiveHelper();
             var type = signatureInfo.SignatureType;
-            if (type == SignatureType.UNKNOWN) throw new Exception("Unknown SignatureType");
-            if (type == SignatureType.XADES_IMZA)
+            if (type == SignatureType.None) throw new Exception("Unknown SignatureType");
+            if (type == SignatureType.BES)
             {
                 xmlHelper.AddSignatureTimeStamp(this, tsHandler);
-                type = SignatureType.XADES_T;
+                type = SignatureType.EST;
             }
-            if (type != SignatureType.XADES_T)
+            if (type != SignatureType.EST)
                 throw new Exception("Only Xades ya da Xades-T accepted");
             xmlHelper.XadesTToXadesXL(this);
             // The X-L conversion must come first; the timestamp over signature and references is
@@ -216,13 +216,13 @@ namespace CalvoTec.XmlSigning.Api
         {
             var xmlHelper = new XmlArchiveHelper();
             var type = signatureInfo.SignatureType;
-            if (type == SignatureType.UNKNOWN) throw new Exception("Unknown SignatureType");
-            if (type == SignatureType.XADES_IMZA)
+            if (type == SignatureType.None) throw new Exception("Unknown SignatureType");
+            if (type == SignatureType.BES)
             {
                 xmlHelper.AddSignatureTimeStamp(this, tsHandler);
-                type = SignatureType.XADES_T;
+                type = SignatureType.EST;
             }
-            if (type != SignatureType.XADES_T)
+            if (type != SignatureType.EST)
                 throw new Exception("Only Xades ya da Xades-T accepted");
             xmlHelper.XadesTToXadesXL(this);
             // Unlike XadeXLongT1, only the references timestamp is added after the X-L conversion.
@@ -330,12 +330,15 @@ namespace CalvoTec.XmlSigning.Api
         /// <summary>
         /// Adds the RSA-SHA256 XML-DSig URI to CryptoConfig's internal name and OID tables by
         /// reflection, so SignedXml can check such signatures. The tables are Dictionary on a
-        /// runtime of version 4 or later (.NET Framework 4.x, .NET 5+) and Hashtable before, hence two branches.
+        /// runtime whose version starts with 4.0 and Hashtable otherwise; .NET 5 and later need neither, hence two branches.
         /// </summary>
         private static void ensureAlgorithms()
         {
             if (algorithmsEnsured) return;
-            if (Environment.Version.Major >= 4)
+            // .NET 5 and later know rsa-sha256 themselves, and their tables no longer take the
+            // description (its key type RSACryptoServiceProvider does not resolve by bare name).
+            if (Environment.Version.Major >= 5) return;
+            if (Environment.Version.ToString().StartsWith("4.0"))
             {
                 System.Collections.Generic.Dictionary<string, object> algorithms = null;
                 System.Collections.Generic.Dictionary<string, string> oidAlgorithms = null;

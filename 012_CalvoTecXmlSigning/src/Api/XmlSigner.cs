@@ -445,8 +445,14 @@ namespace CalvoTec.XmlSigning.Api
                 return;
             }
 
-            // The tables are Dictionary from runtime 4.0 on (.NET Framework 4.x and .NET 5+), Hashtable before.
-            if (Environment.Version.Major >= 4)
+            // .NET 5 and later know rsa-sha256 themselves, and their tables no longer take the
+            // description (its key type RSACryptoServiceProvider does not resolve by bare name).
+            if (Environment.Version.Major >= 5)
+            {
+                return;
+            }
+
+            if (Environment.Version.ToString().StartsWith("4.0"))
             { 
                 Dictionary<string, object> defaultNameHT = null;
                 Dictionary<string, string> defaultOidHT = null;

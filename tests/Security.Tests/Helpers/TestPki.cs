@@ -326,11 +326,11 @@ namespace Security.Tests
         public static TimeStampToken CreateTimeStampToken(TimeStampRequest request, DateTime? genTime = null, TestCert tsaCert = null)
             => tokenGenerator(tsaCert ?? Tsa).Generate(request, NewSerial(), genTime ?? DateTime.UtcNow);
 
-        /// <summary>DER TimeStampResp (status granted) answering the DER request.</summary>
+        /// <summary>DER TimeStampResp (status granted) answering the DER request (002 reads definite lengths only).</summary>
         public static byte[] CreateTimeStampResponse(byte[] requestDer, DateTime? genTime = null, TestCert tsaCert = null)
         {
             var g = new TimeStampResponseGenerator(tokenGenerator(tsaCert ?? Tsa), TspAlgorithms.Allowed);
-            return g.Generate(new TimeStampRequest(requestDer), NewSerial(), genTime ?? DateTime.UtcNow).GetEncoded();
+            return g.Generate(new TimeStampRequest(requestDer), NewSerial(), genTime ?? DateTime.UtcNow).GetEncoded(Asn1Encodable.Der);
         }
 
         /// <summary>DER encoding of a token (its ContentInfo).</summary>

@@ -37,9 +37,15 @@ namespace Security.Tests.P001
                     a.OcspDeposu = Dir("OcspBase");
                     a.IptalNoktalariDeposu = Dir("RevocationPoint");
                     a.KokSertifikaYuklemeAraligi = 0;
+                    // Revocation from CRLs: the stand-in's OCSP answers for its intermediate CA are
+                    // signed by the root itself, and the validators take only delegated responders.
+                    a.IptalKontrolYontemi = IptalKontrolYontemi.Sil;
                     a.LisansDosyasi = Path.Combine(Folder, "WelvirexApi.Lic");
                     a.SilWebServisAdresi = StandInServerFixture.Shared.Server.CrlServiceUrl;
                     a.ZamandamgasiOzelSunucuAdresi = StandInServerFixture.Shared.Server.XmlTsaUrl;
+                    byte[][] standIn = StandInServerFixture.Shared.TrustedDer();
+                    for (int i = 0; i < standIn.Length; i++)
+                        File.WriteAllBytes(Path.Combine(a.KokSertifikaDeposu, "standin-" + i + ".cer"), standIn[i]);
                     ayarlar = a;
                 }
                 return ayarlar;
@@ -59,6 +65,13 @@ namespace Security.Tests.P001
             AkilliKart[] kartlar = AkilliKart.BilgisayaraTakiliAkilliKartlariAl(Ayarlar, false);
             Assert.NotEmpty(kartlar);
             Assert.True(kartlar[0].OturumAc(Token.UserPin), kartlar[0].OturumAcmaHatasi);
+            if (!made)
+            {
+                // The card's certificate list is read when the module opens: open it again.
+                Make(kartlar[0]);
+                made = true;
+                return Card();
+            }
             return kartlar[0];
         }
 
@@ -74,11 +87,6 @@ namespace Security.Tests.P001
 
         private static Sertifika Find(AkilliKart kart, string name)
         {
-            if (!made)
-            {
-                Make(kart);
-                made = true;
-            }
             foreach (Sertifika s in kart.Sertifikalar ?? new Sertifika[0])
             {
                 if (s.KonuDN.Contains(name))
@@ -99,7 +107,20 @@ namespace Security.Tests.P001
             SertifikaTalepBilgisi bilgi = new SertifikaTalepBilgisi { OrtakAd = SignerName, KimlikNo = "12345678901", Ulke = "TR" };
             bilgi.KonuAlternatifAdi.EPosta = "signer@p001.test";
             SertifikaTalebi talep = ca.SertifikaTalebiUret(bilgi, OzetTipi.SHA256, SifrelemeAlgoritmasi.RSA, 2048);
-            ca.SertifikaUret(talep, Production(2, false), kok);
+            SertifikaUretimBilgileri sub = Production(2, false);
+            NitelikIbareleriUzantisi nitelik = new NitelikIbareleriUzantisi();
+            nitelik.NitelikIbareleri.Add(NitelikIbaresi.TK());
+            nitelik.NitelikIbareleri.Add(NitelikIbaresi.Uygunluk());
+            sub.SertifikaUzantilari.Add(nitelik);
+            // The root's CRL is published as a local file (the CRL downloader reads any URL).
+            string silDosyasi = Path.Combine(Folder, "p001-root.crl");
+            SilDagitimNoktalariUzantisi sdn = new SilDagitimNoktalariUzantisi();
+            sdn.SilAdresleri.Add(new Uri(silDosyasi).AbsoluteUri);
+            sub.SertifikaUzantilari.Add(sdn);
+            ca.SertifikaUret(talep, sub, kok);
+
+            SilUretimBilgileri sil = new SilUretimBilgileri { SilNumarasi = 1, Yayinlanma = DateTime.UtcNow.AddMinutes(-5), SonrakiGuncelleme = DateTime.UtcNow.AddDays(7), OzetAlgoritmasi = OzetTipi.SHA256, YetkiliAnahtarTanimlayicisiEklensin = true };
+            File.WriteAllBytes(silDosyasi, new SilUretici(kok).Uret(sil));
         }
 
         internal static SertifikaUretimBilgileri Production(byte serial, bool root)

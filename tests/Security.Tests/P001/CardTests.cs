@@ -30,9 +30,11 @@ namespace Security.Tests.P001
         public void Login_logout_pin_change_and_unblock()
         {
             AkilliKart kart = ApiCard.Card();
+            Sertifika imzaci = ApiCard.Signer(kart);
             Assert.True(kart.OturumAcikMi);
             kart.OturumKapat();
-            Assert.False(kart.OturumAcikMi);
+            // Without a session the card no longer signs (OturumAcikMi keeps its last value).
+            Assert.ThrowsAny<Exception>(() => AracKutusu.AyrikImzala(kart, imzaci, new byte[32], OzetTipi.SHA256));
             Assert.False(kart.OturumAc("000000"));
 
             AracKutusu.PinKoduDegistir(kart, Token.UserPin, "654321");

@@ -8,6 +8,7 @@ using Org.BouncyCastle.Crypto.Operators;
 using Org.BouncyCastle.Math;
 using Org.BouncyCastle.Security;
 using Org.BouncyCastle.X509;
+using Security.Tests.Helpers;
 using Xunit;
 using ZalneRio;
 using BcMonetaryValue = Org.BouncyCastle.Asn1.X509.Qualified.MonetaryValue;
@@ -113,6 +114,18 @@ namespace Security.Tests.P005
 
             Assert.Equal(info, new CertificateInfo(info.ToAsnCertificate()));
             Assert.NotEqual(info, rootInfo);
+        }
+
+        [Fact]
+        public void DownloadsIssuerFromAuthorityInfoAccess()
+        {
+            var pki = StandInServerFixture.Shared;
+            var signer = new CertificateInfo(pki.Signer.Certificate.GetEncoded());
+
+            CertificateInfo issuer = signer.DownloadIssuerCert(null);
+            Assert.Equal(new CertificateInfo(pki.Ca.Certificate.GetEncoded()), issuer);
+            Assert.Equal(issuer.SubjectX500Name, signer.IssuerX500Name);
+            Assert.Null(new CertificateInfo(pki.Root.Certificate.GetEncoded()).DownloadIssuerCert(null));
         }
     }
 }

@@ -1,5 +1,5 @@
 // Issue 7, job 1: PAdES with PdfSigner on the stand-in token (SoftHSM2), the stand-in TSA and CRLs
-// (stubs/StandInServer).
+// (stubs/StandInServer). Uses the time-stamp clients of 010 and the settings of the P010 tests.
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
@@ -27,22 +27,6 @@ namespace Security.Tests.P008
     {
         private static StandInServerFixture fx { get { return StandInServerFixture.Shared; } }
 
-        private static WelvirexConfig config()
-        {
-            string dir = Directory.CreateTempSubdirectory("p008-").FullName;
-            var cfg = new WelvirexConfig();
-            cfg.MakeDefaultSettings();
-            cfg.RootBase = Directory.CreateDirectory(Path.Combine(dir, "RootBase")).FullName;
-            cfg.CrlBase = Directory.CreateDirectory(Path.Combine(dir, "CrlBase")).FullName;
-            cfg.OcspBase = Directory.CreateDirectory(Path.Combine(dir, "OcspBase")).FullName;
-            cfg.RevocationPoint = Directory.CreateDirectory(Path.Combine(dir, "RevocationPoint")).FullName;
-            cfg.UseBinaryRawRootCerts = true;
-            cfg.BinaryRawRootCerts = new List<byte[]>(fx.TrustedDer());
-            cfg.RootReload = 0;
-            cfg.SetVerificationProvider(new ZalveRia.VerificationProvider());
-            return cfg;
-        }
-
         private static TsHandler tsa()
         {
             return new TsHandler(new TimeStampRequestSender { Url = fx.Server.TsaUrl, UserName = fx.Pki.TsaUser, Password = fx.Pki.TsaPassword, RequireAuthorization = true });
@@ -64,7 +48,8 @@ namespace Security.Tests.P008
         /// <summary>A 2x2 red PNG for the graphic render mode.</summary>
         private static byte[] png()
         {
-            var ms = new MemoryStream(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
+            var ms = new MemoryStream();
+            ms.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
             void chunk(string type, byte[] body)
             {
                 byte[] t = Encoding.ASCII.GetBytes(type);
@@ -114,7 +99,8 @@ namespace Security.Tests.P008
         [Fact]
         public void Sign_second_signature_list_export_aftersign_and_ltv()
         {
-            WelvirexConfig cfg = config();
+            // The settings of the 010 tests: stand-in roots, revocation by CRL.
+            WelvirexConfig cfg = Security.Tests.P010.P010Config.Get();
             StandInCredential credential = fx.NewSigner("Pdf Imzaci");
             var certificate = new CertificateInfo(credential.Certificate.GetEncoded());
             byte[] original = pdf();

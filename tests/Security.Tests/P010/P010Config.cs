@@ -36,7 +36,35 @@ namespace Security.Tests.P010
             cfg.CrlWebServiceUrl = fx.Server.CrlServiceUrl;
             cfg.CustomTimestampServerUrl = fx.Server.XmlTsaUrl;
             cfg.SetVerificationProvider(new ZalveRia.VerificationProvider());
+            // Qualified-certificate statements are 009's tests; here they are not in question.
+            cfg.TKQualificationCheck = false;
+            // Revocation by CRL (the distribution points, the CRL web service); OCSP is 009's.
+            cfg.RevocationCheck = RevocationCheckTypes.CrlCheck;
+            TrustStandInRoots(cfg.RootBase);
             return cfg;
+        }
+
+        /// <summary>
+        /// The root store is one per process and RootSource fills it from the default settings
+        /// (roots and verifier): they must trust the stand-in roots too.
+        /// </summary>
+        public static void TrustStandInRoots(string rootBase)
+        {
+            WelvirexConfig d = WelvirexConfig.DefaultConfig;
+            lock (d)
+            {
+                d.UseBinaryRawRootCerts = true;
+                d.RootReload = 0;
+                if (!Directory.Exists(d.RootBase ?? ""))
+                    d.RootBase = rootBase;
+                var roots = d.BinaryRawRootCerts ?? new List<byte[]>();
+                foreach (byte[] der in StandInServerFixture.Shared.TrustedDer())
+                    if (!roots.Exists(r => r.AsSpan().SequenceEqual(der)))
+                        roots.Add(der);
+                d.BinaryRawRootCerts = roots;
+                if (d.VerificationProvider == null)
+                    d.SetVerificationProvider(new ZalveRia.VerificationProvider());
+            }
         }
     }
 }

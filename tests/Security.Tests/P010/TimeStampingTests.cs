@@ -77,6 +77,13 @@ namespace Security.Tests.P010
                 handler.Digestor = new DotNetSha256Digestor();
                 Assert.NotEqual(ResultCode.Successful, handler.Process().Code);
             }
+            // KamuSM V2 reads the rejection (wrong password in the Identity header) from the status.
+            var kamu = kamusm();
+            kamu.Password = "wrong";
+            var v2 = new CalvoTec.TimeStamping.KamusmV2.KamuSMTsHandler(kamu);
+            v2.Data = data;
+            v2.Digestor = new DotNetSha256Digestor();
+            Assert.NotEqual(ResultCode.Successful, v2.Process().Code);
             // An unreachable EdelWeb address makes its sender return false.
             var closed = new TsHandler(new EdelWebTsRequestSender { Url = "http://127.0.0.1:" + StandIn.StandInServer.FreePort() + "/tsa" });
             Assert.Null(new TimeStamper(closed, new DotNetSha256Digestor()).GetTimeStampValue(data).Data);
@@ -108,7 +115,7 @@ namespace Security.Tests.P010
             new ArchiveManager { Config = cfg }.AddTimeStamp(doc, new TsHandler(sender(fx.Server.TsaUrl)), TimeStampType.Signature);
 
             doc = new Document(doc.SignedData);
-            Assert.Equal(SignatureType.CAdES_T, doc.SignatureInfos[0].SignatureType);
+            Assert.Equal(SignatureType.EST, doc.SignatureInfos[0].SignatureType);
             Assert.Single(doc.SignatureInfos[0].GetTimeStamps(TimeStampType.Signature));
             assertValid(doc, cfg, "CAdES-T");
         }
@@ -124,7 +131,7 @@ namespace Security.Tests.P010
 
             am.AddArchiveReferences(doc);
             doc = new Document(doc.SignedData);
-            Assert.Equal(SignatureType.CAdES_C, doc.SignatureInfos[0].SignatureType);
+            Assert.Equal(SignatureType.ESC, doc.SignatureInfos[0].SignatureType);
             assertValid(doc, cfg, "C");
 
             am.AddTimeStamp(doc, tsa, TimeStampType.CAdES_X_T1);
@@ -140,7 +147,7 @@ namespace Security.Tests.P010
 
             am.AddTimeStamp(doc, tsa, TimeStampType.Archive);
             doc = new Document(doc.SignedData);
-            Assert.Equal(SignatureType.CAdES_A, doc.SignatureInfos[0].SignatureType);
+            Assert.Equal(SignatureType.ESA, doc.SignatureInfos[0].SignatureType);
             assertValid(doc, cfg, "A");
 
             // EST straight to X-L with the helper.
@@ -148,7 +155,7 @@ namespace Security.Tests.P010
             am.AddTimeStamp(est, tsa, TimeStampType.Signature);
             new ArchiveHelper { Config = cfg }.EST2ESXL(est.SignatureInfos[0]);
             est = new Document(est.SignedData);
-            Assert.NotNull(est.SignatureInfos[0].CertificateValues);
+            Assert.Equal(SignatureType.ESX_L, est.SignatureInfos[0].SignatureType);
             assertValid(est, cfg, "EST to X-L");
         }
 

@@ -120,5 +120,37 @@ namespace Security.Tests.P011
             changedSig[changedSig.Length - 1] ^= 0x01;
             Assert.NotEqual(ResultCode.Successful, provider.Verify(Data, changedSig, alg, spki).Code);
         }
+
+        [Fact]
+        public void RefusesKeyOrAlgorithmThatDoNotFit()
+        {
+            var (rsaSig, rsaAlg, rsaPub) = Sign("RSA-SHA256");
+            var (ecSig, ecAlg, ecPub) = Sign("ECDSA-P256");
+            var rsaSpki = new BelmeTo.X509.SubjectPublicKeyInfo();
+            rsaSpki.Decode(SubjectPublicKeyInfoFactory.CreateSubjectPublicKeyInfo(rsaPub).GetDerEncoded());
+            var ecSpki = new BelmeTo.X509.SubjectPublicKeyInfo();
+            ecSpki.Decode(SubjectPublicKeyInfoFactory.CreateSubjectPublicKeyInfo(ecPub).GetDerEncoded());
+            var alg = new BelmeTo.AlgorithmIdentifier();
+            alg.Decode(rsaAlg.GetDerEncoded());
+            IVerificationProvider provider = new VerificationProvider();
+
+            // An RSA signature algorithm over an EC key.
+            Assert.NotEqual(ResultCode.Successful, provider.Verify(Data, rsaSig, alg, ecSpki).Code);
+
+            // A signature algorithm the provider does not know.
+            var unknown = new BelmeTo.AlgorithmIdentifier();
+            unknown.Algorithm.Value = "1.2.3.4";
+            Assert.NotEqual(ResultCode.Successful, provider.Verify(Data, rsaSig, unknown, rsaSpki).Code);
+
+            // ecdsa-with-SHA256 declared with a SHA-1 digest (CMS form, separate identifiers).
+            var sid = new BelmeTo.CMS.SignatureAlgorithmIdentifier();
+            sid.Decode(ecAlg.GetDerEncoded());
+            var sha1 = new BelmeTo.CMS.DigestAlgorithmIdentifier();
+            sha1.Algorithm.Value = "1.3.14.3.2.26";
+            var sha256 = new BelmeTo.CMS.DigestAlgorithmIdentifier();
+            sha256.Algorithm.Value = "2.16.840.1.101.3.4.2.1";
+            Assert.NotEqual(ResultCode.Successful, provider.Verify(Data, ecSig, sid, sha1, ecSpki).Code);
+            Assert.Equal(ResultCode.Successful, provider.Verify(Data, ecSig, sid, sha256, ecSpki).Code);
+        }
     }
 }

@@ -358,7 +358,7 @@ namespace CalvoTec.Archive
         {
             byte[][] crlArray = null;
 
-            using (Sdk.Crl.WebService.CrlService crlService = new Sdk.Crl.WebService.CrlService())
+            using (CalvoTec.Crl.WebService.CrlService crlService = new CalvoTec.Crl.WebService.CrlService())
             {
                 crlService.Url = Config.CrlWebServiceUrl;
 

@@ -74,7 +74,7 @@ namespace CalvoTec.Info
                 return di;
 
             // belgedeki imzalara ait bilgiler dolduruluyor.
-            di.SignatureInfos = Sdk.Info.SignatureInfos.Create(document.SignatureInfos);
+            di.SignatureInfos = CalvoTec.Info.SignatureInfos.Create(document.SignatureInfos);
 
             return di;
         }

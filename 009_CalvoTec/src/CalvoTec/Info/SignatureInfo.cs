@@ -64,7 +64,7 @@ namespace CalvoTec.Info
             // be an empty list.
             signatureInfo.CounterSignatures = SignatureInfos.Create(si.SignatureInfos);
 
-            signatureInfo.TimeStamps = Sdk.Info.TimeStamps.Create(si.TimeStamps);
+            signatureInfo.TimeStamps = CalvoTec.Info.TimeStamps.Create(si.TimeStamps);
 
             signatureInfo.SignedAttributes = new SignedAttributes();
 

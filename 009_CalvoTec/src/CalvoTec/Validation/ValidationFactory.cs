@@ -35,9 +35,9 @@ namespace CalvoTec.Validation
             switch (type)
             {
                 case ValidationType.Crl:
-                    return new Sdk.Validation.Crl.CrlValidationFactory(signatureInfo, currentCertificate);
+                    return new CalvoTec.Validation.Crl.CrlValidationFactory(signatureInfo, currentCertificate);
                 case ValidationType.Ocsp:
-                    return new Sdk.Validation.Ocsp.OcspValidationFactory(signatureInfo, currentCertificate);
+                    return new CalvoTec.Validation.Ocsp.OcspValidationFactory(signatureInfo, currentCertificate);
                 // Any other type yields null.
                 default:
                     return null;

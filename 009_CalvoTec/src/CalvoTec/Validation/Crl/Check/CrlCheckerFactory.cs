@@ -51,13 +51,13 @@ namespace CalvoTec.Validation.Crl.Check
             }
 
             SignatureType signatureType = signatureInfo.SignatureType;
-            if (signatureType == SignatureType.BES
-                || signatureType == SignatureType.ESC
-                || signatureType == SignatureType.ESCT
-                || signatureType == SignatureType.T
-                || signatureType == SignatureType.ESHST
-                || signatureType == SignatureType.ESHSTT
-                || signatureType == SignatureType.ESHSPT)
+            if (signatureType == SignatureType.ESC
+                || signatureType == SignatureType.ESX_T1
+                || signatureType == SignatureType.ESX_T2
+                || signatureType == SignatureType.ESX_L
+                || signatureType == SignatureType.ESX_L_T1
+                || signatureType == SignatureType.ESX_L_T2
+                || signatureType == SignatureType.ESA)
             {
                 checkers.Add(
                     new CrlReferenceChecker(signatureInfo));

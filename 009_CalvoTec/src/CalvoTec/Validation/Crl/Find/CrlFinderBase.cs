@@ -33,13 +33,13 @@ namespace CalvoTec.Validation.Crl.Find
 
                 switch (this.signatureInfo.SignatureType)
                 {
-                    case SignatureType.CAdES:
-                    case SignatureType.XMLLong:
-                    case SignatureType.XMLLongX:
-                    case SignatureType.XMLTimestamped:
-                    case SignatureType.CAdEAdES:
-                    case SignatureType.CAdETBifali:
-                    case SignatureType.XMLTimestampedX:
+                    case SignatureType.ESC:
+                    case SignatureType.ESX_L:
+                    case SignatureType.ESX_L_T1:
+                    case SignatureType.ESX_L_T2:
+                    case SignatureType.ESX_T1:
+                    case SignatureType.ESX_T2:
+                    case SignatureType.ESA:
                         // For these types only lists that match a reference stored in the
                         // signature are kept.
                         foundCrls = new List<CertificateListLite>();

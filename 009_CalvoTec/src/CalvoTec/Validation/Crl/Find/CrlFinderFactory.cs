@@ -29,17 +29,17 @@ namespace CalvoTec.Validation.Crl.Find
 
             switch (signatureInfo.SignatureType)
             {
-                case SignatureType.CAdEST:
-                case SignatureType.CAdET:
-                case SignatureType.CAdES:
-                case SignatureType.CAdEAdES:
-                case SignatureType.CAdETBifali:
+                case SignatureType.BES:
+                case SignatureType.EST:
+                case SignatureType.ESC:
+                case SignatureType.ESX_T1:
+                case SignatureType.ESX_T2:
                     return ecff.CreateFinder(signatureInfo);
 
-                case SignatureType.XMLLong:
-                case SignatureType.XMLLongX:
-                case SignatureType.XMLTimestamped:
-                case SignatureType.XMLTimestampedX:
+                case SignatureType.ESX_L:
+                case SignatureType.ESX_L_T1:
+                case SignatureType.ESX_L_T2:
+                case SignatureType.ESA:
                     // XML types read lists embedded in the signature, except for the last
                     // timestamp, which looks them up externally.
                     XmlTimeStampSignatureInfo tmpInfo = signatureInfo as XmlTimeStampSignatureInfo;

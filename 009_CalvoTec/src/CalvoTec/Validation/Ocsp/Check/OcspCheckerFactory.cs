@@ -58,13 +58,13 @@ namespace CalvoTec.Validation.Ocsp.Check
 
             // Only types that carry references in the signature get the reference checker, which
             // is added after the signature checker.
-            if (signatureType == SignatureType.BES
-                || signatureType == SignatureType.ESC
-                || signatureType == SignatureType.ESCT
-                || signatureType == SignatureType.T
-                || signatureType == SignatureType.ESHST
-                || signatureType == SignatureType.ESHSTT
-                || signatureType == SignatureType.ESHSPT)
+            if (signatureType == SignatureType.ESC
+                || signatureType == SignatureType.ESX_T1
+                || signatureType == SignatureType.ESX_T2
+                || signatureType == SignatureType.ESX_L
+                || signatureType == SignatureType.ESX_L_T1
+                || signatureType == SignatureType.ESX_L_T2
+                || signatureType == SignatureType.ESA)
             {
                 if (signatureInfo is XmlSignatureInfo)
                 {

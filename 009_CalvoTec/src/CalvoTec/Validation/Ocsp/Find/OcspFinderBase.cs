@@ -40,19 +40,19 @@ namespace CalvoTec.Validation.Ocsp.Find
             if (!(signatureInfo is XmlSignatureInfo
                 || signatureInfo is XmlTimeStampSignatureInfo)
                 && (signatureType
-                    == SignatureType.BES
-                || signatureType
-                    == SignatureType.T
-                || signatureType
-                    == SignatureType.ESHST
-                || signatureType
-                    == SignatureType.ESHSTT
-                || signatureType
-                    == SignatureType.ESHSPT
-                || signatureType
                     == SignatureType.ESC
                 || signatureType
-                    == SignatureType.ESCT))
+                    == SignatureType.ESX_L
+                || signatureType
+                    == SignatureType.ESX_L_T1
+                || signatureType
+                    == SignatureType.ESX_L_T2
+                || signatureType
+                    == SignatureType.ESA
+                || signatureType
+                    == SignatureType.ESX_T1
+                || signatureType
+                    == SignatureType.ESX_T2))
             {
                 // Ocsp veri bilgileri toplanýyor
                 compatibleOcsps = new List<BasicOCSPResponse>();

@@ -46,10 +46,10 @@ namespace CalvoTec.Validation.Ocsp.Find
 
             switch (signatureInfo.SignatureType)
             {
-                // For C and CT, XML signatures query the responder online; other signatures go to
+                // For BES and EST, XML signatures query the responder online; other signatures go to
                 // the external finder.
-                case SignatureType.C:
-                case SignatureType.CT:
+                case SignatureType.BES:
+                case SignatureType.EST:
                     if (signatureInfo is XmlSignatureInfo)
                     {
                         return new XmlEshsOcspFinder(signatureInfo);
@@ -58,11 +58,11 @@ namespace CalvoTec.Validation.Ocsp.Find
                     {
                         return externalFinderFactory.CreateFinder(signatureInfo);
                     }
-                // BES, ESC and ESCT non-XML signatures look in the local OCSP store rather than
+                // ESC, ESX_T1 and ESX_T2 non-XML signatures look in the local OCSP store rather than
                 // inside the signature.
-                case SignatureType.BES:
                 case SignatureType.ESC:
-                case SignatureType.ESCT:
+                case SignatureType.ESX_T1:
+                case SignatureType.ESX_T2:
                     if (signatureInfo is XmlSignatureInfo)
                     {
                         return new XmlEshsOcspFinder(signatureInfo);
@@ -71,10 +71,10 @@ namespace CalvoTec.Validation.Ocsp.Find
                     {
                         return new OcspStoreFinder(signatureInfo);
                     }
-                case SignatureType.T:
-                case SignatureType.ESHST:
-                case SignatureType.ESHSTT:
-                case SignatureType.ESHSPT:
+                case SignatureType.ESX_L:
+                case SignatureType.ESX_L_T1:
+                case SignatureType.ESX_L_T2:
+                case SignatureType.ESA:
                     if (signatureInfo is XmlSignatureInfo)
                     {
                         // Only the last time stamp of an XML signature fetches online; earlier
@@ -93,7 +93,7 @@ namespace CalvoTec.Validation.Ocsp.Find
                     {
                         return new InternalOcspFinder(signatureInfo);
                     }
-                // Any unlisted type follows the same routing as C and CT.
+                // Any unlisted type follows the same routing as BES and EST.
                 default:
                     if (signatureInfo is XmlSignatureInfo)
                     {

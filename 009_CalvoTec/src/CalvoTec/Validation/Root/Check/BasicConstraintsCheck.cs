@@ -25,7 +25,7 @@ namespace CalvoTec.Validation.Root.Check
             Certificate cert = certInfo.ToAsnCertificate();
 
             Result result = new Result(this, ResultCode.Successfull);
-            Extension exten = Utils.GetExtensionByOid(cert.TbsCertificate.Extensions, "2.5.29.19");
+            Extension exten = BelmeTo.Utils.GetExtensionByOid(cert.TbsCertificate.Extensions, "2.5.29.19");
             try
             {
                 // A missing extension fails even when isCA is false.

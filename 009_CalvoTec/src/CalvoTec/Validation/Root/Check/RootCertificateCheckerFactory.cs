@@ -26,13 +26,13 @@ namespace CalvoTec.Validation.Root.Check
             switch (signatureInfo.SignatureType)
             {
 
-                case SignatureType.CAdESA:
-                case SignatureType.CAdESC:
-                case SignatureType.CAdESXLong:
-                case SignatureType.XAdES:
-                case SignatureType.XAdEST:
-                case SignatureType.XAdESXLong:
-                case SignatureType.XAdESXL:
+                case SignatureType.ESC:
+                case SignatureType.ESX_T1:
+                case SignatureType.ESX_T2:
+                case SignatureType.ESX_L:
+                case SignatureType.ESX_L_T1:
+                case SignatureType.ESX_L_T2:
+                case SignatureType.ESA:
 
 
                     // Timestamp signatures are never given a reference check; XML signatures

@@ -18,23 +18,24 @@ namespace CalvoTec.Validation.Root.Store
         }
 
         /// <summary>
-        /// CAdES signatures use the configured external store. XAdES signatures use the
-        /// certificates carried in the signature, unless this is the last XML timestamp.
+        /// Levels without certificate values use the configured external store. Levels that carry
+        /// certificate values (X-Long and above) use the certificates carried in the signature,
+        /// unless this is the last XML timestamp.
         /// </summary>
         internal static RootCertificateStoreBase CreateStore(SignatureInfo signatureInfo)
         {
             switch (signatureInfo.SignatureType)
             {
-                case SignatureType.CAdES:
-                case SignatureType.CAdESA:
-                case SignatureType.CAdESC:
-                case SignatureType.CAdEST:
-                case SignatureType.CAdESXLong:
+                case SignatureType.BES:
+                case SignatureType.ESC:
+                case SignatureType.ESX_T1:
+                case SignatureType.EST:
+                case SignatureType.ESX_T2:
                     return ExternalRootCertificateStore.Instance;
-                case SignatureType.XAdES:
-                case SignatureType.XAdEST:
-                case SignatureType.XAdESXLong:
-                case SignatureType.XAdESXL:
+                case SignatureType.ESX_L:
+                case SignatureType.ESX_L_T1:
+                case SignatureType.ESX_L_T2:
+                case SignatureType.ESA:
                     if (signatureInfo is XmlTimeStampSignatureInfo && ((XmlTimeStampSignatureInfo)signatureInfo).IsLastTS)
                         return ExternalRootCertificateStore.Instance;
                     return new InternalRootCertificateStore(signatureInfo);

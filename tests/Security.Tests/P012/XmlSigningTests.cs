@@ -1,0 +1,222 @@
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Security.Cryptography.Xml;
+using System.Xml;
+using CalvoTec.XmlSigning.Api;
+using Security.Tests.Helpers;
+using Security.Tests.P006;
+using Xunit;
+using ZalneRio;
+using Root = CalvoTec.XmlSigning;
+using ApiSigner = CalvoTec.XmlSigning.Api.XmlSigner;
+using ApiParams = CalvoTec.XmlSigning.Api.XmlSigningParams;
+using ApiMode = CalvoTec.XmlSigning.Api.SigningMode;
+
+namespace Security.Tests.P012
+{
+    /// <summary>XML signing of 012: the old root API and the Api signers, on the token, the store and a mobile handler.</summary>
+    [Collection("Token")]
+    public class XmlSigningTests
+    {
+        /// <summary>Job 2: XmlSignerFactory with the token and with the store; Validate accepts the result and refuses a change.</summary>
+        [Fact]
+        public void RootFactory_TokenAndStore_ValidateAcceptsAndRefusesChange()
+        {
+            X509Certificate2 storeCert = XmlTestSupport.StoreCertificate();
+            using (var token = new LoggedInToken())
+            {
+                var device = new Root.XmlSigningParams
+                {
+                    SigningMode = Root.SigningMode.Device,
+                    Device = token.Device,
+                    SigningCertificate = XmlTestSupport.TokenCertificate(token.Device, "Xml Root Token"),
+                };
+                SignAndValidate(device);
+            }
+
+            var store = new Root.XmlSigningParams
+            {
+                SigningMode = Root.SigningMode.Store,
+                SigningCertificateSha1Hash = storeCert.GetCertHash(),
+                StoreName = StoreName.My,
+                StoreLocation = StoreLocation.CurrentUser,
+            };
+            SignAndValidate(store);
+
+            store.SigningCertificateSha1Hash = new byte[20];
+            Assert.Throws<CryptographicException>(() => Root.XmlSignerFactory.CreateSigner(store).SignEnveloped(XmlTestSupport.NewDocument(), XmlTestSupport.Sha1, ""));
+        }
+
+        private static void SignAndValidate(Root.XmlSigningParams parameters)
+        {
+            XmlDocument doc = XmlTestSupport.NewDocument();
+            Root.XmlSigner signer = Root.XmlSignerFactory.CreateSigner(parameters);
+            XmlElement signature = signer.SignEnveloped(doc, XmlTestSupport.Sha1, "");
+            doc.DocumentElement.AppendChild(doc.ImportNode(signature, true));
+
+            XmlDocument reread = Reread(doc);
+            Assert.True(Root.XmlSigner.Validate(reread, null));
+            reread.DocumentElement.FirstChild.LastChild.InnerText = "99.99";
+            Assert.False(Root.XmlSigner.Validate(reread, null));
+        }
+
+        /// <summary>Job 3: the enveloped and enveloping device signers, then a counter signature on the enveloped one.</summary>
+        [Fact]
+        public void ApiDevice_EnvelopedEnvelopingAndCounterSignature_Verify()
+        {
+            using (var token = new LoggedInToken())
+            {
+                var xsp = new ApiParams
+                {
+                    SigningMode = ApiMode.Device,
+                    Device = token.Device,
+                    SigningCertificate = XmlTestSupport.TokenCertificate(token.Device, "Xml Api Token"),
+                    DigestMethod = XmlTestSupport.Sha256,
+                    AddSignedProperties = true,
+                };
+
+                // Enveloped XAdES-BES over the whole document, with default settings.
+                XmlDocument doc = XmlTestSupport.NewDocument();
+                var enveloped = new XmlDeviceSignerEnveloped();
+                enveloped.SetDocument(doc);
+                enveloped.SignatureHolderElement = doc.DocumentElement;
+                enveloped.AddTbsNode("", "", "", "", new XmlDsigEnvelopedSignatureTransform());
+                XmlElement signature = enveloped.Sign(xsp);
+                Assert.True(ApiSigner.CheckSignature(Reread(doc)));
+
+                // A counter signature over the first SignatureValue, in its CounterSignature holder.
+                var ns = new XmlNamespaceManager(doc.NameTable);
+                ns.AddNamespace("ds", SignedXml.XmlDsigNamespaceUrl);
+                XmlElement value = (XmlElement)signature.SelectSingleNode("./ds:SignatureValue", ns);
+                value.SetAttribute("Id", "SigVal_1");
+                XmlElement holder = AppendPath(signature, "ds:Object", "QualifyingProperties", "UnsignedProperties", "UnsignedSignatureProperties", "CounterSignature");
+                var counter = new XmlDeviceSignerEnveloped();
+                counter.SetDocument(doc);
+                counter.SignatureHolderElement = holder;
+                counter.AddTbsNode("SignatureValue", SignedXml.XmlDsigNamespaceUrl, "SigVal_1", "");
+                XmlElement counterSignature = counter.Sign(xsp);
+
+                XmlDocument reread = Reread(doc);
+                Assert.True(ApiSigner.CheckSignature(reread));
+                XmlElement rereadCounter = (XmlElement)reread.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl)[1];
+                Assert.Equal(counterSignature.GetAttribute("Id"), rereadCounter.GetAttribute("Id"));
+                Assert.True(ApiSigner.CheckSignature(rereadCounter));
+                rereadCounter.OwnerDocument.GetElementsByTagName("SignatureValue", SignedXml.XmlDsigNamespaceUrl)[0].InnerText =
+                    Convert.ToBase64String(new byte[256]);
+                Assert.False(ApiSigner.CheckSignature(rereadCounter));
+
+                // Enveloping XAdES-BES over an embedded binary document.
+                var enveloping = new XmlDeviceSignerEnveloping();
+                enveloping.AddDocument(new byte[] { 1, 2, 3, 4, 5 }, true, "doc1");
+                XmlElement envelopingSignature = enveloping.Sign(xsp);
+                Assert.True(ApiSigner.CheckSignature(envelopingSignature));
+            }
+        }
+
+        /// <summary>Job 3: the Api store signer, and the mobile signer whose handler signs with a local key.</summary>
+        [Fact]
+        public void ApiStoreAndMobileHandler_Sign_Verify()
+        {
+            X509Certificate2 storeCert = XmlTestSupport.StoreCertificate();
+
+            XmlDocument doc = XmlTestSupport.NewDocument();
+            ApiSigner store = ApiSigner.Create(doc, new ApiParams
+            {
+                SigningMode = ApiMode.Store,
+                SigningCertificateSha1Hash = storeCert.GetCertHash(),
+                StoreName = StoreName.My,
+                StoreLocation = StoreLocation.CurrentUser,
+            });
+            store.Sign();
+            Assert.True(ApiSigner.CheckSignature(Reread(doc)));
+
+            doc = XmlTestSupport.NewDocument();
+            var mobile = (XmlMobileSigner)ApiSigner.Create(doc, new ApiParams
+            {
+                SigningMode = ApiMode.Mobile,
+                SigningCertificate = new CertificateInfo(storeCert.RawData),
+                AddSignedProperties = true,
+            });
+            mobile.OnMobileSign += (signer, e) =>
+            {
+                e.SignatureValue = XmlTestSupport.MobileSignHash(e.HashToBeSigned, HashAlgorithmName.SHA1);
+                e.Certificate = storeCert.RawData;
+            };
+            mobile.calculateHash();
+            mobile.Sign();
+            Assert.True(ApiSigner.CheckSignature(Reread(doc)));
+        }
+
+        /// <summary>A cancelled mobile signature leaves the document unsigned instead of failing.</summary>
+        [Fact]
+        public void ApiMobileHandler_Cancel_AddsNoSignature()
+        {
+            XmlDocument doc = XmlTestSupport.NewDocument();
+            string before = doc.OuterXml;
+            var mobile = (XmlMobileSigner)ApiSigner.Create(doc, new ApiParams
+            {
+                SigningMode = ApiMode.Mobile,
+                SigningCertificate = new CertificateInfo(XmlTestSupport.Fixture.Signer.Certificate.GetEncoded()),
+            });
+            mobile.OnMobileSign += (signer, e) => e.Cancel = true;
+            mobile.calculateHash();
+            mobile.Sign();
+            Assert.Equal(before, doc.OuterXml);
+        }
+
+        /// <summary>Job 3: the two-step mobile signers, enveloped (root with prefixed namespaces) and enveloping, finished with the caller's signature.</summary>
+        [Fact]
+        public void ApiMobileTwoStep_EnvelopedAndEnveloping_Verify()
+        {
+            X509Certificate2 storeCert = XmlTestSupport.StoreCertificate();
+            var certInfo = new CertificateInfo(storeCert.RawData);
+            var xsp = new ApiParams { SigningMode = ApiMode.Mobile, SigningCertificate = certInfo, DigestMethod = XmlTestSupport.Sha256, AddSignedProperties = true };
+
+            XmlDocument doc = XmlTestSupport.NewDocument();
+            var enveloped = new XmlMobileSignerEnveloped();
+            enveloped.SetDocument(doc);
+            enveloped.SignatureHolderElement = doc.DocumentElement;
+            enveloped.AddTbsNode("", "", "", "", new XmlDsigEnvelopedSignatureTransform());
+            byte[] signedInfo = enveloped.calculateHash(xsp);
+            byte[] value = XmlTestSupport.MobileSignData(signedInfo, HashAlgorithmName.SHA256);
+            XmlDocument unsigned = enveloped.GetUnsignedSignatureElement();
+            Assert.True(XmlArchiveManager.buildXmlSignature(unsigned, enveloped.GetSignatureId(), value, certInfo));
+            Assert.True(ApiSigner.CheckSignature(Reread(unsigned)));
+
+            var enveloping = new XmlMobileSignerEnveloping();
+            enveloping.AddDocument(new byte[] { 9, 8, 7 }, true, "doc1");
+            signedInfo = enveloping.calculateHash(xsp);
+            value = XmlTestSupport.MobileSignData(signedInfo, HashAlgorithmName.SHA256);
+            unsigned = enveloping.GetUnsignedSignatureElement();
+            Assert.True(XmlArchiveManager.buildXmlSignature(unsigned, enveloping.GetSignatureId(), value, certInfo));
+            Assert.True(ApiSigner.CheckSignature(Reread(unsigned).DocumentElement));
+        }
+
+        /// <summary>Saves and loads the document, as a receiver sees it.</summary>
+        internal static XmlDocument Reread(XmlDocument doc)
+        {
+            var copy = new XmlDocument();
+            copy.PreserveWhitespace = true;
+            copy.LoadXml(doc.OuterXml);
+            return copy;
+        }
+
+        private static XmlElement AppendPath(XmlElement parent, params string[] names)
+        {
+            foreach (string name in names)
+            {
+                XmlElement child = name == "ds:Object"
+                    ? (XmlElement)parent.SelectSingleNode("./*[local-name()='Object']")
+                    : (XmlElement)parent.SelectSingleNode("./*[local-name()='" + name + "']");
+                if (child == null)
+                {
+                    child = parent.OwnerDocument.CreateElement(name == "ds:Object" ? "Object" : name,
+                        name == "ds:Object" ? SignedXml.XmlDsigNamespaceUrl : "http://uri.etsi.org/01903/v1.3.2#");
+                    parent.AppendChild(child);
+                }
+                parent = child;
+            }
+            return parent;
+        }
+    }
+}
