@@ -72,7 +72,7 @@ static class Program
         SertifikaTalebi kokTalebi = sertifikaci.SertifikaTalebiUret(
             new SertifikaTalepBilgisi { OrtakAd = "Example Root", Kurum = "Example", Ulke = "TR" },
             OzetTipi.SHA256, SifrelemeAlgoritmasi.RSA, 2048);
-        Step("PKCS#10 request", kokTalebi.Pkcs10.Length + " bytes, check: " + kokTalebi.GecerliliginiKontrolEt().Aciklama);
+        Step("PKCS#10 request", kokTalebi.Pkcs10.Length + " bytes, check: " + Ilk(kokTalebi.GecerliliginiKontrolEt().Aciklama));
         Sertifika kok = sertifikaci.KokSertifikaUret(kokTalebi, Uretim(1, null));
         Step("root certificate", kok.KonuDN + ", serial " + kok.SeriNo);
         File.WriteAllBytes(Path.Combine(ayarlar.KokSertifikaDeposu, "example-root.cer"), kok.Veri);
@@ -120,7 +120,7 @@ static class Program
         Step("external signer", disSertifika.Sahibi + " (" + disSertifika.KimlikNo + "), CRL at " + string.Join(", ", disSertifika.SilDagitimNoktalari) + "; merged CMS holds " + ikiImza.Imzalar.Length + " signatures");
 
         // 6. A PAdES signature without a time stamp (PdfImzaci).
-        byte[] imzaliPdf = new PdfImzaci(kart, imzaci).Imzala(OrnekPdf(), new PdfImzalamaParametreleri { Yer = "Ankara", Amac = "Example" });
+        byte[] imzaliPdf = new PdfImzaci(kart, imzaci).Imzala(OrnekPdf(), PdfParametreleri());
         File.WriteAllBytes(Path.Combine(work, "signed.pdf"), imzaliPdf);
         Step("PDF", imzaliPdf.Length + " bytes, written to " + Path.Combine(work, "signed.pdf"));
 
@@ -141,9 +141,9 @@ static class Program
         XmlDocument imzaliXml = xmlImzaci.ImzaliDosyayiAl();
         imzaliXml.Save(Path.Combine(work, "signed.xml"));
         List<XmlImzaV2> xmlImzalar = XmlImzaV2.ImzalariAl(imzaliXml);
-        Step("XML", xmlImzalar.Count + " signature(s), id " + xmlImzaci.ImzaIdAl() + ", signer " + xmlImzalar[0].ImzaciSertifika.KonuDN);
+        Step("XML", xmlImzalar.Count + " signature(s), signer " + xmlImzalar[0].ImzaciSertifika.KonuDN + ", written to " + Path.Combine(work, "signed.xml"));
         KontrolBilgisi xmlKontrol = xmlImzalar[0].GecerliliginiKontrolEt();
-        Step("XML verification", GecerlilikTipi.GecerlilikTipiAl(xmlKontrol.GecerlilikTipi) + " " + xmlKontrol.Aciklama);
+        Step("XML verification", GecerlilikTipi.GecerlilikTipiAl(xmlKontrol.GecerlilikTipi) + ": " + Ilk(xmlKontrol.Aciklama));
 
         // 8. Encrypt for the signer certificate and decrypt with its key on the card (Sifreci).
         SifrelemeParametreleri sp = new SifrelemeParametreleri
@@ -201,6 +201,12 @@ static class Program
         throw new InvalidOperationException("stubs/token/setup.sh not found");
     }
 
+    // The first line of a result text (the rest is the check log).
+    static string Ilk(string aciklama)
+    {
+        return (aciklama ?? string.Empty).Split('\n')[0].Trim();
+    }
+
     static string Dir(string parent, string name)
     {
         string path = Path.Combine(parent, name);
@@ -234,6 +240,11 @@ static class Program
             nitelik.NitelikIbareleri.Add(NitelikIbaresi.TK());
             nitelik.NitelikIbareleri.Add(NitelikIbaresi.Uygunluk());
             sub.SertifikaUzantilari.Add(nitelik);
+            SertifikaIlkesi ilke = new SertifikaIlkesi { Tanimlayici = "2.16.792.1.2.1.1.5.7.1.9" };
+            ilke.Niteliyiciler.Add(new IlkeNiteleyici { Tip = IlkeNiteleyiciTipi.KullaniciNotu, Aciklama = "Bu sertifika, 5070 sayılı Elektronik İmza Kanununa göre nitelikli elektronik sertifikadır." });
+            SertifikaIlkeleriUzantisi ilkeler = new SertifikaIlkeleriUzantisi();
+            ilkeler.SertifikaIlkeleri.Add(ilke);
+            sub.SertifikaUzantilari.Add(ilkeler);
             SilDagitimNoktalariUzantisi sdn = new SilDagitimNoktalariUzantisi();
             sdn.SilAdresleri.Add(silAdresi);
             sub.SertifikaUzantilari.Add(sdn);
@@ -242,6 +253,14 @@ static class Program
         sub.SertifikaUzantilari.Add(new KonuAnahtarTanimlayiciUzantisi());
         sub.SertifikaUzantilari.Add(new OtoriteAnahtarTanimlayiciUzantisi());
         return sub;
+    }
+
+    // A visible signature on page 1; page, area and the room for the CMS have no defaults.
+    static PdfImzalamaParametreleri PdfParametreleri()
+    {
+        PdfImzalamaParametreleri p = new PdfImzalamaParametreleri { Yer = "Ankara", Amac = "Example", Sayfa = 1, OnBellek = 16384 };
+        p.ImzaAlaniBelirle(50, 50, 250, 100);
+        return p;
     }
 
     // A one-page PDF made with the PDF engine the library uses.

@@ -40,7 +40,7 @@ namespace CalvoTec
 			welvirex.CertificateListLite crl = null;
 			BelmeTo.X509.Certificate asnCertificate = certificate.ToAsnCertificate();
 
-			ValidationSource source = ValidationSourceFactory.CreateValidationSource(ValidationType.Crl, signatureInfo, certificate);
+			ValidationSource source = ValidationSourceFactory.CreateValidationSource(ValidationType.Crl, signatureInfo, certificate, Config);
 			WelvirexConfig.CopyConfig(this, source);
 			SearchResult searchResult = source.GetData(certificate.RawData);
 			result.AddInnerResult(searchResult.Result);

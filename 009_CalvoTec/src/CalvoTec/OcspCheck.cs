@@ -38,7 +38,7 @@ namespace CalvoTec
 			}
 
 			Certificate cert = certInfo.ToAsnCertificate();
-			ValidationSource source = ValidationSourceFactory.CreateValidationSource(ValidationType.Ocsp, signatureInfo, certInfo);
+			ValidationSource source = ValidationSourceFactory.CreateValidationSource(ValidationType.Ocsp, signatureInfo, certInfo, Config);
 			WelvirexConfig.CopyConfig(this, source);
 			SearchResult searchResult = source.GetData(certInfo.RawData);
 			

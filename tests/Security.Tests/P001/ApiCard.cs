@@ -9,46 +9,53 @@ using Xunit;
 namespace Security.Tests.P001
 {
     /// <summary>
-    /// The public API on the stand-in token: the default settings point at the adapter, at local
-    /// store folders and at the stand-in server (and at a licence file that does not exist); a
-    /// root and a signer certificate are made on the card once by Sertifikaci, with their keys.
+    /// The public API on the stand-in token: the default settings point at the adapter and at the
+    /// stand-in server (the licence file of the defaults does not exist); a root and a signer
+    /// certificate are made on the card once by Sertifikaci, with their keys.
     /// </summary>
     internal static class ApiCard
     {
         internal const string RootName = "P001 Root";
         internal const string SignerName = "P001 Signer";
 
-        private static ApiAyarlari ayarlar;
+        private static readonly object sync = new object();
+        private static readonly List<byte[]> trusted = new List<byte[]>();
         private static bool made;
 
         internal static string Folder { get; private set; }
 
+        /// <summary>
+        /// The default settings, re-applied on every use: the default configuration is shared
+        /// with the other parts' tests, so only what these tests need is added to it (store
+        /// folders only where none exist, trusted roots added to the in-memory list).
+        /// </summary>
         internal static ApiAyarlari Ayarlar
         {
             get
             {
-                if (ayarlar == null)
+                lock (sync)
                 {
-                    Folder = Path.Combine(Path.GetTempPath(), "p001-" + Environment.ProcessId);
+                    if (Folder == null)
+                        Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "p001-" + Environment.ProcessId)).FullName;
                     ApiAyarlari a = ApiAyarlari.VarsayilanAyarlar;
                     a.KartKutuphaneleri = Token.AdapterPath;
-                    a.KokSertifikaDeposu = Dir("RootBase");
-                    a.SilDeposu = Dir("CrlBase");
-                    a.OcspDeposu = Dir("OcspBase");
-                    a.IptalNoktalariDeposu = Dir("RevocationPoint");
+                    if (!Directory.Exists(a.KokSertifikaDeposu ?? "")) a.KokSertifikaDeposu = Dir("RootBase");
+                    if (!Directory.Exists(a.SilDeposu ?? "")) a.SilDeposu = Dir("CrlBase");
+                    if (!Directory.Exists(a.OcspDeposu ?? "")) a.OcspDeposu = Dir("OcspBase");
+                    if (!Directory.Exists(a.IptalNoktalariDeposu ?? "")) a.IptalNoktalariDeposu = Dir("RevocationPoint");
                     a.KokSertifikaYuklemeAraligi = 0;
-                    // Revocation from CRLs: the stand-in's OCSP answers for its intermediate CA are
-                    // signed by the root itself, and the validators take only delegated responders.
-                    a.IptalKontrolYontemi = IptalKontrolYontemi.Sil;
-                    a.LisansDosyasi = Path.Combine(Folder, "WelvirexApi.Lic");
                     a.SilWebServisAdresi = StandInServerFixture.Shared.Server.CrlServiceUrl;
                     a.ZamandamgasiOzelSunucuAdresi = StandInServerFixture.Shared.Server.XmlTsaUrl;
-                    byte[][] standIn = StandInServerFixture.Shared.TrustedDer();
-                    for (int i = 0; i < standIn.Length; i++)
-                        File.WriteAllBytes(Path.Combine(a.KokSertifikaDeposu, "standin-" + i + ".cer"), standIn[i]);
-                    ayarlar = a;
+                    List<byte[]> kokler = a.KokSertifikalariBinaryListesi ?? new List<byte[]>();
+                    foreach (byte[] der in trusted.Concat(StandInServerFixture.Shared.TrustedDer()))
+                    {
+                        if (!kokler.Exists(k => k.AsSpan().SequenceEqual(der)))
+                            kokler.Add(der);
+                    }
+                    a.KokSertifikalariBinaryListesi = kokler;
+                    a.KokSertifikalariBinaryAl = true;
+                    return a;
                 }
-                return ayarlar;
             }
         }
 
@@ -102,7 +109,7 @@ namespace Security.Tests.P001
             SertifikaTalebi kokTalebi = ca.SertifikaTalebiUret(new SertifikaTalepBilgisi { OrtakAd = RootName, Kurum = "P001", Ulke = "TR" },
                 OzetTipi.SHA256, SifrelemeAlgoritmasi.RSA, 2048);
             Sertifika kok = ca.KokSertifikaUret(kokTalebi, Production(1, true));
-            File.WriteAllBytes(Path.Combine(Ayarlar.KokSertifikaDeposu, "p001-root.cer"), kok.Veri);
+            trusted.Add(kok.Veri);
 
             SertifikaTalepBilgisi bilgi = new SertifikaTalepBilgisi { OrtakAd = SignerName, KimlikNo = "12345678901", Ulke = "TR" };
             bilgi.KonuAlternatifAdi.EPosta = "signer@p001.test";
@@ -112,6 +119,11 @@ namespace Security.Tests.P001
             nitelik.NitelikIbareleri.Add(NitelikIbaresi.TK());
             nitelik.NitelikIbareleri.Add(NitelikIbaresi.Uygunluk());
             sub.SertifikaUzantilari.Add(nitelik);
+            SertifikaIlkesi ilke = new SertifikaIlkesi { Tanimlayici = "2.16.792.1.2.1.1.5.7.1.9" };
+            ilke.Niteliyiciler.Add(new IlkeNiteleyici { Tip = IlkeNiteleyiciTipi.KullaniciNotu, Aciklama = "Bu sertifika, 5070 sayılı Elektronik İmza Kanununa göre nitelikli elektronik sertifikadır." });
+            SertifikaIlkeleriUzantisi ilkeler = new SertifikaIlkeleriUzantisi();
+            ilkeler.SertifikaIlkeleri.Add(ilke);
+            sub.SertifikaUzantilari.Add(ilkeler);
             // The root's CRL is published as a local file (the CRL downloader reads any URL).
             string silDosyasi = Path.Combine(Folder, "p001-root.crl");
             SilDagitimNoktalariUzantisi sdn = new SilDagitimNoktalariUzantisi();

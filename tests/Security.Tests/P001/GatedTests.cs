@@ -42,6 +42,18 @@ namespace Security.Tests.P001
         }
 
         /// <summary>A CMS made through the external-signer path of AracKutusu, signed by a stand-in PKI key.</summary>
+        /// <summary>
+        /// CRLs are taken only when issued before or after the signing time, not in its second
+        /// (CrlFinderBase): the stand-in issues CRLs on demand, so signing keeps a second apart.
+        /// </summary>
+        static ImzaliVeri StandInCmsApart(StandInCredential signer)
+        {
+            Thread.Sleep(1100);
+            ImzaliVeri iv = StandInCms(signer);
+            Thread.Sleep(1100);
+            return iv;
+        }
+
         internal static ImzaliVeri StandInCms(StandInCredential signer)
         {
             byte[] der = signer.Certificate.GetEncoded();
@@ -108,12 +120,15 @@ namespace Security.Tests.P001
         {
             ApiAyarlari a = ApiCard.Ayarlar;
             StandInServerFixture f = StandInServerFixture.Shared;
-            DocumentValidator validator = new DocumentValidator { Config = WelvirexConfig.DefaultConfig };
+            // Revocation from CRLs: the validators take only delegated OCSP responders.
+            WelvirexConfig cfg = WelvirexConfig.DefaultConfig.Clone();
+            cfg.RevocationCheck = RevocationCheckTypes.CrlCheck;
+            DocumentValidator validator = new DocumentValidator { Config = cfg };
 
-            ImzaliVeri good = StandInCms(f.Signer);
+            ImzaliVeri good = StandInCmsApart(f.Signer);
             Result ok = validator.Validate(new Document(good.ImzaliBelge), new VerificationProvider());
             Assert.True(ok.Code == ResultCode.Successful, ok.Message);
-            Result cert = CertificateValidator.Validate(new CertificateInfo(f.Signer.Certificate.GetEncoded()), CertificateType.SigningCertificate, DateTime.Now, WelvirexConfig.DefaultConfig);
+            Result cert = CertificateValidator.Validate(new CertificateInfo(f.Signer.Certificate.GetEncoded()), CertificateType.SigningCertificate, DateTime.Now, cfg);
             Assert.Equal(ResultCode.Successful, cert.Code);
 
             ImzaliVeri revoked = StandInCms(f.Revoked);
@@ -133,11 +148,12 @@ namespace Security.Tests.P001
         [Fact]
         public void Time_stamps_archive_data_and_level_downgrade_behind_the_check()
         {
+            ApiAyarlari a = ApiCard.Ayarlar;
             TimeStampResult ts = new TimeStamper(Handler(), new DotNetSha256Digestor()).GetTimeStampValue(Veri);
             Assert.Equal(ResultCode.Successful, ts.Result.Code);
             Assert.Equal(ResultCode.Successful, TimeStamper.VerifyTimeStamp(Veri, ts.Data, new VerificationProvider()).Result.Code);
 
-            ImzaliVeri iv = StandInCms(StandInServerFixture.Shared.Signer);
+            ImzaliVeri iv = StandInCmsApart(StandInServerFixture.Shared.Signer);
             Document doc = new Document(iv.ImzaliBelge);
             ArchiveManager.DefaultInstance.Config = WelvirexConfig.DefaultConfig;
             ArchiveManager.DefaultInstance.AddTimeStamp(doc, Handler(), TimeStampType.Signature);

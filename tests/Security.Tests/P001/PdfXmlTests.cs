@@ -38,10 +38,10 @@ namespace Security.Tests.P001
             }
         }
 
-        /// <summary>A visible signature on page 1 (page and area have no defaults).</summary>
+        /// <summary>A visible signature on page 1 (page, area and the CMS room have no defaults).</summary>
         internal static PdfImzalamaParametreleri Parametreler()
         {
-            PdfImzalamaParametreleri p = new PdfImzalamaParametreleri { Yer = "Ankara", Amac = "P001", Sayfa = 1 };
+            PdfImzalamaParametreleri p = new PdfImzalamaParametreleri { Yer = "Ankara", Amac = "P001", Sayfa = 1, OnBellek = 16384 };
             p.ImzaAlaniBelirle(50, 50, 250, 100);
             return p;
         }
@@ -140,8 +140,12 @@ namespace Security.Tests.P001
                     Device = device,
                     SigningCertificate = new CertificateInfo(der)
                 });
-                signer.SignEnveloped(doc, System.Security.Cryptography.Xml.SignedXml.XmlDsigSHA1Url, string.Empty);
+                // The old API returns the signature; the caller places it in the document.
+                XmlElement imza = signer.SignEnveloped(doc, System.Security.Cryptography.Xml.SignedXml.XmlDsigSHA1Url, string.Empty);
+                doc.DocumentElement.AppendChild(doc.ImportNode(imza, true));
                 Assert.True(XmlSigner.Validate(doc, null));
+                doc.DocumentElement.FirstChild.InnerText = "Değişti";
+                Assert.False(XmlSigner.Validate(doc, null));
             }
         }
     }

@@ -14,6 +14,9 @@ using ZalneRio.Config;
 
 namespace Security.Tests.P010
 {
+    // The root store is one per process and reloads from the settings of each caller: these tests
+    // run in the token tests' collection, one after another with the other validating tests.
+    [Collection("Token")]
     public class TimeStampingTests
     {
         private static readonly byte[] data = Encoding.UTF8.GetBytes("Zaman damgası için veri");

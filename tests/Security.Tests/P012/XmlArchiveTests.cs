@@ -1,10 +1,10 @@
-using System.Security.Cryptography;
-using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Xml;
 using System.Xml;
 using CalvoTec.TimeStamping;
 using CalvoTec.XmlSigning.Api;
-using Security.Tests.Helpers;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Security;
+using StandIn;
 using Security.Tests.P010;
 using Xunit;
 using ZalneRio;
@@ -12,16 +12,42 @@ using ZalneRio.Config;
 
 namespace Security.Tests.P012
 {
-    /// <summary>Job 4: XAdES upgrades with XmlArchiveManager on the stand-in TSA, OCSP responder and CRL points.</summary>
+    /// <summary>
+    /// Job 4: XAdES upgrades with XmlArchiveManager on a stand-in server (TSA, OCSP responder, CRL
+    /// points) of its own. Its PKI has one CA whose OCSP answers come from a delegated responder:
+    /// the XML collector takes an OCSP signer only with the OCSP-signing key purpose, while the
+    /// shared stand-in lets the root answer for the sub-CA itself.
+    /// </summary>
     public class XmlArchiveTests
     {
-        private static readonly StandInServerFixture fx = StandInServerFixture.Shared;
+        private static readonly Lazy<StandInServer> server = new Lazy<StandInServer>(StartServer);
+
+        private static StandInServer StartServer()
+        {
+            int port = StandInServer.FreePort();
+            var pki = new StandInPki { BaseUrl = "http://127.0.0.1:" + port, TsaUser = "tsuser", TsaPassword = "tspass" };
+            StandInCredential root = pki.Issue("xmlroot", "CN=Xml Test Root CA,O=StandIn,C=TR", StandInPki.Kind.Root, null);
+            pki.Authorities.Add(root);
+            pki.Tsa = pki.Issue("xmltsa", "CN=Xml Test TSA,O=StandIn,C=TR", StandInPki.Kind.Tsa, root);
+            pki.OcspResponder = pki.Issue("xmlocsp", "CN=Xml Test OCSP,O=StandIn,C=TR", StandInPki.Kind.Ocsp, root);
+            pki.EndEntities.Add(pki.Issue("xmlsigner", "CN=Xml Test Signer,SERIALNUMBER=40000000001,O=StandIn,C=TR", StandInPki.Kind.EndEntity, root, "xml@example.com"));
+            P010Config.TrustStandInRoots(Directory.CreateTempSubdirectory("p012-").FullName);
+            WelvirexConfig d = WelvirexConfig.DefaultConfig;
+            lock (d)
+            {
+                d.BinaryRawRootCerts.Add(root.Certificate.GetEncoded());
+            }
+            return new StandInServer(pki, port).Start();
+        }
 
         [Fact]
         public void Upgrades_T_XL_XLType1_Archive_ValidateAfterEach()
         {
+            StandInPki pki = server.Value.Pki;
+            File.AppendAllText("/tmp/G-serials.txt", "root " + pki.Authorities[0].Certificate.SerialNumber.ToString(16) + " tsa " + pki.Tsa.Certificate.SerialNumber.ToString(16) + " ocsp " + pki.OcspResponder.Certificate.SerialNumber.ToString(16) + " signer " + pki.EndEntities[0].Certificate.SerialNumber.ToString(16) + "\n");
             WelvirexConfig cfg = P010Config.Get();
-            var tsa = new TsHandler(new TimeStampRequestSender { Url = fx.Server.TsaUrl, UserName = fx.Pki.TsaUser, Password = fx.Pki.TsaPassword, RequireAuthorization = true });
+            cfg.BinaryRawRootCerts.Add(pki.Authorities[0].Certificate.GetEncoded());
+            var tsa = new TsHandler(new TimeStampRequestSender { Url = server.Value.TsaUrl, UserName = pki.TsaUser, Password = pki.TsaPassword, RequireAuthorization = true });
             tsa.Digestor = new DotNetSha256Digestor();
 
             XmlDocument doc = SignedXades();
@@ -32,6 +58,7 @@ namespace Security.Tests.P012
             signature = Reread(signature, SignatureType.EST);
             AssertValid(signature, cfg, "T");
 
+            Thread.Sleep(1100);
             signature.XadeXLong(tsa);
             signature = Reread(signature, SignatureType.ESX_L);
             AssertValid(signature, cfg, "X-L");
@@ -46,18 +73,22 @@ namespace Security.Tests.P012
             AssertValid(type1, cfg, "X-L type 1");
         }
 
-        /// <summary>An enveloped XAdES-BES made in two steps with the stand-in signer's key.</summary>
+        /// <summary>An enveloped XAdES-BES made in two steps with the test signer's key.</summary>
         private static XmlDocument SignedXades()
         {
-            X509Certificate2 cert = XmlTestSupport.StoreCertificate();
-            var certInfo = new CertificateInfo(cert.RawData);
+            StandInCredential signerCred = server.Value.Pki.EndEntities[0];
+            var certInfo = new CertificateInfo(signerCred.Certificate.GetEncoded());
             var xsp = new XmlSigningParams { SigningMode = SigningMode.Mobile, SigningCertificate = certInfo, DigestMethod = XmlTestSupport.Sha256, AddSignedProperties = true };
             XmlDocument doc = XmlTestSupport.NewDocument();
             var signer = new XmlMobileSignerEnveloped();
             signer.SetDocument(doc);
             signer.SignatureHolderElement = doc.DocumentElement;
             signer.AddTbsNode("", "", "", "", new XmlDsigEnvelopedSignatureTransform());
-            byte[] value = XmlTestSupport.MobileSignData(signer.calculateHash(xsp), HashAlgorithmName.SHA256);
+            byte[] signedInfo = signer.calculateHash(xsp);
+            ISigner rsa = SignerUtilities.GetSigner("SHA256withRSA");
+            rsa.Init(true, signerCred.PrivateKey);
+            rsa.BlockUpdate(signedInfo, 0, signedInfo.Length);
+            byte[] value = rsa.GenerateSignature();
             XmlDocument signedDoc = signer.GetUnsignedSignatureElement();
             Assert.True(XmlArchiveManager.buildXmlSignature(signedDoc, signer.GetSignatureId(), value, certInfo));
             return signedDoc;

@@ -19,8 +19,10 @@ namespace CalvoTec.Validation
             return checkerFactory.CreateCheckers(signatureInfo, currentCertificate);
         }
 
-        public IFinder CreateFinder()
+        public IFinder CreateFinder(WelvirexConfig config)
         {
+            // The finder factories choose the finder chain from the configuration's options.
+            ((IConfigurable)finderFactory).Config = config;
             return finderFactory.CreateFinder(signatureInfo);
         }
 

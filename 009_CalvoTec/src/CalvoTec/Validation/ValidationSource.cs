@@ -22,7 +22,7 @@ namespace CalvoTec.Validation
         internal virtual void Build(ValidationFactory factory)
         {
             // Must be called before GetData, which uses both the finder and the checkers.
-            finder = factory.CreateFinder();
+            finder = factory.CreateFinder(Config);
             checkers = factory.CreateCheckers();
         }
 

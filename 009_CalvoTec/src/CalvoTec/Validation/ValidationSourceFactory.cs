@@ -7,7 +7,7 @@ namespace CalvoTec.Validation
 {
     static class ValidationSourceFactory
     {
-        internal static ValidationSource CreateValidationSource(ValidationType type, SignatureInfo signatureInfo, CertificateInfo currentCertificate)
+        internal static ValidationSource CreateValidationSource(ValidationType type, SignatureInfo signatureInfo, CertificateInfo currentCertificate, WelvirexConfig config)
         {
             ValidationSource vs = null;
             switch (type)
@@ -22,7 +22,9 @@ namespace CalvoTec.Validation
                 case ValidationType.RootCertificate:
                     break;
             }
-            // Builds from the matching factory; the type must be Crl or Ocsp.
+            // Builds from the matching factory; the type must be Crl or Ocsp. The caller's
+            // configuration is set first, since the finder chain follows its options.
+            vs.Config = config;
             vs.Build(ValidationFactory.CreateFactory(type, signatureInfo, currentCertificate));
             return vs;
         }

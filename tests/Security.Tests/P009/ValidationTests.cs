@@ -1,0 +1,111 @@
+// Issue 5, jobs 3 and 4: DocumentValidator / SignatureValidator over documents signed on the
+// stand-in token, and CertificateValidator on the stand-in PKI: chain to a trusted root, CRL and
+// OCSP revocation through the stand-in server and the local stores, qualified-certificate checks.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using CalvoTec;
+using Security.Tests.Helpers;
+using Security.Tests.P006;
+using StandIn;
+using Xunit;
+using ZalneRio;
+using ZalneRio.Config;
+
+namespace Security.Tests.P009
+{
+    [Collection("Token")]
+    public class ValidationTests
+    {
+        private static StandInServerFixture fx { get { return P009Support.Fx; } }
+        private static readonly byte[] data = Encoding.UTF8.GetBytes("Doğrulanacak belge");
+
+        private static CertificateInfo info(StandInCredential credential)
+        {
+            return new CertificateInfo(credential.Certificate.GetEncoded());
+        }
+
+        private static void assertCode(ResultCode expected, Result result)
+        {
+            Assert.True(expected == result.Code, result.Code + ": " + result.GetLog());
+        }
+
+        [Fact]
+        public void Validators_accept_a_good_document_and_refuse_a_changed_or_revoked_one()
+        {
+            WelvirexConfig cfg = P009Support.Config(RevocationCheckTypes.CRL, CrlCheckOption.ESHS, OcspCheckOption.EshsOnly);
+            var good = new Document(data);
+            var revoked = new Document(data);
+            using (var token = new LoggedInToken())
+            {
+                good.Sign(P009Support.Signer(token.Device, fx.NewSigner("Dogrulanan Imzaci")), new List<Pkcs9Attribute> { new SigningTimeAttr(DateTime.UtcNow) });
+                revoked.Sign(P009Support.Signer(token.Device, fx.Revoked), new List<Pkcs9Attribute> { new SigningTimeAttr(DateTime.UtcNow) });
+            }
+            var verifier = new ZalveRia.VerificationProvider();
+
+            assertCode(ResultCode.Successful, new DocumentValidator { Config = cfg }.Validate(good.SignedData, verifier));
+            assertCode(ResultCode.Successful, new SignatureValidator(good.SignatureInfos[0]) { Config = cfg }.Validate(verifier));
+
+            byte[] changed = Encoding.UTF8.GetBytes("Değiştirilmiş belge");
+            Assert.NotEqual(ResultCode.Successful, new DocumentValidator { Config = cfg }.Validate(new Document(changed, good.DetachedSignedData), verifier).Code);
+
+            Result refused = new DocumentValidator { Config = cfg }.Validate(revoked.SignedData, verifier);
+            Assert.NotEqual(ResultCode.Successful, refused.Code);
+            Assert.Contains("iptal", refused.GetLog(), StringComparison.OrdinalIgnoreCase);
+        }
+        [Fact]
+        public void CertificateValidator_checks_chain_revocation_expiry_and_qualification()
+        {
+            DateTime now = DateTime.UtcNow;
+            CertificateInfo good = info(fx.NewSigner("Sertifika Dogrulanan"));
+            Func<RevocationCheckTypes, CrlCheckOption, OcspCheckOption, CertificateInfo, Result> validate = (check, crl, ocsp, cert) =>
+                CertificateValidator.Validate(cert, CertificateType.SigningCertificate, now, P009Support.Config(check, crl, ocsp));
+
+            // CRL from the distribution point, then from the CRL store that the first run filled.
+            Result viaCrl = validate(RevocationCheckTypes.CRL, CrlCheckOption.ESHS, OcspCheckOption.EshsOnly, good);
+            assertCode(ResultCode.Successful, viaCrl);
+            Assert.Contains("Sil ESHS'de aranıyor", viaCrl.GetLog());
+            Assert.Contains("Sertifikada nitelik ibareleri yer alıyor", viaCrl.GetLog());
+            Result crlStore = validate(RevocationCheckTypes.CRL, CrlCheckOption.Store, OcspCheckOption.EshsOnly, good);
+            assertCode(ResultCode.Successful, crlStore);
+            System.IO.File.WriteAllText("/tmp/E-dump2.txt", crlStore.GetLog());
+            Assert.Contains("Sil store'da aranıyor", crlStore.GetLog());
+
+            // OCSP from the responder, then from the OCSP store.
+            assertCode(ResultCode.Successful, validate(RevocationCheckTypes.OCSP, CrlCheckOption.ESHS, OcspCheckOption.EshsOnly, good));
+            assertCode(ResultCode.Successful, validate(RevocationCheckTypes.OCSP, CrlCheckOption.ESHS, OcspCheckOption.LocalStoreOnly, good));
+
+            // Roots from files in RootBase instead of the in-memory list.
+            WelvirexConfig def = WelvirexConfig.DefaultConfig;
+            string rootBase = Directory.CreateDirectory(Path.Combine(P009Support.Folder, "FileRoots")).FullName;
+            byte[][] roots = fx.TrustedDer();
+            for (int i = 0; i < roots.Length; i++)
+                File.WriteAllBytes(Path.Combine(rootBase, i + ".cer"), roots[i]);
+            string oldBase = def.RootBase;
+            try
+            {
+                def.RootBase = rootBase;
+                def.UseBinaryRawRootCerts = false;
+                assertCode(ResultCode.Successful, validate(RevocationCheckTypes.CRL, CrlCheckOption.ESHS, OcspCheckOption.EshsOnly, good));
+            }
+            finally
+            {
+                def.UseBinaryRawRootCerts = true;
+                def.RootBase = oldBase;
+            }
+
+            // Revoked (by CRL and by OCSP), expired, and not qualified are refused.
+            CertificateInfo revoked = info(fx.Revoked);
+            Assert.Contains("iptal listesi", validate(RevocationCheckTypes.CRL, CrlCheckOption.ESHS, OcspCheckOption.EshsOnly, revoked).GetLog());
+            Assert.NotEqual(ResultCode.Successful, validate(RevocationCheckTypes.CRL, CrlCheckOption.ESHS, OcspCheckOption.EshsOnly, revoked).Code);
+            Assert.NotEqual(ResultCode.Successful, validate(RevocationCheckTypes.OCSP, CrlCheckOption.ESHS, OcspCheckOption.EshsOnly, revoked).Code);
+            CertificateInfo expired = info(fx.Pki.Issue("expired", "CN=Expired Signer,SERIALNUMBER=12345678909,O=StandIn,C=TR", StandInPki.Kind.EndEntity, fx.Ca,
+                "expired@example.com", null, now.AddYears(-3), now.AddDays(-1)));
+            Assert.NotEqual(ResultCode.Successful, validate(RevocationCheckTypes.CRL, CrlCheckOption.ESHS, OcspCheckOption.EshsOnly, expired).Code);
+            Result notQualified = validate(RevocationCheckTypes.CRL, CrlCheckOption.ESHS, OcspCheckOption.EshsOnly, info(fx.Tsa));
+            Assert.NotEqual(ResultCode.Successful, notQualified.Code);
+            Assert.Contains("Nitelik İbareleri", notQualified.GetLog());
+        }
+    }
+}
