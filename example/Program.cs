@@ -3,13 +3,14 @@
 // (stubs/StandInServer, started here in-process on 127.0.0.1), and prints the result of each step.
 //   dotnet run --project example [-- TOKEN_DIR]
 // TOKEN_DIR is the folder stubs/token/setup.sh set up (default ${TMPDIR:-/tmp}/security-token);
-// if it holds no token yet, setup.sh is run for it first (needs gcc, softhsm2, libp11-kit-dev).
+// if it holds no token yet, setup.sh is run for it first (needs gcc and softhsm2).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Xml;
+using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.Security;
 using StandIn;
 using tr.com.welvirex.eimza.api;
@@ -54,6 +55,20 @@ static class Program
         File.WriteAllBytes(Path.Combine(ayarlar.KokSertifikaDeposu, "standin-root.cer"), sunucu.Pki.Authorities[0].Certificate.GetEncoded());
         File.WriteAllBytes(Path.Combine(ayarlar.KokSertifikaDeposu, "standin-ca.cer"), sunucu.Pki.Authorities[1].Certificate.GetEncoded());
         Step("settings", "card library " + ayarlar.KartKutuphaneleri + ", stand-in server " + sunucu.BaseUrl);
+
+        // A card issuer's step, below the API: the stand-in PKI's signer certificate and key are
+        // put on the card (a PKCS#12 imported into the token).
+        StandInCredential standIn = sunucu.Pki.EndEntities[0];
+        string pfx = Path.Combine(work, "standin-signer.pfx");
+        Pkcs12Store store = new Pkcs12StoreBuilder().Build();
+        store.SetKeyEntry("signer", new AsymmetricKeyEntry(standIn.PrivateKey), new[] { new X509CertificateEntry(standIn.Certificate) });
+        using (FileStream f = File.Create(pfx))
+            store.Save(f, "standin".ToCharArray(), new SecureRandom());
+        using (Welvirex.CryptoHW.Device device = new Welvirex.CryptoHW.Device(ayarlar.KartKutuphaneleri, true))
+        {
+            device.Login(device.Slots[0], pin);
+            new Welvirex.CryptoHW.TokenObjectManager(device).PfxImportToHSM(pfx, "standin");
+        }
 
         // 1. Cards and their certificates; log in.
         AkilliKart[] kartlar = AkilliKart.BilgisayaraTakiliAkilliKartlariAl(ayarlar, false);
@@ -145,7 +160,28 @@ static class Program
         KontrolBilgisi xmlKontrol = xmlImzalar[0].GecerliliginiKontrolEt();
         Step("XML verification", GecerlilikTipi.GecerlilikTipiAl(xmlKontrol.GecerlilikTipi) + ": " + Ilk(xmlKontrol.Aciklama));
 
-        // 8. Encrypt for the signer certificate and decrypt with its key on the card (Sifreci).
+        // 8. The stand-in PKI's signer (put on the card at the start) signs XML; the signature is
+        // verified against the stand-in server (CRL distribution point of its CA).
+        byte[] standInDer = standIn.Certificate.GetEncoded();
+        Sertifika standInSertifika = Array.Find(kart.Sertifikalar, x => x.Veri.AsSpan().SequenceEqual(standInDer));
+        XmlDocument xml2 = new XmlDocument { PreserveWhitespace = true };
+        xml2.LoadXml("<Belge><Veri Id=\"veri\">Merhaba</Veri></Belge>");
+        XmlImzaciSarilmis xmlImzaci2 = new XmlImzaciSarilmis(new tr.com.welvirex.eimza.api.xmlimza.XmlImzalamaParametreleri
+        {
+            ImzaYontemi = XmlImzaYontemi.AkilliKart,
+            Kart = kart,
+            ImzaciSertifika = standInSertifika
+        });
+        xmlImzaci2.DokumanBelirle(xml2);
+        xmlImzaci2.ImzalanacakDugumBilgisiEkle("Veri");
+        xmlImzaci2.ImzaDugumuBelirle("Belge");
+        xmlImzaci2.Imzala();
+        int istekler = sunucu.RequestCount;
+        KontrolBilgisi xmlKontrol2 = XmlImzaV2.ImzalariAl(xmlImzaci2.ImzaliDosyayiAl())[0].GecerliliginiKontrolEt();
+        Step("stand-in signer", standInSertifika.KonuDN + " on the card; XML verification: " + GecerlilikTipi.GecerlilikTipiAl(xmlKontrol2.GecerlilikTipi)
+            + ": " + Ilk(xmlKontrol2.Aciklama) + " (" + (sunucu.RequestCount - istekler) + " request(s) to the stand-in server)");
+
+        // 9. Encrypt for the signer certificate and decrypt with its key on the card (Sifreci).
         SifrelemeParametreleri sp = new SifrelemeParametreleri
         {
             SifrelemeYontemi = SifrelemeYontemi.AkilliKart,
@@ -157,7 +193,7 @@ static class Program
         byte[] sifreli = sifreci.Sifrele(veri);
         Step("encryption", sifreli.Length + " bytes encrypted, decrypted: " + Encoding.UTF8.GetString(sifreci.SifreCoz(sifreli)));
 
-        // 9. One gated call: without a licence it refuses at the licence check.
+        // 10. One gated call: without a licence it refuses at the licence check.
         try
         {
             Dogrulayici.GecerliliginiKontrolEt(imzaliVeri);

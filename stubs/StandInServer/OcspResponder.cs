@@ -1,8 +1,8 @@
 // Stand-in for an OCSP responder (RFC 6960 over HTTP POST application/ocsp-request): answers each
 // CertID from the test PKI's revocation list (good / revoked / unknown when the issuer is not a CA
 // of the PKI), echoes the nonce when the request carries one, and signs a BasicOCSPResponse with the
-// delegated responder certificate (or with the CA itself for certificates of another CA), the
-// signer's certificate included.
+// delegated responder certificate of the certificate's CA (EKU OCSPSigning + ocsp-nocheck; a CA without
+// one signs itself), the signer's certificate included.
 using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.Ocsp;
 using Org.BouncyCastle.Asn1.X509;
@@ -39,12 +39,12 @@ namespace StandIn
                 return new OCSPRespGenerator().Generate(OCSPRespGenerator.MalformedRequest, null).GetEncoded();
             }
 
-            // The signer: the delegated responder when the first certificate asked about was issued by the responder's
-            // CA, else that CA itself (when no CA of the PKI matches, the responder signs "unknown").
+            // The signer: the delegated responder issued by the CA of the first certificate asked about, else that CA
+            // itself (when no CA of the PKI matches, the issuing CA's responder signs "unknown").
             StandInCredential signer = pki.OcspResponder;
             StandInCredential firstCa = FindIssuer(items[0].GetCertID());
-            if (firstCa != null && (signer == null || !signer.Certificate.IssuerDN.Equivalent(firstCa.Certificate.SubjectDN, true)))
-                signer = firstCa;
+            if (firstCa != null)
+                signer = pki.OcspResponderOf(firstCa) ?? firstCa;
             if (signer == null)
                 return new OCSPRespGenerator().Generate(OCSPRespGenerator.Unauthorized, null).GetEncoded();
 

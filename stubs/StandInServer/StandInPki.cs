@@ -1,7 +1,7 @@
 // Stand-in for the certificate authority behind the hosts the library calls: the CA certificates and
 // keys, the revocation list, the TSA and OCSP responder credentials and the TSA account data that the
 // stand-in server (StandInServer) signs its answers with. Tests may fill one from their own PKI;
-// Create() makes a small one (root -> CA -> signer, revoked signer, TSA, OCSP responder).
+// Create() makes a small one (root -> CA -> signer, revoked signer, TSA, OCSP responder; root -> root's OCSP responder).
 using System.Collections.Concurrent;
 using System.Text;
 using Org.BouncyCastle.Asn1;
@@ -23,7 +23,8 @@ namespace StandIn
     {
         /// <summary>The RFC 3161 policy the TSA stamps under when the request names none (the one Kamusm v1 asks for).</summary>
         public const string DefaultTsaPolicy = "2.16.792.1.2.1.1.5.7.3.1";
-        /// <summary>Qualified-certificate statements and policy put in end-entity certificates.</summary>
+        /// <summary>Qualified-certificate statements and policy put in end-entity certificates (as a qualified certificate carries them:
+        /// QC statements ETSI compliance + TK with the law text; the policy with a CPS URI and a user notice whose explicit text is the law text).</summary>
         public const string EtsiQcCompliance = "0.4.0.1862.1.1";
         public const string TkQcStatement = "2.16.792.1.61.0.1.5070.1.1";
         public const string TkCertificatePolicy = "2.16.792.1.2.1.1.5.7.1.9";
@@ -40,8 +41,10 @@ namespace StandIn
         /// <summary>End-entity credentials (signers); only kept for the caller and saved to the folder.</summary>
         public List<StandInCredential> EndEntities { get; } = new List<StandInCredential>();
         public StandInCredential Tsa { get; set; }
-        /// <summary>Delegated OCSP responder; for certificates of another CA the CA signs the response itself.</summary>
+        /// <summary>Delegated OCSP responder of the issuing CA ("ca").</summary>
         public StandInCredential OcspResponder { get; set; }
+        /// <summary>Delegated OCSP responders of the other CAs (e.g. the root's); a CA with none signs its answers itself.</summary>
+        public List<StandInCredential> OcspResponders { get; } = new List<StandInCredential>();
         public string TsaPolicy { get; set; } = DefaultTsaPolicy;
         /// <summary>Generic TSA account (Basic authorisation or t_username/t_password headers); null user = no check.</summary>
         public string TsaUser { get; set; }
@@ -133,6 +136,7 @@ namespace StandIn
             };
             var root = pki.Issue("root", "CN=StandIn Root CA,O=StandIn,C=TR", Kind.Root, null);
             pki.Authorities.Add(root);
+            pki.OcspResponders.Add(pki.Issue("rootocsp", "CN=StandIn Root OCSP,O=StandIn,C=TR", Kind.Ocsp, root));
             var ca = pki.Issue("ca", "CN=StandIn CA,O=StandIn,C=TR", Kind.SubCa, root);
             pki.Authorities.Add(ca);
             pki.Tsa = pki.Issue("tsa", "CN=StandIn TSA,O=StandIn,C=TR", Kind.Tsa, ca);
@@ -191,7 +195,7 @@ namespace StandIn
                     gen.AddExtension(X509Extensions.KeyUsage, true, new KeyUsage(KeyUsage.DigitalSignature | KeyUsage.NonRepudiation));
                     gen.AddExtension(X509Extensions.CertificatePolicies, false, new CertificatePolicies(new PolicyInformation(
                         new DerObjectIdentifier(TkCertificatePolicy),
-                        new DerSequence(new PolicyQualifierInfo(PolicyQualifierID.IdQtUnotice,
+                        new DerSequence(new PolicyQualifierInfo(BaseUrl + "/cps"), new PolicyQualifierInfo(PolicyQualifierID.IdQtUnotice,
                             new UserNotice(null, new DisplayText(DisplayText.ContentTypeUtf8String, LawText)))))));
                     gen.AddExtension(X509Extensions.QCStatements, false, new DerSequence(
                         new QCStatement(new DerObjectIdentifier(EtsiQcCompliance), DerNull.Instance),
@@ -273,6 +277,7 @@ namespace StandIn
             p.AppendLine("EndEntities=" + string.Join(",", EndEntities.Select(a => a.Name)));
             p.AppendLine("Tsa=" + Tsa?.Name);
             p.AppendLine("OcspResponder=" + OcspResponder?.Name);
+            p.AppendLine("OcspResponders=" + string.Join(",", OcspResponders.Select(a => a.Name)));
             p.AppendLine("TsaPolicy=" + TsaPolicy);
             p.AppendLine("TsaUser=" + TsaUser);
             p.AppendLine("TsaPassword=" + TsaPassword);
@@ -289,6 +294,13 @@ namespace StandIn
             p.AppendLine("# TSA " + BaseUrl + "/tsa (generic), /kamusm (Identity header), /tsa/open (no account), /ts.aspx (XML service)");
             p.AppendLine("# CRL web service (SOAP 1.1) " + BaseUrl + "/crl/crl.asmx");
             File.WriteAllText(Path.Combine(folder, PropertiesFile), p.ToString(), new UTF8Encoding(false));
+        }
+
+        /// <summary>The delegated responder issued by the given CA, or null.</summary>
+        public StandInCredential OcspResponderOf(StandInCredential ca)
+        {
+            return new[] { OcspResponder }.Concat(OcspResponders).FirstOrDefault(r => r != null
+                && r.Certificate.IssuerDN.Equivalent(ca.Certificate.SubjectDN, true));
         }
 
         /// <summary>Loads a PKI written by Save, or null when the folder holds none.</summary>
@@ -325,6 +337,8 @@ namespace StandIn
                 KamusmPassword = props["KamusmPassword"]
             };
             foreach (var n in props["Authorities"].Split(',', StringSplitOptions.RemoveEmptyEntries)) pki.Authorities.Add(get(n));
+            if (props.ContainsKey("OcspResponders"))
+                foreach (var n in props["OcspResponders"].Split(',', StringSplitOptions.RemoveEmptyEntries)) pki.OcspResponders.Add(get(n));
             foreach (var n in props["EndEntities"].Split(',', StringSplitOptions.RemoveEmptyEntries)) pki.EndEntities.Add(get(n));
             foreach (var r in revokedLines)
             {
@@ -340,6 +354,7 @@ namespace StandIn
             foreach (var a in Authorities) yield return a;
             if (Tsa != null) yield return Tsa;
             if (OcspResponder != null) yield return OcspResponder;
+            foreach (var r in OcspResponders) yield return r;
             foreach (var e in EndEntities) yield return e;
         }
     }

@@ -17,7 +17,7 @@ SO_PIN=${TOKEN_SO_PIN:-12345678}
 mkdir -p "$OUT"
 OUT=$(cd "$OUT" && pwd)
 gcc -shared -fPIC -O2 -o "$OUT/libkernel32.dll.so" "$HERE/kernel32_shim.c" -ldl
-gcc -shared -fPIC -O2 -I/usr/include/p11-kit-1 -o "$OUT/libp11adapter.so" "$HERE/p11adapter.c" -ldl
+gcc -shared -fPIC -O2 -o "$OUT/libp11adapter.so" "$HERE/p11adapter.c" -ldl
 
 rm -rf "$OUT/tokens"
 mkdir -p "$OUT/tokens"

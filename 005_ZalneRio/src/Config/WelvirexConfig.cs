@@ -235,6 +235,7 @@ namespace ZalneRio.Config
         /// Eğer buna imkan yoksa .net üzerinden bir alternatif geliştirilecek. 
         /// Geliştirici ICRLFinder interfacesini implement edecek.
         /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
         public object CustomCrlFinder { get; set; }
 
         /// <summary>

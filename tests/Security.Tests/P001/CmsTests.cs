@@ -49,6 +49,8 @@ namespace Security.Tests.P001
             Assert.Equal(imzaci.KonuDN, iv.Imzalar[0].ImzaciSertifikasi.KonuDN);
             Assert.Equal(Ozet.OzetAl(Veri, OzetTipi.SHA256), AracKutusu.MesajOzetiAl(iv));
             Assert.Equal(1, BcVerify(cms, Veri));
+            // Every digest of OzetTipi signs, SHA-384 included.
+            Assert.Equal(1, BcVerify(AracKutusu.AyrikImzala(kart, imzaci, Ozet.OzetAl(Veri, OzetTipi.SHA384), OzetTipi.SHA384), Veri));
 
             Imza imza = iv.Imzalar[0];
             byte[] seri = AracKutusu.SeriImzala(kart, imzaci, Ozet.OzetAl(imza.ImzaDegeri, OzetTipi.SHA256), OzetTipi.SHA256);

@@ -120,9 +120,7 @@ namespace Security.Tests.P001
         {
             ApiAyarlari a = ApiCard.Ayarlar;
             StandInServerFixture f = StandInServerFixture.Shared;
-            // Revocation from CRLs: the validators take only delegated OCSP responders.
-            WelvirexConfig cfg = WelvirexConfig.DefaultConfig.Clone();
-            cfg.RevocationCheck = RevocationCheckTypes.CrlCheck;
+            WelvirexConfig cfg = WelvirexConfig.DefaultConfig;
             DocumentValidator validator = new DocumentValidator { Config = cfg };
 
             ImzaliVeri good = StandInCmsApart(f.Signer);
@@ -161,12 +159,12 @@ namespace Security.Tests.P001
             Assert.Equal(ImzaTipi.EST, est.Imzalar[0].Tip);
             Assert.Single(est.Imzalar[0].ImzaZamanDamgalari);
 
-            ArchiveManager.DefaultInstance.AddArchiveReferencesAndValues(doc, DateTime.Now);
-            Assert.Equal(ImzaTipi.ESXLONG, new ImzaliVeri(doc.SignedData).Imzalar[0].Tip);
-
             // Level downgrade through the API (not gated): EST back to BES.
             AracKutusu.CAdESESTImzalariBESYap(est);
             Assert.Equal(ImzaTipi.BES, new ImzaliVeri(est.ImzaliBelge).Imzalar[0].Tip);
+
+            ArchiveManager.DefaultInstance.AddArchiveReferencesAndValues(doc, DateTime.Now);
+            Assert.Equal(ImzaTipi.ESXLONG, new ImzaliVeri(doc.SignedData).Imzalar[0].Tip);
         }
 
         [Fact]

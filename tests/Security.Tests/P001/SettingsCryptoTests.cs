@@ -30,6 +30,28 @@ namespace Security.Tests.P001
         }
 
         [Fact]
+        public void Signature_profile_is_read_from_the_profile_folder()
+        {
+            ApiAyarlari a = ApiCard.Ayarlar;
+            string eski = a.ImzaProfilleriDizini;
+            string dizin = Directory.CreateDirectory(Path.Combine(ApiCard.Folder, "profiles")).FullName;
+            byte[] profil = Encoding.UTF8.GetBytes("<SignaturePolicy>P3</SignaturePolicy>");
+            File.WriteAllBytes(Path.Combine(dizin, "cades_2_16_792_1_61_0_1_5070_3_2_1.xml"), profil);
+            try
+            {
+                a.ImzaProfilleriDizini = dizin;
+                ImzaProfili p = ImzaProfili.TanimliProfiliAl(TanimliImzaProfilleri.P3);
+                Assert.Equal("2.16.792.1.61.0.1.5070.3.2.1", p.Id);
+                Assert.Equal(System.Security.Cryptography.SHA256.HashData(profil), p.Ozet);
+                Assert.Equal("2.16.840.1.101.3.4.2.1", p.Algoritma);
+            }
+            finally
+            {
+                a.ImzaProfilleriDizini = eski;
+            }
+        }
+
+        [Fact]
         public void Settings_are_copied_saved_and_loaded()
         {
             ApiAyarlari varsayilan = ApiCard.Ayarlar;

@@ -8,6 +8,7 @@ namespace Security.Tests.P005
     /// Job: settings with Turkish characters saved to WelvirexApi.config and loaded back through
     /// WelvirexConfig.
     /// </summary>
+    [Collection("Token")] // with the API's settings tests, which save the same file
     public class ConfigTests
     {
         [Fact]

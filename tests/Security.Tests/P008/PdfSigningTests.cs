@@ -32,7 +32,7 @@ namespace Security.Tests.P008
             return new TsHandler(new TimeStampRequestSender { Url = fx.Server.TsaUrl, UserName = fx.Pki.TsaUser, Password = fx.Pki.TsaPassword, RequireAuthorization = true });
         }
 
-        private static byte[] pdf()
+        internal static byte[] Pdf()
         {
             using (var ms = new MemoryStream())
             {
@@ -103,7 +103,7 @@ namespace Security.Tests.P008
             WelvirexConfig cfg = Security.Tests.P010.P010Config.Get();
             StandInCredential credential = fx.NewSigner("Pdf Imzaci");
             var certificate = new CertificateInfo(credential.Certificate.GetEncoded());
-            byte[] original = pdf();
+            byte[] original = Pdf();
 
             using (var token = new LoggedInToken())
             {

@@ -85,6 +85,7 @@ namespace Security.Tests.P009
             Assert.NotNull(info.GetContentReference());
             Assert.Equal(counter.Certificate.GetEncoded(), info.SignatureInfos.Single().Certificate.RawData);
             Assert.Equal(ResultCode.Successful, read.Verify(new ZalveRia.VerificationProvider()).Code);
+            Assert.Equal(ResultCode.Successful, info.SignatureInfos.Single().Verify(new ZalveRia.VerificationProvider()).Code);
             Assert.Equal(data, new Document(data, detached).PlainData);
 
             string xml = DocumentInfo.Create(read).Serialize();

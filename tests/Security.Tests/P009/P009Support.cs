@@ -1,7 +1,9 @@
 // Shared set-up of the part 009 tests: the default configuration pointed at temporary folders and at
 // the stand-in server's PKI (the root store and the CRL/OCSP stores read the default configuration),
 // and CAdES signers on the stand-in token (keys imported from the stand-in PKI).
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.Security;
@@ -21,7 +23,11 @@ namespace Security.Tests.P009
 
         public static StandInServerFixture Fx { get { return StandInServerFixture.Shared; } }
 
-        /// <summary>Folders, trusted roots (in memory) and the verification provider of the default configuration, once.</summary>
+        /// <summary>
+        /// Folders (where none are set), the stand-in's trusted roots (added to the in-memory list)
+        /// and the verification provider of the default configuration, once. Other parts' tests
+        /// share it, so nothing they set is taken away.
+        /// </summary>
         public static string Folder
         {
             get
@@ -32,19 +38,34 @@ namespace Security.Tests.P009
                     {
                         string dir = Directory.CreateTempSubdirectory("p009-").FullName;
                         WelvirexConfig c = WelvirexConfig.DefaultConfig;
-                        c.RootBase = Directory.CreateDirectory(Path.Combine(dir, "RootBase")).FullName;
-                        c.CrlBase = Directory.CreateDirectory(Path.Combine(dir, "CrlBase")).FullName;
-                        c.OcspBase = Directory.CreateDirectory(Path.Combine(dir, "OcspBase")).FullName;
-                        c.RevocationPoint = Directory.CreateDirectory(Path.Combine(dir, "RevocationPoint")).FullName;
-                        c.UseBinaryRawRootCerts = true;
-                        c.BinaryRawRootCerts = new List<byte[]>(Fx.TrustedDer());
-                        c.RootReload = 0;
-                        c.SetVerificationProvider(new ZalveRia.VerificationProvider());
+                        lock (c)
+                        {
+                            c.RootBase = existingOr(c.RootBase, Path.Combine(dir, "RootBase"));
+                            c.CrlBase = existingOr(c.CrlBase, Path.Combine(dir, "CrlBase"));
+                            c.OcspBase = existingOr(c.OcspBase, Path.Combine(dir, "OcspBase"));
+                            c.RevocationPoint = existingOr(c.RevocationPoint, Path.Combine(dir, "RevocationPoint"));
+                            c.UseBinaryRawRootCerts = true;
+                            c.RootReload = 0;
+                            List<byte[]> roots = c.BinaryRawRootCerts ?? new List<byte[]>();
+                            foreach (byte[] der in Fx.TrustedDer())
+                                if (!roots.Exists(r => r.AsSpan().SequenceEqual(der)))
+                                    roots.Add(der);
+                            c.BinaryRawRootCerts = roots;
+                            if (c.VerificationProvider == null)
+                                c.SetVerificationProvider(new ZalveRia.VerificationProvider());
+                        }
                         folder = dir;
                     }
                     return folder;
                 }
             }
+        }
+
+        private static string existingOr(string current, string fresh)
+        {
+            if (!string.IsNullOrEmpty(current) && Path.IsPathRooted(current) && Directory.Exists(current))
+                return current;
+            return Directory.CreateDirectory(fresh).FullName;
         }
 
         /// <summary>A copy of the default configuration with the given revocation settings.</summary>

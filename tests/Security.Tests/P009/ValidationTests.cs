@@ -57,8 +57,11 @@ namespace Security.Tests.P009
         [Fact]
         public void CertificateValidator_checks_chain_revocation_expiry_and_qualification()
         {
-            DateTime now = DateTime.UtcNow;
             CertificateInfo good = info(fx.NewSigner("Sertifika Dogrulanan"));
+            // Taken once the stand-in server is up, so its first CRLs are issued before it; whole
+            // seconds, as in the CRL and OCSP times the stores compare it with.
+            DateTime now = DateTime.UtcNow;
+            now = now.AddTicks(-(now.Ticks % TimeSpan.TicksPerSecond));
             Func<RevocationCheckTypes, CrlCheckOption, OcspCheckOption, CertificateInfo, Result> validate = (check, crl, ocsp, cert) =>
                 CertificateValidator.Validate(cert, CertificateType.SigningCertificate, now, P009Support.Config(check, crl, ocsp));
 
@@ -69,30 +72,32 @@ namespace Security.Tests.P009
             Assert.Contains("Sertifikada nitelik ibareleri yer alıyor", viaCrl.GetLog());
             Result crlStore = validate(RevocationCheckTypes.CRL, CrlCheckOption.Store, OcspCheckOption.EshsOnly, good);
             assertCode(ResultCode.Successful, crlStore);
-            System.IO.File.WriteAllText("/tmp/E-dump2.txt", crlStore.GetLog());
             Assert.Contains("Sil store'da aranıyor", crlStore.GetLog());
 
             // OCSP from the responder, then from the OCSP store.
             assertCode(ResultCode.Successful, validate(RevocationCheckTypes.OCSP, CrlCheckOption.ESHS, OcspCheckOption.EshsOnly, good));
             assertCode(ResultCode.Successful, validate(RevocationCheckTypes.OCSP, CrlCheckOption.ESHS, OcspCheckOption.LocalStoreOnly, good));
 
-            // Roots from files in RootBase instead of the in-memory list.
+            // Roots from files in RootBase instead of the in-memory list (every configured root is
+            // written, so tests of other parts that share the store see the same roots meanwhile).
             WelvirexConfig def = WelvirexConfig.DefaultConfig;
             string rootBase = Directory.CreateDirectory(Path.Combine(P009Support.Folder, "FileRoots")).FullName;
-            byte[][] roots = fx.TrustedDer();
-            for (int i = 0; i < roots.Length; i++)
-                File.WriteAllBytes(Path.Combine(rootBase, i + ".cer"), roots[i]);
-            string oldBase = def.RootBase;
-            try
+            lock (def)
             {
-                def.RootBase = rootBase;
-                def.UseBinaryRawRootCerts = false;
-                assertCode(ResultCode.Successful, validate(RevocationCheckTypes.CRL, CrlCheckOption.ESHS, OcspCheckOption.EshsOnly, good));
-            }
-            finally
-            {
-                def.UseBinaryRawRootCerts = true;
-                def.RootBase = oldBase;
+                for (int i = 0; i < def.BinaryRawRootCerts.Count; i++)
+                    File.WriteAllBytes(Path.Combine(rootBase, i + ".cer"), def.BinaryRawRootCerts[i]);
+                string oldBase = def.RootBase;
+                try
+                {
+                    def.RootBase = rootBase;
+                    def.UseBinaryRawRootCerts = false;
+                    assertCode(ResultCode.Successful, validate(RevocationCheckTypes.CRL, CrlCheckOption.ESHS, OcspCheckOption.EshsOnly, good));
+                }
+                finally
+                {
+                    def.UseBinaryRawRootCerts = true;
+                    def.RootBase = oldBase;
+                }
             }
 
             // Revoked (by CRL and by OCSP), expired, and not qualified are refused.

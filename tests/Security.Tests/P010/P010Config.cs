@@ -36,8 +36,6 @@ namespace Security.Tests.P010
             cfg.CrlWebServiceUrl = fx.Server.CrlServiceUrl;
             cfg.CustomTimestampServerUrl = fx.Server.XmlTsaUrl;
             cfg.SetVerificationProvider(new ZalveRia.VerificationProvider());
-            // Qualified-certificate statements are 009's tests; here they are not in question.
-            cfg.TKQualificationCheck = false;
             // Revocation by CRL (the distribution points, the CRL web service); OCSP is 009's.
             cfg.RevocationCheck = RevocationCheckTypes.CrlCheck;
             TrustStandInRoots(cfg.RootBase);

@@ -5,7 +5,6 @@ using CalvoTec.XmlSigning.Api;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Security;
 using StandIn;
-using Security.Tests.P010;
 using Xunit;
 using ZalneRio;
 using ZalneRio.Config;
@@ -31,11 +30,13 @@ namespace Security.Tests.P012
             pki.Tsa = pki.Issue("xmltsa", "CN=Xml Test TSA,O=StandIn,C=TR", StandInPki.Kind.Tsa, root);
             pki.OcspResponder = pki.Issue("xmlocsp", "CN=Xml Test OCSP,O=StandIn,C=TR", StandInPki.Kind.Ocsp, root);
             pki.EndEntities.Add(pki.Issue("xmlsigner", "CN=Xml Test Signer,SERIALNUMBER=40000000001,O=StandIn,C=TR", StandInPki.Kind.EndEntity, root, "xml@example.com"));
-            P010Config.TrustStandInRoots(Directory.CreateTempSubdirectory("p012-").FullName);
+            // The root store is one per process and fills itself from the default settings.
             WelvirexConfig d = WelvirexConfig.DefaultConfig;
             lock (d)
             {
-                d.BinaryRawRootCerts.Add(root.Certificate.GetEncoded());
+                d.UseBinaryRawRootCerts = true;
+                d.RootReload = 0;
+                d.BinaryRawRootCerts = new List<byte[]>(d.BinaryRawRootCerts ?? new List<byte[]>()) { root.Certificate.GetEncoded() };
             }
             return new StandInServer(pki, port).Start();
         }
@@ -45,8 +46,7 @@ namespace Security.Tests.P012
         {
             StandInPki pki = server.Value.Pki;
             File.AppendAllText("/tmp/G-serials.txt", "root " + pki.Authorities[0].Certificate.SerialNumber.ToString(16) + " tsa " + pki.Tsa.Certificate.SerialNumber.ToString(16) + " ocsp " + pki.OcspResponder.Certificate.SerialNumber.ToString(16) + " signer " + pki.EndEntities[0].Certificate.SerialNumber.ToString(16) + "\n");
-            WelvirexConfig cfg = P010Config.Get();
-            cfg.BinaryRawRootCerts.Add(pki.Authorities[0].Certificate.GetEncoded());
+            WelvirexConfig cfg = Config(pki);
             var tsa = new TsHandler(new TimeStampRequestSender { Url = server.Value.TsaUrl, UserName = pki.TsaUser, Password = pki.TsaPassword, RequireAuthorization = true });
             tsa.Digestor = new DotNetSha256Digestor();
 
@@ -61,6 +61,7 @@ namespace Security.Tests.P012
             Thread.Sleep(1100);
             signature.XadeXLong(tsa);
             signature = Reread(signature, SignatureType.ESX_L);
+            File.WriteAllText("/tmp/G-xl.xml", signature.SignatureElement.OwnerDocument.OuterXml);
             AssertValid(signature, cfg, "X-L");
 
             signature.AddArchiveTimeStamp(tsa);
@@ -71,6 +72,25 @@ namespace Security.Tests.P012
             type1.XadeXLongT1(tsa);
             type1 = Reread(type1, SignatureType.ESX_L_T1);
             AssertValid(type1, cfg, "X-L type 1");
+        }
+
+        /// <summary>Product defaults, with folders in a temporary directory and the test root trusted.</summary>
+        private static WelvirexConfig Config(StandInPki pki)
+        {
+            string dir = Directory.CreateTempSubdirectory("p012-").FullName;
+            var cfg = new WelvirexConfig();
+            cfg.MakeDefaultSettings();
+            cfg.RootBase = Directory.CreateDirectory(Path.Combine(dir, "RootBase")).FullName;
+            cfg.CrlBase = Directory.CreateDirectory(Path.Combine(dir, "CrlBase")).FullName;
+            cfg.OcspBase = Directory.CreateDirectory(Path.Combine(dir, "OcspBase")).FullName;
+            cfg.RevocationPoint = Directory.CreateDirectory(Path.Combine(dir, "RevocationPoint")).FullName;
+            cfg.UseBinaryRawRootCerts = true;
+            cfg.BinaryRawRootCerts = new List<byte[]> { pki.Authorities[0].Certificate.GetEncoded() };
+            cfg.RootReload = 0;
+            cfg.SetVerificationProvider(new ZalveRia.VerificationProvider());
+            // The test certificates carry no Turkish qualified-certificate statements.
+            cfg.TKQualificationCheck = false;
+            return cfg;
         }
 
         /// <summary>An enveloped XAdES-BES made in two steps with the test signer's key.</summary>

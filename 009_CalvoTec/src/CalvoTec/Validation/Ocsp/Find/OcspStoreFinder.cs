@@ -31,13 +31,13 @@ namespace CalvoTec.Validation.Ocsp.Find
             OcspStore OcspStore = new OcspStore();
             WelvirexConfig.CopyConfig(this, OcspStore);
 
-            // The store is searched with the signer certificate and signing time, not with the
-            // certificate from FindArg or the control time.
+            // The store is searched with the certificate under check (FindArg, else the signer
+            // certificate) and the signing time, not the control time.
             DateTime signingTime = signatureInfo.GetSigningTime();
 
             BasicOCSPResponse ocsp
                 = OcspStore.GetOcsp(
-                        signatureInfo.Certificate,
+                        certificate,
                             signingTime);
             // Returns null rather than an empty list when the store has no match.
             if (ocsp == null)
