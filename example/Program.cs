@@ -141,19 +141,7 @@ static class Program
 
         // 7. An enveloped XML signature (XmlImzaciSarilmis), found again and verified with XmlImzaV2
         // (chain to the root in the root store, revocation from the published CRL).
-        XmlDocument xml = new XmlDocument { PreserveWhitespace = true };
-        xml.LoadXml("<Belge><Veri Id=\"veri\">Merhaba</Veri></Belge>");
-        XmlImzaciSarilmis xmlImzaci = new XmlImzaciSarilmis(new tr.com.welvirex.eimza.api.xmlimza.XmlImzalamaParametreleri
-        {
-            ImzaYontemi = XmlImzaYontemi.AkilliKart,
-            Kart = kart,
-            ImzaciSertifika = imzaci
-        });
-        xmlImzaci.DokumanBelirle(xml);
-        xmlImzaci.ImzalanacakDugumBilgisiEkle("Veri");
-        xmlImzaci.ImzaDugumuBelirle("Belge");
-        xmlImzaci.Imzala();
-        XmlDocument imzaliXml = xmlImzaci.ImzaliDosyayiAl();
+        XmlDocument imzaliXml = XmlImzala(kart, imzaci);
         imzaliXml.Save(Path.Combine(work, "signed.xml"));
         List<XmlImzaV2> xmlImzalar = XmlImzaV2.ImzalariAl(imzaliXml);
         Step("XML", xmlImzalar.Count + " signature(s), signer " + xmlImzalar[0].ImzaciSertifika.KonuDN + ", written to " + Path.Combine(work, "signed.xml"));
@@ -164,20 +152,9 @@ static class Program
         // verified against the stand-in server (CRL distribution point of its CA).
         byte[] standInDer = standIn.Certificate.GetEncoded();
         Sertifika standInSertifika = Array.Find(kart.Sertifikalar, x => x.Veri.AsSpan().SequenceEqual(standInDer));
-        XmlDocument xml2 = new XmlDocument { PreserveWhitespace = true };
-        xml2.LoadXml("<Belge><Veri Id=\"veri\">Merhaba</Veri></Belge>");
-        XmlImzaciSarilmis xmlImzaci2 = new XmlImzaciSarilmis(new tr.com.welvirex.eimza.api.xmlimza.XmlImzalamaParametreleri
-        {
-            ImzaYontemi = XmlImzaYontemi.AkilliKart,
-            Kart = kart,
-            ImzaciSertifika = standInSertifika
-        });
-        xmlImzaci2.DokumanBelirle(xml2);
-        xmlImzaci2.ImzalanacakDugumBilgisiEkle("Veri");
-        xmlImzaci2.ImzaDugumuBelirle("Belge");
-        xmlImzaci2.Imzala();
+        XmlDocument imzaliXml2 = XmlImzala(kart, standInSertifika);
         int istekler = sunucu.RequestCount;
-        KontrolBilgisi xmlKontrol2 = XmlImzaV2.ImzalariAl(xmlImzaci2.ImzaliDosyayiAl())[0].GecerliliginiKontrolEt();
+        KontrolBilgisi xmlKontrol2 = XmlImzaV2.ImzalariAl(imzaliXml2)[0].GecerliliginiKontrolEt();
         Step("stand-in signer", standInSertifika.KonuDN + " on the card; XML verification: " + GecerlilikTipi.GecerlilikTipiAl(xmlKontrol2.GecerlilikTipi)
             + ": " + Ilk(xmlKontrol2.Aciklama) + " (" + (sunucu.RequestCount - istekler) + " request(s) to the stand-in server)");
 
@@ -289,6 +266,24 @@ static class Program
         sub.SertifikaUzantilari.Add(new KonuAnahtarTanimlayiciUzantisi());
         sub.SertifikaUzantilari.Add(new OtoriteAnahtarTanimlayiciUzantisi());
         return sub;
+    }
+
+    // An enveloped XML signature of the node Veri by sertifika on the card (XmlImzaciSarilmis).
+    static XmlDocument XmlImzala(AkilliKart kart, Sertifika sertifika)
+    {
+        XmlDocument xml = new XmlDocument { PreserveWhitespace = true };
+        xml.LoadXml("<Belge><Veri Id=\"veri\">Merhaba</Veri></Belge>");
+        XmlImzaciSarilmis xmlImzaci = new XmlImzaciSarilmis(new tr.com.welvirex.eimza.api.xmlimza.XmlImzalamaParametreleri
+        {
+            ImzaYontemi = XmlImzaYontemi.AkilliKart,
+            Kart = kart,
+            ImzaciSertifika = sertifika
+        });
+        xmlImzaci.DokumanBelirle(xml);
+        xmlImzaci.ImzalanacakDugumBilgisiEkle("Veri");
+        xmlImzaci.ImzaDugumuBelirle("Belge");
+        xmlImzaci.Imzala();
+        return xmlImzaci.ImzaliDosyayiAl();
     }
 
     // A visible signature on page 1; page, area and the room for the CMS have no defaults.

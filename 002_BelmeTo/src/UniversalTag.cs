@@ -10,7 +10,6 @@ namespace BelmeTo
         UTF8String = 12,
         PrintableString = 19,
         IA5String = 22,
-        UTCTime = 23,
         GeneralizedTime = 24,
         BMPString = 30
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Text;
 using BelmeTo.X509;
+using Org.BouncyCastle.Utilities;
 using SeltaTo.DataTypes;
 using SeltaTo.Flags;
 
@@ -124,7 +125,7 @@ namespace SeltaTo {
             byte[] point = publicKeyInfo.SubjectPublicKey.OctetString;
             foreach (uint hPublic in GetObjects(capi, hSession, CKO.PUBLIC_KEY, CKK.EC)) {
                 byte[] ecPoint = GetBinary(capi, hSession, hPublic, CKA.EC_POINT);
-                if (sameBytes(ecPoint, point) || sameBytes(unwrapOctetString(ecPoint), point)) {
+                if (Arrays.AreEqual(ecPoint, point) || Arrays.AreEqual(unwrapOctetString(ecPoint), point)) {
                     return findPrivateById(capi, hSession, CKK.EC, GetBinary(capi, hSession, hPublic, CKA.ID));
                 }
             }
@@ -161,7 +162,7 @@ namespace SeltaTo {
                 return Consts.CK_INVALID_HANDLE;
             }
             foreach (uint hKey in GetObjects(capi, hSession, CKO.PRIVATE_KEY, keyType)) {
-                if (sameBytes(GetBinary(capi, hSession, hKey, CKA.ID), id)) {
+                if (Arrays.AreEqual(GetBinary(capi, hSession, hKey, CKA.ID), id)) {
                     return hKey;
                 }
             }
@@ -189,43 +190,20 @@ namespace SeltaTo {
             return true;
         }
 
-        private static bool sameBytes(byte[] a, byte[] b) {
-            if (a == null || b == null || a.Length != b.Length) {
-                return false;
-            }
-            for (int i = 0; i < a.Length; i++) {
-                if (a[i] != b[i]) {
-                    return false;
-                }
-            }
-            return true;
-        }
-
         /// <summary>
         /// DER OCTET STRING'in içeriği; OCTET STRING değilse null.
         /// </summary>
         private static byte[] unwrapOctetString(byte[] der) {
-            if (der == null || der.Length < 2 || der[0] != 0x04) {
+            if (der == null) {
                 return null;
             }
-            int length = der[1], offset = 2;
-            if ((length & 0x80) != 0) {
-                int count = length & 0x7F;
-                if (count < 1 || count > 3 || der.Length < 2 + count) {
-                    return null;
-                }
-                length = 0;
-                for (int i = 0; i < count; i++) {
-                    length = (length << 8) | der[2 + i];
-                }
-                offset = 2 + count;
-            }
-            if (offset + length != der.Length) {
+            try {
+                BelmeTo.AsnOctetString octets = new BelmeTo.AsnOctetString();
+                octets.Decode(der);
+                return octets.Octet;
+            } catch (Exception) {
                 return null;
             }
-            byte[] content = new byte[length];
-            Array.Copy(der, offset, content, 0, length);
-            return content;
         }
     }
 }

@@ -1,5 +1,5 @@
 using BelmeTo.CMS;
-using Org.BouncyCastle.Crypto.Digests;
+using Org.BouncyCastle.Security;
 
 namespace ZalneRio
 {
@@ -20,19 +20,14 @@ namespace ZalneRio
 
         public byte[] Digest(byte[] data)
         {
-            // A new digest object per call, so one digestor carries no state between calls.
-            RipeMD160Digest sha = new RipeMD160Digest();
-            sha.BlockUpdate(data, 0, data.Length);
-            byte[] result = new byte[sha.GetDigestSize()];
-            sha.DoFinal(result, 0);
-            return result;
+            return DigestUtilities.CalculateDigest("RIPEMD160", data);
         }
 
         public int DigestLength
         {
             get
             {
-                return new RipeMD160Digest().GetDigestSize();
+                return DigestUtilities.GetDigest("RIPEMD160").GetDigestSize();
             }
         }
     }

@@ -31,7 +31,9 @@ namespace ZalneRio
         SignatureFailure = Error,
         Abort = Error,
         Incomplete = InComplete,
-        INTERNAL_ERROR = InComplete,
+        // The validators retry the next revocation checker on an internal error; the revocation
+        // sources report data they could not find as Error.
+        INTERNAL_ERROR = Error,
         Warning = InComplete,
         // A missing issuer in one root store: another store may still be tried.
         SECOND_TRY = 3,

@@ -11,12 +11,18 @@ namespace ZalveRia
 	/// </summary>
 	internal class DsaVerifier : IVerifySignature
 	{
-		DsaPublicKeyParameters key;
+		Org.BouncyCastle.Crypto.IDsa signer;
 		IDigest digest;
 
 		internal void Init(DsaPublicKeyParameters key, IDigest digest)
 		{
-			this.key = key;
+			Init(new DsaSigner(), key, digest);
+		}
+
+		protected void Init(Org.BouncyCastle.Crypto.IDsa signer, Org.BouncyCastle.Crypto.ICipherParameters key, IDigest digest)
+		{
+			signer.Init(false, key);
+			this.signer = signer;
 			this.digest = digest;
 		}
 
@@ -24,8 +30,6 @@ namespace ZalveRia
 		{
 			DssSigValue sigValue = new DssSigValue();
 			sigValue.Decode(signature);
-			DsaSigner signer = new DsaSigner();
-			signer.Init(false, key);
 			return signer.VerifySignature(digest.Digest(data),
 				new BigInteger(1, sigValue.R.OctetString), new BigInteger(1, sigValue.S.OctetString));
 		}

@@ -33,22 +33,7 @@ namespace ZalveRia
 
 		internal static bool isEqual(byte[] first, byte[] second)
 		{
-			if(first==null || second==null)
-			{
-				return first==second;
-			}
-			if(first.Length!=second.Length)
-			{
-				return false;
-			}
-			for(int i=0;i<first.Length;i++)
-			{
-				if(first[i]!=second[i])
-				{
-					return false;
-				}
-			}
-			return true;
+			return Org.BouncyCastle.Utilities.Arrays.AreEqual(first, second);
 		}
 	}
 }

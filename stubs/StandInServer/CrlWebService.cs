@@ -28,8 +28,6 @@
 //     <tns:FindReferencedCrlResponse><tns:FindReferencedCrlResult>B64 DER CRL
 //     </tns:FindReferencedCrlResult></tns:FindReferencedCrlResponse>
 //     No FindReferencedCrlResult element when no CRL matches (the proxy returns null).
-//   FindCrls(string issuerCommonName, DateTime time) -> byte[][]
-//     As GetCrls, for the CA whose CN is issuerCommonName: <tns:FindCrlsResponse><tns:FindCrlsResult>...
 //   Errors: HTTP 500 with <soap:Fault><faultcode>soap:Client|soap:Server</faultcode><faultstring>..</faultstring>.
 using System.Text;
 using System.Xml;
@@ -84,9 +82,6 @@ namespace StandIn
                     case "GetCrls":
                         result = Array(name, GetCrls(Convert.FromBase64String(Arg(args, 0)), Time(Arg(args, 1))));
                         break;
-                    case "FindCrls":
-                        result = Array(name, FindCrls(Arg(args, 0), Time(Arg(args, 1))));
-                        break;
                     case "FindReferencedCrl":
                         byte[] crl = FindReferencedCrl(Arg(args, 0), Arg(args, 1), Time(Arg(args, 2)));
                         result = new XElement(tns + "FindReferencedCrlResponse");
@@ -118,11 +113,6 @@ namespace StandIn
             if (cert == null)
                 throw new FormatException("certificate is not a DER certificate");
             return CrlsOf(pki.FindAuthority(cert.IssuerDN), signingTime);
-        }
-
-        public List<byte[]> FindCrls(string issuerCommonName, DateTime time)
-        {
-            return CrlsOf(pki.Authorities.FirstOrDefault(a => CommonName(a.Certificate.SubjectDN) == issuerCommonName), time);
         }
 
         public byte[] FindReferencedCrl(string crlNumberB64, string issuerCommonName, DateTime crlIssueTime)

@@ -3,7 +3,6 @@
 // stand-in server (StandInServer) signs its answers with. Tests may fill one from their own PKI;
 // Create() makes a small one (root -> CA -> signer, revoked signer, TSA, OCSP responder; root -> root's OCSP responder).
 using System.Collections.Concurrent;
-using System.Text;
 using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Asn1.X509.Qualified;
@@ -11,8 +10,6 @@ using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Generators;
 using Org.BouncyCastle.Crypto.Operators;
 using Org.BouncyCastle.Math;
-using Org.BouncyCastle.OpenSsl;
-using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.Security;
 using Org.BouncyCastle.X509;
 using Org.BouncyCastle.X509.Extension;
@@ -38,7 +35,7 @@ namespace StandIn
         public string BaseUrl { get; set; }
         /// <summary>CAs in order root first. Each one's CRL is served at /crl/NAME.crl.</summary>
         public List<StandInCredential> Authorities { get; } = new List<StandInCredential>();
-        /// <summary>End-entity credentials (signers); only kept for the caller and saved to the folder.</summary>
+        /// <summary>End-entity credentials (signers); only kept for the caller.</summary>
         public List<StandInCredential> EndEntities { get; } = new List<StandInCredential>();
         public StandInCredential Tsa { get; set; }
         /// <summary>Delegated OCSP responder of the issuing CA ("ca").</summary>
@@ -84,17 +81,12 @@ namespace StandIn
             return issuer.ToString(false, X509Name.DefaultSymbols) + "|" + serial.ToString(16);
         }
 
-        public void Revoke(X509Certificate cert, int reason = CrlReason.KeyCompromise, DateTime? when = null)
+        public void Revoke(X509Certificate cert, int reason)
         {
-            Revoke(cert.IssuerDN, cert.SerialNumber, reason, when);
-        }
-
-        public void Revoke(X509Name issuer, BigInteger serial, int reason = CrlReason.KeyCompromise, DateTime? when = null)
-        {
-            revoked[Key(issuer, serial)] = new RevokedEntry
+            revoked[Key(cert.IssuerDN, cert.SerialNumber)] = new RevokedEntry
             {
-                Serial = serial,
-                RevocationTime = (when ?? DateTime.UtcNow.AddMinutes(-1)).ToUniversalTime(),
+                Serial = cert.SerialNumber,
+                RevocationTime = DateTime.UtcNow.AddMinutes(-1),
                 Reason = reason
             };
             Interlocked.Increment(ref revocationVersion);
@@ -242,120 +234,11 @@ namespace StandIn
             return chain;
         }
 
-        // ---------------------------------------------------------------- folder (for the example program)
-
-        public const string PropertiesFile = "standin.properties";
-        public const string StoreFile = "standin-pki.pfx";
-
-        /// <summary>
-        /// Writes every credential to the folder: NAME.cer (DER), NAME.pem (certificate), NAME.pfx (key and chain, with
-        /// the given password), all in standin-pki.pfx, and standin.properties (URLs, accounts, revoked serials).
-        /// </summary>
-        public void Save(string folder, string password)
-        {
-            Directory.CreateDirectory(folder);
-            var all = new Pkcs12StoreBuilder().Build();
-            foreach (var c in AllCredentials())
-            {
-                File.WriteAllBytes(Path.Combine(folder, c.Name + ".cer"), c.Certificate.GetEncoded());
-                using (var w = new StreamWriter(Path.Combine(folder, c.Name + ".pem")))
-                    new PemWriter(w).WriteObject(c.Certificate);
-                var chain = ChainOf(c.Certificate).Select(x => new X509CertificateEntry(x)).ToArray();
-                var one = new Pkcs12StoreBuilder().Build();
-                one.SetKeyEntry(c.Name, new AsymmetricKeyEntry(c.PrivateKey), chain);
-                all.SetKeyEntry(c.Name, new AsymmetricKeyEntry(c.PrivateKey), chain);
-                using (var f = File.Create(Path.Combine(folder, c.Name + ".pfx")))
-                    one.Save(f, password.ToCharArray(), random);
-            }
-            using (var f = File.Create(Path.Combine(folder, StoreFile)))
-                all.Save(f, password.ToCharArray(), random);
-
-            var p = new StringBuilder();
-            p.AppendLine("# Stand-in server PKI (stubs/StandInServer). Certificates point at BaseUrl.");
-            p.AppendLine("BaseUrl=" + BaseUrl);
-            p.AppendLine("Authorities=" + string.Join(",", Authorities.Select(a => a.Name)));
-            p.AppendLine("EndEntities=" + string.Join(",", EndEntities.Select(a => a.Name)));
-            p.AppendLine("Tsa=" + Tsa?.Name);
-            p.AppendLine("OcspResponder=" + OcspResponder?.Name);
-            p.AppendLine("OcspResponders=" + string.Join(",", OcspResponders.Select(a => a.Name)));
-            p.AppendLine("TsaPolicy=" + TsaPolicy);
-            p.AppendLine("TsaUser=" + TsaUser);
-            p.AppendLine("TsaPassword=" + TsaPassword);
-            p.AppendLine("KamusmCustomerNo=" + KamusmCustomerNo);
-            p.AppendLine("KamusmPassword=" + KamusmPassword);
-            p.AppendLine("PfxPassword=" + password);
-            foreach (var kv in revoked)
-            {
-                string issuer = kv.Key.Substring(0, kv.Key.LastIndexOf('|'));
-                p.AppendLine("Revoked=" + kv.Value.Serial.ToString(16) + ";" + kv.Value.Reason + ";" +
-                    kv.Value.RevocationTime.ToString("o") + ";" + issuer);
-            }
-            p.AppendLine("# Endpoints: CRL " + BaseUrl + "/crl/NAME.crl, CA certificate " + BaseUrl + "/ca/NAME.cer, OCSP " + OcspUrl);
-            p.AppendLine("# TSA " + BaseUrl + "/tsa (generic), /kamusm (Identity header), /tsa/open (no account), /ts.aspx (XML service)");
-            p.AppendLine("# CRL web service (SOAP 1.1) " + BaseUrl + "/crl/crl.asmx");
-            File.WriteAllText(Path.Combine(folder, PropertiesFile), p.ToString(), new UTF8Encoding(false));
-        }
-
         /// <summary>The delegated responder issued by the given CA, or null.</summary>
         public StandInCredential OcspResponderOf(StandInCredential ca)
         {
             return new[] { OcspResponder }.Concat(OcspResponders).FirstOrDefault(r => r != null
                 && r.Certificate.IssuerDN.Equivalent(ca.Certificate.SubjectDN, true));
-        }
-
-        /// <summary>Loads a PKI written by Save, or null when the folder holds none.</summary>
-        public static StandInPki Load(string folder)
-        {
-            string propsPath = Path.Combine(folder, PropertiesFile);
-            string storePath = Path.Combine(folder, StoreFile);
-            if (!File.Exists(propsPath) || !File.Exists(storePath))
-                return null;
-            var props = new Dictionary<string, string>();
-            var revokedLines = new List<string>();
-            foreach (var line in File.ReadAllLines(propsPath))
-            {
-                if (line.StartsWith("#") || !line.Contains('='))
-                    continue;
-                int i = line.IndexOf('=');
-                string k = line.Substring(0, i), v = line.Substring(i + 1);
-                if (k == "Revoked") revokedLines.Add(v); else props[k] = v;
-            }
-            Pkcs12Store store = new Pkcs12StoreBuilder().Build();
-            using (var f = File.OpenRead(storePath))
-                store.Load(f, props["PfxPassword"].ToCharArray());
-            Func<string, StandInCredential> get = n => string.IsNullOrEmpty(n) ? null
-                : new StandInCredential(n, store.GetCertificate(n).Certificate, store.GetKey(n).Key);
-            var pki = new StandInPki
-            {
-                BaseUrl = props["BaseUrl"],
-                Tsa = get(props["Tsa"]),
-                OcspResponder = get(props["OcspResponder"]),
-                TsaPolicy = props["TsaPolicy"],
-                TsaUser = props["TsaUser"],
-                TsaPassword = props["TsaPassword"],
-                KamusmCustomerNo = int.Parse(props["KamusmCustomerNo"]),
-                KamusmPassword = props["KamusmPassword"]
-            };
-            foreach (var n in props["Authorities"].Split(',', StringSplitOptions.RemoveEmptyEntries)) pki.Authorities.Add(get(n));
-            if (props.ContainsKey("OcspResponders"))
-                foreach (var n in props["OcspResponders"].Split(',', StringSplitOptions.RemoveEmptyEntries)) pki.OcspResponders.Add(get(n));
-            foreach (var n in props["EndEntities"].Split(',', StringSplitOptions.RemoveEmptyEntries)) pki.EndEntities.Add(get(n));
-            foreach (var r in revokedLines)
-            {
-                var parts = r.Split(';', 4);
-                pki.Revoke(new X509Name(parts[3]), new BigInteger(parts[0], 16), int.Parse(parts[1]),
-                    DateTime.Parse(parts[2], null, System.Globalization.DateTimeStyles.RoundtripKind));
-            }
-            return pki;
-        }
-
-        private IEnumerable<StandInCredential> AllCredentials()
-        {
-            foreach (var a in Authorities) yield return a;
-            if (Tsa != null) yield return Tsa;
-            if (OcspResponder != null) yield return OcspResponder;
-            foreach (var r in OcspResponders) yield return r;
-            foreach (var e in EndEntities) yield return e;
         }
     }
 }

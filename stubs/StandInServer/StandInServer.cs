@@ -5,7 +5,7 @@
 //
 //   GET  /crl/NAME.crl          DER CRL of the CA named NAME (any path ending NAME.crl)
 //   GET  /ca/NAME.cer           DER certificate of the CA named NAME (AIA caIssuers)
-//   POST /ocsp                  application/ocsp-request -> application/ocsp-response (also GET /ocsp/BASE64)
+//   POST /ocsp                  application/ocsp-request -> application/ocsp-response
 //   POST /tsa                   RFC 3161; account: Basic user:password or headers t_username/t_password (401 if wrong)
 //   POST /kamusm                RFC 3161; the Identity header must match (rejection TimeStampResp if not)
 //   POST /tsa/open              RFC 3161 without an account (EdelWebTsRequestSender)
@@ -27,12 +27,10 @@ namespace StandIn
         private readonly CrlWebService crlService;
         private Task loop;
 
-        public StandInServer(StandInPki pki, int port = 0)
+        public StandInServer(StandInPki pki, int port)
         {
             Pki = pki;
-            if (port == 0 && pki.BaseUrl != null)
-                port = new Uri(pki.BaseUrl).Port;
-            Port = port == 0 ? FreePort() : port;
+            Port = port;
             crls = new CrlPublisher(pki);
             ocsp = new OcspResponder(pki);
             tsa = new TimeStampAuthority(pki);
@@ -48,7 +46,6 @@ namespace StandIn
         public string OpenTsaUrl { get { return BaseUrl + "/tsa/open"; } }
         public string XmlTsaUrl { get { return BaseUrl + "/ts.aspx"; } }
         public string CrlServiceUrl { get { return BaseUrl + "/crl/crl.asmx"; } }
-        public CrlPublisher Crls { get { return crls; } }
         /// <summary>Number of requests answered so far (a test can see that a call reached the host).</summary>
         public int RequestCount { get { return requestCount; } }
         private int requestCount;
@@ -75,8 +72,6 @@ namespace StandIn
         public StandInServer Start()
         {
             listener.Prefixes.Add(BaseUrl + "/");
-            // Loopback under its name too: a URL written with "localhost" reaches the same server.
-            listener.Prefixes.Add("http://localhost:" + Port + "/");
             listener.Start();
             // Publish each CA's first CRL now, as a running CA has one out before anything is signed.
             foreach (var ca in Pki.Authorities)
@@ -134,7 +129,7 @@ namespace StandIn
                     if (ca == null) Send(resp, 404, "text/plain", Encoding.UTF8.GetBytes("No such CA"));
                     else Send(resp, 200, "application/pkix-crl", crls.Current(ca).GetEncoded());
                 }
-                else if (req.HttpMethod == "GET" && (lower.EndsWith(".cer") || lower.EndsWith(".crt")))
+                else if (req.HttpMethod == "GET" && lower.EndsWith(".cer"))
                 {
                     var ca = Pki.FindAuthority(Path.GetFileNameWithoutExtension(path));
                     if (ca == null) Send(resp, 404, "text/plain", Encoding.UTF8.GetBytes("No such CA"));
@@ -143,11 +138,6 @@ namespace StandIn
                 else if (lower == "/ocsp" && post)
                 {
                     Send(resp, 200, "application/ocsp-response", ocsp.Answer(ReadBody(req)));
-                }
-                else if (lower.StartsWith("/ocsp/") && req.HttpMethod == "GET")
-                {
-                    byte[] body = Convert.FromBase64String(Uri.UnescapeDataString(path.Substring("/ocsp/".Length)));
-                    Send(resp, 200, "application/ocsp-response", ocsp.Answer(body));
                 }
                 else if (lower == "/tsa" && post)
                 {

@@ -1,6 +1,3 @@
-using System;
-using System.Security.Cryptography.X509Certificates;
-
 namespace tr.com.welvirex.eimza.api.xmlimza
 {
     /// <summary>
@@ -29,24 +26,6 @@ namespace tr.com.welvirex.eimza.api.xmlimza
         {
             get { return (araclar.XmlImzaYontemi)_params.SigningMode; }
             set { _params.SigningMode = (CalvoTec.XmlSigning.Api.SigningMode)value; }
-        }
-
-        public byte[] SertifikaOzeti
-        {
-            get { return _params.SigningCertificateSha1Hash; }
-            set { _params.SigningCertificateSha1Hash = value; }
-        }
-
-        public StoreName SertifikaDeposu
-        {
-            get { return _params.StoreName; }
-            set { _params.StoreName = value; }
-        }
-
-        public StoreLocation DepoYeri
-        {
-            get { return _params.StoreLocation; }
-            set { _params.StoreLocation = value; }
         }
 
         public AkilliKart Kart

@@ -23,10 +23,6 @@ namespace BelmeTo.CMS
             get { return serialNumber; }
         }
         private UniqueIdentifier issuerUID = new UniqueIdentifier();
-        public UniqueIdentifier IssuerUID
-        {
-            get { return issuerUID; }
-        }
 
         public IssuerSerial()
             : base()

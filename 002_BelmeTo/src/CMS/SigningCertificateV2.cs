@@ -17,11 +17,6 @@ namespace BelmeTo.CMS
             get { return certs; }
         }
 
-        public AsnSequenceOf<PolicyInformation> Policies
-        {
-            get { return policies; }
-        }
-
         public SigningCertificateV2() : base()
         {
             certs = new AsnSequenceOf<ESSCertIDv2>();

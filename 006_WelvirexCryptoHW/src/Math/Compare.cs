@@ -12,16 +12,7 @@ namespace Welvirex.Math
         /// </summary>
         public static bool isEqual(byte[] a, byte[] b)
         {
-            if (a == null || b == null)
-                return a == b;
-            if (a.Length != b.Length)
-                return false;
-            for (int i = 0; i < a.Length; i++)
-            {
-                if (a[i] != b[i])
-                    return false;
-            }
-            return true;
+            return Org.BouncyCastle.Utilities.Arrays.AreEqual(a, b);
         }
 
         /// <summary>

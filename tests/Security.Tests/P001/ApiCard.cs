@@ -1,10 +1,16 @@
 using System;
 using System.IO;
+using CalvoTec.TimeStamping;
+using Org.BouncyCastle.Security;
 using Security.Tests.Helpers;
+using StandIn;
 using tr.com.welvirex.eimza.api;
 using tr.com.welvirex.eimza.api.araclar;
 using tr.com.welvirex.eimza.api.pki;
+using Welvirex.CryptoHW;
 using Xunit;
+using ZalneRio;
+using ZalneRio.Config;
 
 namespace Security.Tests.P001
 {
@@ -161,6 +167,33 @@ namespace Security.Tests.P001
             sub.SertifikaUzantilari.Add(new KonuAnahtarTanimlayiciUzantisi());
             sub.SertifikaUzantilari.Add(new OtoriteAnahtarTanimlayiciUzantisi());
             return sub;
+        }
+
+        /// <summary>A CMS over CmsTests.Veri made through the external-signer path of AracKutusu, signed by a stand-in PKI key.</summary>
+        internal static ImzaliVeri ExternalCms(StandInCredential signer)
+        {
+            byte[] der = signer.Certificate.GetEncoded();
+            byte[] attrs = AracKutusu.ImzaliOzellikleriOlustur(new Sertifika(der), Ozet.OzetAl(CmsTests.Veri, OzetTipi.SHA256));
+            var rsa = SignerUtilities.GetSigner("SHA256withRSA");
+            rsa.Init(true, signer.PrivateKey);
+            rsa.BlockUpdate(attrs, 0, attrs.Length);
+            return AracKutusu.ImzaliVeriOlustur(CmsTests.Veri, der, rsa.GenerateSignature(), attrs, OzetTipi.SHA256);
+        }
+
+        /// <summary>The handler ZamanDamgalanabilir.createTsHandler builds for the stand-in TSA and its account.</summary>
+        internal static TsHandler TsHandler()
+        {
+            TimeStampRequestSender sender = new TimeStampRequestSender { Url = StandInServerFixture.Shared.Server.TsaUrl, UserName = "tsuser", Password = "tspass", RequireAuthorization = true };
+            sender.Config = WelvirexConfig.DefaultConfig;
+            return new TsHandler(sender) { Digestor = new DotNetSha256Digestor() };
+        }
+
+        /// <summary>The card's device, logged in: where the API's gated calls go after the licence check.</summary>
+        internal static Device LoggedInDevice()
+        {
+            Device device = new Device(Ayarlar.KartKutuphaneleri, true);
+            Assert.True(device.Login(device.Slots[0], Token.UserPin));
+            return device;
         }
 
         /// <summary>A gated call refuses at the licence check: its message, possibly inside a type-initializer exception.</summary>

@@ -1,6 +1,5 @@
 using System.Text;
 using Org.BouncyCastle.Cms;
-using Org.BouncyCastle.Security;
 using Org.BouncyCastle.X509;
 using Security.Tests.Helpers;
 using tr.com.welvirex.eimza.api;
@@ -63,13 +62,7 @@ namespace Security.Tests.P001
         public void External_signer_gets_signed_attributes_and_the_cms_is_assembled_then_merged_and_a_signature_removed()
         {
             // The external ("mobile") signer is a software key: the stand-in PKI's signer.
-            StandInServerFixture f = StandInServerFixture.Shared;
-            byte[] der = f.Signer.Certificate.GetEncoded();
-            byte[] ozellikler = AracKutusu.ImzaliOzellikleriOlustur(new Sertifika(der), Ozet.OzetAl(Veri, OzetTipi.SHA256));
-            var rsa = SignerUtilities.GetSigner("SHA256withRSA");
-            rsa.Init(true, f.Signer.PrivateKey);
-            rsa.BlockUpdate(ozellikler, 0, ozellikler.Length);
-            ImzaliVeri dis = AracKutusu.ImzaliVeriOlustur(Veri, der, rsa.GenerateSignature(), ozellikler, OzetTipi.SHA256);
+            ImzaliVeri dis = ApiCard.ExternalCms(StandInServerFixture.Shared.Signer);
             Assert.Equal(1, BcVerify(dis.ImzaliBelge, null));
 
             AkilliKart kart = ApiCard.Card();

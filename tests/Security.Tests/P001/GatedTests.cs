@@ -2,9 +2,7 @@ using CalvoTec;
 using CalvoTec.Archive;
 using CalvoTec.PdfSigning;
 using CalvoTec.TimeStamp;
-using CalvoTec.TimeStamping;
 using Org.BouncyCastle.Cms;
-using Org.BouncyCastle.Security;
 using Security.Tests.Helpers;
 using StandIn;
 using tr.com.welvirex.eimza.api;
@@ -32,16 +30,6 @@ namespace Security.Tests.P001
             return new ZamanDamgasiParametreleri { SunucuAdresi = s.TsaUrl, KullaniciAdi = "tsuser", Parola = "tspass", OzetAlgoritmasi = OzetTipi.SHA256, ESHS = ZamanDamgasiSaglayici.Diger };
         }
 
-        /// <summary>The handler ZamanDamgalanabilir.createTsHandler builds for Zdp().</summary>
-        static TsHandler Handler()
-        {
-            StandInServer s = StandInServerFixture.Shared.Server;
-            TimeStampRequestSender sender = new TimeStampRequestSender { Url = s.TsaUrl, UserName = "tsuser", Password = "tspass", RequireAuthorization = true };
-            sender.Config = WelvirexConfig.DefaultConfig;
-            return new TsHandler(sender) { Digestor = new DotNetSha256Digestor() };
-        }
-
-        /// <summary>A CMS made through the external-signer path of AracKutusu, signed by a stand-in PKI key.</summary>
         /// <summary>
         /// CRLs are taken only when issued before or after the signing time, not in its second
         /// (CrlFinderBase): the stand-in issues CRLs on demand, so signing keeps a second apart.
@@ -49,26 +37,9 @@ namespace Security.Tests.P001
         static ImzaliVeri StandInCmsApart(StandInCredential signer)
         {
             Thread.Sleep(1100);
-            ImzaliVeri iv = StandInCms(signer);
+            ImzaliVeri iv = ApiCard.ExternalCms(signer);
             Thread.Sleep(1100);
             return iv;
-        }
-
-        internal static ImzaliVeri StandInCms(StandInCredential signer)
-        {
-            byte[] der = signer.Certificate.GetEncoded();
-            byte[] attrs = AracKutusu.ImzaliOzellikleriOlustur(new Sertifika(der), Ozet.OzetAl(Veri, OzetTipi.SHA256));
-            var rsa = SignerUtilities.GetSigner("SHA256withRSA");
-            rsa.Init(true, signer.PrivateKey);
-            rsa.BlockUpdate(attrs, 0, attrs.Length);
-            return AracKutusu.ImzaliVeriOlustur(Veri, der, rsa.GenerateSignature(), attrs, OzetTipi.SHA256);
-        }
-
-        static Device LoggedInDevice()
-        {
-            Device device = new Device(ApiCard.Ayarlar.KartKutuphaneleri, true);
-            Assert.True(device.Login(device.Slots[0], Token.UserPin));
-            return device;
         }
 
         [Fact]
@@ -88,7 +59,7 @@ namespace Security.Tests.P001
         public void Parallel_sod_and_serial_signing_behind_the_check()
         {
             byte[] der = ApiCard.Signer(ApiCard.Card()).Veri;
-            using (Device device = LoggedInDevice())
+            using (Device device = ApiCard.LoggedInDevice())
             {
                 ISignatureProvider sp = new DeviceSignFactory(device).GetInstance(new CertificateInfo(der));
                 sp.SetDigest(new DotNetSha256Digestor());
@@ -110,7 +81,7 @@ namespace Security.Tests.P001
         [Fact]
         public void Verification_calls_refuse()
         {
-            ImzaliVeri iv = StandInCms(StandInServerFixture.Shared.Signer);
+            ImzaliVeri iv = ApiCard.ExternalCms(StandInServerFixture.Shared.Signer);
             ApiCard.AssertRefused(() => Dogrulayici.GecerliliginiKontrolEt(iv));
             ApiCard.AssertRefused(() => Dogrulayici.SertifikaGecerliliginiKontrolEt(iv.Imzalar[0].ImzaciSertifikasi, DateTime.Now, SertifikaTipi.ImzaciSertifika));
         }
@@ -129,14 +100,14 @@ namespace Security.Tests.P001
             Result cert = CertificateValidator.Validate(new CertificateInfo(f.Signer.Certificate.GetEncoded()), CertificateType.SigningCertificate, DateTime.Now, cfg);
             Assert.Equal(ResultCode.Successful, cert.Code);
 
-            ImzaliVeri revoked = StandInCms(f.Revoked);
+            ImzaliVeri revoked = ApiCard.ExternalCms(f.Revoked);
             Assert.NotEqual(ResultCode.Successful, validator.Validate(new Document(revoked.ImzaliBelge), new VerificationProvider()).Code);
         }
 
         [Fact]
         public void Time_stamp_and_archive_calls_refuse()
         {
-            ImzaliVeri iv = StandInCms(StandInServerFixture.Shared.Signer);
+            ImzaliVeri iv = ApiCard.ExternalCms(StandInServerFixture.Shared.Signer);
             ApiCard.AssertRefused(() => ZamanDamgaci.ZamanDamgasiEkle(Veri, Zdp()));
             ApiCard.AssertRefused(() => ZamanDamgaci.ImzaZamanDamgasiEkle(iv, Zdp()));
             ApiCard.AssertRefused(() => Arsivci.ArsivReferanslariniEkle(iv));
@@ -147,14 +118,14 @@ namespace Security.Tests.P001
         public void Time_stamps_archive_data_and_level_downgrade_behind_the_check()
         {
             ApiAyarlari a = ApiCard.Ayarlar;
-            TimeStampResult ts = new TimeStamper(Handler(), new DotNetSha256Digestor()).GetTimeStampValue(Veri);
+            TimeStampResult ts = new TimeStamper(ApiCard.TsHandler(), new DotNetSha256Digestor()).GetTimeStampValue(Veri);
             Assert.Equal(ResultCode.Successful, ts.Result.Code);
             Assert.Equal(ResultCode.Successful, TimeStamper.VerifyTimeStamp(Veri, ts.Data, new VerificationProvider()).Result.Code);
 
             ImzaliVeri iv = StandInCmsApart(StandInServerFixture.Shared.Signer);
             Document doc = new Document(iv.ImzaliBelge);
             ArchiveManager.DefaultInstance.Config = WelvirexConfig.DefaultConfig;
-            ArchiveManager.DefaultInstance.AddTimeStamp(doc, Handler(), TimeStampType.Signature);
+            ArchiveManager.DefaultInstance.AddTimeStamp(doc, ApiCard.TsHandler(), TimeStampType.Signature);
             ImzaliVeri est = new ImzaliVeri(doc.SignedData);
             Assert.Equal(ImzaTipi.EST, est.Imzalar[0].Tip);
             Assert.Single(est.Imzalar[0].ImzaZamanDamgalari);

@@ -1,17 +1,14 @@
 using System.Security.Cryptography.Xml;
 using System.Xml;
-using CalvoTec.TimeStamping;
 using CalvoTec.XmlSigning;
 using iTextSharp.text.pdf;
 using Security.Tests.Helpers;
-using StandIn;
 using tr.com.welvirex.eimza.api;
 using tr.com.welvirex.eimza.api.araclar;
 using tr.com.welvirex.eimza.api.xmlimza;
 using Welvirex.CryptoHW;
 using Xunit;
 using ZalneRio;
-using ZalneRio.Config;
 using ApiXmlImzaci = tr.com.welvirex.eimza.api.XmlImzaci;
 using XmlImzalamaParametreleri = tr.com.welvirex.eimza.api.xmlimza.XmlImzalamaParametreleri;
 
@@ -121,17 +118,13 @@ namespace Security.Tests.P001
             byte[] der = imzaci.Veri;
 
             // XAdES-T, as XmlImzaV2/XmlArsivci do behind their checks.
-            StandInServer s = StandInServerFixture.Shared.Server;
-            TimeStampRequestSender sender = new TimeStampRequestSender { Url = s.TsaUrl, UserName = "tsuser", Password = "tspass", RequireAuthorization = true };
-            sender.Config = WelvirexConfig.DefaultConfig;
             XmlElement sig = (XmlElement)signed.GetElementsByTagName("Signature", System.Security.Cryptography.Xml.SignedXml.XmlDsigNamespaceUrl)[0];
-            new CalvoTec.XmlSigning.Api.XmlArchiveManager(sig).AddSignatureTimeStamp(new TsHandler(sender) { Digestor = new DotNetSha256Digestor() });
+            new CalvoTec.XmlSigning.Api.XmlArchiveManager(sig).AddSignatureTimeStamp(ApiCard.TsHandler());
             Assert.Equal(SignatureType.EST, new XmlSignatureInfo(sig).SignatureType & SignatureType.EST);
 
             // The old enveloped signer, as XmlImzaci does behind its check.
-            using (Device device = new Device(ApiCard.Ayarlar.KartKutuphaneleri, true))
+            using (Device device = ApiCard.LoggedInDevice())
             {
-                Assert.True(device.Login(device.Slots[0], Token.UserPin));
                 XmlDocument doc = new XmlDocument { PreserveWhitespace = true };
                 doc.LoadXml("<Belge Id=\"b\"><Veri>Merhaba</Veri></Belge>");
                 XmlSigner signer = XmlSignerFactory.CreateSigner(new CalvoTec.XmlSigning.XmlSigningParams

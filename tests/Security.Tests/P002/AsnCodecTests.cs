@@ -186,31 +186,6 @@ namespace Security.Tests.P002
         }
 
         [Fact]
-        public void SignedDataW_AddsCounterSignatureThatVerifies()
-        {
-            byte[] der = TestPki.CreateCadesSignedData(Encoding.UTF8.GetBytes("seri imza"));
-            var bcSigner = System.Linq.Enumerable.First(new Org.BouncyCastle.Cms.CmsSignedData(der).GetSignerInfos().GetSigners());
-            var counterSigner = TestPki.CreateSigner("CN=Counter Signer,O=Security Tests,C=TR");
-            var generator = new Org.BouncyCastle.Cms.CmsSignedDataGenerator();
-            generator.AddSigner(counterSigner.PrivateKey, counterSigner.Certificate, Org.BouncyCastle.Cms.CmsSignedGenerator.DigestSha256);
-            byte[] counterSignerInfo = System.Linq.Enumerable.First(generator.GenerateCounterSigners(bcSigner).GetSigners())
-                .ToSignerInfo().GetEncoded(Org.BouncyCastle.Asn1.Asn1Encodable.Der);
-
-            var contentInfo = new ContentInfo();
-            contentInfo.Decode(der);
-            var signedData = new SignedData();
-            signedData.SetExplicitTagged(AsnClass.CONTEXT_SPECIFIC, 0);
-            signedData.Decode(contentInfo.Content.Encode());
-            var wrapper = new SignedDataW(signedData);
-            Assert.True(wrapper.AddCounterSignature(bcSigner.GetSignature(), counterSignerInfo));
-            contentInfo.Content.Decode(wrapper.Encode());
-
-            var result = System.Linq.Enumerable.First(new Org.BouncyCastle.Cms.CmsSignedData(contentInfo.Encode()).GetSignerInfos().GetSigners());
-            var counter = System.Linq.Enumerable.Single(result.GetCounterSignatures().GetSigners());
-            Assert.True(counter.Verify(counterSigner.Certificate));
-        }
-
-        [Fact]
         public void TimeStampToken_ReadsFractionalGenTimeAndMessageImprint()
         {
             byte[] data = Encoding.UTF8.GetBytes("zaman damgasi");

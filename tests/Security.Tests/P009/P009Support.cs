@@ -46,7 +46,8 @@ namespace Security.Tests.P009
                             c.RevocationPoint = existingOr(c.RevocationPoint, Path.Combine(dir, "RevocationPoint"));
                             c.UseBinaryRawRootCerts = true;
                             c.RootReload = 0;
-                            List<byte[]> roots = c.BinaryRawRootCerts ?? new List<byte[]>();
+                            // A new list: the root store may be reading the old one right now.
+                            List<byte[]> roots = new List<byte[]>(c.BinaryRawRootCerts ?? new List<byte[]>());
                             foreach (byte[] der in Fx.TrustedDer())
                                 if (!roots.Exists(r => r.AsSpan().SequenceEqual(der)))
                                     roots.Add(der);

@@ -12,10 +12,17 @@ namespace Security.Tests.P010
     {
         private static readonly Lazy<WelvirexConfig> config = new Lazy<WelvirexConfig>(make);
 
-        /// <summary>A copy of the shared settings: a test may change its copy.</summary>
+        /// <summary>
+        /// A copy of the shared settings, with CRL and OCSP stores of its own (what one test
+        /// stores does not steer another's references).
+        /// </summary>
         public static WelvirexConfig Get()
         {
-            return config.Value.Clone();
+            WelvirexConfig cfg = config.Value.Clone();
+            string dir = Directory.CreateTempSubdirectory("p010-").FullName;
+            cfg.CrlBase = Directory.CreateDirectory(Path.Combine(dir, "CrlBase")).FullName;
+            cfg.OcspBase = Directory.CreateDirectory(Path.Combine(dir, "OcspBase")).FullName;
+            return cfg;
         }
 
         private static WelvirexConfig make()
@@ -36,8 +43,6 @@ namespace Security.Tests.P010
             cfg.CrlWebServiceUrl = fx.Server.CrlServiceUrl;
             cfg.CustomTimestampServerUrl = fx.Server.XmlTsaUrl;
             cfg.SetVerificationProvider(new ZalveRia.VerificationProvider());
-            // Revocation by CRL (the distribution points, the CRL web service); OCSP is 009's.
-            cfg.RevocationCheck = RevocationCheckTypes.CrlCheck;
             TrustStandInRoots(cfg.RootBase);
             return cfg;
         }

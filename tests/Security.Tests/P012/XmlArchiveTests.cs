@@ -4,6 +4,7 @@ using CalvoTec.TimeStamping;
 using CalvoTec.XmlSigning.Api;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Security;
+using Security.Tests.Helpers;
 using StandIn;
 using Xunit;
 using ZalneRio;
@@ -13,9 +14,9 @@ namespace Security.Tests.P012
 {
     /// <summary>
     /// Job 4: XAdES upgrades with XmlArchiveManager on a stand-in server (TSA, OCSP responder, CRL
-    /// points) of its own. Its PKI has one CA whose OCSP answers come from a delegated responder:
-    /// the XML collector takes an OCSP signer only with the OCSP-signing key purpose, while the
-    /// shared stand-in lets the root answer for the sub-CA itself.
+    /// points) of its own. Its certificates come straight from the stand-in root, which answers
+    /// OCSP through a delegated responder: the XML collector takes an OCSP signer only with the
+    /// OCSP-signing key purpose, while the shared server lets the root answer for its sub-CA itself.
     /// </summary>
     public class XmlArchiveTests
     {
@@ -25,7 +26,9 @@ namespace Security.Tests.P012
         {
             int port = StandInServer.FreePort();
             var pki = new StandInPki { BaseUrl = "http://127.0.0.1:" + port, TsaUser = "tsuser", TsaPassword = "tspass" };
-            StandInCredential root = pki.Issue("xmlroot", "CN=Xml Test Root CA,O=StandIn,C=TR", StandInPki.Kind.Root, null);
+            // The shared stand-in root, which the other tests' settings trust too: the root store
+            // is one per process and takes the settings of whichever validation runs.
+            StandInCredential root = StandInServerFixture.Shared.Root;
             pki.Authorities.Add(root);
             pki.Tsa = pki.Issue("xmltsa", "CN=Xml Test TSA,O=StandIn,C=TR", StandInPki.Kind.Tsa, root);
             pki.OcspResponder = pki.Issue("xmlocsp", "CN=Xml Test OCSP,O=StandIn,C=TR", StandInPki.Kind.Ocsp, root);
@@ -36,7 +39,13 @@ namespace Security.Tests.P012
             {
                 d.UseBinaryRawRootCerts = true;
                 d.RootReload = 0;
-                d.BinaryRawRootCerts = new List<byte[]>(d.BinaryRawRootCerts ?? new List<byte[]>()) { root.Certificate.GetEncoded() };
+                var roots = new List<byte[]>(d.BinaryRawRootCerts ?? new List<byte[]>());
+                foreach (byte[] der in StandInServerFixture.Shared.TrustedDer())
+                    if (!roots.Exists(r => r.AsSpan().SequenceEqual(der)))
+                        roots.Add(der);
+                d.BinaryRawRootCerts = roots;
+                if (d.VerificationProvider == null)
+                    d.SetVerificationProvider(new ZalveRia.VerificationProvider());
             }
             return new StandInServer(pki, port).Start();
         }
@@ -45,8 +54,7 @@ namespace Security.Tests.P012
         public void Upgrades_T_XL_XLType1_Archive_ValidateAfterEach()
         {
             StandInPki pki = server.Value.Pki;
-            File.AppendAllText("/tmp/G-serials.txt", "root " + pki.Authorities[0].Certificate.SerialNumber.ToString(16) + " tsa " + pki.Tsa.Certificate.SerialNumber.ToString(16) + " ocsp " + pki.OcspResponder.Certificate.SerialNumber.ToString(16) + " signer " + pki.EndEntities[0].Certificate.SerialNumber.ToString(16) + "\n");
-            WelvirexConfig cfg = Config(pki);
+            WelvirexConfig cfg = Config();
             var tsa = new TsHandler(new TimeStampRequestSender { Url = server.Value.TsaUrl, UserName = pki.TsaUser, Password = pki.TsaPassword, RequireAuthorization = true });
             tsa.Digestor = new DotNetSha256Digestor();
 
@@ -58,10 +66,11 @@ namespace Security.Tests.P012
             signature = Reread(signature, SignatureType.EST);
             AssertValid(signature, cfg, "T");
 
+            // A second later the collector takes the OCSP answer (one of the same second as the
+            // signing time counts as too early), so the references written are OCSPRefs.
             Thread.Sleep(1100);
             signature.XadeXLong(tsa);
             signature = Reread(signature, SignatureType.ESX_L);
-            File.WriteAllText("/tmp/G-xl.xml", signature.SignatureElement.OwnerDocument.OuterXml);
             AssertValid(signature, cfg, "X-L");
 
             signature.AddArchiveTimeStamp(tsa);
@@ -74,8 +83,8 @@ namespace Security.Tests.P012
             AssertValid(type1, cfg, "X-L type 1");
         }
 
-        /// <summary>Product defaults, with folders in a temporary directory and the test root trusted.</summary>
-        private static WelvirexConfig Config(StandInPki pki)
+        /// <summary>Product defaults, with folders in a temporary directory and the stand-in roots trusted.</summary>
+        private static WelvirexConfig Config()
         {
             string dir = Directory.CreateTempSubdirectory("p012-").FullName;
             var cfg = new WelvirexConfig();
@@ -85,7 +94,9 @@ namespace Security.Tests.P012
             cfg.OcspBase = Directory.CreateDirectory(Path.Combine(dir, "OcspBase")).FullName;
             cfg.RevocationPoint = Directory.CreateDirectory(Path.Combine(dir, "RevocationPoint")).FullName;
             cfg.UseBinaryRawRootCerts = true;
-            cfg.BinaryRawRootCerts = new List<byte[]> { pki.Authorities[0].Certificate.GetEncoded() };
+            // All the stand-in's CA certificates, as in the other tests' settings: the root store
+            // serves every test with the settings of the validation that ran last.
+            cfg.BinaryRawRootCerts = new List<byte[]>(StandInServerFixture.Shared.TrustedDer());
             cfg.RootReload = 0;
             cfg.SetVerificationProvider(new ZalveRia.VerificationProvider());
             // The test certificates carry no Turkish qualified-certificate statements.
