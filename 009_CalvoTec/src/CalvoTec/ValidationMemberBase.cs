@@ -25,7 +25,7 @@ namespace CalvoTec
         private List<CertificateTypeAndInfo> certificatesToBeValidated;
 
         /// <summary>
-        /// With no signature info attached, members behave as if checking an EIMZA signature.
+        /// With no signature info attached, members behave as if checking an unsigned (None) one.
         /// </summary>
         protected SignatureType signatureType
         {

@@ -61,7 +61,7 @@ namespace CalvoTec.XmlSigning.Api
             }
 
             var transform = new XmlDsigC14NTransform();
-            transform.LoadInput(parentDocument);
+            transform.LoadInput(signedInfoDoc);
             // The digest of the canonical bytes is what goes to the device, so the device signs a
             // hash rather than the full SignedInfo.
             var inputBytes = transform.GetDigestedOutput(createDigestor(xsp.DigestMethod));

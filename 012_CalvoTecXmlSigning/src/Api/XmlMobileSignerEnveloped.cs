@@ -48,7 +48,7 @@ namespace CalvoTec.XmlSigning.Api
                 {
                     var xmlns = sigInfoElm.OwnerDocument.CreateAttribute(attribute.Name);
                     xmlns.Value = attribute.Value;
-                    //MUT sigInfoElm.Attributes.Append(xmlns);
+                    sigInfoElm.Attributes.Append(xmlns);
                 }
             }
             var nsm = new XmlNamespaceManager(sigInfoElm.OwnerDocument.NameTable);

@@ -73,6 +73,7 @@ namespace Security.Tests.P009
             Result crlStore = validate(RevocationCheckTypes.CRL, CrlCheckOption.Store, OcspCheckOption.EshsOnly, good);
             assertCode(ResultCode.Successful, crlStore);
             Assert.Contains("Sil store'da aranıyor", crlStore.GetLog());
+            Assert.NotEmpty(Directory.GetFiles(Path.Combine(WelvirexConfig.DefaultConfig.CrlBase, "CrlStore"), "*.crl"));
 
             // OCSP from the responder, then from the OCSP store.
             assertCode(ResultCode.Successful, validate(RevocationCheckTypes.OCSP, CrlCheckOption.ESHS, OcspCheckOption.EshsOnly, good));
@@ -111,6 +112,71 @@ namespace Security.Tests.P009
             Result notQualified = validate(RevocationCheckTypes.CRL, CrlCheckOption.ESHS, OcspCheckOption.EshsOnly, info(fx.Tsa));
             Assert.NotEqual(ResultCode.Successful, notQualified.Code);
             Assert.Contains("Nitelik İbareleri", notQualified.GetLog());
+        }
+        [Fact]
+        public void Revocation_falls_back_from_OCSP_to_CRL_when_no_response_is_found()
+        {
+            // A new certificate has no response in the OCSP store, so the CRL check that follows
+            // OCSP in the chain decides.
+            CertificateInfo fresh = info(fx.NewSigner("Yedek Kontrol"));
+            DateTime now = DateTime.UtcNow;
+            Result r = CertificateValidator.Validate(fresh, CertificateType.SigningCertificate, now,
+                P009Support.Config(RevocationCheckTypes.OcspCrl, CrlCheckOption.ESHS, OcspCheckOption.LocalStoreOnly));
+            assertCode(ResultCode.Successful, r);
+            Assert.Contains("SİL Kontrolü sonucunda sertifika geçerli", r.GetLog());
+        }
+        /// <summary>A custom CRL finder (as an API user writes one) over CRLs it was given.</summary>
+        private sealed class GivenCrlFinder : CalvoTec.Validation.Crl.Find.CustomCrlFinderBase
+        {
+            private readonly List<byte[]> crls;
+
+            public GivenCrlFinder(List<byte[]> crls)
+            {
+                this.crls = crls;
+            }
+
+            public override CalvoTec.Validation.Crl.Find.CustomCrlFinderBase Clone()
+            {
+                return new GivenCrlFinder(crls);
+            }
+
+            protected override string message
+            {
+                get { return "Sil verilen listede aranıyor..."; }
+            }
+
+            protected override List<BelmeTo.Extras.CertificateListLite> getData()
+            {
+                var result = new List<BelmeTo.Extras.CertificateListLite>();
+                foreach (byte[] der in crls)
+                {
+                    var crl = new BelmeTo.Extras.CertificateListLite();
+                    crl.Decode(der);
+                    result.Add(crl);
+                }
+                return result;
+            }
+
+            public override BelmeTo.Extras.CertificateListLite FindReferencedCrl(BelmeTo.ESF.CrlValidatedID crlRef)
+            {
+                return null;
+            }
+        }
+
+        [Fact]
+        public void Custom_CRL_finder_is_taken_from_the_validation_config()
+        {
+            CertificateInfo good = info(fx.NewSigner("Ozel Sil Bulucu"));
+            DateTime now = DateTime.UtcNow;
+            List<byte[]> crls;
+            using (var http = new System.Net.Http.HttpClient())
+                crls = new List<byte[]> { http.GetByteArrayAsync(fx.BaseUrl + "/crl/ca.crl").Result, http.GetByteArrayAsync(fx.BaseUrl + "/crl/root.crl").Result };
+            WelvirexConfig cfg = P009Support.Config(RevocationCheckTypes.CRL, CrlCheckOption.Custom, OcspCheckOption.EshsOnly);
+            cfg.CustomCrlFinder = new GivenCrlFinder(crls);
+
+            Result r = CertificateValidator.Validate(good, CertificateType.SigningCertificate, now, cfg);
+            assertCode(ResultCode.Successful, r);
+            Assert.Contains("Sil verilen listede aranıyor", r.GetLog());
         }
     }
 }

@@ -163,6 +163,7 @@ namespace Security.Tests.P010
             new ArchiveHelper { Config = cfg }.EST2ESXL(est.SignatureInfos[0]);
             est = new Document(est.SignedData);
             Assert.Equal(SignatureType.ESX_L, est.SignatureInfos[0].SignatureType);
+            assertValid(est, cfg, "EST to X-L");
         }
 
         [Fact]

@@ -72,6 +72,7 @@ namespace Security.Tests.P012
             signature.XadeXLong(tsa);
             signature = Reread(signature, SignatureType.ESX_L);
             AssertValid(signature, cfg, "X-L");
+            Assert.Equal("Only Xades ya da Xades-T accepted", Assert.Throws<Exception>(() => signature.XadeXLongT1(tsa)).Message);
 
             signature.AddArchiveTimeStamp(tsa);
             signature = Reread(signature, SignatureType.ESA);

@@ -89,7 +89,7 @@ namespace Security.Tests.P012
                 ns.AddNamespace("ds", SignedXml.XmlDsigNamespaceUrl);
                 XmlElement value = (XmlElement)signature.SelectSingleNode("./ds:SignatureValue", ns);
                 value.SetAttribute("Id", "SigVal_1");
-                XmlElement holder = AppendPath(signature, "ds:Object", "QualifyingProperties", "UnsignedProperties", "UnsignedSignatureProperties", "CounterSignature");
+                XmlElement holder = CounterSignatureHolder(signature);
                 var counter = new XmlDeviceSignerEnveloped();
                 counter.SetDocument(doc);
                 counter.SignatureHolderElement = holder;
@@ -201,17 +201,16 @@ namespace Security.Tests.P012
             return copy;
         }
 
-        private static XmlElement AppendPath(XmlElement parent, params string[] names)
+        /// <summary>Object/QualifyingProperties/UnsignedProperties/UnsignedSignatureProperties/CounterSignature, made where missing.</summary>
+        private static XmlElement CounterSignatureHolder(XmlElement signature)
         {
-            foreach (string name in names)
+            XmlElement parent = signature;
+            foreach (string name in new[] { "Object", "QualifyingProperties", "UnsignedProperties", "UnsignedSignatureProperties", "CounterSignature" })
             {
-                XmlElement child = name == "ds:Object"
-                    ? (XmlElement)parent.SelectSingleNode("./*[local-name()='Object']")
-                    : (XmlElement)parent.SelectSingleNode("./*[local-name()='" + name + "']");
+                XmlElement child = (XmlElement)parent.SelectSingleNode("./*[local-name()='" + name + "']");
                 if (child == null)
                 {
-                    child = parent.OwnerDocument.CreateElement(name == "ds:Object" ? "Object" : name,
-                        name == "ds:Object" ? SignedXml.XmlDsigNamespaceUrl : "http://uri.etsi.org/01903/v1.3.2#");
+                    child = parent.OwnerDocument.CreateElement(name, name == "Object" ? SignedXml.XmlDsigNamespaceUrl : "http://uri.etsi.org/01903/v1.3.2#");
                     parent.AppendChild(child);
                 }
                 parent = child;
