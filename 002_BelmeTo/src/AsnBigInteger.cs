@@ -44,7 +44,7 @@ namespace BelmeTo {
 		}
 		internal override bool AtDefault()
 		{
-			// With no default (or nothing decoded yet) this is false rather than a null dereference,
+			// With no default (or nothing decoded yet) this is false,
 			// so a SEQUENCE can report the unmatched tag of a required integer.
 			return this.def != null && this.def.Equals(this.integer);
 		}

@@ -82,17 +82,18 @@ namespace Welvirex.CryptoHW
                 subjectPublicKey.Algorithm.Algorithm.Value = "1.2.840.10040.4.1";
                 DsaPublicKey publicKey = new DsaPublicKey();
                 // CKA.VALUE of a DSA public key object is the public value y, wrapped here as the
-                // subjectPublicKey content.
-                publicKey.OctetString = device.capi.GetBinary(device.hSession, kp.HPublicKey, CKA.VALUE);
+                // subjectPublicKey content; the unsigned value gets a sign byte where needed, as the
+                // DER INTEGERs below do.
+                publicKey.OctetString = new Org.BouncyCastle.Math.BigInteger(1, device.capi.GetBinary(device.hSession, kp.HPublicKey, CKA.VALUE)).ToByteArray();
                 subjectPublicKey.SubjectPublicKey.OctetString = publicKey.Encode();
 
 
                 // P, Q and G go into the algorithm parameters so a verifier can rebuild the domain
-                // from the certificate alone.
+                // from the certificate alone, as positive DER INTEGERs (ToByteArray keeps the sign byte).
                 DssParms dssParms = new DssParms();
-                dssParms.P.OctetString = pArray;
-                dssParms.Q.OctetString = qArray;
-                dssParms.G.OctetString = gArray;
+                dssParms.P.OctetString = p.P.ToByteArray();
+                dssParms.Q.OctetString = p.Q.ToByteArray();
+                dssParms.G.OctetString = p.G.ToByteArray();
                 subjectPublicKey.Algorithm.Parameters.Decode(dssParms.Encode());
                 return subjectPublicKey;
 

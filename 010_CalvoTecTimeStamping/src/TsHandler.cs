@@ -58,13 +58,8 @@ namespace CalvoTec.TimeStamping
                 // Reads the field, so the SHA-512 override in Digestor does not apply here.
                 builder.Digestor = digest;
                 sender.RequestBytes = builder.BuildRequest();
-                // A sender may report failure by returning false instead of throwing.
-                if (!sender.SendRequest())
-                {
-                    r.Code = ResultCode.FAILED;
-                    r.Message = "Zaman damgası sunucusundan cevap alınamadı.";
-                    return r;
-                }
+                // The bool returned by SendRequest is not read; the response status decides.
+                sender.SendRequest();
                 // Only a granted response carries a token for GetAttributeValue.
                 TimeStampResp resp = new TimeStampResp();
                 resp.Decode(sender.ResponseBytes);

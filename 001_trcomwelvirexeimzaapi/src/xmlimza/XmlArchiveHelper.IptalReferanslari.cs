@@ -1,4 +1,4 @@
-﻿using System;
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Xml;
@@ -48,15 +48,10 @@ namespace tr.com.welvirex.eimza.api.xmlimza
                     AracKutusu.AppendElement(crlIdentifier, "IssueTime", "http://uri.etsi.org/01903/v1.3.2#").InnerText =
                         crl.TbsCertList.ThisUpdate.Value.ToLocalTime().ToString(timeFormat, CultureInfo.CurrentCulture);
 
-                    // The CRL number (2.5.29.20) is written in decimal; a CRL without one gets no
-                    // Number element.
-                    Extension crlNumber = BelmeTo.Utils.GetExtensionByOid(crl.TbsCertList.CrlExtensions, "2.5.29.20");
-                    if (crlNumber != null)
-                    {
-                        AsnBigInteger number = new AsnBigInteger();
-                        number.Decode(crlNumber.ExtnValue.Octet);
-                        AracKutusu.AppendElement(crlIdentifier, "Number", "http://uri.etsi.org/01903/v1.3.2#").InnerText = new BigInteger(number.OctetString).ToString(10);
-                    }
+                    // The CRL number (2.5.29.20) is written in decimal.
+                    AsnBigInteger number = new AsnBigInteger();
+                    number.Decode(crl.TbsCertList.CrlExtensions["2.5.29.20"].ExtnValue.Octet);
+                    AracKutusu.AppendElement(crlIdentifier, "Number", "http://uri.etsi.org/01903/v1.3.2#").InnerText = new BigInteger(number.OctetString).ToString(10);
                 }
             }
 

@@ -35,7 +35,7 @@ namespace Welvirex.Pki.Encryption.DotNet
                 throw new Exception("Sertifikaya ait kapalı anahtar bulunamadı");
             }
 
-            // The key type depends on the platform (RSAOpenSsl on Linux), so it is not cast to the CSP class.
+            // The key class depends on the platform (RSAOpenSsl on Linux).
             System.Security.Cryptography.RSA RSA = certificate.GetRSAPrivateKey();
 
             return RSA.Decrypt(dataToBeDecrypted, RSAEncryptionPadding.Pkcs1);

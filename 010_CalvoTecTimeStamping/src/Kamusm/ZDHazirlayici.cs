@@ -23,8 +23,8 @@ namespace CalvoTec.TimeStamping.Kamusm
 {
     
     /// <summary>
-    /// Builds an RFC 3161 request (SHA-1 unless another digest OID is given) for a hash that is
-    /// already computed. As a side effect it builds the hex Identity string from the password
+    /// Builds an RFC 3161 request, under the given digest OID, for a hash that is already
+    /// computed. As a side effect it builds the hex Identity string from the password
     /// and that hash.
     /// </summary>
     public class ZDHazirlayici
@@ -42,11 +42,6 @@ namespace CalvoTec.TimeStamping.Kamusm
 
         private TimeStampRequest mTSRequest;
         public DerObjectIdentifier TSP_id_ts_policy = new DerObjectIdentifier("2.16.792.1.2.1.1.5.7.3.1");
-
-        public ZDHazirlayici(byte[] aDamgalanacak, int aKullaniciNo, string aParola)
-            : this(aDamgalanacak, aKullaniciNo, aParola, TspAlgorithms.Sha1)
-        {
-        }
 
         /// <summary>
         /// aOzetAlgoritmasi is the OID of the digest that produced aDamgalanacak.

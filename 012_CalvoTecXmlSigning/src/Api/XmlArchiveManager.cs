@@ -330,7 +330,7 @@ namespace CalvoTec.XmlSigning.Api
         /// <summary>
         /// Adds the RSA-SHA256 XML-DSig URI to CryptoConfig's internal name and OID tables by
         /// reflection, so SignedXml can check such signatures. The tables are Dictionary on a
-        /// runtime whose version starts with 4.0 and Hashtable otherwise, hence two branches; .NET 5 and later know the URI already.
+        /// runtime whose version starts with 4.0 and Hashtable otherwise, hence two branches.
         /// </summary>
         private static void ensureAlgorithms()
         {

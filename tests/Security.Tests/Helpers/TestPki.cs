@@ -24,41 +24,6 @@ using BcAttributeTable = Org.BouncyCastle.Asn1.Cms.AttributeTable;
 
 namespace Security.Tests
 {
-    /// <summary>A certificate with its key pair.</summary>
-    public sealed class TestCert
-    {
-        public X509Certificate Certificate { get; init; }
-        public AsymmetricCipherKeyPair Keys { get; init; }
-        public AsymmetricKeyParameter PrivateKey => Keys.Private;
-        public byte[] Der => Certificate.GetEncoded();
-    }
-
-    /// <summary>What an issued certificate carries; unset fields are left out.</summary>
-    public sealed class CertOptions
-    {
-        public bool IsCa;
-        public int? PathLength;
-        /// <summary>BouncyCastle KeyUsage bits, e.g. KeyUsage.DigitalSignature | KeyUsage.NonRepudiation.</summary>
-        public int? KeyUsage;
-        public KeyPurposeID[] ExtendedKeyUsages;
-        public bool ExtendedKeyUsageCritical;
-        public string CrlUrl;
-        public string OcspUrl;
-        public string CaIssuersUrl;
-        public string[] PolicyOids;
-        public string Email;
-        /// <summary>QC statements (id-pe-qcStatements), e.g. TestPki.QcLimit("TRY", 1000, 0).</summary>
-        public QCStatement[] QcStatements;
-        public DateTime? NotBefore;
-        public DateTime? NotAfter;
-        public BigInteger Serial;
-        public string SignatureAlgorithm;
-        /// <summary>Any further extension: (oid, critical, value).</summary>
-        public List<(string Oid, bool Critical, Asn1Encodable Value)> Extensions = new();
-        /// <summary>Last word on the generator before signing.</summary>
-        public Action<X509V3CertificateGenerator> Customize;
-    }
-
     /// <summary>
     /// A test PKI made at run time with BouncyCastle: keys, a root CA, an intermediate CA,
     /// end-entity certificates, CRLs, OCSP responses, CMS SignedData with CAdES attributes and

@@ -1,10 +1,7 @@
 using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.X509;
-using Org.BouncyCastle.Crypto.Operators;
 using Org.BouncyCastle.Math;
 using Org.BouncyCastle.Security;
-using Org.BouncyCastle.X509;
-using Security.Tests.P005;
 using Welvirex.Asn1Utils;
 using Welvirex.Asn1Utils.X509Extensions;
 using Xunit;
@@ -120,7 +117,7 @@ namespace Security.Tests.P003
         [Fact]
         public void ArchiveReferencesReadBack()
         {
-            var (root, ee) = CertificateInfoTests.MakeCertificates();
+            var ee = TestPki.CreateSigner().Certificate;
             byte[] certBytes = ee.GetEncoded();
             var certId = new Esf.OtherCertID();
             certId.Decode(ArchiveFactory<Esf.OtherCertID>.CreateData(certBytes, new DotNetSha256Digestor()).Encode());
@@ -129,13 +126,7 @@ namespace Security.Tests.P003
             Assert.Equal(DigestUtilities.CalculateDigest("SHA-256", certBytes), certHash.HashValue.Octet);
             Assert.Equal(ee.SerialNumber, new BigInteger(1, certId.IssuerSerial.SerialNumber.OctetString));
 
-            var keys = CertificateInfoTests.NewRsaKeys();
-            var crlGen = new X509V2CrlGenerator();
-            crlGen.SetIssuerDN(new X509Name("C=TR, CN=Test SİL"));
-            crlGen.SetThisUpdate(new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc));
-            crlGen.SetNextUpdate(new DateTime(2026, 1, 9, 3, 4, 5, DateTimeKind.Utc));
-            crlGen.AddExtension(X509Extensions.CrlNumber, false, new CrlNumber(BigInteger.ValueOf(42)));
-            byte[] crlBytes = crlGen.Generate(new Asn1SignatureFactory("SHA256WithRSA", keys.Private)).GetEncoded();
+            byte[] crlBytes = TestPki.CreateCrl(TestPki.Intermediate, crlNumber: 42, thisUpdate: new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc)).GetEncoded();
             Esf.CrlValidatedID crlId = ArchiveFactory<Esf.CrlValidatedID>.CreateData(crlBytes, new DotNetSha1Digestor());
             var crlRead = new Esf.CrlValidatedID();
             crlRead.Decode(crlId.Encode());

@@ -19,7 +19,7 @@ namespace Security.Tests.P005
         [Fact]
         public void ParsesOcspResponse()
         {
-            var keys = CertificateInfoTests.NewRsaKeys();
+            var keys = TestPki.RsaKeys();
             var (root, ee) = CertificateInfoTests.MakeCertificates();
             DateTime thisUpdate = new DateTime(2026, 3, 4, 5, 6, 7, DateTimeKind.Utc);
 
@@ -74,7 +74,7 @@ namespace Security.Tests.P005
         [Fact]
         public void ParsesRsaPublicKey()
         {
-            var keys = CertificateInfoTests.NewRsaKeys();
+            var keys = TestPki.RsaKeys();
             var pub = (RsaKeyParameters)keys.Public;
             var rsaKey = new Org.BouncyCastle.Asn1.X509.RsaPublicKeyStructure(pub.Modulus, pub.Exponent);
 

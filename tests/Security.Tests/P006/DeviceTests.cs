@@ -121,7 +121,12 @@ namespace Security.Tests.P006
                 rsaKey.Decode(rsa.SubjectPublicKey.OctetString);
                 Assert.Equal(2048, Welvirex.Math.Compare.GetLengthOfInteger(rsaKey.Modulus.OctetString));
 
-                Assert.Equal("1.2.840.10040.4.1", new DsaKeyGenerator(device).Generate(new DsaKeyGenerationParameters(DsaKeyGenTypes.FipsPnq1024Q160N)).Algorithm.Algorithm.Value);
+                SubjectPublicKeyInfo dsa = new DsaKeyGenerator(device).Generate(new DsaKeyGenerationParameters(DsaKeyGenTypes.FipsPnq1024Q160N));
+                Assert.Equal("1.2.840.10040.4.1", dsa.Algorithm.Algorithm.Value);
+                // P, Q, G and y are positive DER INTEGERs, as a CA reads them (the token gives them unsigned).
+                var bcDsa = Org.BouncyCastle.Asn1.X509.SubjectPublicKeyInfo.GetInstance(dsa.Encode());
+                Assert.All(Org.BouncyCastle.Asn1.Asn1Sequence.GetInstance(bcDsa.Algorithm.Parameters).Cast<Org.BouncyCastle.Asn1.Asn1Encodable>().Append(bcDsa.ParsePublicKey()),
+                    i => Assert.Equal(1, Org.BouncyCastle.Asn1.DerInteger.GetInstance(i).Value.SignValue));
                 SubjectPublicKeyInfo ec = new EcDsaKeyGenerator(device).Generate(new EcDsaKeyGenerationParameters(EcDsaKeyGenerationParameterType.secp256r1));
                 Assert.Equal(65, ec.SubjectPublicKey.OctetString.Length); // uncompressed P-256 point
 

@@ -2,16 +2,12 @@
 // (stubs/StandInServer). Uses the time-stamp clients of 010 and the settings of the P010 tests.
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
-using System.Text;
 using CalvoTec;
 using CalvoTec.Archive;
 using CalvoTec.PdfSigning;
 using CalvoTec.TimeStamp;
 using CalvoTec.TimeStamping;
 using iTextSharp.text.pdf;
-using Org.BouncyCastle.Pkcs;
-using Org.BouncyCastle.Security;
 using Security.Tests.Helpers;
 using Security.Tests.P006;
 using StandIn;
@@ -46,34 +42,7 @@ namespace Security.Tests.P008
         }
 
         /// <summary>A 2x2 red PNG for the graphic render mode.</summary>
-        private static byte[] png()
-        {
-            var ms = new MemoryStream();
-            ms.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
-            void chunk(string type, byte[] body)
-            {
-                byte[] t = Encoding.ASCII.GetBytes(type);
-                ms.Write(new byte[] { (byte)(body.Length >> 24), (byte)(body.Length >> 16), (byte)(body.Length >> 8), (byte)body.Length });
-                ms.Write(t);
-                ms.Write(body);
-                uint crc = 0xFFFFFFFF;
-                foreach (byte b in t.Concat(body))
-                {
-                    crc ^= b;
-                    for (int k = 0; k < 8; k++)
-                        crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
-                }
-                crc ^= 0xFFFFFFFF;
-                ms.Write(new byte[] { (byte)(crc >> 24), (byte)(crc >> 16), (byte)(crc >> 8), (byte)crc });
-            }
-            chunk("IHDR", new byte[] { 0, 0, 0, 2, 0, 0, 0, 2, 8, 2, 0, 0, 0 });
-            var raw = new MemoryStream();
-            using (var z = new ZLibStream(raw, CompressionLevel.Optimal, true))
-                z.Write(new byte[] { 0, 255, 0, 0, 255, 0, 0, 0, 255, 0, 0, 255, 0, 0 });
-            chunk("IDAT", raw.ToArray());
-            chunk("IEND", new byte[0]);
-            return ms.ToArray();
-        }
+        private static readonly byte[] png = System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAIAAAACCAIAAAD91JpzAAAAEElEQVR4nGP4z8AARAwQCgAf7gP9i18U1AAAAABJRU5ErkJggg==");
 
         private static PdfSigningParams parameters(PdfSignatureRenderMode mode, PdfSignatureCertificateLevel level)
         {
@@ -81,19 +50,8 @@ namespace Security.Tests.P008
             p.SetSignatureArea(50, 700, 250, 780);
             p.SetRenderMode(mode);
             if (mode == PdfSignatureRenderMode.GraphicAndDescription)
-                p.SetImageBytes(png());
+                p.SetImageBytes(png);
             return p;
-        }
-
-        private static void importPfx(Device device, StandInCredential credential)
-        {
-            var store = new Pkcs12StoreBuilder().Build();
-            store.SetKeyEntry("pdf", new AsymmetricKeyEntry(credential.PrivateKey), new[] { new X509CertificateEntry(credential.Certificate) });
-            string path = Path.Combine(Path.GetTempPath(), "p008-" + System.Guid.NewGuid() + ".pfx");
-            using (var f = File.Create(path))
-                store.Save(f, "pfx".ToCharArray(), new SecureRandom());
-            try { new TokenObjectManager(device).PfxImportToHSM(path, "pfx"); }
-            finally { File.Delete(path); }
         }
 
         [Fact]
@@ -107,7 +65,7 @@ namespace Security.Tests.P008
 
             using (var token = new LoggedInToken())
             {
-                importPfx(token.Device, credential);
+                Security.Tests.P009.P009Support.Signer(token.Device, credential);
                 try
                 {
                     var signer = new PdfSigner(token.Device, certificate);

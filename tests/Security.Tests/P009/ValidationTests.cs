@@ -103,8 +103,9 @@ namespace Security.Tests.P009
 
             // Revoked (by CRL and by OCSP), expired, and not qualified are refused.
             CertificateInfo revoked = info(fx.Revoked);
-            Assert.Contains("iptal listesi", validate(RevocationCheckTypes.CRL, CrlCheckOption.ESHS, OcspCheckOption.EshsOnly, revoked).GetLog());
-            Assert.NotEqual(ResultCode.Successful, validate(RevocationCheckTypes.CRL, CrlCheckOption.ESHS, OcspCheckOption.EshsOnly, revoked).Code);
+            Result revokedByCrl = validate(RevocationCheckTypes.CRL, CrlCheckOption.ESHS, OcspCheckOption.EshsOnly, revoked);
+            Assert.NotEqual(ResultCode.Successful, revokedByCrl.Code);
+            Assert.Contains("iptal listesi", revokedByCrl.GetLog());
             Assert.NotEqual(ResultCode.Successful, validate(RevocationCheckTypes.OCSP, CrlCheckOption.ESHS, OcspCheckOption.EshsOnly, revoked).Code);
             CertificateInfo expired = info(fx.Pki.Issue("expired", "CN=Expired Signer,SERIALNUMBER=12345678909,O=StandIn,C=TR", StandInPki.Kind.EndEntity, fx.Ca,
                 "expired@example.com", null, now.AddYears(-3), now.AddDays(-1)));

@@ -43,31 +43,10 @@ namespace Security.Tests.P010
             cfg.CrlWebServiceUrl = fx.Server.CrlServiceUrl;
             cfg.CustomTimestampServerUrl = fx.Server.XmlTsaUrl;
             cfg.SetVerificationProvider(new ZalveRia.VerificationProvider());
-            TrustStandInRoots(cfg.RootBase);
+            // The root store is one per process and RootSource fills it from the default settings
+            // (roots and verifier): they must trust the stand-in roots too.
+            string unused = Security.Tests.P009.P009Support.Folder;
             return cfg;
-        }
-
-        /// <summary>
-        /// The root store is one per process and RootSource fills it from the default settings
-        /// (roots and verifier): they must trust the stand-in roots too.
-        /// </summary>
-        public static void TrustStandInRoots(string rootBase)
-        {
-            WelvirexConfig d = WelvirexConfig.DefaultConfig;
-            lock (d)
-            {
-                d.UseBinaryRawRootCerts = true;
-                d.RootReload = 0;
-                if (!Directory.Exists(d.RootBase ?? ""))
-                    d.RootBase = rootBase;
-                var roots = d.BinaryRawRootCerts ?? new List<byte[]>();
-                foreach (byte[] der in StandInServerFixture.Shared.TrustedDer())
-                    if (!roots.Exists(r => r.AsSpan().SequenceEqual(der)))
-                        roots.Add(der);
-                d.BinaryRawRootCerts = roots;
-                if (d.VerificationProvider == null)
-                    d.SetVerificationProvider(new ZalveRia.VerificationProvider());
-            }
         }
     }
 }

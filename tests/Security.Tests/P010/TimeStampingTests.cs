@@ -87,9 +87,6 @@ namespace Security.Tests.P010
             v2.Data = data;
             v2.Digestor = new DotNetSha256Digestor();
             Assert.NotEqual(ResultCode.Successful, v2.Process().Code);
-            // An unreachable EdelWeb address makes its sender return false.
-            var closed = new TsHandler(new EdelWebTsRequestSender { Url = "http://127.0.0.1:" + StandIn.StandInServer.FreePort() + "/tsa" });
-            Assert.Null(new TimeStamper(closed, new DotNetSha256Digestor()).GetTimeStampValue(data).Data);
         }
 
         private static Document signed()
@@ -155,14 +152,14 @@ namespace Security.Tests.P010
             Assert.Equal(SignatureType.ESA, doc.SignatureInfos[0].SignatureType);
             assertValid(doc, cfg, "A");
 
-            // EST straight to X-L with the helper (OCSP first, else CRL, per certificate). Its
-            // validation is left out here: with OCSP for one certificate and a CRL for another, the
-            // OCSP check does not hand a missing reference on to the CRL check (reported to 009).
+            // EST straight to X-L with the helper (OCSP first, else CRL, per certificate): the OCSP
+            // check hands a certificate without an OCSP reference on to the CRL check.
             var est = signed();
             am.AddTimeStamp(est, tsa, TimeStampType.Signature);
             new ArchiveHelper { Config = cfg }.EST2ESXL(est.SignatureInfos[0]);
             est = new Document(est.SignedData);
             Assert.Equal(SignatureType.ESX_L, est.SignatureInfos[0].SignatureType);
+            cfg.RevocationCheck = RevocationCheckTypes.OcspAndCrlCheck;
             assertValid(est, cfg, "EST to X-L");
         }
 

@@ -2,15 +2,11 @@ using System.Text;
 using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.Nist;
 using Org.BouncyCastle.Asn1.Pkcs;
-using Org.BouncyCastle.Asn1.Sec;
 using Org.BouncyCastle.Asn1.X9;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Digests;
 using Org.BouncyCastle.Crypto.Engines;
-using Org.BouncyCastle.Crypto.Generators;
-using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.Crypto.Signers;
-using Org.BouncyCastle.Math;
 using Org.BouncyCastle.Security;
 using Org.BouncyCastle.X509;
 using Xunit;
@@ -26,23 +22,9 @@ namespace Security.Tests.P011
     /// </summary>
     public class VerificationProviderTests
     {
-        static readonly SecureRandom Random = new SecureRandom();
         static readonly byte[] Data = Encoding.UTF8.GetBytes("İmzalanacak veri / data to be signed");
 
-        static AsymmetricCipherKeyPair rsaKeys;
-        static AsymmetricCipherKeyPair RsaKeys
-        {
-            get
-            {
-                if (rsaKeys == null)
-                {
-                    var g = new RsaKeyPairGenerator();
-                    g.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(Random, 2048));
-                    rsaKeys = g.GenerateKeyPair();
-                }
-                return rsaKeys;
-            }
-        }
+        static readonly AsymmetricCipherKeyPair RsaKeys = TestPki.RsaKeys();
 
         static (byte[] sig, BcAlgorithmIdentifier alg, AsymmetricKeyParameter pub) Sign(string kind)
         {
@@ -70,9 +52,7 @@ namespace Security.Tests.P011
                     }
                 case "ECDSA-P256":
                     {
-                        var g = new ECKeyPairGenerator();
-                        g.Init(new ECKeyGenerationParameters(SecObjectIdentifiers.SecP256r1, Random));
-                        var keys = g.GenerateKeyPair();
+                        var keys = TestPki.EcKeys("P-256");
                         ISigner s = SignerUtilities.GetSigner("SHA-256withECDSA");
                         s.Init(true, keys.Private);
                         s.BlockUpdate(Data, 0, Data.Length);
@@ -80,11 +60,7 @@ namespace Security.Tests.P011
                     }
                 case "DSA-SHA1":
                     {
-                        var pg = new DsaParametersGenerator();
-                        pg.Init(1024, 80, Random);
-                        var g = new DsaKeyPairGenerator();
-                        g.Init(new Org.BouncyCastle.Crypto.Parameters.DsaKeyGenerationParameters(Random, pg.GenerateParameters()));
-                        var keys = g.GenerateKeyPair();
+                        var keys = TestPki.DsaKeys();
                         ISigner s = SignerUtilities.GetSigner("SHA-1withDSA");
                         s.Init(true, keys.Private);
                         s.BlockUpdate(Data, 0, Data.Length);

@@ -113,9 +113,9 @@ namespace Security.Tests.P012
             }
         }
 
-        /// <summary>Job 3: the Api store signer, and the mobile signer whose handler signs with a local key.</summary>
+        /// <summary>Job 3: the Api store signer, the mobile signer whose handler signs with a local key, and the two-step mobile signers (enveloped under a root with prefixed namespaces, and enveloping).</summary>
         [Fact]
-        public void ApiStoreAndMobileHandler_Sign_Verify()
+        public void ApiStoreAndMobile_Sign_Verify()
         {
             X509Certificate2 storeCert = XmlTestSupport.StoreCertificate();
 
@@ -145,6 +145,15 @@ namespace Security.Tests.P012
             mobile.calculateHash();
             mobile.Sign();
             Assert.True(ApiSigner.CheckSignature(Reread(doc)));
+
+            Assert.True(ApiSigner.CheckSignature(Reread(XmlTestSupport.MobileTwoStepEnveloped())));
+            var enveloping = new XmlMobileSignerEnveloping();
+            enveloping.AddDocument(new byte[] { 9, 8, 7 }, true, "doc1");
+            var certInfo = new CertificateInfo(storeCert.RawData);
+            byte[] value = XmlTestSupport.MobileSignData(enveloping.calculateHash(new ApiParams { SigningMode = ApiMode.Mobile, SigningCertificate = certInfo, DigestMethod = XmlTestSupport.Sha256, AddSignedProperties = true }), HashAlgorithmName.SHA256);
+            XmlDocument signed = enveloping.GetUnsignedSignatureElement();
+            Assert.True(XmlArchiveManager.buildXmlSignature(signed, enveloping.GetSignatureId(), value, certInfo));
+            Assert.True(ApiSigner.CheckSignature(Reread(signed).DocumentElement));
         }
 
         /// <summary>A cancelled mobile signature leaves the document unsigned instead of failing.</summary>
@@ -162,34 +171,6 @@ namespace Security.Tests.P012
             mobile.calculateHash();
             mobile.Sign();
             Assert.Equal(before, doc.OuterXml);
-        }
-
-        /// <summary>Job 3: the two-step mobile signers, enveloped (root with prefixed namespaces) and enveloping, finished with the caller's signature.</summary>
-        [Fact]
-        public void ApiMobileTwoStep_EnvelopedAndEnveloping_Verify()
-        {
-            X509Certificate2 storeCert = XmlTestSupport.StoreCertificate();
-            var certInfo = new CertificateInfo(storeCert.RawData);
-            var xsp = new ApiParams { SigningMode = ApiMode.Mobile, SigningCertificate = certInfo, DigestMethod = XmlTestSupport.Sha256, AddSignedProperties = true };
-
-            XmlDocument doc = XmlTestSupport.NewDocument();
-            var enveloped = new XmlMobileSignerEnveloped();
-            enveloped.SetDocument(doc);
-            enveloped.SignatureHolderElement = doc.DocumentElement;
-            enveloped.AddTbsNode("", "", "", "", new XmlDsigEnvelopedSignatureTransform());
-            byte[] signedInfo = enveloped.calculateHash(xsp);
-            byte[] value = XmlTestSupport.MobileSignData(signedInfo, HashAlgorithmName.SHA256);
-            XmlDocument unsigned = enveloped.GetUnsignedSignatureElement();
-            Assert.True(XmlArchiveManager.buildXmlSignature(unsigned, enveloped.GetSignatureId(), value, certInfo));
-            Assert.True(ApiSigner.CheckSignature(Reread(unsigned)));
-
-            var enveloping = new XmlMobileSignerEnveloping();
-            enveloping.AddDocument(new byte[] { 9, 8, 7 }, true, "doc1");
-            signedInfo = enveloping.calculateHash(xsp);
-            value = XmlTestSupport.MobileSignData(signedInfo, HashAlgorithmName.SHA256);
-            unsigned = enveloping.GetUnsignedSignatureElement();
-            Assert.True(XmlArchiveManager.buildXmlSignature(unsigned, enveloping.GetSignatureId(), value, certInfo));
-            Assert.True(ApiSigner.CheckSignature(Reread(unsigned).DocumentElement));
         }
 
         /// <summary>Saves and loads the document, as a receiver sees it.</summary>

@@ -1,6 +1,7 @@
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Xml;
+using CalvoTec.XmlSigning.Api;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.Security;
@@ -101,6 +102,22 @@ namespace Security.Tests.P012
             {
                 return rsa.SignData(data, algorithm, RSASignaturePadding.Pkcs1);
             }
+        }
+
+        /// <summary>An enveloped XAdES-BES over NewDocument() in the two steps of XmlMobileSignerEnveloped, signed with the store signer's key.</summary>
+        public static XmlDocument MobileTwoStepEnveloped()
+        {
+            X509Certificate2 cert = StoreCertificate();
+            var xsp = new XmlSigningParams { SigningMode = SigningMode.Mobile, SigningCertificate = new CertificateInfo(cert.RawData), DigestMethod = Sha256, AddSignedProperties = true };
+            XmlDocument doc = NewDocument();
+            var signer = new XmlMobileSignerEnveloped();
+            signer.SetDocument(doc);
+            signer.SignatureHolderElement = doc.DocumentElement;
+            signer.AddTbsNode("", "", "", "", new System.Security.Cryptography.Xml.XmlDsigEnvelopedSignatureTransform());
+            byte[] value = MobileSignData(signer.calculateHash(xsp), HashAlgorithmName.SHA256);
+            XmlDocument signed = signer.GetUnsignedSignatureElement();
+            Assert.True(XmlArchiveManager.buildXmlSignature(signed, signer.GetSignatureId(), value, xsp.SigningCertificate));
+            return signed;
         }
     }
 }

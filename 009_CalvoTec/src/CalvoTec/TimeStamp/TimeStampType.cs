@@ -28,16 +28,6 @@ namespace CalvoTec.TimeStamp
         /// <summary>
         /// None time stamp.
         /// </summary>
-        None = 6,
-        /// <summary>
-        /// Names the API (001) uses for the values above; ALL selects every time stamp.
-        /// </summary>
-        ESIGNATURE = Signature,
-        CONTENT_TIMESTAMP = Content,
-        SIG_AND_REFS_TIMESTAMP = CAdES_X_T1,
-        REFS_ONLY_TIMESTAMP = CAdES_X_T2,
-        ARCHIVE_TIMESTAMP = Archive,
-        ArchiveTimeStamp = Archive,
-        ALL = 0
+        None = 6
     }
 }

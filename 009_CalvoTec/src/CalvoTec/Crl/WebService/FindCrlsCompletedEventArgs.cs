@@ -1,25 +1,9 @@
 namespace CalvoTec.Crl.WebService
 {
     /// <summary>
-    /// Event data of the asynchronous FindCrls call; Result throws the call's error, if any.
+    /// Event data of the asynchronous FindCrls call.
     /// </summary>
-    public class FindCrlsCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    public class FindCrlsCompletedEventArgs : System.EventArgs
     {
-        private object[] results;
-
-        internal FindCrlsCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState)
-            : base(exception, cancelled, userState)
-        {
-            this.results = results;
-        }
-
-        public byte[][] Result
-        {
-            get
-            {
-                this.RaiseExceptionIfNecessary();
-                return ((byte[][])(this.results[0]));
-            }
-        }
     }
 }

@@ -1,25 +1,9 @@
 namespace CalvoTec.Crl.WebService
 {
     /// <summary>
-    /// Event data of the asynchronous FindReferencedCrl call; Result throws the call's error, if any.
+    /// Event data of the asynchronous FindReferencedCrl call.
     /// </summary>
-    public class FindReferencedCrlCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    public class FindReferencedCrlCompletedEventArgs : System.EventArgs
     {
-        private object[] results;
-
-        internal FindReferencedCrlCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState)
-            : base(exception, cancelled, userState)
-        {
-            this.results = results;
-        }
-
-        public byte[] Result
-        {
-            get
-            {
-                this.RaiseExceptionIfNecessary();
-                return ((byte[])(this.results[0]));
-            }
-        }
     }
 }

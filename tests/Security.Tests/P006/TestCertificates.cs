@@ -1,59 +1,21 @@
-using System.Text;
 using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Crypto;
-using Org.BouncyCastle.Crypto.Generators;
 using Org.BouncyCastle.Crypto.Operators;
 using Org.BouncyCastle.Math;
 using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.Security;
 using Org.BouncyCastle.X509;
-using Security.Tests.Helpers;
-using Welvirex.CryptoHW;
-using Xunit;
 using ZalneRio;
 
 namespace Security.Tests.P006
 {
-    /// <summary>A Device on the stand-in token, logged in as the user; logs out and finalises on Dispose.</summary>
-    internal sealed class LoggedInToken : IDisposable
-    {
-        public Device Device { get; }
-        public Slot Slot { get; }
-
-        public LoggedInToken()
-        {
-            Device = new Device(Token.AdapterPath, true);
-            Slot = FindSlot(Device);
-            Assert.True(Device.Login(Slot, Token.UserPin), Device.GetLoginError(Slot.Id));
-        }
-
-        /// <summary>The slot holding the initialised token (SoftHSM2 also lists an empty one).</summary>
-        public static Slot FindSlot(Device device)
-        {
-            return device.Slots.First(s => Encoding.UTF8.GetString(device.Capi.GetTokenInfo(s.Id).label).Trim() == Token.Label);
-        }
-
-        public void Dispose()
-        {
-            Device.Logout();
-            Device.Dispose();
-        }
-    }
-
     /// <summary>Certificates for keys on the token, issued at run time by a BouncyCastle test CA.</summary>
     internal static class TestCertificates
     {
         private static readonly SecureRandom random = new SecureRandom();
-        private static readonly AsymmetricCipherKeyPair ca = NewRsaKey(2048);
+        private static readonly AsymmetricCipherKeyPair ca = TestPki.RsaKeys();
         private static long serial = DateTime.UtcNow.Ticks;
-
-        public static AsymmetricCipherKeyPair NewRsaKey(int bits)
-        {
-            var g = new RsaKeyPairGenerator();
-            g.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(random, bits));
-            return g.GenerateKeyPair();
-        }
 
         /// <summary>Issues a certificate for the given DER SubjectPublicKeyInfo (kept as it is, e.g. an RSASSA-PSS key).</summary>
         public static byte[] Issue(byte[] subjectPublicKeyInfo, string commonName)
@@ -83,7 +45,7 @@ namespace Security.Tests.P006
         /// <summary>A PKCS#12 file (RSA key and its certificate) protected by the password.</summary>
         public static byte[] NewPfx(string commonName, string password, out AsymmetricCipherKeyPair key, out byte[] certificate)
         {
-            key = NewRsaKey(2048);
+            key = TestPki.RsaKeys();
             certificate = Issue(SubjectPublicKeyInfoFactory.CreateSubjectPublicKeyInfo(key.Public).GetDerEncoded(), commonName);
             X509Certificate cert = new X509CertificateParser().ReadCertificate(certificate);
             Pkcs12Store store = new Pkcs12StoreBuilder().SetCertAlgorithm(Org.BouncyCastle.Asn1.Pkcs.PkcsObjectIdentifiers.PbeWithShaAnd3KeyTripleDesCbc).Build();
