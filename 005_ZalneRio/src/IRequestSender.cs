@@ -18,16 +18,8 @@ namespace ZalneRio
         /// </summary>
         public WelvirexConfig Config
         {
-            get
-            {
-                if (config == null)
-                    return WelvirexConfig.DefaultConfig;
-                return config;
-            }
-            set
-            {
-                config = value;
-            }
+            get { return config ?? WelvirexConfig.DefaultConfig; }
+            set { config = value; }
         }
 
         public abstract bool SendRequest();

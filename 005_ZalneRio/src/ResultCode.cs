@@ -31,9 +31,9 @@ namespace ZalneRio
         SignatureFailure = Error,
         Abort = Error,
         Incomplete = InComplete,
-        // The validators retry the next revocation checker on an internal error; the revocation
-        // sources report data they could not find as Error.
-        INTERNAL_ERROR = Error,
+        // A check that could not be completed (e.g. no revocation data found): the validators
+        // retry the next revocation checker on it. An invalid or revoked result is Error.
+        INTERNAL_ERROR = InComplete,
         Warning = InComplete,
         // A missing issuer in one root store: another store may still be tried.
         SECOND_TRY = 3,

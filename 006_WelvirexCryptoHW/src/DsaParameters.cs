@@ -1,4 +1,5 @@
 using System;
+using Welvirex.Math;
 using Org.BouncyCastle.Math;
 
 namespace Welvirex.CryptoHW

@@ -1,5 +1,6 @@
 using System;
 using ZalneRio;
+using Welvirex.Math;
 using Org.BouncyCastle.Math;
 using BelmeTo;
 using BelmeTo.X509;

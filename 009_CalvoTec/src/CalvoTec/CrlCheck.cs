@@ -46,9 +46,9 @@ namespace CalvoTec
 			result.AddInnerResult(searchResult.Result);
             result.Code = searchResult.Result.Code;
 
-			// Error returns the source's own result; Failed keeps it as an inner result and
-			// returns this one.
-			if (searchResult.Result.Code == ResultCode.Error)
+			// INTERNAL_ERROR (no usable list found) returns the source's own result, so the next
+			// revocation checker is tried; Failed keeps it as an inner result and returns this one.
+			if (searchResult.Result.Code == ResultCode.INTERNAL_ERROR)
 			{
 				return searchResult.Result;
 			}
@@ -67,7 +67,7 @@ namespace CalvoTec
 			{
 				result.Message = "SİL Kontrolü sonucunda sertifika geçerli.";
 			}
-			else if (result.Code == ResultCode.Error)
+			else if (result.Code == ResultCode.INTERNAL_ERROR)
             {
                 result.Message = "Sertifika için SİL kontrolü tamamlanamadı!";
             }

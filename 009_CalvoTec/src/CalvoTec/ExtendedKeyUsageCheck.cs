@@ -2,6 +2,7 @@ using System;
 using ZalneRio;
 using BelmeTo;
 using BelmeTo.X509;
+using CalvoTec.Resources;
 
 namespace CalvoTec
 {

@@ -42,9 +42,10 @@ namespace CalvoTec
 			WelvirexConfig.CopyConfig(this, source);
 			SearchResult searchResult = source.GetData(certInfo.RawData);
 			
-			// Error returns the source's own result; Failed keeps it as an inner result and fails
-			// with the signing time.
-			if (searchResult.Result.Code == ResultCode.Error)
+			// INTERNAL_ERROR (no usable response found) returns the source's own result, so the
+			// next revocation checker is tried; Failed keeps it as an inner result and fails with
+			// the signing time.
+			if (searchResult.Result.Code == ResultCode.INTERNAL_ERROR)
 			{
 				return searchResult.Result;
 			}
@@ -77,7 +78,7 @@ namespace CalvoTec
 			{
 				result.Message = "Ocsp Kontrolü sonucunda sertifika geçerli.";
 			}
-			else if (result.Code == ResultCode.Error)
+			else if (result.Code == ResultCode.INTERNAL_ERROR)
             {
                 result.Message = "Sertifika için Ocsp Kontrolü tamamlanamadı!";
             }
@@ -156,7 +157,7 @@ namespace CalvoTec
 			else
 			{
 				result.Message = "Sertifika durumun için ilgili Eshs de bilgi yer almıyor";
-				result.Code = ResultCode.Error;
+				result.Code = ResultCode.INTERNAL_ERROR;
 				return result;
 			}
 

@@ -102,7 +102,7 @@ namespace CalvoTec
                 res.Message = "İmza zaman damgası/damgaları geçersiz!";
                 return res;
             }
-            else if (res.Code == ResultCode.Error)
+            else if (res.Code == ResultCode.INTERNAL_ERROR)
             {
                 res.Message = "İmza zaman damgası/damgaları kontrolü tamamlanamadı!";
                 return res;
@@ -127,7 +127,7 @@ namespace CalvoTec
             res.AddInnerResult(certValidator.Validate(typedCert));
 
             // Sertifika dogrulamaninin sonucu kontrol edilir
-            if (res.Code == ResultCode.Error)
+            if (res.Code == ResultCode.INTERNAL_ERROR)
             {
                 res.Message = "Sertifika doğrulama işlemi tamamlanamadı!";
                 return res;
@@ -241,11 +241,11 @@ namespace CalvoTec
 
             Result resultTree = tsval.Validate(verifier);
 
-            // Any failure of this timestamp is reported as Error, not Failed, so the caller shows
-            // "could not be completed" rather than "invalid".
+            // Any failure of this timestamp is reported as INTERNAL_ERROR, not Failed, so the
+            // caller shows "could not be completed" rather than "invalid".
             if (resultTree.Code != ResultCode.Ok)
             {
-                resultTree.Code = ResultCode.Error;
+                resultTree.Code = ResultCode.INTERNAL_ERROR;
                 return resultTree;
             }
 
@@ -253,14 +253,14 @@ namespace CalvoTec
             // signature info is used, so the list must not be empty.
             resultTree.AddInnerResult(validateTimeStamps(timeStamp.TimeStamp.SignatureInfos[0], verifier));
 
-            if (resultTree.Code == ResultCode.Error)
+            if (resultTree.Code == ResultCode.INTERNAL_ERROR)
             {
                 resultTree.Message = "Zaman damgası kontrolü tamamlanamadı!";
             }
             else if (resultTree.Code == ResultCode.Failed)
             {
-                // A Failed nested timestamp is also turned into Error.
-                resultTree.Code = ResultCode.Error;
+                // A Failed nested timestamp is also turned into INTERNAL_ERROR.
+                resultTree.Code = ResultCode.INTERNAL_ERROR;
                 resultTree.Message = "Zaman damgası geçersiz!";
             }
             else

@@ -4,6 +4,7 @@ using BelmeTo.ESF;
 
 using ZalneRio.Config;
 using ZalneRio;
+using ZalneRio.Ocsp;
 
 namespace CalvoTec
 {
@@ -81,7 +82,7 @@ namespace CalvoTec
 
             res.AddInnerResult(certValidator.Validate(certInfo));
 
-            // A code other than Ok, Failed or Error leaves the message unset.
+            // A code other than Ok, Failed or INTERNAL_ERROR leaves the message unset.
             if (res.Code == ResultCode.Ok)
             {
                 res.Message = "Zaman damgası geçerli.";
@@ -90,7 +91,7 @@ namespace CalvoTec
             {
                 res.Message = "Zaman damgası sertifikası geçersiz!";
             }
-            else if (res.Code == ResultCode.Error)
+            else if (res.Code == ResultCode.INTERNAL_ERROR)
             {
                 res.Message = "Zaman damgası sertifikası kontrolü tamamlanamadı!";
             }

@@ -113,9 +113,9 @@ namespace CalvoTec
             foreach (ValidationMemberBase member in list)
             {
                 res.AddInnerResult(member.Process(cert));
-                // For a revocation handler that errs and allows a next checker, it is processed
-                // again and the loop continues instead of breaking.
-                if (res.Code == ResultCode.Error && member is CertificateRevocationHandler) {
+                // For a revocation handler that could not complete (INTERNAL_ERROR) and allows a
+                // next checker, it is processed again and the loop continues instead of breaking.
+                if (res.Code == ResultCode.INTERNAL_ERROR && member is CertificateRevocationHandler) {
                     if ((member as CertificateRevocationHandler).CanUseNextChecker) {
                         res.AddInnerResult(( member as CertificateRevocationHandler).Process(cert));
                     }
@@ -146,7 +146,7 @@ namespace CalvoTec
                 res.Message = string.Format("{0} : Sertifika Geçerli. İmza Tarihi: {1}",
                     subjectName, signingTime.ToLocalTime().ToString());
             }
-            else if (res.Code == ResultCode.Error)
+            else if (res.Code == ResultCode.INTERNAL_ERROR)
             {
                 res.Message = string.Format("{0} : Sertifika Doğrulama İşlemi Tamamlanamadı!",
                     subjectName);

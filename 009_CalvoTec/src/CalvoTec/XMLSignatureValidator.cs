@@ -98,7 +98,7 @@ namespace CalvoTec
                 res.Message = "İmza zaman damgası/damgaları geçersiz!";
                 return res;
             }
-            else if (res.Code == ResultCode.Error)
+            else if (res.Code == ResultCode.INTERNAL_ERROR)
             {
                 res.Message = "İmza zaman damgası/damgaları kontrolü tamamlanamadı!";
                 return res;
@@ -122,7 +122,7 @@ namespace CalvoTec
             res.AddInnerResult(certValidator.Validate(typedCert));
 
             // Sertifika dogrulamaninin sonucu kontrol edilir
-            if (res.Code == ResultCode.Error)
+            if (res.Code == ResultCode.INTERNAL_ERROR)
             {
                 res.Message = "Sertifika doğrulama işlemi tamamlanamadı!";
                 return res;
@@ -246,7 +246,7 @@ namespace CalvoTec
             // exist.
             resultTree.AddInnerResult(validateTimeStamps(timeStamp.TimeStamp.SignatureInfos[0], verifier));
 
-            if (resultTree.Code == ResultCode.Error)
+            if (resultTree.Code == ResultCode.INTERNAL_ERROR)
             {
                 resultTree.Message = "Zaman damgası kontrolü tamamlanamadı!";
             }

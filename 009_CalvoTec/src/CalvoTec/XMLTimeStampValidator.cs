@@ -3,6 +3,7 @@ using BelmeTo.ESF;
 
 using ZalneRio.Config;
 using ZalneRio;
+using ZalneRio.Ocsp;
 
 namespace CalvoTec
 {
@@ -86,7 +87,7 @@ namespace CalvoTec
             {
                 res.Message = "Zaman damgası sertifikası geçersiz!";
             }
-            else if (res.Code == ResultCode.Error)
+            else if (res.Code == ResultCode.INTERNAL_ERROR)
             {
                 res.Message = "Zaman damgası sertifikası kontrolü tamamlanamadı!";
             }

@@ -3,6 +3,7 @@ using BelmeTo.X509;
 using BelmeTo.ESF;
 using ZalneRio;
 using ZalneRio.Config;
+using ZalneRio.Ocsp;
 using CalvoTec.Validation;
 using CalvoTec.Validation.Ocsp.Check;
 using CalvoTec.Properties;

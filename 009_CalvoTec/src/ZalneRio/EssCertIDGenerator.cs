@@ -1,6 +1,7 @@
 using System;
 using BelmeTo.CMS;
 using BelmeTo.X509;
+using Welvirex.Math;
 using Org.BouncyCastle.Math;
 
 namespace ZalneRio

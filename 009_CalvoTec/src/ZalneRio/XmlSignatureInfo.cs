@@ -6,6 +6,7 @@ using System.Security.Cryptography.Xml;
 using System.Globalization;
 using System.Text;
 
+using Welvirex.Math;
 using Org.BouncyCastle.Math;
 using Welvirex.Asn1Utils;
 using BelmeTo;

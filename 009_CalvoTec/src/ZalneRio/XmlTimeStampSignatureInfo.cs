@@ -12,6 +12,7 @@ using CalvoTec.TimeStamp;
 using BelmeTo.X509;
 using BelmeTo.CMS;
 using BelmeTo.ESF;
+using Welvirex.Math;
 using Welvirex.Asn1Utils;
 using Attribute = BelmeTo.X509.Attribute;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Security.Cryptography.Xml;
 using System.Xml;
+using Welvirex.Math;
 using Org.BouncyCastle.Math;
 using System.Security.Cryptography.X509Certificates;
 

@@ -7,6 +7,7 @@ using System.Xml;
 using Welvirex.CryptoHW;
 using ZalneRio;
 using BelmeTo;
+using Welvirex.Math;
 using Org.BouncyCastle.Math;
 using System.Collections;
 using System.Security.Cryptography;

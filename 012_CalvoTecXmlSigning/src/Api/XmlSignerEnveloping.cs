@@ -8,6 +8,7 @@ using System.Xml;
 using System.IO;
 
 using BelmeTo;
+using Welvirex.Math;
 using Org.BouncyCastle.Math;
 using CalvoTec;
 

@@ -179,5 +179,24 @@ namespace Security.Tests.P009
             assertCode(ResultCode.Successful, r);
             Assert.Contains("Sil verilen listede aranıyor", r.GetLog());
         }
+
+        [Fact]
+        public void Revoked_at_OCSP_is_invalid_and_not_retried_with_an_older_CRL()
+        {
+            // The CRLs are taken before the revocation, so only the OCSP responder knows of it: its
+            // "revoked" must end the check as invalid, not hand over to the CRL check that follows.
+            StandInCredential signer = fx.NewSigner("Ocsp Iptal");
+            List<byte[]> crls;
+            using (var http = new System.Net.Http.HttpClient())
+                crls = new List<byte[]> { http.GetByteArrayAsync(fx.BaseUrl + "/crl/ca.crl").Result, http.GetByteArrayAsync(fx.BaseUrl + "/crl/root.crl").Result };
+            fx.Pki.Revoke(signer.Certificate, Org.BouncyCastle.Asn1.X509.CrlReason.KeyCompromise);
+            WelvirexConfig cfg = P009Support.Config(RevocationCheckTypes.OcspCrl, CrlCheckOption.Custom, OcspCheckOption.EshsOnly);
+            cfg.CustomCrlFinder = new GivenCrlFinder(crls);
+
+            Result r = CertificateValidator.Validate(info(signer), CertificateType.SigningCertificate, DateTime.UtcNow, cfg);
+            assertCode(ResultCode.Error, r);
+            Assert.Contains("Sertifika Geçerli Değil", r.Message);
+            Assert.Contains("Ocsp cevabında yer alıyor", r.GetLog());
+        }
     }
 }

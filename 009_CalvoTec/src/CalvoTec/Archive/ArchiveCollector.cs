@@ -9,6 +9,7 @@ using BelmeTo.ESF;
 using Welvirex.Asn1Utils;
 using ZalneRio;
 using ZalneRio.Config;
+using ZalneRio.OCSP;
 using CalvoTec.Crl;
 using CalvoTec.Validation.Root;
 using BelmeTo.Extras;

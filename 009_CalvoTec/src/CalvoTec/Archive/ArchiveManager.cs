@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using ZalneRio;
 using ZalneRio.Parsing;
 using ZalneRio.Config;
+using ZalneRio.FwIntegration;
 using BelmeTo;
 using BelmeTo.CMS;
 using BelmeTo.ESF;

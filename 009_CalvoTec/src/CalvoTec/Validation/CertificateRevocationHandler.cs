@@ -49,6 +49,10 @@ namespace CalvoTec.Validation
         public override Result Process(CertificateInfo certInfo)
         {
             Result result = null;
+            // The fallback checkers run with this checker's configuration, as with the signature
+            // info above.
+            if (this.NextChecker != null)
+                WelvirexConfig.CopyConfig(this, this.NextChecker);
             if (!this.isUsed)
             {
                 // The first call runs this checker's own check; each later call goes to the next
@@ -77,8 +81,8 @@ namespace CalvoTec.Validation
                 result.AddInnerResult(resultNext);
             }
 
-            // Only a successful fallback upgrades the code; a failed fallback leaves the original
-            // incomplete code in place.
+            // The fallback's code is taken with its inner result (so a revoked result stays
+            // Error); a successful fallback is set explicitly.
             if(resultNext != null && resultNext.Code == ResultCode.Successfull)
                 result.Code = ResultCode.Successfull;
 

@@ -4,6 +4,7 @@ using System.Linq;
 using BelmeTo.ESF;
 using ZalneRio;
 using ZalneRio.Config;
+using ZalneRio.Ocsp;
 using BelmeTo.X509;
 using BelmeTo;
 
@@ -48,8 +49,9 @@ namespace CalvoTec.Validation
             sr.Result.AddInnerResult(srs.Result);
             sr.Result.Code = srs.Result.Code;
 
-            // Only an Error (not Failed) hands over to the successor, whose code and data then
-            // replace this finder's.
+            // An Error (an exception, or the OCSP finders' not-found Failed, the same value) hands
+            // over to the successor, whose code and data then replace this finder's; the CRL
+            // finders' NonCriticalError does not (CrlSource retries the successor instead).
             if (sr.Result.Code == ResultCode.Error && successor != null)
             {
                 //Successor use information

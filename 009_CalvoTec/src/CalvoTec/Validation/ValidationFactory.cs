@@ -1,4 +1,5 @@
 using ZalneRio.Config;
+using ZalneRio.Ocsp;
 using ZalneRio;
 
 namespace CalvoTec.Validation

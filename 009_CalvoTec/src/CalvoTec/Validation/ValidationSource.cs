@@ -42,17 +42,19 @@ namespace CalvoTec.Validation
             SearchResult srs = finder.Find();
             sr.Result.AddInnerResult(srs.Result);
 
-            // Any non-Ok finder result is reported as Error.
+            // Any non-Ok finder result (data not found) is reported as INTERNAL_ERROR: the check
+            // could not be completed with this source.
             if (srs.Result.Code != ResultCode.Ok)
             {
-                sr.Result.Code = ResultCode.Error;
+                sr.Result.Code = ResultCode.INTERNAL_ERROR;
                 sr.Result.Message = "Doğrulama kaynağı geçersiz!";
                 return sr;
             }
 
             Result res = null;
             WelvirexConfig.CopyConfig(this, checkers);
-            // Checkers run in order; the first non-Ok one ends the run with Error and no data.
+            // Checkers run in order; the first non-Ok one ends the run with INTERNAL_ERROR and no
+            // data.
             foreach (IChecker ch in checkers)
             {
                 ch.CheckArg = arg;
@@ -60,7 +62,7 @@ namespace CalvoTec.Validation
                 sr.Result.AddInnerResult(res);
                 if (res.Code != ResultCode.Ok)
                 {
-                    sr.Result.Code = ResultCode.Error;
+                    sr.Result.Code = ResultCode.INTERNAL_ERROR;
                     sr.Result.Message = "Doğrulama kaynağı geçersiz!";
                     return sr;
                 }

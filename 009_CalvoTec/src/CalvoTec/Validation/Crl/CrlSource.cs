@@ -5,6 +5,7 @@ using BelmeTo.ESF;
 using BelmeTo.Extras;
 using BelmeTo.X509;
 using ZalneRio;
+using ZalneRio.Logging;
 using CalvoTec.Validation.Crl.Find;
 using CalvoTec.Validation.Crl.Check;
 
@@ -75,14 +76,14 @@ namespace CalvoTec.Validation.Crl
         /// <returns>İlgili crl veri dizisi</returns>
         internal override SearchResult GetData(byte[] arg)
         {
-            // On failure, the successor finder is tried once; SuccessorUsed keeps the recursion
-            // from going on forever.
+            // When nothing usable was found (INTERNAL_ERROR), the successor finder is tried once;
+            // SuccessorUsed keeps the recursion from going on forever.
             SearchResult arcResult = base.GetData(arg);
 
             /* Ýlk seçilen finder sil dosyasýný bulamazsa,
              * successor finder ile bir defa daha aranýyor.
              */
-            if (arcResult.Result.Code == ResultCode.Failed
+            if (arcResult.Result.Code == ResultCode.INTERNAL_ERROR
                 && finder is CrlFinderBase
                 && !(finder as CrlFinderBase).SuccessorUsed)
             {

@@ -1,4 +1,5 @@
 using ZalneRio;
+using ZalneRio.Logging;
 using CalvoTec.Validation.Crl.Check;
 using CalvoTec.Validation.Crl.Find;
 

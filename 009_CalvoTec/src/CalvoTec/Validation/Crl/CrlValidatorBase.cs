@@ -2,7 +2,9 @@ using BelmeTo;
 using BelmeTo.ESF;
 using BelmeTo.X509;
 using ZalneRio;
+using ZalneRio.Logging;
 using ZalneRio.Config;
+using ZalneRio.Http;
 
 namespace CalvoTec.Validation.Crl
 {

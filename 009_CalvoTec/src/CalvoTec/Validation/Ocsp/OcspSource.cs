@@ -18,11 +18,11 @@ namespace CalvoTec.Validation.Ocsp
 
         internal override SearchResult GetData(byte[] arg)
         {
-            // After one failure, retries once with the finder's successor. The SuccessorUsed flag
-            // prevents a second switch. The successor's data and code replace the first result,
-            // and the failure is kept as an inner result.
+            // When nothing usable was found (INTERNAL_ERROR), retries once with the finder's
+            // successor. The SuccessorUsed flag prevents a second switch. The successor's data and
+            // code replace the first result, and the failure is kept as an inner result.
             SearchResult sr = base.GetData(arg);
-            if (sr.Result.Code == ResultCode.Failed
+            if (sr.Result.Code == ResultCode.INTERNAL_ERROR
                 && finder is OcspFinderBase
                 && !(finder as OcspFinderBase).SuccessorUsed)
             {

@@ -2,6 +2,7 @@ using BelmeTo;
 using BelmeTo.ESF;
 using BelmeTo.X509;
 using ZalneRio;
+using ZalneRio.Logging;
 
 
 namespace CalvoTec.Validation.Crl.Check

@@ -9,6 +9,7 @@ using BelmeTo.ESF;
 using ZalneRio;
 using ZalneRio.Parsing;
 using ZalneRio.Config;
+using ZalneRio.Common;
 using System.Net;
 
 namespace CalvoTec.Validation.Crl.Find

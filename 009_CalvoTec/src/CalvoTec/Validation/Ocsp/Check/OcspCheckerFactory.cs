@@ -2,6 +2,7 @@ using System.Collections.Generic;
 
 using ZalneRio;
 using ZalneRio.Config;
+using ZalneRio.Logging;
 
 
 namespace CalvoTec.Validation.Ocsp.Check

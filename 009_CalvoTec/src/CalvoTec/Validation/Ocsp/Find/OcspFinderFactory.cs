@@ -1,5 +1,6 @@
 using ZalneRio;
 using ZalneRio.Config;
+using ZalneRio.Logging;
 
 
 namespace CalvoTec.Validation.Ocsp.Find

@@ -5,6 +5,8 @@ using BelmeTo;
 using BelmeTo.X509;
 using ZalneRio;
 using ZalneRio.Config;
+using ZalneRio.Http;
+using ZalneRio.Logging;
 using ZalneRio.Parsing;
 using CalvoTec.Ocsp;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using BelmeTo.X509;
 using ZalneRio;
+using ZalneRio.Http;
 using ZalneRio.Parsing;
 using BelmeTo;
 using ZalneRio.Config;

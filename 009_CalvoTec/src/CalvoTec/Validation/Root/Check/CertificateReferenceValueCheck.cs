@@ -2,6 +2,7 @@ using ZalneRio;
 using ZalneRio.Config;
 using BelmeTo.Exceptions;
 using BelmeTo.X509;
+using CalvoTec.Resources;
 
 namespace CalvoTec.Validation.Root.Check
 {
