@@ -83,8 +83,8 @@ namespace Welvirex.CryptoHW.Signing
 
             DssSigValue dss = new DssSigValue
             {
-                R = { OctetString = r },
-                S = { OctetString = s }
+                R = { OctetString = new Org.BouncyCastle.Math.BigInteger(1, r).ToByteArray() },
+                S = { OctetString = new Org.BouncyCastle.Math.BigInteger(1, s).ToByteArray() }
             };
 
 			byte[] encodedDss = dss.Encode();

@@ -80,8 +80,8 @@ namespace Welvirex.CryptoHW.Signing
 
 			EcDsaSigValue ecdsa = new EcDsaSigValue
 			{
-				R = { OctetString = r },
-				S = { OctetString = s }
+				R = { OctetString = new Org.BouncyCastle.Math.BigInteger(1, r).ToByteArray() },
+				S = { OctetString = new Org.BouncyCastle.Math.BigInteger(1, s).ToByteArray() }
 			};
 
 			byte[] encodedECDsa = ecdsa.Encode();

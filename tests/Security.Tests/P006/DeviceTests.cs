@@ -165,11 +165,18 @@ namespace Security.Tests.P006
                     if (key.Algorithm.Algorithm.Value == "1.2.840.10040.4.1")
                         signer.SetDigest(new DotNetSha1Digestor()); // the DSA signer signs SHA-1 only
                     SubjectPublicKeyInfo spki = cert.ToAsnCertificate().TbsCertificate.SubjectPublicKeyInfo;
-                    for (int i = 0; i < 3; i++)
+                    for (int i = 0; i < 8; i++) // r or s with the top bit set, and one with it clear, turn up in nearly every run
                     {
                         byte[] signature = signer.Sign(data);
                         Result result = verifier.Verify(data, signature, signer.Algorithm, signer.Digest.Algorithm, spki);
                         Assert.True(result.Code == ResultCode.Successful, key.Algorithm.Algorithm.Value + ": " + result.Message);
+                        if (!key.Algorithm.Algorithm.Value.StartsWith("1.2.840.113549")) // DSA and ECDSA: a strict DER reader too
+                        {
+                            var bc = Org.BouncyCastle.Security.SignerUtilities.GetSigner(signer.Algorithm.Algorithm.Value);
+                            bc.Init(false, Org.BouncyCastle.Security.PublicKeyFactory.CreateKey(spki.Encode()));
+                            bc.BlockUpdate(data, 0, data.Length);
+                            Assert.True(bc.VerifySignature(signature), key.Algorithm.Algorithm.Value + ": " + Convert.ToHexString(signature));
+                        }
                     }
                     byte[] changed = (byte[])data.Clone();
                     changed[0] ^= 1;
