@@ -1,5 +1,4 @@
 using System;
-using BelmeTo;
 using BelmeTo.X509;
 
 namespace tr.com.welvirex.eimza.api
@@ -21,24 +20,7 @@ namespace tr.com.welvirex.eimza.api
                 }
                 CertificatePolicies policies = new CertificatePolicies();
                 policies.Decode(ext.ExtnValue.Octet);
-                foreach (PolicyInformation policyInfo in policies)
-                {
-                    foreach (PolicyQualifierInfo pqInfo in policyInfo.PolicyQualifiers)
-                    {
-                        if (pqInfo.PolicyQualifierId.Value != "1.3.6.1.5.5.7.2.2")
-                        {
-                            continue;
-                        }
-                        UserNotice notice = new UserNotice();
-                        notice.Decode(pqInfo.Qualifier.Encode());
-                        AsnString text = notice.ExplicitText.Value as AsnString;
-                        if (text != null && !String.IsNullOrEmpty(text.Value))
-                        {
-                            return text.Value;
-                        }
-                    }
-                }
-                return null;
+                return CalvoTec.QualificationCheck.ExplicitTextOfUserNotice(policies);
             }
             catch (Exception)
             {

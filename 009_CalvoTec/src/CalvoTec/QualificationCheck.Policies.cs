@@ -23,22 +23,9 @@ namespace CalvoTec
 			{
 				CertificatePolicies policies = new CertificatePolicies();
 				policies.Decode(extension.ExtnValue.Octet);
-				foreach (PolicyInformation policyInfo in policies)
+				if (ExplicitTextOfUserNotice(policies) != null)
 				{
-					foreach (PolicyQualifierInfo pqInfo in policyInfo.PolicyQualifiers)
-					{
-						if (pqInfo.PolicyQualifierId.Value != "1.3.6.1.5.5.7.2.2")
-						{
-							continue;
-						}
-						UserNotice notice = new UserNotice();
-						notice.Decode(pqInfo.Qualifier.Encode());
-						AsnString text = notice.ExplicitText.Value as AsnString;
-						if (text != null && !String.IsNullOrEmpty(text.Value))
-						{
-							return result;
-						}
-					}
+					return result;
 				}
 			}
 			catch (Exception)
@@ -46,6 +33,31 @@ namespace CalvoTec
 				return result.ReturnFailed("Sertifika İlkeleri eklentisi çözümlenemedi!");
 			}
 			return result.ReturnFailed("Sertifika TK uyumlu değil! Sertifika İlkelerinde TK İbaresi Yok!");
+		}
+
+		/// <summary>
+		/// The explicit text of the first user notice (1.3.6.1.5.5.7.2.2) that has one; null if none has.
+		/// </summary>
+		internal static string ExplicitTextOfUserNotice(CertificatePolicies policies)
+		{
+			foreach (PolicyInformation policyInfo in policies)
+			{
+				foreach (PolicyQualifierInfo pqInfo in policyInfo.PolicyQualifiers)
+				{
+					if (pqInfo.PolicyQualifierId.Value != "1.3.6.1.5.5.7.2.2")
+					{
+						continue;
+					}
+					UserNotice notice = new UserNotice();
+					notice.Decode(pqInfo.Qualifier.Encode());
+					AsnString text = notice.ExplicitText.Value as AsnString;
+					if (text != null && !String.IsNullOrEmpty(text.Value))
+					{
+						return text.Value;
+					}
+				}
+			}
+			return null;
 		}
 	}
 }
