@@ -17,7 +17,7 @@ namespace ZalneRio
         ESX_L_T2 = 1 << 7,
         ESA = 1 << 8,
         // A signature inside a PDF; the CalvoTec validators do not descend into its serial
-        // signatures. No reader in the tree sets it yet.
+        // signatures. Nothing in the tree sets it.
         SignedPDF = 1 << 9,
     }  
 }
