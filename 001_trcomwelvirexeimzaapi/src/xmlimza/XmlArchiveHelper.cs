@@ -962,7 +962,7 @@ namespace tr.com.welvirex.eimza.api.xmlimza
                 xmlNode = optimizedDocument.ImportNode(xmlImza.XmlElement, true);
                 foreach (XmlAttribute innerAttribute in xmlImza.XmlElement.OwnerDocument.DocumentElement.Attributes)
                 {
-                    if (innerAttribute.Name.StartsWith("xmlns"))
+                    if (innerAttribute.Name.StartsWith("xmlns") && innerAttribute.Name != (xmlNode.Prefix.Length == 0 ? "xmlns" : "xmlns:" + xmlNode.Prefix))
                     {
                         XmlAttribute cloneNodeAttribute = optimizedDocument.CreateAttribute(innerAttribute.Name);
                         cloneNodeAttribute.Value = innerAttribute.Value;
@@ -1223,7 +1223,7 @@ namespace tr.com.welvirex.eimza.api.xmlimza
                 optimizedXmlElement = optimizedDocument.ImportNode(xmlImza.XmlElement, true);
                 foreach (XmlAttribute innerAttribute in xmlImza.XmlElement.OwnerDocument.DocumentElement.Attributes)
                 {
-                    if (innerAttribute.Name.StartsWith("xmlns"))
+                    if (innerAttribute.Name.StartsWith("xmlns") && innerAttribute.Name != (optimizedXmlElement.Prefix.Length == 0 ? "xmlns" : "xmlns:" + optimizedXmlElement.Prefix))
                     {
                         XmlAttribute cloneNodeAttribute = optimizedDocument.CreateAttribute(innerAttribute.Name);
                         cloneNodeAttribute.Value = innerAttribute.Value;
@@ -1296,7 +1296,7 @@ namespace tr.com.welvirex.eimza.api.xmlimza
                 optimizedXmlElement = optimizedDocument.ImportNode(xmlImza.XmlElement, true);
                 foreach (XmlAttribute innerAttribute in xmlImza.XmlElement.OwnerDocument.DocumentElement.Attributes)
                 {
-                    if (innerAttribute.Name.StartsWith("xmlns"))
+                    if (innerAttribute.Name.StartsWith("xmlns") && innerAttribute.Name != (optimizedXmlElement.Prefix.Length == 0 ? "xmlns" : "xmlns:" + optimizedXmlElement.Prefix))
                     {
                         XmlAttribute cloneNodeAttribute = optimizedDocument.CreateAttribute(innerAttribute.Name);
                         cloneNodeAttribute.Value = innerAttribute.Value;
@@ -1352,13 +1352,13 @@ namespace tr.com.welvirex.eimza.api.xmlimza
                     // The referenced element is canonicalized as the root of a separate document.
                     // The document element's xmlns declarations are copied onto it so that
                     // prefixes declared only on the outer root still resolve and appear in the
-                    // canonical form.
+                    // canonical form; the node binds its own prefix itself.
                     XmlDocument optimizedDocument = new XmlDocument();
                     optimizedDocument.RemoveAll();
                     XmlNode optimizedNode = optimizedDocument.ImportNode(node2, true);
                     foreach (XmlAttribute innerAttribute in xmlImza.XmlElement.OwnerDocument.DocumentElement.Attributes)
                     {
-                        if (innerAttribute.Name.StartsWith("xmlns"))
+                        if (innerAttribute.Name.StartsWith("xmlns") && innerAttribute.Name != (optimizedNode.Prefix.Length == 0 ? "xmlns" : "xmlns:" + optimizedNode.Prefix))
                         {
                             XmlAttribute cloneNodeAttribute = optimizedDocument.CreateAttribute(innerAttribute.Name);
                             cloneNodeAttribute.Value = innerAttribute.Value;

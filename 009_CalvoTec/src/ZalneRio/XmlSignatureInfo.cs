@@ -417,7 +417,7 @@ namespace ZalneRio
 
                 foreach (XmlAttribute attr in xmlImza.OwnerDocument.DocumentElement.Attributes)
                 {
-                    if (attr.Name.StartsWith("xmlns"))
+                    if (attr.Name.StartsWith("xmlns") && attr.Name != (imzaNode.Prefix.Length == 0 ? "xmlns" : "xmlns:" + imzaNode.Prefix))
                     {
                         XmlAttribute newAttr = xmlDoc.CreateAttribute(attr.Name);
                         newAttr.Value = attr.Value;
@@ -471,7 +471,7 @@ namespace ZalneRio
 
                 foreach (XmlAttribute attr in xmlImza.OwnerDocument.DocumentElement.Attributes)
                 {
-                    if (attr.Name.StartsWith("xmlns"))
+                    if (attr.Name.StartsWith("xmlns") && attr.Name != (imzaNode.Prefix.Length == 0 ? "xmlns" : "xmlns:" + imzaNode.Prefix))
                     {
                         XmlAttribute newAttr = xmlDocClone.CreateAttribute(attr.Name);
                         newAttr.Value = attr.Value;
@@ -539,7 +539,7 @@ namespace ZalneRio
 
                 foreach (XmlAttribute attr in xmlImza.OwnerDocument.DocumentElement.Attributes)
                 {
-                    if (attr.Name.StartsWith("xmlns"))
+                    if (attr.Name.StartsWith("xmlns") && attr.Name != (imzaNode.Prefix.Length == 0 ? "xmlns" : "xmlns:" + imzaNode.Prefix))
                     {
                         XmlAttribute newAttr = xmlDoc.CreateAttribute(attr.Name);
                         newAttr.Value = attr.Value;
@@ -679,7 +679,7 @@ namespace ZalneRio
 
                 foreach (XmlAttribute attr in imzaNode.OwnerDocument.DocumentElement.Attributes)
                 {
-                    if (attr.Name.StartsWith("xmlns"))
+                    if (attr.Name.StartsWith("xmlns") && attr.Name != (xmlImza.Prefix.Length == 0 ? "xmlns" : "xmlns:" + xmlImza.Prefix))
                     {
                         XmlAttribute newAttr = xmlDoc.CreateAttribute(attr.Name);
                         newAttr.Value = attr.Value;
@@ -751,7 +751,7 @@ namespace ZalneRio
 
                 foreach (XmlAttribute attr in xmlNode.OwnerDocument.DocumentElement.Attributes)
                 {
-                    if (attr.Name.StartsWith("xmlns"))
+                    if (attr.Name.StartsWith("xmlns") && attr.Name != (xmlImza.Prefix.Length == 0 ? "xmlns" : "xmlns:" + xmlImza.Prefix))
                     {
                         XmlAttribute newAttr = xmlDoc.CreateAttribute(attr.Name);
                         newAttr.Value = attr.Value;

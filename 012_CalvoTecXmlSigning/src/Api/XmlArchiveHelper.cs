@@ -57,12 +57,13 @@ namespace CalvoTec.XmlSigning.Api
                 documentNode = doc.ImportNode((XmlNode)xmlImza.SignatureElement, true);
                 // Namespace declarations made on the host root are copied onto the imported
                 // signature, so prefixes that were in scope at the original position still resolve
-                // and canonicalize to the same bytes.
+                // and canonicalize to the same bytes. The declaration of the signature's own prefix
+                // is skipped: the signature binds that one itself.
                 foreach (XmlAttribute attribute in xmlImza.SignatureElement.OwnerDocument.DocumentElement.Attributes)
                 {
                     // Only attributes whose name starts with "xmlns" are copied. Other root
                     // attributes would change the canonical form.
-                    if (attribute.Name.StartsWith("xmlns"))
+                    if (attribute.Name.StartsWith("xmlns") && attribute.Name != (documentNode.Prefix.Length == 0 ? "xmlns" : "xmlns:" + documentNode.Prefix))
                     {
                         XmlAttribute attributeClone = doc.CreateAttribute(attribute.Name);
                         attributeClone.Value = attribute.Value;
@@ -905,7 +906,7 @@ namespace CalvoTec.XmlSigning.Api
                 documentNode = doc.ImportNode((XmlNode)xmlImza.SignatureElement, true);
                 foreach (XmlAttribute attribute in xmlImza.SignatureElement.OwnerDocument.DocumentElement.Attributes)
                 {
-                    if (attribute.Name.StartsWith("xmlns"))
+                    if (attribute.Name.StartsWith("xmlns") && attribute.Name != (documentNode.Prefix.Length == 0 ? "xmlns" : "xmlns:" + documentNode.Prefix))
                     {
                         XmlAttribute attributeClone = doc.CreateAttribute(attribute.Name);
                         attributeClone.Value = attribute.Value;
@@ -1104,7 +1105,7 @@ namespace CalvoTec.XmlSigning.Api
                 documentNode = doc.ImportNode((XmlNode)xmlImza.SignatureElement, true);
                 foreach (XmlAttribute attribute in xmlImza.SignatureElement.OwnerDocument.DocumentElement.Attributes)
                 {
-                    if (attribute.Name.StartsWith("xmlns"))
+                    if (attribute.Name.StartsWith("xmlns") && attribute.Name != (documentNode.Prefix.Length == 0 ? "xmlns" : "xmlns:" + documentNode.Prefix))
                     {
                         XmlAttribute attributeClone = doc.CreateAttribute(attribute.Name);
                         attributeClone.Value = attribute.Value;
@@ -1144,7 +1145,7 @@ namespace CalvoTec.XmlSigning.Api
                 documentNode = doc.ImportNode((XmlNode)xmlImza.SignatureElement, true);
                 foreach (XmlAttribute attribute in xmlImza.SignatureElement.OwnerDocument.DocumentElement.Attributes)
                 {
-                    if (attribute.Name.StartsWith("xmlns"))
+                    if (attribute.Name.StartsWith("xmlns") && attribute.Name != (documentNode.Prefix.Length == 0 ? "xmlns" : "xmlns:" + documentNode.Prefix))
                     {
                         XmlAttribute attributeClone = doc.CreateAttribute(attribute.Name);
                         attributeClone.Value = attribute.Value;
@@ -1197,7 +1198,7 @@ namespace CalvoTec.XmlSigning.Api
                 documentNode = doc.ImportNode((XmlNode)xmlImza.SignatureElement, true);
                 foreach (XmlAttribute attribute in xmlImza.SignatureElement.OwnerDocument.DocumentElement.Attributes)
                 {
-                    if (attribute.Name.StartsWith("xmlns"))
+                    if (attribute.Name.StartsWith("xmlns") && attribute.Name != (documentNode.Prefix.Length == 0 ? "xmlns" : "xmlns:" + documentNode.Prefix))
                     {
                         XmlAttribute attributeClone = doc.CreateAttribute(attribute.Name);
                         attributeClone.Value = attribute.Value;
@@ -1253,7 +1254,7 @@ namespace CalvoTec.XmlSigning.Api
                 {
                     foreach (XmlAttribute attribute in xmlImza.SignatureElement.OwnerDocument.DocumentElement.Attributes)
                     {
-                        if (attribute.Name.StartsWith("xmlns"))
+                        if (attribute.Name.StartsWith("xmlns") && attribute.Name != (clonedVB.Prefix.Length == 0 ? "xmlns" : "xmlns:" + clonedVB.Prefix))
                         {
                             XmlAttribute attributeClone = docc.CreateAttribute(attribute.Name);
                             attributeClone.Value = attribute.Value;

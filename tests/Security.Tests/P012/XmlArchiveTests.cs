@@ -2,6 +2,7 @@ using System.Xml;
 using CalvoTec.TimeStamping;
 using CalvoTec.XmlSigning.Api;
 using Security.Tests.Helpers;
+using Security.Tests.P006;
 using Xunit;
 using ZalneRio;
 using ZalneRio.Config;
@@ -9,17 +10,53 @@ using ZalneRio.Config;
 namespace Security.Tests.P012
 {
     /// <summary>Job 4: XAdES upgrades with XmlArchiveManager on the shared stand-in server (TSA, OCSP responders, CRL points).</summary>
+    [Collection("Token")]
     public class XmlArchiveTests
     {
         [Fact]
         public void Upgrades_T_XL_XLType1_Archive_ValidateAfterEach()
         {
-            StandInServerFixture fx = XmlTestSupport.Fixture;
-            WelvirexConfig cfg = Config();
-            var tsa = new TsHandler(new TimeStampRequestSender { Url = fx.Server.TsaUrl, UserName = fx.Pki.TsaUser, Password = fx.Pki.TsaPassword, RequireAuthorization = true });
-            tsa.Digestor = new DotNetSha256Digestor();
+            TsHandler tsa = Tsa();
+            UpgradeAndValidate(XmlArchiveManager.GetSignatures(XmlTestSupport.MobileTwoStepEnveloped())[0], tsa);
 
-            XmlArchiveManager signature = XmlArchiveManager.GetSignatures(XmlTestSupport.MobileTwoStepEnveloped())[0];
+            XmlArchiveManager type1 = XmlArchiveManager.GetSignatures(XmlTestSupport.MobileTwoStepEnveloped())[0];
+            type1.XadeXLongT1(tsa);
+            type1 = Reread(type1, SignatureType.ESX_L_T1);
+            AssertValid(type1, Config(), "X-L type 1");
+        }
+
+        /// <summary>Issue 11: a token signature, not yet saved, under a root that declares a default namespace.</summary>
+        [Fact]
+        public void Upgrades_DefaultNamespaceRoot_ValidateAfterEach()
+        {
+            using (var token = new LoggedInToken())
+            {
+                var xsp = new XmlSigningParams { SigningMode = SigningMode.Device, Device = token.Device, DigestMethod = XmlTestSupport.Sha256, AddSignedProperties = true,
+                    SigningCertificate = XmlTestSupport.TokenCertificate(token.Device, "Xml Default Namespace") };
+                var doc = new XmlDocument { PreserveWhitespace = true };
+                doc.LoadXml("<Fatura xmlns=\"urn:ornek:fatura\" xmlns:p=\"urn:ornek:p\"><Baslik Id=\"baslik\"><p:No>1</p:No></Baslik></Fatura>");
+                var signer = new XmlDeviceSignerEnveloped();
+                signer.SetDocument(doc);
+                signer.SignatureHolderElement = doc.DocumentElement;
+                signer.AddTbsNode("", "", "", "", new System.Security.Cryptography.Xml.XmlDsigEnvelopedSignatureTransform());
+                signer.Sign(xsp);
+                // With MinimizeLargeXMLFiles the time stamps are checked on copies too, not only made on them.
+                WelvirexConfig.DefaultConfig.MinimizeLargeXMLFiles = true;
+                try
+                {
+                    UpgradeAndValidate(XmlArchiveManager.GetSignatures(doc)[0], Tsa());
+                }
+                finally
+                {
+                    WelvirexConfig.DefaultConfig.MinimizeLargeXMLFiles = false;
+                }
+            }
+        }
+
+        /// <summary>BES, then T, X-L and A, each saved, read back and validated.</summary>
+        private static void UpgradeAndValidate(XmlArchiveManager signature, TsHandler tsa)
+        {
+            WelvirexConfig cfg = Config();
             AssertValid(signature, cfg, "BES");
 
             signature.AddSignatureTimeStamp(tsa);
@@ -37,11 +74,14 @@ namespace Security.Tests.P012
             signature.AddArchiveTimeStamp(tsa);
             signature = Reread(signature, SignatureType.ESA);
             AssertValid(signature, cfg, "A");
+        }
 
-            XmlArchiveManager type1 = XmlArchiveManager.GetSignatures(XmlTestSupport.MobileTwoStepEnveloped())[0];
-            type1.XadeXLongT1(tsa);
-            type1 = Reread(type1, SignatureType.ESX_L_T1);
-            AssertValid(type1, cfg, "X-L type 1");
+        private static TsHandler Tsa()
+        {
+            StandInServerFixture fx = XmlTestSupport.Fixture;
+            var tsa = new TsHandler(new TimeStampRequestSender { Url = fx.Server.TsaUrl, UserName = fx.Pki.TsaUser, Password = fx.Pki.TsaPassword, RequireAuthorization = true });
+            tsa.Digestor = new DotNetSha256Digestor();
+            return tsa;
         }
 
         /// <summary>Product defaults, with folders in a temporary directory and the stand-in roots trusted.</summary>
