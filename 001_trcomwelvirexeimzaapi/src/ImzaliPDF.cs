@@ -63,6 +63,7 @@ namespace tr.com.welvirex.eimza.api
         public ImzaliPdf(byte[] pdfBytes)
         {
             this.pdfDocument = pdfBytes;
+            initializeSignatures(pdfBytes);
         }
 
 		#endregion

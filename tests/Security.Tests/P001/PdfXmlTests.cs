@@ -69,6 +69,12 @@ namespace Security.Tests.P001
             Assert.True(pk.Verify());
             Assert.Contains(ApiCard.SignerName, pk.SigningCertificate.SubjectDN.ToString());
             Assert.Equal("Ankara", pk.Location);
+
+            // Signed again by the root: ImzaliPdf lists both signers; an unsigned PDF none.
+            ImzaliPdf imzali = new ImzaliPdf(new PdfImzaci(kart, ApiCard.Root(kart)).Imzala(pdf, p));
+            Assert.True(imzali.ImzaliMi);
+            Assert.Equal(new[] { imzaci.KonuDN, ApiCard.Root(kart).KonuDN }, imzali.Imzalar.Select(i => i.ImzaciSertifikasi.KonuDN));
+            Assert.False(new ImzaliPdf(Pdf()).ImzaliMi);
         }
 
         [Fact]
