@@ -143,8 +143,7 @@ namespace CalvoTec
             #region Seri imzalarin kontrolu
 
             // Inner signatures are validated recursively with fresh validators, except for signed
-            // PDFs; their results are added but no early return follows, so a failing inner
-            // signature only changes the final code.
+            // PDFs; the first one that is not Ok stops the rest, so its code is the final code.
             if (validateSerialSignatures && signature.SignatureType != SignatureType.SignedPDF) // Eger imza seri bir imza ise
             {
                 SignatureValidator sigValidator = null;
@@ -153,6 +152,10 @@ namespace CalvoTec
                     sigValidator = new SignatureValidator(sigInfo);
                     WelvirexConfig.CopyConfig(this, sigValidator);
                     res.AddInnerResult(sigValidator.Validate(verifier));
+                    if (res.Code != ResultCode.Ok)
+                    {
+                        break;
+                    }
                 }
             }
 

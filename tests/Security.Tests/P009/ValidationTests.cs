@@ -55,6 +55,29 @@ namespace Security.Tests.P009
             Assert.Contains("iptal", refused.GetLog(), StringComparison.OrdinalIgnoreCase);
         }
         [Fact]
+        public void A_revoked_counter_signature_read_before_a_good_one_refuses_the_document()
+        {
+            // Two counter signatures on one signature; the one the DER SET puts first is revoked.
+            WelvirexConfig cfg = P009Support.Config(RevocationCheckTypes.OCSP, CrlCheckOption.ESHS, OcspCheckOption.EshsOnly);
+            StandInCredential[] counters = { fx.NewSigner("Seri Imzaci A"), fx.NewSigner("Seri Imzaci B") };
+            var document = new Document(data);
+            using (var token = new LoggedInToken())
+            {
+                document.Sign(P009Support.Signer(token.Device, fx.NewSigner("Seri Imzalanan")), new List<Pkcs9Attribute> { new SigningTimeAttr(DateTime.UtcNow) });
+                foreach (StandInCredential counter in counters)
+                    document.SignatureInfos[0].SignOver(P009Support.Signer(token.Device, counter), new List<Pkcs9Attribute> { new SigningTimeAttr(DateTime.UtcNow) });
+            }
+            List<SignatureInfo> read = new Document(document.SignedData).SignatureInfos[0].SignatureInfos;
+            StandInCredential revoked = Array.Find(counters, c => c.Certificate.GetEncoded().AsSpan().SequenceEqual(read[0].Certificate.RawData));
+            fx.Pki.Revoke(revoked.Certificate, Org.BouncyCastle.Asn1.X509.CrlReason.KeyCompromise);
+            Assert.Equal(2, read.Count);
+            Assert.NotEqual(revoked.Certificate.GetEncoded(), read[1].Certificate.RawData);
+
+            Result r = new DocumentValidator { Config = cfg }.Validate(document.SignedData, new ZalveRia.VerificationProvider());
+            Assert.NotEqual(ResultCode.Successful, r.Code);
+            Assert.Contains("Sertifika geçersiz!", r.GetLog());
+        }
+        [Fact]
         public void CertificateValidator_checks_chain_revocation_expiry_and_qualification()
         {
             CertificateInfo good = info(fx.NewSigner("Sertifika Dogrulanan"));
