@@ -81,15 +81,16 @@ namespace BelmeTo {
 			else
 			{
                 // A run of leading zeros collapses to one digit before padding, e.g. "000A" gives
-                // "0a" and "0000" gives "00".
+                // "0a" and "0000" gives "00". That zero is dropped when the next digit leaves the
+                // sign bit clear, so "012" gives "12" and the integer stays minimal.
                 for (int i = 1; i < newInput.Length; i++) {
                     if (newInput[0] != newInput[i])
                         break;
                     n = i;
                 }
-				if(n + 1 < newInput.Length && (Convert.ToByte(new string(newInput[n+1],1),16)^Convert.ToByte(new string(newInput[n],1),16)) > 0x80)
+				if(n + 1 < newInput.Length && (Convert.ToByte(new string(newInput[n+1],1),16)^Convert.ToByte(new string(newInput[n],1),16)) < 0x8)
 	            {//maintain the first sign bit
-	                ret = new string(newInput, n+1,newInput.Length-n);
+	                ret = new string(newInput, n+1,newInput.Length-n-1);
 	            }
 	            else
 	            {

@@ -66,7 +66,9 @@ namespace CalvoTec.TimeStamping
                 s = s + Convert.ToString(b, 16);
             }
 
-            return s.ToUpper();
+            // A zero in front keeps the nonce positive: a first digit 8 to F would set the sign
+            // bit, and "FF8…" is not a minimal INTEGER, which a time stamp server refuses.
+            return "0" + s.ToUpper();
         }
     }
 }

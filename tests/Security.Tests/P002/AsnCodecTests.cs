@@ -219,6 +219,16 @@ namespace Security.Tests.P002
             Assert.Equal(responseDer, response.Encode());
         }
 
+        /// <summary>A time-stamp nonce such as "01F" must encode minimally, or a TSA refuses the request.</summary>
+        [Theory]
+        [InlineData("01F", "02011F")]
+        [InlineData("0080", "02020080")]
+        [InlineData("ABC", "02020ABC")]
+        public void BigInteger_EncodesMinimally(string hex, string der)
+        {
+            Assert.Equal(der, Convert.ToHexString(new AsnBigInteger(hex).Encode()));
+        }
+
         [Theory]
         [InlineData("20260304050607Z", 0L)]
         [InlineData("20260304050607.5Z", 5_000_000L)]
