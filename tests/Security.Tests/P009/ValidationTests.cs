@@ -191,14 +191,15 @@ namespace Security.Tests.P009
         public void Custom_CRL_finder_is_taken_from_the_validation_config()
         {
             CertificateInfo good = info(fx.NewSigner("Ozel Sil Bulucu"));
-            DateTime now = DateTime.UtcNow;
             List<byte[]> crls;
             using (var http = new System.Net.Http.HttpClient())
                 crls = new List<byte[]> { http.GetByteArrayAsync(fx.BaseUrl + "/crl/ca.crl").Result, http.GetByteArrayAsync(fx.BaseUrl + "/crl/root.crl").Result };
             WelvirexConfig cfg = P009Support.Config(RevocationCheckTypes.CRL, CrlCheckOption.Custom, OcspCheckOption.EshsOnly);
             cfg.CustomCrlFinder = new GivenCrlFinder(crls);
 
-            Result r = CertificateValidator.Validate(good, CertificateType.SigningCertificate, now, cfg);
+            // Checked at the second the CA's list was published: a list serves from its ThisUpdate on.
+            DateTime published = new Org.BouncyCastle.X509.X509CrlParser().ReadCrl(crls[0]).ThisUpdate;
+            Result r = CertificateValidator.Validate(good, CertificateType.SigningCertificate, published, cfg);
             assertCode(ResultCode.Successful, r);
             Assert.Contains("Sil verilen listede aranıyor", r.GetLog());
         }

@@ -144,8 +144,8 @@ namespace CalvoTec.Validation.Crl.Find
                         if (Utils.CompareDateTime(controlTime.Value, singleCrl.TbsCertList.NextUpdate.Value) < 0)
                         {
                             bool elig = false;
-                            // A list published before the control time is always eligible.
-                            if (Utils.CompareDateTime(controlTime.Value, singleCrl.TbsCertList.ThisUpdate.Value) > 0)
+                            // A list published before or at the control time is always eligible.
+                            if (Utils.CompareDateTime(controlTime.Value, singleCrl.TbsCertList.ThisUpdate.Value) >= 0)
                                 elig = true;
                             else if (Utils.CompareDateTime(controlTime.Value, singleCrl.TbsCertList.ThisUpdate.Value) < 0
                                 && (config.AcceptLaterCRL || Utils.CompareDateTime(controlTime.Value.AddDays(1), singleCrl.TbsCertList.ThisUpdate.Value) > 0))
