@@ -138,6 +138,8 @@ static class Program
         byte[] imzaliPdf = new PdfImzaci(kart, imzaci).Imzala(OrnekPdf(), PdfParametreleri());
         File.WriteAllBytes(Path.Combine(work, "signed.pdf"), imzaliPdf);
         Step("PDF", imzaliPdf.Length + " bytes, written to " + Path.Combine(work, "signed.pdf"));
+        ImzaliPdf okunanPdf = new ImzaliPdf(imzaliPdf);
+        Step("PDF read back", "signed: " + okunanPdf.ImzaliMi + ", signer: " + okunanPdf.Imzalar[0].ImzaciSertifikasi.Sahibi);
 
         // 7. An enveloped XML signature (XmlImzaciSarilmis), found again and verified with XmlImzaV2
         // (chain to the root in the root store, revocation from the published CRL).
