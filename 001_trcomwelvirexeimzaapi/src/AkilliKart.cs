@@ -164,10 +164,9 @@ namespace tr.com.welvirex.eimza.api
             {
                 if (useCryptoUser)
                 {
-                    // The isLunaV6 argument is not read; true is always passed to the device on
-                    // the crypto user path.
+                    // The isLunaV6 argument is passed to the device on the crypto user path.
                     this.oturumAcikMi =
-                        kartSeti.Device.Login(kartSeti.Device.Slots[slotIndex], pin, useCryptoUser, true);
+                        kartSeti.Device.Login(kartSeti.Device.Slots[slotIndex], pin, useCryptoUser, isLunaV6);
                 }
                 else
                 {
@@ -185,8 +184,9 @@ namespace tr.com.welvirex.eimza.api
 		* Logouts device session.
 		*/
 		public void OturumKapat () {
-			// Logs out at device level, and the oturumAcikMi flag is left as it was.
+			// Logs out at device level, and the oturumAcikMi flag is cleared.
 			kartSeti.Device.Logout ();
+			this.oturumAcikMi = false;
 		}
 
 		/**

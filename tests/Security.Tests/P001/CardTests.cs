@@ -33,7 +33,8 @@ namespace Security.Tests.P001
             Sertifika imzaci = ApiCard.Signer(kart);
             Assert.True(kart.OturumAcikMi);
             kart.OturumKapat();
-            // Without a session the card no longer signs (OturumAcikMi keeps its last value).
+            // Without a session the card reports none and no longer signs.
+            Assert.False(kart.OturumAcikMi);
             Assert.ThrowsAny<Exception>(() => AracKutusu.AyrikImzala(kart, imzaci, new byte[32], OzetTipi.SHA256));
             Assert.False(kart.OturumAc("000000"));
 
