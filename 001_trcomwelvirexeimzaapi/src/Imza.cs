@@ -338,6 +338,7 @@ namespace tr.com.welvirex.eimza.api
                 {
                     foreach (Imza seriImza in SeriImzalar)
                     {
+                        seriImza.CAdESXLongToEST();
                         seriImza.CAdEST1ToEST();
                     }
                 }

@@ -139,6 +139,33 @@ namespace Security.Tests.P001
         }
 
         [Fact]
+        public void Xlong_signature_and_its_serial_signature_are_downgraded_to_est()
+        {
+            byte[] der = ApiCard.Signer(ApiCard.Card()).Veri;
+            using (Device device = ApiCard.LoggedInDevice())
+            {
+                ISignatureProvider sp = new DeviceSignFactory(device).GetInstance(new CertificateInfo(der));
+                sp.SetDigest(new DotNetSha256Digestor());
+                Document doc = new Document(Veri);
+                doc.Sign(sp, new List<Pkcs9Attribute> { new SigningTimeAttr(DateTime.Now) });
+                doc.SignatureInfos[0].SignOver(sp, new List<Pkcs9Attribute>());
+                Thread.Sleep(1100);
+                ArchiveManager.DefaultInstance.Config = WelvirexConfig.DefaultConfig;
+                foreach (SignatureInfo si in new[] { doc.SignatureInfos[0], doc.SignatureInfos[0].SignatureInfos[0] })
+                {
+                    ArchiveManager.DefaultInstance.AddTimeStamp(si, ApiCard.TsHandler(), TimeStampType.Signature);
+                    ArchiveManager.DefaultInstance.AddArchiveReferencesAndValues(si, DateTime.Now);
+                }
+                ImzaliVeri iv = new ImzaliVeri(doc.SignedData);
+                Assert.Equal(ImzaTipi.ESXLONG, iv.Imzalar[0].SeriImzalar[0].Tip);
+
+                AracKutusu.CAdESXLongImzalariESTYap(iv);
+                Imza est = new ImzaliVeri(iv.ImzaliBelge).Imzalar[0];
+                Assert.Equal(new[] { ImzaTipi.EST, ImzaTipi.EST }, new[] { est.Tip, est.SeriImzalar[0].Tip });
+            }
+        }
+
+        [Fact]
         public void Pdf_verification_refuses_and_runs_behind_the_check()
         {
             AkilliKart kart = ApiCard.Card();
