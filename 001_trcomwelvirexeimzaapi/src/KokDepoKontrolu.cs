@@ -111,11 +111,11 @@ namespace tr.com.welvirex.eimza.api
 		 */
 		internal static string KokKontroluYap () {
 			string result = "";
-			// The check runs once per process; later calls return an empty string even when the
-			// first check failed.
+			// The check runs until it passes once; after that, later calls return an empty
+			// string.
 			if (!kokKontroluYapildi) {
 				result = getControlResult ();
-				kokKontroluYapildi = true;
+				kokKontroluYapildi = (result == "");
 			}
 			return result;
 		}
