@@ -43,7 +43,9 @@ namespace tr.com.welvirex.eimza.api.araclar
 			get {
 				StringBuilder error = new StringBuilder ();
 
-				fillErrors (result, error);
+				if (result != null) {
+					fillErrors (result, error);
+				}
 
 				return error.ToString ();
 			}
