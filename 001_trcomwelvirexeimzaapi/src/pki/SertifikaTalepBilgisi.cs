@@ -44,7 +44,8 @@ namespace tr.com.welvirex.eimza.api.pki
             {
                 foreach (BelmeTo.X509.Attribute attr in certReq.CertificationRequestInfo.Attributes)
                 {
-                    if (attr.Type.Value == "2.5.4.14")
+                    // The PKCS#9 extensionRequest; "2.5.4.14" is read too, as earlier requests made by Sertifikaci carry it.
+                    if (attr.Type.Value == "1.2.840.113549.1.9.14" || attr.Type.Value == "2.5.4.14")
                     {
                         if (attr.Values.Count > 0)
                         {

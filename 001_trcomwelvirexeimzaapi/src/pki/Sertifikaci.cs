@@ -51,9 +51,9 @@ namespace tr.com.welvirex.eimza.api.pki
             if (exts.Count > 0)
             {
                 BelmeTo.X509.Attribute attr = new BelmeTo.X509.Attribute();
-                // FromCertificationRequest looks for this same type value when it reads the
-                // alternative name back, so both must change together.
-                attr.Type.Value = "2.5.4.14";
+                // The PKCS#9 extensionRequest type, under which FromCertificationRequest reads the
+                // alternative name back.
+                attr.Type.Value = "1.2.840.113549.1.9.14";
                 AsnOpenType o = new AsnOpenType();
                 o.Decode(exts.Encode());
                 attr.Values.Add(o);

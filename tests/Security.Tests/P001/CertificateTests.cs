@@ -89,5 +89,18 @@ namespace Security.Tests.P001
             Assert.True(crl.IsRevoked(bcYeni));
             Assert.False(crl.IsRevoked(bcKok));
         }
+
+        [Fact]
+        public void Alternative_name_of_a_standard_request_is_read()
+        {
+            // A PKCS#10 request from another tool carries the SAN in the PKCS#9 extensionRequest.
+            var keys = TestPki.RsaKeys();
+            var exts = new X509Extensions(new Dictionary<DerObjectIdentifier, X509Extension> {
+                { X509Extensions.SubjectAlternativeName, new X509Extension(false, new DerOctetString(new GeneralNames(new GeneralName(GeneralName.Rfc822Name, "std@p001.test")))) } });
+            var attr = new Org.BouncyCastle.Asn1.Pkcs.AttributePkcs(Org.BouncyCastle.Asn1.Pkcs.PkcsObjectIdentifiers.Pkcs9AtExtensionRequest, new DerSet(exts));
+            var req = new Org.BouncyCastle.Pkcs.Pkcs10CertificationRequest(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory("SHA256WITHRSA", keys.Private),
+                new X509Name("CN=P001 Standard"), keys.Public, new DerSet(attr));
+            Assert.Equal("std@p001.test", new SertifikaTalebi(req.GetEncoded()).Bilgi.KonuAlternatifAdi.EPosta);
+        }
     }
 }
