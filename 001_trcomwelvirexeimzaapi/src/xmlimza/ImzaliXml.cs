@@ -80,12 +80,13 @@ namespace tr.com.welvirex.eimza.api.xmlimza
             foreach (XmlNode sig in signatures)
             {
                 // Counter-signatures are skipped here because they belong to their parent
-                // signature. If every match is a counter-signature, Imzalar becomes an empty
-                // array, not null, so ImzaliMi still returns true.
+                // signature. If every match is a counter-signature, Imzalar stays null, so
+                // ImzaliMi returns false.
                 if (sig.ParentNode != null && sig.ParentNode.LocalName != "CounterSignature")
                     imzalar.Add(XmlImza.FromSignatureNode(sig as XmlElement));
             }
-            this.Imzalar = imzalar.ToArray();
+            if (imzalar.Count > 0)
+                this.Imzalar = imzalar.ToArray();
         }
     }
 }
