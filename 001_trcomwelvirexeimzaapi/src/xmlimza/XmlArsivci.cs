@@ -146,7 +146,8 @@ namespace tr.com.welvirex.eimza.api.xmlimza
             System.Xml.XmlElement qualProp = this.selectOrAppendElement( objNode , "QualifyingProperties" , "http://uri.etsi.org/01903/v1.3.2#" );
             System.Xml.XmlElement unsignedProp = this.selectOrAppendElement( qualProp , "UnsignedProperties" , "http://uri.etsi.org/01903/v1.3.2#" );
             System.Xml.XmlElement unsignedSigProp = this.selectOrAppendElement( unsignedProp , "UnsignedSignatureProperties" , "http://uri.etsi.org/01903/v1.3.2#" );
-            System.Xml.XmlElement counterSig = this.selectOrAppendElement( unsignedSigProp , "CounterSignature" , "http://uri.etsi.org/01903/v1.3.2#" );            
+            System.Xml.XmlElement counterSig = this.XmlElement.OwnerDocument.CreateElement( "CounterSignature" , "http://uri.etsi.org/01903/v1.3.2#" );
+            unsignedSigProp.AppendChild( counterSig );            
 
             imzaci.ImzaDugumuBelirle( counterSig );
             imzaci.Imzala();
@@ -501,7 +502,7 @@ namespace tr.com.welvirex.eimza.api.xmlimza
             if (!(this.XmlElement.SelectSingleNode( "./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CounterSignature" , nsmgr ) is System.Xml.XmlElement counterSigNode))
                 return;
 
-            System.Xml.XmlNodeList list = counterSigNode.SelectNodes( "./ds:Signature" , nsmgr );
+            System.Xml.XmlNodeList list = this.XmlElement.SelectNodes( "./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CounterSignature/ds:Signature" , nsmgr );
             List<XmlImza> imzalar = new List<XmlImza>();
 
             foreach (System.Xml.XmlNode node in list)

@@ -190,16 +190,16 @@ namespace tr.com.welvirex.eimza.api.xmlimza
             }
 
             // The path
-            // Object/QualifyingProperties/UnsignedProperties/UnsignedSignatureProperties/CounterSignature
+            // Object/QualifyingProperties/UnsignedProperties/UnsignedSignatureProperties
             // is reused where it exists and created where it does not, so repeated counter-signing
             // adds no duplicate containers.
             var e_Object = selectOrAppendElement(signatureNode, "Object", "http://www.w3.org/2000/09/xmldsig#");
             var e_QualifyingProperties = selectOrAppendElement(e_Object, "QualifyingProperties", "http://uri.etsi.org/01903/v1.3.2#");
             var e_XadesUnsignedProperties = selectOrAppendElement(e_QualifyingProperties, "UnsignedProperties", "http://uri.etsi.org/01903/v1.3.2#");
             var e_UnsignedSignatureProperties = selectOrAppendElement(e_XadesUnsignedProperties, "UnsignedSignatureProperties", "http://uri.etsi.org/01903/v1.3.2#");
-            // Only the first CounterSignature element is selected, so later counter-signatures are
-            // placed in that same container.
-            var e_CounterSignature = selectOrAppendElement(e_UnsignedSignatureProperties, "CounterSignature", "http://uri.etsi.org/01903/v1.3.2#");
+            // Each counter-signature gets its own new CounterSignature container.
+            var e_CounterSignature = signatureNode.OwnerDocument.CreateElement("CounterSignature", "http://uri.etsi.org/01903/v1.3.2#");
+            e_UnsignedSignatureProperties.AppendChild(e_CounterSignature);
            
             // The holder must be set after the target reference is added and before signing, since
             // Imzala reads both.
