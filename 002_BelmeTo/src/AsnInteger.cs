@@ -149,14 +149,14 @@ namespace BelmeTo
 
             byte current = 0;
 
-            // Bytes are read big-endian and shifted in one by one; the result is not
-            // sign-extended, so a one-byte FF reads back as 255.
+            // Bytes are read big-endian and shifted in one by one; the first byte is
+            // sign-extended, so a one-byte FF reads back as -1.
             integer = 0;
 
             for (int i = 0; i < length.Length; i++)
             {
                 current = str.ReadByte();
-                integer = (integer | current);
+                integer = (i == 0 ? (int)(sbyte)current : (integer | current));
 
                 if (i != length.Length - 1)
                     integer = integer << 8; 

@@ -229,6 +229,18 @@ namespace Security.Tests.P002
             Assert.Equal(der, Convert.ToHexString(new AsnBigInteger(hex).Encode()));
         }
 
+        /// <summary>A negative INTEGER shorter than four bytes, such as -1, reads back with its sign.</summary>
+        [Theory]
+        [InlineData(-1, "0201FF")]
+        [InlineData(128, "02020080")]
+        public void Integer_RoundTripsWithSign(int value, string der)
+        {
+            Assert.Equal(der, Convert.ToHexString(new AsnInteger { Value = value }.Encode()));
+            var decoded = new AsnInteger();
+            decoded.Decode(Convert.FromHexString(der));
+            Assert.Equal(value, decoded.Value);
+        }
+
         [Theory]
         [InlineData("20260304050607Z", 0L)]
         [InlineData("20260304050607.5Z", 5_000_000L)]
