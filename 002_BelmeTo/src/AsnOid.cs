@@ -191,6 +191,7 @@ namespace BelmeTo
                 for (int j = i; j < tmpBytes.Length; j++)
                 {
                     tmp.Add(tmpBytes[j]);
+                    i = j + 1;
                     if ((tmpBytes[j] & 0x80) == 0)
                     {
                         i = j + 1; break;
