@@ -173,9 +173,11 @@ namespace BelmeTo
             {
                 throw new AsnOutofRangeException();
             }
-            // Unlike Add, these items are appended without sorting, so DER output can be out of
-            // order.
-            members.AddRange(t);
+            // As in Add, each item is inserted at its sorted position.
+            foreach (T tt in t)
+            {
+                Add(tt);
+            }
         }
 
         public T this[int index]
