@@ -33,7 +33,8 @@ namespace BelmeTo
             {
                 if (members.Count == 1)
                 {
-                    members.Add(value);
+                    if (value != null)
+                        members.Add(value);
                 }
                 else
                 {
