@@ -38,7 +38,7 @@ namespace BelmeTo.X509.Rfc3281 {
         }
         
         /// <summary>
-        /// PermitUnSpecified defaults to true. The two attribute lists use explicit tags 0 and 1,
+        /// PermitUnSpecified defaults to true. The two attribute lists use implicit tags 0 and 1,
         /// so that either can appear without the other.
         /// </summary>
         public AAControls() {
@@ -49,8 +49,8 @@ namespace BelmeTo.X509.Rfc3281 {
             this.pathLenConstraint.SetAsOptional();
             this.permittedAttrs.SetAsOptional();
             this.excludedAttrs.SetAsOptional();
-            this.permittedAttrs.SetExplicitTagged(AsnClass.Context_Specific, 0);
-            this.excludedAttrs.SetExplicitTagged(AsnClass.Context_Specific, 1);
+            this.permittedAttrs.SetImplicitTagged(AsnClass.Context_Specific, 0);
+            this.excludedAttrs.SetImplicitTagged(AsnClass.Context_Specific, 1);
             members.Add(this.pathLenConstraint);
             members.Add(this.permittedAttrs);
             members.Add(this.excludedAttrs);
