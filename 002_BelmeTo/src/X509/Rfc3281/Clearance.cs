@@ -37,6 +37,7 @@ namespace BelmeTo.X509.Rfc3281 {
         public Clearance() {
             this.policyId = new AsnOid();
             this.classList = new Rfc3281.ClassList(Rfc3281.ClassList.Flags.unaclassified);
+            this.classList.SetAsOptional();
             this.securityCategories = new AsnSetOf<SecurityCategory>();
             this.securityCategories.SetAsOptional();
             this.policyId.SetExplicitTagged(AsnClass.Context_Specific, 0);
