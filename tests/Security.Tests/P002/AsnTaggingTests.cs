@@ -81,6 +81,25 @@ namespace Security.Tests.P002
         }
 
         [Fact]
+        public void AttributeCertificateParts_DecodeImplicitTags_AndReencodeByteForByte()
+        {
+            // RFC 5755 is an IMPLICIT TAGS module: V2Form.baseCertificateID is [0] IMPLICIT IssuerSerial.
+            var issuer = new Org.BouncyCastle.Asn1.X509.GeneralNames(new Org.BouncyCastle.Asn1.X509.GeneralName(new Org.BouncyCastle.Asn1.X509.X509Name("CN=Test CA,C=TR")));
+            byte[] v2FormDer = new Org.BouncyCastle.Asn1.X509.V2Form(issuer, new Org.BouncyCastle.Asn1.X509.IssuerSerial(issuer, new DerInteger(5))).GetEncoded(Asn1Encodable.Der);
+            var v2Form = new BelmeTo.X509.Rfc3281.V2Form();
+            v2Form.Decode(v2FormDer);
+            Assert.Equal(new byte[] { 0x05 }, v2Form.BaseCertificateID.SerialNumber.OctetString);
+            Assert.Equal(v2FormDer, v2Form.Encode());
+
+            // AAControls with pathLenConstraint 1 and permittedAttrs [0] IMPLICIT AttrSpec.
+            byte[] aaDer = new DerSequence(new DerInteger(1), new DerTaggedObject(false, 0, new DerSequence(new DerObjectIdentifier("2.5.4.72")))).GetEncoded(Asn1Encodable.Der);
+            var aaControls = new BelmeTo.X509.Rfc3281.AAControls();
+            aaControls.Decode(aaDer);
+            Assert.Equal("2.5.4.72", aaControls.PermittedAttrs[0].Value);
+            Assert.Equal(aaDer, aaControls.Encode());
+        }
+
+        [Fact]
         public void ExplicitTagOverImplicit_IsRefused()
         {
             var value = new AsnInteger();

@@ -35,8 +35,8 @@ namespace BelmeTo.X509.Rfc3281
             this.objectDigestInfo.SetAsOptional();
             // Context tags 0 and 1 let the decoder tell the two optional fields apart when one is
             // absent.
-            this.baseCertificateID.SetExplicitTagged(BelmeTo.AsnClass.Context_Specific, 0);
-            this.objectDigestInfo.SetExplicitTagged(BelmeTo.AsnClass.Context_Specific, 1);
+            this.baseCertificateID.SetImplicitTagged(BelmeTo.AsnClass.Context_Specific, 0);
+            this.objectDigestInfo.SetImplicitTagged(BelmeTo.AsnClass.Context_Specific, 1);
             this.members.Add(issuerName);
             this.members.Add(baseCertificateID);
             this.members.Add(objectDigestInfo);
