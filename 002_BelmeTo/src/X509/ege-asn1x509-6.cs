@@ -35,7 +35,7 @@ namespace BelmeTo.X509{
 		}
 		
 		/// <summary>
-		/// A type outside the three cases passes unchecked and is still tagged; this.type is not
+		/// A type outside the three cases passes unchecked and is still tagged; this.type is
 		/// set here.
 		/// </summary>
 		public override void SetValueAndType(AsnType asnValue,int type){
@@ -54,6 +54,7 @@ namespace BelmeTo.X509{
 			}
 			
 			this.value=asnValue;
+			this.type=type;
 			this.value.SetImplicitTagged(AsnClass.Context_Specific,type);
 		}
 
