@@ -559,10 +559,10 @@ namespace BelmeTo.X509
 					
 					if(!(asnValue is Name))throw new Exception("tip deger uyumsuzlugu");
 	
-					// This branch returns before this.type is set, so type keeps whatever value it
-					// had before.
+					// This branch returns early, so it sets this.type itself.
 					value=asnValue;
 					value.SetExplicitTagged(AsnClass.Context_Specific,type);
+					this.type=type;
 
 					return;
 
