@@ -26,6 +26,11 @@ namespace Welvirex.Asn1Utils.X509Extensions
             }
         }
 
+        /// <summary>
+        /// Only an IP address that cannot be read is refused, since ToAsn could not encode it. The
+        /// e-mail, DNS and URI patterns refuse some valid names (one-letter labels, other URI
+        /// schemes), and the CA builds names read back from requests, so their result is not used.
+        /// </summary>
         private void checkValidity(string value)
         {
             switch (Type)
@@ -43,7 +48,8 @@ namespace Welvirex.Asn1Utils.X509Extensions
                     break;
 
                 case AlternativeNameType.IPAddress:
-                    ValidityController.IsValidIPAddress(value);
+                    if (!ValidityController.IsValidIPAddress(value))
+                        throw new Exception("gecersiz ip adresi");
                     break;
             }
         }
