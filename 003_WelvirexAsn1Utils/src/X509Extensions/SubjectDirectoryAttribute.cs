@@ -23,14 +23,14 @@ namespace Welvirex.Asn1Utils.X509Extensions
         {
             DateOfBirth value = new DateOfBirth();
             value.Value = dt;
-            return new SubjectDirectoryAttribute(AttributeBuilder.Create("1.3.6.1.5.5.7.11.1", value));
+            return new SubjectDirectoryAttribute(AttributeBuilder.Create("1.3.6.1.5.5.7.9.1", value));
         }
 
         public static SubjectDirectoryAttribute CreatePlaceOfBirthAttr(string value)
         {
             PlaceOfBirth val = new PlaceOfBirth();
             val.Value = value;
-            return new SubjectDirectoryAttribute(AttributeBuilder.Create("1.3.6.1.5.5.7.11.2", val));
+            return new SubjectDirectoryAttribute(AttributeBuilder.Create("1.3.6.1.5.5.7.9.2", val));
         }
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace Welvirex.Asn1Utils.X509Extensions
                     break;
             }
 
-            return new SubjectDirectoryAttribute(AttributeBuilder.Create("1.3.6.1.5.5.7.11.3", g));
+            return new SubjectDirectoryAttribute(AttributeBuilder.Create("1.3.6.1.5.5.7.9.3", g));
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace Welvirex.Asn1Utils.X509Extensions
         {
             CountryOfCitizenship coc = new CountryOfCitizenship();
             coc.Value = value;
-            return new SubjectDirectoryAttribute(AttributeBuilder.Create("1.3.6.1.5.5.7.11.4", coc));
+            return new SubjectDirectoryAttribute(AttributeBuilder.Create("1.3.6.1.5.5.7.9.4", coc));
         }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace Welvirex.Asn1Utils.X509Extensions
         {
             CountryOfResidence coc = new CountryOfResidence();
             coc.Value = value;
-            return new SubjectDirectoryAttribute(AttributeBuilder.Create("1.3.6.1.5.5.7.11.5", coc));
+            return new SubjectDirectoryAttribute(AttributeBuilder.Create("1.3.6.1.5.5.7.9.5", coc));
         }
     }
 }

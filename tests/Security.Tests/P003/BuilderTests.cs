@@ -101,6 +101,14 @@ namespace Security.Tests.P003
             Assert.Equal(new[] { "ali@example.test", "www.example.test", "http://127.0.0.1/" },
                 Enumerable.Range(0, names.Count).SelectMany(i => new GeneralNameParser(names[i]).GetValues()).ToArray());
 
+            var sda = new SubjectDirectoryAttributesBuilder(false);
+            sda.Attributes.Add(SubjectDirectoryAttribute.CreateDateOfBirthAttr(new DateTime(1980, 1, 2, 0, 0, 0, DateTimeKind.Utc)));
+            sda.Attributes.Add(SubjectDirectoryAttribute.CreateCountryOfCitizenshipAttr("TR"));
+            var attrs = new X.SubjectDirectoryAttributes();
+            attrs.Decode(RoundTrip(sda).ExtnValue.Octet);
+            Assert.Equal(new[] { X509Name.DateOfBirth.Id, X509Name.CountryOfCitizenship.Id },
+                Enumerable.Range(0, attrs.Count).Select(i => attrs[i].Type.Value).ToArray());
+
             var nb = new NameBuilder();
             nb.AddMember(NameType.CountryName, "TR");
             nb.AddMember(NameType.OrganizationName, "Test Kurum");
