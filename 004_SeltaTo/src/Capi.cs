@@ -356,11 +356,11 @@ namespace SeltaTo {
             // Reserved pointer argument; it is passed as a reference to zero.
             uint reserved = 0;
 
-            // Flag 0x01 is CKF_DONT_BLOCK, so block == true actually requests the non-blocking
-            // mode. In that mode, when no event is pending, the driver returns CKR_NO_EVENT, which
-            // becomes a CardusException.
+            // Flag 0x01 is CKF_DONT_BLOCK and is sent when block is false, requesting the
+            // non-blocking mode. In that mode, when no event is pending, the driver returns
+            // CKR_NO_EVENT, which becomes a CardusException.
             CKR ret = delForC_WaitForSlotEvent(
-                (uint)(block ? 0x01 : 0x00),
+                (uint)(block ? 0x00 : 0x01),
                 ref slotId,
                 ref reserved);
             // Checked before slotId is relied on.
@@ -405,7 +405,13 @@ namespace SeltaTo {
             // The PIN is copied into unmanaged ANSI memory, but the length passed is the string's
             // character count. That equals the byte count only when every character maps to a
             // single ANSI byte.
-            CKR ret = delForLogin(hSession, type, Marshal.StringToCoTaskMemAnsi(pin), Convert.ToUInt32(pin.Length));
+            IntPtr pinPtr = Marshal.StringToCoTaskMemAnsi(pin);
+            CKR ret;
+            try {
+                ret = delForLogin(hSession, type, pinPtr, Convert.ToUInt32(pin.Length));
+            } finally {
+                Marshal.ZeroFreeCoTaskMemAnsi(pinPtr);
+            }
             // Checked after the driver call.
             checkReturnValue(ret);
         }
@@ -1188,8 +1194,7 @@ namespace SeltaTo {
             checkReturnValue(ret);
 
             // The size from the first call can be an upper bound. For padded mechanisms the second
-            // call may lower pDataLen, yet the array keeps its first-call length, so trailing
-            // bytes can remain zero.
+            // call may lower pDataLen, so the array is trimmed after the second call.
             pData = new byte[pDataLen];
 
             // Second call, which performs the decryption.
@@ -1203,7 +1208,10 @@ namespace SeltaTo {
             // Checked before the data is returned.
             checkReturnValue(ret);
 
-            // The returned array keeps the first-call length.
+            // The returned array is trimmed to the length reported by the second call.
+            if (pDataLen < pData.Length) {
+                Array.Resize(ref pData, (int)pDataLen);
+            }
             return pData;
         }
 
@@ -1311,7 +1319,11 @@ namespace SeltaTo {
             // Checked before the part is returned.
             checkReturnValue(ret);
 
-            // The returned array may be empty when no whole block was ready.
+            // The returned array is trimmed to the length reported by the second call, and may be
+            // empty when no whole block was ready.
+            if (pulPartLen < pPart.Length) {
+                Array.Resize(ref pPart, (int)pulPartLen);
+            }
             return pPart;
         }
 
@@ -1357,7 +1369,11 @@ namespace SeltaTo {
             // Checked before the part is returned.
             checkReturnValue(ret);
 
-            // The returned array may be empty.
+            // The returned array is trimmed to the length reported by the second call, and may be
+            // empty.
+            if (pulLastPartLen < pLastPart.Length) {
+                Array.Resize(ref pLastPart, (int)pulLastPartLen);
+            }
             return pLastPart;
         }
 

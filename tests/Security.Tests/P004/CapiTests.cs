@@ -1,5 +1,7 @@
 using SeltaTo;
+using SeltaTo.DataTypes;
 using SeltaTo.Exceptions;
+using SeltaTo.Flags;
 using Security.Tests.Helpers;
 using Xunit;
 
@@ -35,6 +37,36 @@ namespace Security.Tests.P004
                 capi.Dispose();
             }
             Assert.Throws<CardusException>(() => new Capi(Token.AdapterPath).GetSlotList(true));
+        }
+
+        [Fact]
+        public void Decrypt_WithPaddedMechanism_ReturnsThePlaintextLength()
+        {
+            var capi = new Capi(Token.AdapterPath);
+            capi.Initialize();
+            try
+            {
+                uint slot = capi.GetSlotList(true).First(s => System.Text.Encoding.UTF8.GetString(capi.GetTokenInfo(s).label).Trim() == Token.Label);
+                uint session = capi.OpenSession(slot, false);
+                capi.Login(session, CKU.USER, Token.UserPin);
+                uint key = capi.GenerateKey(session, new Mechanism(CKM.AES_KEY_GEN), new[]
+                {
+                    new CkAttribute(CKA.CLASS, CKO.SECRET_KEY), new CkAttribute(CKA.KEY_TYPE, CKK.AES), new CkAttribute(CKA.TOKEN, false),
+                    new CkAttribute(CKA.ENCRYPT, true), new CkAttribute(CKA.DECRYPT, true), new CkAttribute(CKA.VALUE_LEN, 16u)
+                });
+                var cbcPad = new Mechanism(CKM.AES_CBC_PAD, new byte[16]);
+                byte[] plain = System.Text.Encoding.UTF8.GetBytes("düz metin");
+                capi.EncryptInit(session, cbcPad, key);
+                byte[] cipher = capi.Encrypt(session, plain);
+                // The size query gives the cipher length; the plaintext is shorter.
+                capi.DecryptInit(session, cbcPad, key);
+                Assert.Equal(plain, capi.Decrypt(session, cipher));
+                capi.CloseSession(session);
+            }
+            finally
+            {
+                capi.Dispose();
+            }
         }
     }
 }
