@@ -29,12 +29,12 @@ namespace ZalneRio.Formating
         /// <summary>
         /// Performs RSA Padding operation as required by PKCS1
         /// </summary>
-        /// <returns>Padded byte array of length keySize / 8 - 1 bytes</returns>
+        /// <returns>Padded byte array of length keySize / 8 bytes</returns>
         public static byte[] RsaPaddingPcks1_5(string hashAlgOid, byte[] hash, int keySize)
 		{
-			// The buffer is one byte shorter than the key, e.g. 2048 bits gives 255 bytes, and it
-			// holds only the padding and prefix, not the hash.
-			int en=keySize/8-1;
+			// The buffer is as long as the key, e.g. 2048 bits gives 256 bytes, and it
+			// holds the padding, the prefix and the hash.
+			int en=keySize/8;
 			byte[] paddedData=new byte[en];
 			
 			paddedData[0]=0x00;
@@ -45,9 +45,9 @@ namespace ZalneRio.Formating
 		    int i = 0;
 			int numPadData=0;
 			int templatePosition=0;
-			// The three fixed bytes are 0x00, 0x01 and the 0x00 separator; e.g. 255 - 3 - 19 for
-			// SHA-256 gives 233 bytes of 0xFF.
-			numPadData=en-3-preBytes.Length;
+			// The three fixed bytes are 0x00, 0x01 and the 0x00 separator; e.g. 256 - 3 - 19 - 32 for
+			// SHA-256 gives 202 bytes of 0xFF.
+			numPadData=en-3-preBytes.Length-hash.Length;
 			templatePosition=2;
 			for(i=0;i<numPadData;i++)
 			{
@@ -67,6 +67,8 @@ namespace ZalneRio.Formating
 			{
 				paddedData[i+templatePosition]=preBytes[i];
 			}
+
+			Array.Copy(hash, 0, paddedData, en - hash.Length, hash.Length);
 
 			return paddedData;
 		}
