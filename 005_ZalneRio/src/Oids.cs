@@ -77,19 +77,18 @@ namespace ZalneRio
                     public const string value = "1.2.840.10045.3.0";
 
                     /// <summary>
-                    /// Entries 1 to 9 hold a space before the last arc, so an exact string
-                    /// comparison with a parsed identifier such as "1.2.840.10045.3.0.1" never
-                    /// matches; trim or rebuild the string before comparing.
+                    /// Entries 1 to 9 compare exactly with a parsed identifier such as
+                    /// "1.2.840.10045.3.0.1".
                     /// </summary>
-                    public const string c2pnb163v1 = "1.2.840.10045.3.0. 1";
-                    public const string c2pnb163v2 = "1.2.840.10045.3.0. 2";
-                    public const string c2pnb163v3 = "1.2.840.10045.3.0. 3";
-                    public const string c2pnb176w1 = "1.2.840.10045.3.0. 4";
-                    public const string c2tnb191v1 = "1.2.840.10045.3.0. 5";
-                    public const string c2tnb191v2 = "1.2.840.10045.3.0. 6";
-                    public const string c2tnb191v3 = "1.2.840.10045.3.0. 7";
-                    public const string c2onb191v4 = "1.2.840.10045.3.0. 8";
-                    public const string c2onb191v5 = "1.2.840.10045.3.0. 9";
+                    public const string c2pnb163v1 = "1.2.840.10045.3.0.1";
+                    public const string c2pnb163v2 = "1.2.840.10045.3.0.2";
+                    public const string c2pnb163v3 = "1.2.840.10045.3.0.3";
+                    public const string c2pnb176w1 = "1.2.840.10045.3.0.4";
+                    public const string c2tnb191v1 = "1.2.840.10045.3.0.5";
+                    public const string c2tnb191v2 = "1.2.840.10045.3.0.6";
+                    public const string c2tnb191v3 = "1.2.840.10045.3.0.7";
+                    public const string c2onb191v4 = "1.2.840.10045.3.0.8";
+                    public const string c2onb191v5 = "1.2.840.10045.3.0.9";
                     public const string c2pnb208w1 = "1.2.840.10045.3.0.10";
                     public const string c2tnb239v1 = "1.2.840.10045.3.0.11";
                     public const string c2tnb239v2 = "1.2.840.10045.3.0.12";
@@ -436,13 +435,13 @@ namespace ZalneRio
 
             public static class pda
             {
-                public const string value = "1.3.6.1.5.5.7.11";
+                public const string value = "1.3.6.1.5.5.7.9";
 
-                public const string dateOfBirth = "1.3.6.1.5.5.7.11.1";
-                public const string placeOfBirth = "1.3.6.1.5.5.7.11.2";
-                public const string Gender = "1.3.6.1.5.5.7.11.3";
-                public const string CountryOfCitizenship = "1.3.6.1.5.5.7.11.4";
-                public const string CountryOfResidence = "1.3.6.1.5.5.7.11.5";
+                public const string dateOfBirth = "1.3.6.1.5.5.7.9.1";
+                public const string placeOfBirth = "1.3.6.1.5.5.7.9.2";
+                public const string Gender = "1.3.6.1.5.5.7.9.3";
+                public const string CountryOfCitizenship = "1.3.6.1.5.5.7.9.4";
+                public const string CountryOfResidence = "1.3.6.1.5.5.7.9.5";
             }
 
             public static class pe
@@ -483,13 +482,12 @@ namespace ZalneRio
             public static class dsaWithSha2
             {
                 /// <summary>
-                /// Private, like its ECDSA counterpart; its string equals dsaWithSha1, which the
-                /// SHA-2 variants extend.
+                /// Private, like its ECDSA counterpart; its string equals dsaWithSha1.
                 /// </summary>
                 const string value = "1.2.840.10040.4.3";
 
-                public const string dsaWithSha224 = "1.2.840.10040.4.3.1";
-                public const string dsaWithSha256 = "1.2.840.10040.4.3.2";
+                public const string dsaWithSha224 = "2.16.840.1.101.3.4.3.1";
+                public const string dsaWithSha256 = "2.16.840.1.101.3.4.3.2";
             }
         }
         #endregion
