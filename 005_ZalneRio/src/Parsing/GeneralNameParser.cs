@@ -24,10 +24,9 @@ namespace ZalneRio.Parsing
             GeneralNameType t = generalName.Type;
             switch (t)
             {
-                // otherName gives null, not an empty array, so callers adding the result must
-                // check.
+                // otherName gives an empty array.
                 case GeneralNameType.otherName:
-                    return null;
+                    break;
                 case GeneralNameType.rfc822Name:
                 // Email and DNS names are both stored as IA5 strings.
                 case GeneralNameType.dNSName:

@@ -68,7 +68,7 @@ namespace Security.Tests.P005
             var other = new BelmeTo.X509.GeneralName();
             other.Decode(new BcGeneralName(BcGeneralName.OtherName,
                 new DerSequence(new DerObjectIdentifier("1.2.3"), new DerTaggedObject(true, 0, new DerUtf8String("x")))).GetDerEncoded());
-            Assert.Null(new GeneralNameParser(other).GetValues());
+            Assert.Empty(new GeneralNameParser(other).GetValues());
         }
 
         [Fact]
