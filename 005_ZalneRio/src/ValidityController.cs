@@ -30,7 +30,7 @@ namespace ZalneRio
         public static bool IsValidEmail(string email)
         {
             // Top-level part is limited to 2 to 9 letters.
-            return check(@"^([0-9a-zA-Z]([-.\w]*[0-9a-zA-Z])*@([0-9a-zA-Z][-\w]*[0-9a-zA-Z]\.)+[a-zA-Z]{2,9})$", email);
+            return check(@"^([0-9a-zA-Z]([-.\w]*[0-9a-zA-Z])?@([0-9a-zA-Z][-\w]*[0-9a-zA-Z]\.)+[a-zA-Z]{2,9})$", email);
         }
 
         public static bool IsValidUri(string uri)
