@@ -152,6 +152,7 @@ namespace Welvirex.CryptoHW
 
 				// slotId and hSession are set before the login succeeds and are not reset when it
 				// fails.
+				closeCurrentSession();
 				slotId = slot.Id;
 				hSession = capi.OpenSession(slot.Id, false);
 				capi.Login(hSession, CKU.USER, password);
@@ -184,6 +185,7 @@ namespace Welvirex.CryptoHW
 				else
 					loginErrors[slot.Id] = string.Empty;
 
+				closeCurrentSession();
 				slotId = slot.Id;
 				hSession = capi.OpenSession(slot.Id, false);
 				// Logs in as crypto officer. useCryptoUser is not read, so the overload alone
@@ -215,6 +217,7 @@ namespace Welvirex.CryptoHW
 				else
 					loginErrors[slot.Id] = string.Empty;
 
+				closeCurrentSession();
 				slotId = slot.Id;
 				hSession = capi.OpenSession(slot.Id, false);
 				// Logs in as crypto user. Neither bool argument is read.
@@ -258,6 +261,17 @@ namespace Welvirex.CryptoHW
 			catch { }
 			hSession = 0;
 			slotId = 0;
+		}
+
+		private void closeCurrentSession()
+		{
+			if (hSession == 0)
+				return;
+			try { capi.Logout(hSession); }
+			catch { }
+			try { capi.CloseSession(hSession); }
+			catch { }
+			hSession = 0;
 		}
 		/// <summary>
 		/// TcKimlikNo numarasına göre sertifika arar

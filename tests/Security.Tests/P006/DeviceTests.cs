@@ -3,7 +3,10 @@ using System.Text;
 using BelmeTo.Pkcs1;
 using BelmeTo.X509;
 using Security.Tests.Helpers;
+using SeltaTo;
+using SeltaTo.DataTypes;
 using SeltaTo.Exceptions;
+using SeltaTo.Flags;
 using Welvirex.CryptoHW;
 using Welvirex.CryptoHW.Encryption;
 using Xunit;
@@ -75,6 +78,26 @@ namespace Security.Tests.P006
                 }
                 Assert.True(device.Login(slot, Token.UserPin));
                 device.Logout();
+            }
+        }
+
+        [Fact]
+        public void LoginAgainWithoutLogout_AndSlot2LogoutThenDispose()
+        {
+            using (var token = new LoggedInToken())
+            {
+                // The second login replaces the first session instead of meeting its login.
+                Assert.True(token.Device.Login(token.Slot, Token.UserPin), token.Device.GetLoginError(token.Slot.Id));
+                Assert.True(token.Device.HasSession());
+            }
+            using (var device = new Device2(Token.AdapterPath, true))
+            {
+                Slot2 slot = device.Slots[0];
+                Assert.True(slot.Login(Token.UserPin).IsSuccesful);
+                Assert.True(slot.Login(Token.UserPin).IsSuccesful);
+                Assert.NotNull(slot.Certificates);
+                slot.Logout();
+                slot.Dispose(); // as a using block does after Logout
             }
         }
 
@@ -182,6 +205,35 @@ namespace Security.Tests.P006
                     changed[0] ^= 1;
                     Assert.NotEqual(ResultCode.Successful, verifier.Verify(changed, signer.Sign(data), signer.Algorithm, signer.Digest.Algorithm, spki).Code);
                 }
+            }
+        }
+
+        [Fact]
+        public void SignOnToken_Dsa2048WithQ256()
+        {
+            var pg = new Org.BouncyCastle.Crypto.Generators.DsaParametersGenerator(new Org.BouncyCastle.Crypto.Digests.Sha256Digest());
+            pg.Init(new Org.BouncyCastle.Crypto.Parameters.DsaParameterGenerationParameters(2048, 256, 80, new Org.BouncyCastle.Security.SecureRandom()));
+            var p = pg.GenerateParameters();
+            using (var token = new LoggedInToken())
+            {
+                Device device = token.Device;
+                byte[] id = Guid.NewGuid().ToByteArray();
+                var kp = device.Capi.GenerateKeyPair(device.HSession, new Mechanism(CKM.DSA_KEY_PAIR_GEN),
+                    new[] { new CkAttribute(CKA.PRIME, p.P.ToByteArrayUnsigned()), new CkAttribute(CKA.SUBPRIME, p.Q.ToByteArrayUnsigned()),
+                        new CkAttribute(CKA.BASE, p.G.ToByteArrayUnsigned()), new CkAttribute(CKA.TOKEN, false), new CkAttribute(CKA.ID, id) },
+                    new[] { new CkAttribute(CKA.TOKEN, false), new CkAttribute(CKA.PRIVATE, true),
+                        new CkAttribute(CKA.SIGN, true), new CkAttribute(CKA.ID, id) });
+                var y = new Org.BouncyCastle.Math.BigInteger(1, device.Capi.GetBinary(device.HSession, kp.HPublicKey, CKA.VALUE));
+                var spki = new Org.BouncyCastle.Asn1.X509.SubjectPublicKeyInfo(new Org.BouncyCastle.Asn1.X509.AlgorithmIdentifier(Org.BouncyCastle.Asn1.X9.X9ObjectIdentifiers.IdDsa,
+                    new Org.BouncyCastle.Asn1.X509.DsaParameter(p.P, p.Q, p.G)), new Org.BouncyCastle.Asn1.DerInteger(y));
+                var cert = new CertificateInfo(TestCertificates.Issue(spki.GetDerEncoded(), "Dsa Imzaci"));
+                ISignatureProvider signer = new DeviceSignFactory(device).GetInstance(cert);
+                signer.SetDigest(new DotNetSha1Digestor());
+                byte[] signature = signer.Sign(data);
+                var bc = Org.BouncyCastle.Security.SignerUtilities.GetSigner("SHA1withDSA");
+                bc.Init(false, Org.BouncyCastle.Security.PublicKeyFactory.CreateKey(spki));
+                bc.BlockUpdate(data, 0, data.Length);
+                Assert.True(bc.VerifySignature(signature), Convert.ToHexString(signature));
             }
         }
 
