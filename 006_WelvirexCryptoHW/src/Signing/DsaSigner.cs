@@ -78,7 +78,7 @@ namespace Welvirex.CryptoHW.Signing
             for (int i = 0; i < signedDataRawFormat.Length / 2; i++)
             {
                 r[i] = signedDataRawFormat[i];
-                s[i] = signedDataRawFormat[i + 20]; // Dsa imzalarda q 20 byte, 24 bytelık imzalarda null geliyor
+                s[i] = signedDataRawFormat[i + signedDataRawFormat.Length / 2]; // s, imzanın ikinci yarısında
             }
 
             DssSigValue dss = new DssSigValue
