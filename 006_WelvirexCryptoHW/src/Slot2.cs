@@ -66,8 +66,13 @@ namespace Welvirex.CryptoHW
         {
             try
             {
-                // Each call opens a new session and overwrites hSession, so an earlier session is
-                // not closed here.
+                // An earlier session of this slot is logged out and closed before a new one is
+                // opened.
+                if (this.hSession != 0)
+                {
+                    try { this.Logout(); }
+                    catch { }
+                }
                 this.hSession = this.Device.Capi.OpenSession(this.Id, false);
                 this.Device.Capi.Login(this.hSession, CKU.USER, pin);
                 return new LoginResult();
@@ -99,6 +104,7 @@ namespace Welvirex.CryptoHW
                 }
             }
             this.Device.Capi.CloseSession(hSession);
+            this.hSession = 0;
         }
 
         // Private Methods
