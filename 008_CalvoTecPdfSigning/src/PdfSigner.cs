@@ -201,7 +201,7 @@ namespace CalvoTec.PdfSigning
             ArrayList certList = new ArrayList();
             ArrayList certBouncy = new ArrayList();
 
-            if (imzaZamanDamgasi != null)
+            if (imzaZamanDamgasi != null && imzaZamanDamgasi.CRLDistributionPoints != null)
             {
                 // Only the first CRL that downloads successfully from the timestamp certificate's
                 // distribution points is kept.
@@ -230,9 +230,9 @@ namespace CalvoTec.PdfSigning
                 }
             }
 
-            // Any method other than the exact string "OCSP" adds the signer's CRL. The comparison
-            // is case sensitive.
-            if (!archiveMethod.Equals("OCSP"))
+            // Any method other than the exact string "OCSP" adds the signer's CRL when the
+            // certificate has distribution points. The comparison is case sensitive.
+            if (!archiveMethod.Equals("OCSP") && imzaciSertifika.CRLDistributionPoints != null)
             {
                 byte[] crlBytes = getCRL(imzaciSertifika.CRLDistributionPoints);
                 if (crlBytes != null)

@@ -126,6 +126,10 @@ namespace Security.Tests.P008
                     Assert.NotEmpty(crls);
                     PdfSignerInfo stamp = System.Array.Find(infos, i => i.IsTimeStamp);
                     Assert.True(TimeStamper.VerifyTimeStamp(stamp.SignedData, trim(stamp.SignatureValue), cfg.VerificationProvider).Result.Code == ResultCode.Successful);
+
+                    // A time-stamp certificate without CRL distribution points: no CRL of its own, the LTV goes on.
+                    PdfSigningResult ltvNoCdp = signer.AddLtvToSignature(second.SignedPdf, certificate, new CertificateInfo(TestPki.Tsa.Certificate.GetEncoded()), others, "CRL");
+                    Assert.True(ltvNoCdp.IsSuccessful, ltvNoCdp.Message);
                 }
                 finally
                 {
