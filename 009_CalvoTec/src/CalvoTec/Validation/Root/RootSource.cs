@@ -83,10 +83,12 @@ namespace CalvoTec.Validation.Root
         internal override CertificateInfo GetIssuerCert(BelmeTo.X509.Certificate subjectCert)
         {
             string ki = GetAKIString(subjectCert);
-            // When the authority key identifier is empty, the subject key identifier is looked up
-            // instead, which matches a self-signed certificate whose issuer is itself.
+            // When the authority key identifier is empty, a self-issued certificate's subject key
+            // identifier is looked up instead, which matches a self-signed certificate whose issuer is itself.
             if (ki == "")
             {
+                if (!BelmeTo.Utils.AreEqual(subjectCert.TbsCertificate.Subject.Encode(), subjectCert.TbsCertificate.Issuer.Encode()))
+                    return null;
                 ki = GetSKIString(subjectCert);
             }
             return GetCert(ki);

@@ -105,10 +105,14 @@ namespace CalvoTec.Validation.Root.Store
 
             string keyIdentifier = GetAKIString(subjectCert);
 
-            // With no authority key identifier, the certificate's own subject key identifier is
-            // looked up, which finds a self-signed root in the store.
+            // With no authority key identifier, a self-issued certificate's own subject key identifier
+            // is looked up, which finds a self-signed root in the store.
             if (keyIdentifier == "")
+            {
+                if (!BelmeTo.Utils.AreEqual(subjectCert.TbsCertificate.Subject.Encode(), subjectCert.TbsCertificate.Issuer.Encode()))
+                    return null;
                 keyIdentifier = GetSKIString(subjectCert);
+            }
 
             return GetCert(keyIdentifier);
 
