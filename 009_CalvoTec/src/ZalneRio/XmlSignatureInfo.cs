@@ -303,6 +303,14 @@ namespace ZalneRio
                         return "1.2.840.113549.1.1.5";
                     case "http://www.w3.org/2000/09/xmldsig#dsa-sha1":
                         return "1.2.840.10040.4.3";
+                    case "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256":
+                        return "1.2.840.113549.1.1.11";
+                    case "http://www.w3.org/2001/04/xmldsig-more#rsa-sha384":
+                        return "1.2.840.113549.1.1.12";
+                    case "http://www.w3.org/2001/04/xmldsig-more#rsa-sha512":
+                        return "1.2.840.113549.1.1.13";
+                    case "http://www.w3.org/2001/04/xmldsig-more#ecdsa-sha256":
+                        return "1.2.840.10045.4.3.2";
                     default:
                         return null;
                 }
