@@ -243,7 +243,7 @@ namespace ZalneRio {
         }
 
         public override bool Equals( object obj ) {
-            return obj is XmlSignatureInfo && certificate.Equals( (obj as XmlSignatureInfo).Certificate );
+            return obj is XmlSignatureInfo && object.Equals( certificate, (obj as XmlSignatureInfo).Certificate );
         }
 
         internal override TimeStampValues GetArchiveTimeStamp() {
@@ -391,6 +391,18 @@ namespace ZalneRio {
 
                     case "http://www.w3.org/2000/09/xmldsig#dsa-sha1":
                         return "1.2.840.10040.4.3";
+
+                    case "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256":
+                        return "1.2.840.113549.1.1.11";
+
+                    case "http://www.w3.org/2001/04/xmldsig-more#rsa-sha384":
+                        return "1.2.840.113549.1.1.12";
+
+                    case "http://www.w3.org/2001/04/xmldsig-more#rsa-sha512":
+                        return "1.2.840.113549.1.1.13";
+
+                    case "http://www.w3.org/2001/04/xmldsig-more#ecdsa-sha256":
+                        return "1.2.840.10045.4.3.2";
                 }
                 return null;
             }
@@ -881,8 +893,8 @@ namespace ZalneRio {
             XmlNodeList xmlRefs = xmlNode.SelectNodes( crlRefExpr, nsMgr );
             List<CrlValidatedID> crlValidatetIds = new List<CrlValidatedID>();
             foreach( XmlElement xmlRef in xmlRefs ) {
-                XmlElement xmlDigestAlgAndValue = (XmlElement)xmlRef.GetElementsByTagName( "DigestAlgAndValue" ).Item( 0 );
-                string xmlAlgUri = ((XmlElement)xmlDigestAlgAndValue.GetElementsByTagName( "DigestMethod" ).Item( 0 )).Attributes["Algorithm"].Value;
+                XmlElement xmlDigestAlgAndValue = (XmlElement)xmlRef.GetElementsByTagName( "DigestAlgAndValue", nsMgr.LookupNamespace( "xades" ) ).Item( 0 );
+                string xmlAlgUri = ((XmlElement)xmlDigestAlgAndValue.GetElementsByTagName( "DigestMethod", nsMgr.LookupNamespace( "ds" ) ).Item( 0 )).Attributes["Algorithm"].Value;
                 string algOid = "";
                 if( xmlAlgUri.Equals( "http://www.w3.org/2000/09/xmldsig#sha1" ) ) {
                     algOid = CryptographicOids.SHA1;
@@ -891,13 +903,13 @@ namespace ZalneRio {
                     algOid = CryptographicOids.SHA256;
                 }
 
-                string b64hashvalue = ((XmlElement)xmlDigestAlgAndValue.GetElementsByTagName( "DigestValue" ).Item( 0 )).InnerText;
+                string b64hashvalue = ((XmlElement)xmlDigestAlgAndValue.GetElementsByTagName( "DigestValue", nsMgr.LookupNamespace( "ds" ) ).Item( 0 )).InnerText;
 
-                XmlElement xmlCrlIdentifier = (XmlElement)xmlRef.GetElementsByTagName( "CRLIdentifier" ).Item( 0 );
-                XmlElement xmlIssuer = (XmlElement)xmlCrlIdentifier.GetElementsByTagName( "Issuer" ).Item( 0 );
+                XmlElement xmlCrlIdentifier = (XmlElement)xmlRef.GetElementsByTagName( "CRLIdentifier", nsMgr.LookupNamespace( "xades" ) ).Item( 0 );
+                XmlElement xmlIssuer = (XmlElement)xmlCrlIdentifier.GetElementsByTagName( "Issuer", nsMgr.LookupNamespace( "xades" ) ).Item( 0 );
 
-                XmlElement xmlIssueTime = (XmlElement)xmlCrlIdentifier.GetElementsByTagName( "IssueTime" ).Item( 0 );
-                XmlElement xmlNumber = (XmlElement)xmlCrlIdentifier.GetElementsByTagName( "Number" ).Item( 0 );
+                XmlElement xmlIssueTime = (XmlElement)xmlCrlIdentifier.GetElementsByTagName( "IssueTime", nsMgr.LookupNamespace( "xades" ) ).Item( 0 );
+                XmlElement xmlNumber = (XmlElement)xmlCrlIdentifier.GetElementsByTagName( "Number", nsMgr.LookupNamespace( "xades" ) ).Item( 0 );
 
 
 
