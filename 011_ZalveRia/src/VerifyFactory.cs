@@ -241,10 +241,10 @@ namespace ZalveRia
 				case "1.2.840.10040.4.3":
 					signDigest=DigestFactory.GetInstance(new DigestParameters("1.3.14.3.2.26"));
 					break;
-				case "1.2.840.10040.4.3.1":
+				case "2.16.840.1.101.3.4.3.1":
 					signDigest=DigestFactory.GetInstance(new DigestParameters("2.16.840.1.101.3.4.2.4"));
 					break;
-				case "1.2.840.10040.4.3.2":
+				case "2.16.840.1.101.3.4.3.2":
 					signDigest=DigestFactory.GetInstance(new DigestParameters("2.16.840.1.101.3.4.2.1"));
 					break;
 				default:
