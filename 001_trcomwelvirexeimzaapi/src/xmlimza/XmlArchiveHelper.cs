@@ -666,9 +666,9 @@ namespace tr.com.welvirex.eimza.api.xmlimza
                     return null;
                 }
 
-                // ProducedAt must have exactly three fractional digits and an offset, for example
-                // "2020-01-02T03:04:05.000+03:00". Any other form throws FormatException.
-                DateTime dateTime = DateTime.ParseExact(((XmlElement)producedAtNodeList[0]).InnerText, "yyyy'-'MM'-'dd'T'HH':'mm':'ss.fffzzz", CultureInfo.CurrentCulture);
+                // ProducedAt is read as an XML Schema dateTime, with or without fractional
+                // seconds and with either a UTC offset or a "Z" suffix.
+                DateTime dateTime = XmlConvert.ToDateTime(((XmlElement)producedAtNodeList[0]).InnerText, XmlDateTimeSerializationMode.Local);
                 proxy.ProducedAt = dateTime;
 
                 objectList.Add(proxy);
@@ -753,9 +753,8 @@ namespace tr.com.welvirex.eimza.api.xmlimza
                     return null;
                 }
 
-                // IssueTime uses the same strict format as ProducedAt, with milliseconds and an
-                // offset.
-                DateTime dateTime = DateTime.ParseExact(((XmlElement)issueTimeNodeList[0]).InnerText, "yyyy'-'MM'-'dd'T'HH':'mm':'ss.fffzzz", CultureInfo.CurrentCulture);
+                // IssueTime is read as an XML Schema dateTime, as ProducedAt is.
+                DateTime dateTime = XmlConvert.ToDateTime(((XmlElement)issueTimeNodeList[0]).InnerText, XmlDateTimeSerializationMode.Local);
                 proxy.IssueTime = dateTime;
 
                 //number
@@ -1039,25 +1038,31 @@ namespace tr.com.welvirex.eimza.api.xmlimza
 
             // RefsOnlyTimeStamp needs both reference elements to exist. Without them the method
             // throws before contacting the time stamp service.
-            XmlNodeList xmlNodeList = xmlImza.XmlElement.SelectNodes("./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CompleteCertificateRefs/descendant-or-self::node()", nsMgr);
+            XmlNodeList xmlNodeList = xmlImza.XmlElement.SelectNodes("./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CompleteCertificateRefs/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CompleteCertificateRefs//@*", nsMgr);
             if (xmlNodeList.Count == 0)
             {
                 throw new Exception("CompleteCertificateRefs elemanı bulunamadı.");
             }
 
-            // LoadInput is called twice. Only the node list from the last call reaches GetOutput,
-            // so the hashed bytes come from that input alone.
+            // Each reference set is canonicalized on its own and the results are concatenated,
+            // certificate references first.
             c14n.LoadInput(xmlNodeList);
+            byte[] certRefBytes = ((MemoryStream)c14n.GetOutput(typeof(System.IO.Stream))).ToArray();
 
-            xmlNodeList = xmlImza.XmlElement.SelectNodes("./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CompleteRevocationRefs/descendant-or-self::node()", nsMgr);
+            xmlNodeList = xmlImza.XmlElement.SelectNodes("./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CompleteRevocationRefs/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CompleteRevocationRefs//@*", nsMgr);
             if (xmlNodeList.Count == 0)
             {
                 throw new Exception("CompleteRevocationRefs elemanı bulunamadı.");
             }
             c14n.LoadInput(xmlNodeList);
+            byte[] revocRefBytes = ((MemoryStream)c14n.GetOutput(typeof(System.IO.Stream))).ToArray();
+
+            byte[] refBytes = new byte[certRefBytes.Length + revocRefBytes.Length];
+            Buffer.BlockCopy(certRefBytes, 0, refBytes, 0, certRefBytes.Length);
+            Buffer.BlockCopy(revocRefBytes, 0, refBytes, certRefBytes.Length, revocRefBytes.Length);
 
             //canonicalize signed xml node and create timestamp
-            ZamanDamgasiSonucu tst = ZamanDamgaci.ZamanDamgasiEkle(((MemoryStream)c14n.GetOutput(typeof(System.IO.Stream))).ToArray(), zdp);
+            ZamanDamgasiSonucu tst = ZamanDamgaci.ZamanDamgasiEkle(refBytes, zdp);
 
             if (tst.Sonuc.GecerlilikTipi != GecerlilikTipi.GECERLI)
             {
@@ -1134,8 +1139,8 @@ namespace tr.com.welvirex.eimza.api.xmlimza
                 objectNode = AracKutusu.SelectOrAppendElement(xmlImza.XmlElement, "Object", "http://www.w3.org/2000/09/xmldsig#");
             }
 
-            //add the ArchiveTimeStamp element
-            XmlElement archiveTimeStampNode = AracKutusu.SelectOrAppendElement(
+            //add the ArchiveTimeStamp element; a new one on each call, so every token sits in its own
+            XmlElement archiveTimeStampNode = AracKutusu.AppendElement(
                 AracKutusu.SelectOrAppendElement(
                 AracKutusu.SelectOrAppendElement(
                 AracKutusu.SelectOrAppendElement(
@@ -1193,8 +1198,8 @@ namespace tr.com.welvirex.eimza.api.xmlimza
         }
 
         /// <summary>
-        /// Canonicalization of UnsignedSignatureProperties element and its child nodes except for the
-        /// ds:Object/QualifyingProperties/UnsignedSignatureProperties/ ArchiveTimeStamp element.
+        /// Canonicalization of UnsignedSignatureProperties element and its child nodes, earlier
+        /// ArchiveTimeStamp elements included; the new ArchiveTimeStamp is added only afterwards.
         /// </summary>
         ///
         /// <param name="xmlImza"></param>
@@ -1264,8 +1269,8 @@ namespace tr.com.welvirex.eimza.api.xmlimza
                             + "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:AttrAuthoritiesCertValues//@*";
             unsignedSignedPropertiesPath += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:AttributeRevocationValues/descendant-or-self::node()"
                             + "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:AttributeRevocationValues//@*";
-            unsignedSignedPropertiesPath += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades141:ArchiveTimestamp/descendant-or-self::node()"
-                            + "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades141:ArchiveTimestamp//@*";
+            unsignedSignedPropertiesPath += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades141:ArchiveTimeStamp/descendant-or-self::node()"
+                            + "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades141:ArchiveTimeStamp//@*";
             unsignedSignedPropertiesPath += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades141:TimeStampValidationData/descendant-or-self::node()"
                             + "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades141:TimeStampValidationData//@*";
 
@@ -1335,19 +1340,19 @@ namespace tr.com.welvirex.eimza.api.xmlimza
                 string xPath = "";
                 XmlElement element = (XmlElement)node;
                 string uriValue = "";
-                // A reference with an empty URI adds nothing here. Only same-document references
-                // of the form "#id" are resolved. The URI attribute must be present, or indexing
-                // it throws.
-                if (element.Attributes["URI"].Value.Length > 0)
+                // An empty URI stands for the whole document. Otherwise only same-document
+                // references of the form "#id" are resolved. The URI attribute must be present, or
+                // indexing it throws.
+                string uri = element.Attributes["URI"].Value;
                 {
                     // Substring(1) drops the leading '#'. For example, "#xades-obj-1" becomes
                     // "xades-obj-1".
-                    uriValue = element.Attributes["URI"].Value.Substring(1);
+                    uriValue = uri.Length > 0 ? uri.Substring(1) : "";
                     // The target is matched on Id, id or ID, because referenced elements spell the
                     // attribute in any of these ways. The search runs over the whole owner
                     // document, and only the first match is used.
                     xPath += "//*[@Id='" + uriValue + "']|//*[@id='" + uriValue + "']|//*[@ID='" + uriValue + "']";
-                    XmlNode node2 = xmlImza.XmlElement.OwnerDocument.SelectSingleNode(xPath, nsMgr);
+                    XmlNode node2 = uriValue.Length > 0 ? xmlImza.XmlElement.OwnerDocument.SelectSingleNode(xPath, nsMgr) : xmlImza.XmlElement.OwnerDocument.DocumentElement;
 
                     // The referenced element is canonicalized as the root of a separate document.
                     // The document element's xmlns declarations are copied onto it so that

@@ -661,10 +661,9 @@ namespace CalvoTec.XmlSigning.Api
                 if (nlProdAt == null || nlProdAt.Count < 1)
                     return null;
                 
-                // ProducedAt must have exactly three fractional digits and a UTC offset, for
-                // example 2000-01-02T03:04:05.000+00:00. Any other form, including a "Z" suffix,
-                // makes ParseExact throw.
-                DateTime ocspTime = DateTime.ParseExact(((XmlElement)nlProdAt[0]).InnerText, "yyyy'-'MM'-'dd'T'HH':'mm':'ss.fffzzz", System.Globalization.CultureInfo.CurrentCulture);
+                // ProducedAt is read as an XML Schema dateTime, with or without fractional
+                // seconds and with either a UTC offset or a "Z" suffix.
+                DateTime ocspTime = XmlConvert.ToDateTime(((XmlElement)nlProdAt[0]).InnerText, XmlDateTimeSerializationMode.Local);
                 proxy.ProducedAt = ocspTime;
                 
                 list.Add(proxy);
@@ -734,8 +733,8 @@ namespace CalvoTec.XmlSigning.Api
                 if (nlIste == null || nlIste.Count < 1)
                     return null;
 
-                // IssueTime uses the same strict pattern as ProducedAt.
-                DateTime sT = DateTime.ParseExact(((XmlElement)nlIste[0]).InnerText, "yyyy'-'MM'-'dd'T'HH':'mm':'ss.fffzzz", System.Globalization.CultureInfo.CurrentCulture);
+                // IssueTime is read as an XML Schema dateTime, as ProducedAt is.
+                DateTime sT = XmlConvert.ToDateTime(((XmlElement)nlIste[0]).InnerText, XmlDateTimeSerializationMode.Local);
                 proxy.IssueTime = sT;
 
                 XmlNodeList nlNo = issuer_IssueTime_NumberNode.SelectNodes("./xades:Number", nsMgr);
@@ -970,27 +969,31 @@ namespace CalvoTec.XmlSigning.Api
             nsMgr.AddNamespace("xades", "http://uri.etsi.org/01903/v1.3.2#");
 
 
-            // Only nodes are selected here, with no //@* part, so attributes inside the references
-            // are not in the hashed set.
+            // Nodes and their attributes are selected, so attributes inside the references are
+            // in the hashed set.
             XmlNodeList certRefNodes = xmlImza.SignatureElement.SelectNodes(
-                "./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CompleteCertificateRefs/descendant-or-self::node()", nsMgr);
+                "./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CompleteCertificateRefs/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CompleteCertificateRefs//@*", nsMgr);
 
             if (certRefNodes.Count == 0)
                 throw new Exception("CompleteCertificateRefs elemanı bulunamadı.");
 
             token.LoadInput(certRefNodes);
+            byte[] certRefBytes = ((MemoryStream)token.GetOutput(typeof(Stream))).ToArray();
 
             XmlNodeList revocRefNodes = xmlImza.SignatureElement.SelectNodes(
-                    "./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CompleteRevocationRefs/descendant-or-self::node()", nsMgr);
+                    "./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CompleteRevocationRefs/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CompleteRevocationRefs//@*", nsMgr);
 
             if (revocRefNodes.Count == 0)
                 throw new Exception("CompleteRevocationRefs elemanı bulunamadı.");
 
-            // A second LoadInput call replaces the first input. The canonical output therefore
-            // covers only the revocation references.
+            // Each reference set is canonicalized on its own and the results are concatenated,
+            // certificate references first.
             token.LoadInput(revocRefNodes);
+            byte[] revocRefBytes = ((MemoryStream)token.GetOutput(typeof(Stream))).ToArray();
 
-            byte[] esasUzerindendamgasidegeri = ((MemoryStream)token.GetOutput(typeof(Stream))).ToArray();
+            byte[] esasUzerindendamgasidegeri = new byte[certRefBytes.Length + revocRefBytes.Length];
+            Buffer.BlockCopy(certRefBytes, 0, esasUzerindendamgasidegeri, 0, certRefBytes.Length);
+            Buffer.BlockCopy(revocRefBytes, 0, esasUzerindendamgasidegeri, certRefBytes.Length, revocRefBytes.Length);
             TimeStampResult tsresult = new TimeStamper(tsHandler, tsHandler.Digestor).GetTimeStampValue(esasUzerindendamgasidegeri);
 
             if (tsresult.Result.Code != ResultCode.OK)
@@ -1070,9 +1073,9 @@ namespace CalvoTec.XmlSigning.Api
                 objectNode = SelectOrAppendElement(xmlImza.SignatureElement, "Object", "http://www.w3.org/2000/09/xmldsig#");
             }
 
-            // The ArchiveTimeStamp lookup uses SelectOrAppendElement, so an existing
-            // ArchiveTimeStamp is reused and its new token is appended next to the earlier one.
-            XmlElement archiveTimeStampNode = SelectOrAppendElement(
+            // A new ArchiveTimeStamp element is appended on each call, so every token sits in
+            // its own ArchiveTimeStamp.
+            XmlElement archiveTimeStampNode = AppendElement(
                         SelectOrAppendElement(
                             SelectOrAppendElement(
                                 SelectOrAppendElement(objectNode,
@@ -1168,9 +1171,8 @@ namespace CalvoTec.XmlSigning.Api
             calculateMe += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:RevocationValues/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:RevocationValues//@*";
             calculateMe += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:AttrAuthoritiesCertValues/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:AttrAuthoritiesCertValues//@*";
             calculateMe += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:AttributeRevocationValues/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:AttributeRevocationValues//@*";
-            // The element name here is ArchiveTimestamp, with a lowercase s. The name is matched
-            // exactly, so it selects nodes only if the document uses that exact spelling.
-            calculateMe += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades141:ArchiveTimestamp/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades141:ArchiveTimestamp//@*";
+            // Earlier ArchiveTimeStamp elements are included in the new archive hash.
+            calculateMe += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades141:ArchiveTimeStamp/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades141:ArchiveTimeStamp//@*";
             calculateMe += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades141:TimeStampValidationData/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades141:TimeStampValidationData//@*";
 
             // Substring(1) drops the leading "|" that the first concatenation left.
@@ -1235,14 +1237,15 @@ namespace CalvoTec.XmlSigning.Api
                 string xpath = "";
                 XmlElement elNode = (XmlElement)node;
                 // The URI is assumed to be a same-document fragment such as "#obj1". The leading
-                // "#" is dropped to give obj1.
-                string value = elNode.Attributes["URI"].Value.Substring(1);
+                // "#" is dropped to give obj1. An empty URI stands for the whole document.
+                string uri = elNode.Attributes["URI"].Value;
+                string value = uri.Length > 0 ? uri.Substring(1) : "";
                 // Quoting is chosen to fit the value, so an Id containing quotes still forms a
                 // valid XPath.
                 string valueLiteral = ToXPathLiteral(value);
                 xpath += "//*[@Id=" + valueLiteral + "]" + "|" + "//*[@id=" + valueLiteral + "]" + "|" + "//*[@ID=" + valueLiteral + "]";
 
-                XmlNode vb = xmlImza.SignatureElement.OwnerDocument.SelectSingleNode(xpath, nsMgr);
+                XmlNode vb = value.Length > 0 ? xmlImza.SignatureElement.OwnerDocument.SelectSingleNode(xpath, nsMgr) : xmlImza.SignatureElement.OwnerDocument.DocumentElement;
                 XmlDocument docc = new XmlDocument();
 
                 docc.RemoveAll();

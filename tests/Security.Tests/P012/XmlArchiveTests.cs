@@ -25,6 +25,18 @@ namespace Security.Tests.P012
             AssertValid(type1, Config(), "X-L type 1");
         }
 
+        /// <summary>X-L type 2: the RefsOnlyTimeStamp covers the certificate and the revocation references.</summary>
+        [Fact]
+        public void Upgrades_XLType2_ValidateAndTimeStampsMatch()
+        {
+            XmlArchiveManager signature = XmlArchiveManager.GetSignatures(XmlTestSupport.MobileTwoStepEnveloped())[0];
+            AssertValid(signature, Config(), "BES");
+            signature.XadeXLongT2(Tsa());
+            signature = Reread(signature, SignatureType.ESX_L_T2);
+            AssertValid(signature, Config(), "X-L type 2");
+            AssertTimeStampsMatch(signature, "X-L type 2");
+        }
+
         /// <summary>Issue 11: a token signature, not yet saved, under a root that declares a default namespace.</summary>
         [Fact]
         public void Upgrades_DefaultNamespaceRoot_ValidateAfterEach()
@@ -117,6 +129,13 @@ namespace Security.Tests.P012
         {
             Result result = signature.Validate(new ZalveRia.VerificationProvider(), cfg);
             Assert.True(result.Code == ResultCode.OK, what + ": " + Describe(result));
+        }
+
+        /// <summary>Each time stamp's imprint matches the data the validator hashes for it; Validate's own code does not show a mismatch.</summary>
+        private static void AssertTimeStampsMatch(XmlArchiveManager signature, string what)
+        {
+            foreach (TimeStampValues timeStamp in new XmlSignatureInfo(signature.SigCertInfo, signature.SignatureElement).TimeStamps)
+                Assert.True(timeStamp.Verify(new ZalveRia.VerificationProvider()).Code == ResultCode.OK, what + ": " + timeStamp);
         }
 
         private static string Describe(Result result)
