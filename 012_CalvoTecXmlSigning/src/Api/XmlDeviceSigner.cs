@@ -27,10 +27,15 @@ namespace CalvoTec.XmlSigning.Api
             HashAlgorithm digestor = createDigestor();
             SignedXmlProxy signedXml = createSignedXml(true);
             signedXml.SignedInfo.CanonicalizationMethod = CanonicalizationMethod;
-            // Any signer that is not RSA is labelled dsa-sha1; RSA uses rsa-sha1 only for a SHA-1
-            // digest and rsa-sha256 for anything else.
+            // The signature method follows the signer type and the digest actually signed: RSA uses
+            // rsa-sha1, rsa-sha384, rsa-sha512 or rsa-sha256; other signers use dsa-sha256 or dsa-sha1.
+            string digest = parameters.DigestMethod ?? "";
             signedXml.SignedInfo.SignatureMethod = signer is XmlRsaSigner ?
-                parameters.DigestMethod == "http://www.w3.org/2000/09/xmldsig#sha1"? "http://www.w3.org/2000/09/xmldsig#rsa-sha1": "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256": "http://www.w3.org/2000/09/xmldsig#dsa-sha1";
+                (digest == "http://www.w3.org/2000/09/xmldsig#sha1" ? "http://www.w3.org/2000/09/xmldsig#rsa-sha1" :
+                 digest.EndsWith("#sha512") ? "http://www.w3.org/2001/04/xmldsig-more#rsa-sha512" :
+                 digest.EndsWith("#sha384") ? "http://www.w3.org/2001/04/xmldsig-more#rsa-sha384" :
+                 "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256") :
+                (digest.EndsWith("#sha256") ? "http://www.w3.org/2009/xmldsig11#dsa-sha256" : "http://www.w3.org/2000/09/xmldsig#dsa-sha1");
 
             buildReferences(signedXml);
 
@@ -54,9 +59,18 @@ namespace CalvoTec.XmlSigning.Api
 
             if (!parameters.AddOnlyOasisTokenReference)
             {
-                RSAKeyValue key = new RSAKeyValue();
-                key.Key.FromXmlString(cert.PublicKey.Key.ToXmlString(false));
-                signature.KeyInfo.AddClause(key);
+                if (cert.PublicKey.Key is DSA)
+                {
+                    DSAKeyValue dsaKey = new DSAKeyValue();
+                    dsaKey.Key.FromXmlString(cert.PublicKey.Key.ToXmlString(false));
+                    signature.KeyInfo.AddClause(dsaKey);
+                }
+                else
+                {
+                    RSAKeyValue key = new RSAKeyValue();
+                    key.Key.FromXmlString(cert.PublicKey.Key.ToXmlString(false));
+                    signature.KeyInfo.AddClause(key);
+                }
 
                 KeyInfoX509Data keyInf = new KeyInfoX509Data();
 

@@ -22,13 +22,16 @@ namespace CalvoTec.XmlSigning.Api
 
             var signedXml = new SignedXml(parentDocument);
             signedXml.SignedInfo.CanonicalizationMethod = "http://www.w3.org/TR/2001/REC-xml-c14n-20010315";
-            // RSA signers follow the digest (SHA-1 or SHA-256). Any other signer type always gets
-            // DSA-SHA1.
+            // RSA signers follow the digest (SHA-1, SHA-384, SHA-512, else SHA-256); any other
+            // signer type gets DSA-SHA256 for a SHA-256 digest, else DSA-SHA1.
+            string digest = xsp.DigestMethod ?? "";
             signedXml.SignedInfo.SignatureMethod = (signer is XmlRsaSigner)
-                ? xsp.DigestMethod == "http://www.w3.org/2000/09/xmldsig#sha1"
+                ? digest == "http://www.w3.org/2000/09/xmldsig#sha1"
                     ? "http://www.w3.org/2000/09/xmldsig#rsa-sha1"
+                    : digest.EndsWith("#sha512") ? "http://www.w3.org/2001/04/xmldsig-more#rsa-sha512"
+                    : digest.EndsWith("#sha384") ? "http://www.w3.org/2001/04/xmldsig-more#rsa-sha384"
                     : "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256"
-                : "http://www.w3.org/2000/09/xmldsig#dsa-sha1";
+                : digest.EndsWith("#sha256") ? "http://www.w3.org/2009/xmldsig11#dsa-sha256" : "http://www.w3.org/2000/09/xmldsig#dsa-sha1";
             signedXml.Signature.Id = "SigId_" + Guid.NewGuid();
 
             addReferencedObjects(signedXml, xsp);

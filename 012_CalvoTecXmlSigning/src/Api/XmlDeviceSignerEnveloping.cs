@@ -23,12 +23,15 @@ namespace CalvoTec.XmlSigning.Api
 			SignedXml signedXml = new SignedXml();
 			signedXml.SignedInfo.CanonicalizationMethod = SignedXml.XmlDsigCanonicalizationUrl;
 
+			string digest = xsp.DigestMethod ?? "";
 			if (signer is XmlRsaSigner)
-				signedXml.SignedInfo.SignatureMethod = xsp.DigestMethod == "http://www.w3.org/2000/09/xmldsig#sha1"
+				signedXml.SignedInfo.SignatureMethod = digest == "http://www.w3.org/2000/09/xmldsig#sha1"
 														   ? "http://www.w3.org/2000/09/xmldsig#rsa-sha1"
+														   : digest.EndsWith("#sha512") ? "http://www.w3.org/2001/04/xmldsig-more#rsa-sha512"
+														   : digest.EndsWith("#sha384") ? "http://www.w3.org/2001/04/xmldsig-more#rsa-sha384"
 														   : "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256";
 			else
-				signedXml.SignedInfo.SignatureMethod = "http://www.w3.org/2000/09/xmldsig#dsa-sha1";
+				signedXml.SignedInfo.SignatureMethod = digest.EndsWith("#sha256") ? "http://www.w3.org/2009/xmldsig11#dsa-sha256" : "http://www.w3.org/2000/09/xmldsig#dsa-sha1";
 
 			signedXml.Signature.Id = "SigId_" + Guid.NewGuid().ToString();
 

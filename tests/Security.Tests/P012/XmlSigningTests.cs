@@ -47,6 +47,25 @@ namespace Security.Tests.P012
             Assert.Throws<CryptographicException>(() => Root.XmlSignerFactory.CreateSigner(store).SignEnveloped(XmlTestSupport.NewDocument(), XmlTestSupport.Sha1, ""));
         }
 
+        /// <summary>The root token signer with a SHA-256 reference digest: SignedInfo is still hashed as the declared rsa-sha1 needs.</summary>
+        [Fact]
+        public void RootFactory_TokenSha256Reference_Validates()
+        {
+            using (var token = new LoggedInToken())
+            {
+                var device = new Root.XmlSigningParams
+                {
+                    SigningMode = Root.SigningMode.Device,
+                    Device = token.Device,
+                    SigningCertificate = XmlTestSupport.TokenCertificate(token.Device, "Xml Root Token Sha256"),
+                };
+                XmlDocument doc = XmlTestSupport.NewDocument();
+                XmlElement signature = Root.XmlSignerFactory.CreateSigner(device).SignEnveloped(doc, XmlTestSupport.Sha256, "");
+                doc.DocumentElement.AppendChild(doc.ImportNode(signature, true));
+                Assert.True(Root.XmlSigner.Validate(Reread(doc), null));
+            }
+        }
+
         private static void SignAndValidate(Root.XmlSigningParams parameters)
         {
             XmlDocument doc = XmlTestSupport.NewDocument();
