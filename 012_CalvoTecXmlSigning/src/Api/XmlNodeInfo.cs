@@ -66,19 +66,19 @@ namespace CalvoTec.XmlSigning.Api
                 idNodeList = document.SelectNodes(xpathExpr, nameSpacesMgr);
             }
 
-            // When both queries are set, an empty result from one query makes the other query's
-            // results be used alone, not an empty intersection.
+            // When both queries are set, the result is their intersection, so an empty result
+            // from either query gives an empty result.
             if ((nodeList == null || nodeList.Count == 0) && (idNodeList == null || idNodeList.Count == 0))
             {
                 return new XmlElement[] { };
             }
 
-            if (idNodeList == null || idNodeList.Count == 0)
+            if (idNodeList == null)
             {
                 return toElementArray(nodeList);
             }
 
-            if (nodeList == null || nodeList.Count == 0)
+            if (nodeList == null)
             {
                 return toElementArray(idNodeList);
             }
