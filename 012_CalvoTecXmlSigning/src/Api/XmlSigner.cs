@@ -262,7 +262,8 @@ namespace CalvoTec.XmlSigning.Api
             XmlElement digestMethod = this.xmlDocument.CreateElement(getPrefix(nsmgr21, "http://www.w3.org/2000/09/xmldsig#"),
                 "DigestMethod", "http://www.w3.org/2000/09/xmldsig#");
             XmlAttribute attdigestMethod = this.xmlDocument.CreateAttribute("Algorithm");
-            attdigestMethod.Value = parameters.DigestMethod;
+            attdigestMethod.Value = (parameters.SigningCertificate != null) ?
+                parameters.DigestMethod : SignedXml.XmlDsigSHA1Url;
             digestMethod.Attributes.Append(attdigestMethod);
             certDigest.AppendChild(digestMethod);
 
@@ -406,7 +407,7 @@ namespace CalvoTec.XmlSigning.Api
             {
                 return false;
             }
-            return XmlSigner.CheckSignature(signatureElement);
+            return XmlSigner.CheckSignature(signatureElement, xNodeInfos);
         }
 
         public static bool CheckSignature(XmlElement signatureElement,

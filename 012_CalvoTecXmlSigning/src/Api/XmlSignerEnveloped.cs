@@ -197,13 +197,12 @@ namespace CalvoTec.XmlSigning.Api
 			certElement.AppendChild(cdElement);
 
 			XmlElement dmElement = xmlQPdoc.CreateElement("DigestMethod", "http://www.w3.org/2000/09/xmldsig#");
-			dmElement.SetAttribute("Algorithm", xsp.DigestMethod);
+			dmElement.SetAttribute("Algorithm", xsp.SigningCertificate != null ? xsp.DigestMethod : SignedXml.XmlDsigSHA1Url);
 			cdElement.AppendChild(dmElement);
 
 			XmlElement dvElement = xmlQPdoc.CreateElement("DigestValue", "http://www.w3.org/2000/09/xmldsig#");
 			// With a certificate the digest uses xsp.DigestMethod; without one the stored SHA-1
-			// hash is written while the DigestMethod element still names xsp.DigestMethod, so the
-			// two must agree.
+			// hash is written and the DigestMethod element names SHA-1.
 			dvElement.InnerText = getCertDigest(xsp);
 			cdElement.AppendChild(dvElement);
 
