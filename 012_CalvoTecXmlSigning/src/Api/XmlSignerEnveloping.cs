@@ -110,7 +110,7 @@ namespace CalvoTec.XmlSigning.Api
             // SigningTime
             XmlElement xSigningTime = xDoc.CreateElement("SigningTime", "http://uri.etsi.org/01903/v1.3.2#");
             // Local time with its offset, for example 2024-05-01T10:15:30.123+02:00.
-            xSigningTime.InnerText = DateTime.Now.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss.fffzzz", CultureInfo.CurrentCulture);
+            xSigningTime.InnerText = DateTime.Now.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss.fffzzz", CultureInfo.InvariantCulture);
             xSignedSignatureProperties.AppendChild(xSigningTime);
 
             // SigningCertificate
@@ -124,7 +124,8 @@ namespace CalvoTec.XmlSigning.Api
             xCert.AppendChild(xCertDigest);
 
             XmlElement xDigestMethod = xDoc.CreateElement("DigestMethod", "http://www.w3.org/2000/09/xmldsig#");
-            xDigestMethod.SetAttribute("Algorithm", xsp.DigestMethod);
+            xDigestMethod.SetAttribute("Algorithm", (xsp.SigningCertificate != null) ?
+                xsp.DigestMethod : SignedXml.XmlDsigSHA1Url);
             xCertDigest.AppendChild(xDigestMethod);
 
             XmlElement doXDigestValue = xDoc.CreateElement("DigestValue", "http://www.w3.org/2000/09/xmldsig#");
@@ -246,8 +247,8 @@ namespace CalvoTec.XmlSigning.Api
         }
 
         /// <summary>
-        /// Without a certificate, the precomputed hash is used as is, even if DigestMethod names
-        /// some other algorithm.
+        /// Without a certificate, the precomputed SHA-1 hash is used as is, and the CertDigest
+        /// DigestMethod then names SHA-1.
         /// </summary>
         protected virtual string getCertDigest(XmlSigningParams xsp)
         {
