@@ -31,7 +31,7 @@ namespace CalvoTec.XmlSigning
             ISignatureProvider signer = new XmlDeviceSignFactory(base.signingParams.Device).GetInstance(base.signingParams.SigningCertificate);
             // CryptoConfig maps the digest URI to an algorithm. An unknown URI returns null, and
             // hashing then fails.
-            HashAlgorithm digestor = this.createDigestor(digestMethod);
+            HashAlgorithm digestor = this.createDigestor(SignedXml.XmlDsigSHA1Url);
 
             WelvirexSignedXml signedXml = new WelvirexSignedXml(xmlToBeSigned);
             signedXml.IdElementNamespace = IdElementNamespace;
@@ -63,10 +63,17 @@ namespace CalvoTec.XmlSigning
 
             // create keyinfo els.
             X509Certificate2 cert = new X509Certificate2(base.signingParams.SigningCertificate.RawData);
-            // The RSA key value clause assumes the certificate key is RSA.
-            RSAKeyValue rsaKey = new RSAKeyValue();
-            rsaKey.Key.FromXmlString(cert.PublicKey.Key.ToXmlString(false));
-            sig.KeyInfo.AddClause(rsaKey);
+            // The key value clause follows the type of the certificate key.
+            if (cert.PublicKey.Key is DSA)
+            {
+                sig.KeyInfo.AddClause(new DSAKeyValue((DSA)cert.PublicKey.Key));
+            }
+            else
+            {
+                RSAKeyValue rsaKey = new RSAKeyValue();
+                rsaKey.Key.FromXmlString(cert.PublicKey.Key.ToXmlString(false));
+                sig.KeyInfo.AddClause(rsaKey);
+            }
 
             // if we go for Microsoft ver. it is enough with pure X509 clause heehf
             KeyInfoX509Data keyData = new KeyInfoX509Data();
