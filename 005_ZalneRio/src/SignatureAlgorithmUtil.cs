@@ -65,8 +65,8 @@ namespace ZalneRio
             }
 
             // DSA identifiers keep only the OID and drop the parameters.
-            if (sid.Algorithm.Value == "1.2.840.10040.4.3" || sid.Algorithm.Value == "1.2.840.10040.4.3.1" ||
-                sid.Algorithm.Value == "1.2.840.10040.4.3.2")
+            if (sid.Algorithm.Value == "1.2.840.10040.4.3" || sid.Algorithm.Value == "2.16.840.1.101.3.4.3.1" ||
+                sid.Algorithm.Value == "2.16.840.1.101.3.4.3.2")
             {
                 sig.Algorithm.Value = sid.Algorithm.Value;
                 sig.Parameters.RawData = null;
@@ -90,12 +90,12 @@ namespace ZalneRio
                     did.Algorithm.Value = "1.3.14.3.2.26";
                     break;
                 case "1.2.840.113549.1.1.14":
-                case "1.2.840.10040.4.3.1":
+                case "2.16.840.1.101.3.4.3.1":
                 case "1.2.840.10045.4.3.1":
                     did.Algorithm.Value = "2.16.840.1.101.3.4.2.4";
                     break;
                 case "1.2.840.113549.1.1.11":
-                case "1.2.840.10040.4.3.2":
+                case "2.16.840.1.101.3.4.3.2":
                 case "1.2.840.10045.4.3.2":
                     did.Algorithm.Value = "2.16.840.1.101.3.4.2.1";
                     break;
@@ -144,8 +144,8 @@ namespace ZalneRio
                     sid.Algorithm.Value = "1.2.840.113549.1.1.1";
                     break;
                 case "1.2.840.10040.4.3":
-                case "1.2.840.10040.4.3.1":
-                case "1.2.840.10040.4.3.2":
+                case "2.16.840.1.101.3.4.3.1":
+                case "2.16.840.1.101.3.4.3.2":
                 case "1.2.840.10045.4.1":
                 case "1.2.840.10045.4.3.1":
                 case "1.2.840.10045.4.3.2":

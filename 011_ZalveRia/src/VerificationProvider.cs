@@ -47,7 +47,7 @@ namespace ZalveRia
 					verifier = VerifyFactory.CreatePssVerifier(spki, signatureAlgoritm, digestAlgorithm, digestFactory);
 				else if(oid.StartsWith("1.2.840.10045.4."))
 					verifier = VerifyFactory.CreateEcDsaVerifier(spki, signatureAlgoritm, digestAlgorithm, digestFactory);
-				else if(oid.StartsWith("1.2.840.10040.4.3"))
+				else if(oid.StartsWith("1.2.840.10040.4.3") || oid.StartsWith("2.16.840.1.101.3.4.3."))
 					verifier = VerifyFactory.CreateDsaVerifier(spki, signatureAlgoritm, digestAlgorithm, digestFactory);
 				else
 					return ResultReturner.ReturnFailed(result, "desteklenmeyen imza algoritmasi: " + oid);
