@@ -30,8 +30,6 @@ namespace ZalneRio.Parsing
                     {
                         GeneralNameParser gnp = new GeneralNameParser(accessDesc.AccessLocation);
                         var str = gnp.GetValues();
-                        // A name type that yields null from GetValues, such as otherName, makes
-                        // AddRange throw here.
                         result.AddRange(str);
                     }
                 }
