@@ -59,6 +59,7 @@ namespace BelmeTo.X509.Rfc3281 {
                 default:
                     throw new Exception("beklenmedik tip");
             }
+            this.type = type;
             this.value = asnValue;
         }
         
