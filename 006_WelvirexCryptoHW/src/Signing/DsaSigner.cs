@@ -38,10 +38,10 @@ namespace Welvirex.CryptoHW.Signing
 						algorithm.Algorithm.Value = "1.2.840.10040.4.3";
 					break;
 					case ("2.16.840.1.101.3.4.2.4"):						
-						algorithm.Algorithm.Value = "1.2.840.10040.4.3.1";
+						algorithm.Algorithm.Value = "2.16.840.1.101.3.4.3.1";
 						break;
 					case ("2.16.840.1.101.3.4.2.1"):						
-						algorithm.Algorithm.Value = "1.2.840.10040.4.3.2";						
+						algorithm.Algorithm.Value = "2.16.840.1.101.3.4.3.2";						
 						break;
 					default:
 						throw new Exception("NotSupportedDigestAlgorithm");
