@@ -20,8 +20,7 @@ namespace CalvoTec
 
 			QCStatements qcs = new QCStatements();
 			qcs.Decode(extension.ExtnValue.Octet);
-			// Each configured statement must be present; a statement with no info value counts as
-			// absent.
+			// Each configured statement must be present.
 			if (Config.ETSIQualificationCheck)
 			{
 				if (getAttributeValue(qcs, "0.4.0.1862.1.1") == null)

@@ -60,8 +60,8 @@ namespace CalvoTec.Validation.Root.Check
                 }
 
                 result.AddInnerResult(subResult);
-                // Stops at the first failing certificate, but the overall result code is left as
-                // successful.
+                // Stops at the first failing certificate; AddInnerResult has already given the
+                // overall result that certificate's code.
                 if (subResult.Code != ResultCode.Successfull)
                     break;
             }
