@@ -1,4 +1,4 @@
-// Issue 7, job 1: PAdES with PdfSigner on the stand-in token (SoftHSM2), the stand-in TSA and CRLs
+// PAdES with PdfSigner on the stand-in token (SoftHSM2), the stand-in TSA and CRLs
 // (stubs/StandInServer). Uses the time-stamp clients of 010 and the settings of the P010 tests.
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Issue 5, jobs 1 and 2: CAdES-BES signing with ZalneRio.Document on the stand-in token (attached,
+// CAdES-BES signing with ZalneRio.Document on the stand-in token (attached,
 // detached, the listed signed attributes, a counter signature), then reading the result back with
 // Document, SignatureInfo and DocumentInfo. BouncyCastle's CMS classes check the output on their own.
 using System.Collections.Generic;
@@ -58,7 +58,7 @@ namespace Security.Tests.P009
                 countersigned = document.SignedData;
             }
 
-            // Job 1: the output is valid CMS with every requested signed attribute.
+            // The output is valid CMS with every requested signed attribute.
             SignerInformation signer = onlySigner(new CmsSignedData(attached));
             Assert.True(signer.Verify(credential.Certificate));
             foreach (string oid in new[] { "1.2.840.113549.1.9.3", "1.2.840.113549.1.9.4", "1.2.840.113549.1.9.5", "1.2.840.113549.1.9.16.2.47",
@@ -71,7 +71,7 @@ namespace Security.Tests.P009
             SignerInformation counterSigner = onlySigner(new CmsSignedData(countersigned)).GetCounterSignatures().GetSigners().Single();
             Assert.True(counterSigner.Verify(counter.Certificate));
 
-            // Job 2: read back through the project's own classes.
+            // Read back through the project's own classes.
             var read = new Document(countersigned);
             Assert.Equal(data, read.PlainData);
             ZalneRio.SignatureInfo info = read.SignatureInfos.Single();

@@ -1,4 +1,4 @@
-// Issue 5, job 5: a CMS built around an externally made signature value (the mobile signature
+// A CMS built around an externally made signature value (the mobile signature
 // flow: MobileUtils makes the attributes, the operator signs them, BuildCms wraps the value), and an
 // externally made counter signature added with ZalberenHelper; both verified by the project and by
 // BouncyCastle. The "operator" signs with the stand-in PKI's key in the test.

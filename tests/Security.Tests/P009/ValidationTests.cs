@@ -1,4 +1,4 @@
-// Issue 5, jobs 3 and 4: DocumentValidator / SignatureValidator over documents signed on the
+// DocumentValidator / SignatureValidator over documents signed on the
 // stand-in token, and CertificateValidator on the stand-in PKI: chain to a trusted root, CRL and
 // OCSP revocation through the stand-in server and the local stores, qualified-certificate checks.
 using System;

@@ -1,4 +1,4 @@
-// Issue 6: time stamps through each 010 handler, CAdES-T, CAdES archiving and the CRL web service,
+// Time stamps through each 010 handler, CAdES-T, CAdES archiving and the CRL web service,
 // against the stand-in server (stubs/StandInServer).
 using System;
 using System.Collections.Generic;

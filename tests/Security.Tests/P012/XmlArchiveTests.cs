@@ -9,7 +9,7 @@ using ZalneRio.Config;
 
 namespace Security.Tests.P012
 {
-    /// <summary>Job 4: XAdES upgrades with XmlArchiveManager on the shared stand-in server (TSA, OCSP responders, CRL points).</summary>
+    /// <summary>XAdES upgrades with XmlArchiveManager on the shared stand-in server (TSA, OCSP responders, CRL points).</summary>
     [Collection("Token")]
     public class XmlArchiveTests
     {
@@ -37,7 +37,7 @@ namespace Security.Tests.P012
             AssertTimeStampsMatch(signature, "X-L type 2");
         }
 
-        /// <summary>Issue 11: a token signature, not yet saved, under a root that declares a default namespace.</summary>
+        /// <summary>A token signature, not yet saved, under a root that declares a default namespace.</summary>
         [Fact]
         public void Upgrades_DefaultNamespaceRoot_ValidateAfterEach()
         {

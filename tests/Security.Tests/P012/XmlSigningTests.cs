@@ -18,7 +18,7 @@ namespace Security.Tests.P012
     [Collection("Token")]
     public class XmlSigningTests
     {
-        /// <summary>Job 2: XmlSignerFactory with the token and with the store; Validate accepts the result and refuses a change.</summary>
+        /// <summary>XmlSignerFactory with the token and with the store; Validate accepts the result and refuses a change.</summary>
         [Fact]
         public void RootFactory_TokenAndStore_ValidateAcceptsAndRefusesChange()
         {
@@ -79,7 +79,7 @@ namespace Security.Tests.P012
             Assert.False(Root.XmlSigner.Validate(reread, null));
         }
 
-        /// <summary>Job 3: the enveloped and enveloping device signers, then a counter signature on the enveloped one.</summary>
+        /// <summary>The enveloped and enveloping device signers, then a counter signature on the enveloped one.</summary>
         [Fact]
         public void ApiDevice_EnvelopedEnvelopingAndCounterSignature_Verify()
         {
@@ -132,7 +132,7 @@ namespace Security.Tests.P012
             }
         }
 
-        /// <summary>Job 3: the Api store signer, the mobile signer whose handler signs with a local key, and the two-step mobile signers (enveloped under a root with prefixed namespaces, and enveloping).</summary>
+        /// <summary>The Api store signer, the mobile signer whose handler signs with a local key, and the two-step mobile signers (enveloped under a root with prefixed namespaces, and enveloping).</summary>
         [Fact]
         public void ApiStoreAndMobile_Sign_Verify()
         {
