@@ -13,7 +13,7 @@ namespace tr.com.welvirex.eimza.api
         {
             try
             {
-                Extension ext = BelmeTo.Utils.GetExtensionByOid(this.certificate.ToAsnCertificate().TbsCertificate.Extensions, "2.5.29.32");
+                Extension ext = BelmeTo.Utils.GetExtensionByOid(this.certificate.ToAsnCertificate().TbsCertificate.Extensions, ZalneRio.Oids.ce.certificatePolicies.value);
                 if (ext == null)
                 {
                     return null;

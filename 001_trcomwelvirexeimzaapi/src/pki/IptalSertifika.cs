@@ -37,7 +37,7 @@ namespace tr.com.welvirex.eimza.api.pki
             if (Sebep != IptalSebebi.Belirtilmemis)
             {
                 Extension reasonExt = new Extension();
-                reasonExt.ExtId.Value = "2.5.29.21";
+                reasonExt.ExtId.Value = ZalneRio.Oids.ce.reasonCode;
                 reasonExt.ExtnValue.Octet = new byte[] { 0x0A, 0x01, (byte)Sebep };
                 rc.CrlEntryExtensions.Add(reasonExt);
             }

@@ -50,7 +50,7 @@ namespace tr.com.welvirex.eimza.api.xmlimza
 
                     // The CRL number (2.5.29.20) is written in decimal.
                     AsnBigInteger number = new AsnBigInteger();
-                    number.Decode(crl.TbsCertList.CrlExtensions["2.5.29.20"].ExtnValue.Octet);
+                    number.Decode(crl.TbsCertList.CrlExtensions[CrlExtensions.CrlNumber].ExtnValue.Octet);
                     AracKutusu.AppendElement(crlIdentifier, "Number", "http://uri.etsi.org/01903/v1.3.2#").InnerText = new BigInteger(number.OctetString).ToString(10);
                 }
             }

@@ -14,8 +14,6 @@ namespace BelmeTo.CMS
     /// </summary>
     public class ESSCertIDv2 : AsnSequence
     {
-        private const string sha256 = "2.16.840.1.101.3.4.2.1";
-
         private HashAlgorithm hashAlgorithm;
         public HashAlgorithm HashAlgorithm
         {
@@ -36,7 +34,7 @@ namespace BelmeTo.CMS
             : base()
         {
             HashAlgorithm def = new HashAlgorithm();
-            def.Algorithm.Value = sha256;
+            def.Algorithm.Value = CryptographicOids.SHA256;
             hashAlgorithm = new HashAlgorithm(def);
             hashAlgorithm.SetAsOptional();
             issuerSerial.SetAsOptional();

@@ -7,8 +7,6 @@ namespace BelmeTo.CMS
     /// </summary>
     public class SignedDataW
     {
-        private const string countersignatureOid = "1.2.840.113549.1.9.6";
-
         private SignedData signedData;
 
         public SignedDataW(SignedData signedData)
@@ -33,7 +31,7 @@ namespace BelmeTo.CMS
 
         private static bool addTo(SignerInfo si, byte[] signatureValue, byte[] counterSignature)
         {
-            Attribute attr = Utils.GetAttributeByOid(si.UnsignedAttrs, countersignatureOid);
+            Attribute attr = Utils.GetAttributeByOid(si.UnsignedAttrs, ZalneRio.Oids.pkcs1.pkcs9.countersignature);
             if (Utils.AreEqual(si.Signature.Octet, signatureValue))
             {
                 AsnOpenType value = new AsnOpenType();
@@ -41,7 +39,7 @@ namespace BelmeTo.CMS
                 if (attr == null)
                 {
                     attr = new Attribute();
-                    attr.Type.Value = countersignatureOid;
+                    attr.Type.Value = ZalneRio.Oids.pkcs1.pkcs9.countersignature;
                     attr.Values.Add(value);
                     si.UnsignedAttrs.Add(attr);
                 }

@@ -14,7 +14,7 @@ namespace CalvoTec
 		/// </summary>
 		private Result TKExistsInCertificatePolicies(Result result, Certificate cert)
 		{
-			Extension extension = cert.TbsCertificate.Extensions["2.5.29.32"];
+			Extension extension = cert.TbsCertificate.Extensions[Oids.ce.certificatePolicies.value];
 			if (extension == null)
 			{
 				return result.ReturnFailed("Sertifikada Sertifika İlkeleri eklentisi yer almıyor!");
@@ -44,7 +44,7 @@ namespace CalvoTec
 			{
 				foreach (PolicyQualifierInfo pqInfo in policyInfo.PolicyQualifiers)
 				{
-					if (pqInfo.PolicyQualifierId.Value != "1.3.6.1.5.5.7.2.2")
+					if (pqInfo.PolicyQualifierId.Value != Oids.pkix.qt.unotice)
 					{
 						continue;
 					}

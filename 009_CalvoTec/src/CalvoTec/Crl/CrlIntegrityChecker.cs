@@ -20,7 +20,7 @@ namespace CalvoTec.Crl
         {
             RootSource rs = new RootSource();
             CertificateInfo issuer = null;
-            Extension akiExt = BelmeTo.Utils.GetExtensionByOid(crl.TbsCertList.CrlExtensions, "2.5.29.35");
+            Extension akiExt = BelmeTo.Utils.GetExtensionByOid(crl.TbsCertList.CrlExtensions, CrlExtensions.AuthorityKeyIdentifier);
             if (akiExt != null)
             {
                 AuthorityKeyIdentifier aki = new AuthorityKeyIdentifier();
