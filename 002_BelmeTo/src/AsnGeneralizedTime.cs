@@ -96,10 +96,10 @@ namespace BelmeTo
                     else if (s[i] == '+' || s[i] == '-')
                     {
                         int sign = s[i] == '+' ? 1 : -1;
-                        int oh = int.Parse(s.Substring(i + 1, 2), CultureInfo.InvariantCulture);
-                        int om = s.Length >= i + 5 ? int.Parse(s.Substring(i + 3, 2), CultureInfo.InvariantCulture) : 0;
+                        int offsetHours = int.Parse(s.Substring(i + 1, 2), CultureInfo.InvariantCulture);
+                        int offsetMinutes = s.Length >= i + 5 ? int.Parse(s.Substring(i + 3, 2), CultureInfo.InvariantCulture) : 0;
                         // Local time minus its offset gives UTC.
-                        ret = ret.AddMinutes(-sign * (oh * 60 + om));
+                        ret = ret.AddMinutes(-sign * (offsetHours * 60 + offsetMinutes));
                         i = s.Length;
                     }
                 }

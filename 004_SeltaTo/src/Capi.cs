@@ -255,15 +255,15 @@ namespace SeltaTo {
             C_GetSlotInfo delForGetSlotInfo = (C_GetSlotInfo)(Marshal.GetDelegateForFunctionPointer(fP, typeof(C_GetSlotInfo)));
 
             //Bilgilerin aktarılacağı yapının oluşturulması.
-            SlotInfo sickInfo = new SlotInfo();
+            SlotInfo slotInfo = new SlotInfo();
 
             //kapı işlevi pinvoke ediliyor
-            CKR ret = delForGetSlotInfo(slotID, ref sickInfo);
+            CKR ret = delForGetSlotInfo(slotID, ref slotInfo);
 
             //Geri dönen değer kontrol ediliyor.
             checkReturnValue(ret);
             // Returned only after an OK result; otherwise the exception ends the call first.
-            return sickInfo;
+            return slotInfo;
 
         }
 
@@ -448,10 +448,10 @@ namespace SeltaTo {
             IntPtr fP = GetFunctionPtr("C_Logout");
 
             //Pointer'dan kapı işlevi temsilcisi alınıyor.
-            C_Logout delc_Logout = (C_Logout)(Marshal.GetDelegateForFunctionPointer(fP, typeof(C_Logout)));
+            C_Logout delForLogout = (C_Logout)(Marshal.GetDelegateForFunctionPointer(fP, typeof(C_Logout)));
 
             // Logout applies to all sessions of the application on that token, not just hSession.
-            CKR ret = delc_Logout(hSession);
+            CKR ret = delForLogout(hSession);
 
             // Checked after the driver call.
             checkReturnValue(ret);
@@ -854,12 +854,12 @@ namespace SeltaTo {
             // After the native call, each returned handle value is reinterpreted as an address,
             // and one uint read from that address replaces it. This is the only difference from
             // GenerateKeyPair, so the method suits only drivers that return handles in that form.
-            IntPtr ptr1 = new System.IntPtr((int)hkpHandlePair.HPublicKey);
-            hkpHandlePair.HPublicKey = (uint)Data.GetUInt(ptr1, 1)[0];
+            IntPtr handleAddress = new System.IntPtr((int)hkpHandlePair.HPublicKey);
+            hkpHandlePair.HPublicKey = (uint)Data.GetUInt(handleAddress, 1)[0];
             // The same read is applied to the private key, so both fields end up holding the
             // values stored at the returned addresses.
-            ptr1 = new System.IntPtr((int)hkpHandlePair.HPrivateKey);
-            hkpHandlePair.HPrivateKey = (uint)Data.GetUInt(ptr1, 1)[0];
+            handleAddress = new System.IntPtr((int)hkpHandlePair.HPrivateKey);
+            hkpHandlePair.HPrivateKey = (uint)Data.GetUInt(handleAddress, 1)[0];
 
             // Holds the values read from the returned addresses.
             return hkpHandlePair;

@@ -241,10 +241,10 @@ namespace CalvoTec.PdfSigning
 
             PdfWriter writer = stp.Writer;
 
-            PdfArray ocspss = new PdfArray();
-            PdfArray crlss = new PdfArray();
-            PdfArray certss = new PdfArray();
-            PdfArray vris = new PdfArray();
+            PdfArray dssOcsps = new PdfArray();
+            PdfArray dssCrls = new PdfArray();
+            PdfArray dssCerts = new PdfArray();
+            PdfArray vriCrls = new PdfArray();
             PdfArray vriOcsps = new PdfArray();
             PdfArray vriCerts = new PdfArray();
             PdfDictionary vri = new PdfDictionary();
@@ -252,13 +252,13 @@ namespace CalvoTec.PdfSigning
 
             // Each CRL becomes its own compressed stream, referenced from both the VRI entry and
             // the DSS CRL array.
-            foreach (object cert in crl)
+            foreach (object crlBytes in crl)
             {
-                PdfStream str = new PdfStream((byte[])cert);
+                PdfStream str = new PdfStream((byte[])crlBytes);
                 str.FlateCompress();
                 PdfIndirectReference iref = writer.AddToBody(str, false).IndirectReference;
-                vris.Add(iref);
-                crlss.Add(iref);
+                vriCrls.Add(iref);
+                dssCrls.Add(iref);
             }
             foreach (object ocsp in ocspCert)
             {
@@ -266,7 +266,7 @@ namespace CalvoTec.PdfSigning
                 str.FlateCompress();
                 PdfIndirectReference iref = writer.AddToBody(str, false).IndirectReference;
                 vriOcsps.Add(iref);
-                ocspss.Add(iref);
+                dssOcsps.Add(iref);
             }
             foreach (object cert in certList)
             {
@@ -274,20 +274,20 @@ namespace CalvoTec.PdfSigning
                 str.FlateCompress();
                 PdfIndirectReference iref = writer.AddToBody(str, false).IndirectReference;
                 vriCerts.Add(iref);
-                certss.Add(iref);
+                dssCerts.Add(iref);
             }
 
             if (vriOcsps.Size > 0)
                 vri.Put(new PdfName("OCSP"), writer.AddToBody(vriOcsps, false).IndirectReference);
-            if (vris.Size > 0)
-                vri.Put(new PdfName("CRL"), writer.AddToBody(vris, false).IndirectReference);
+            if (vriCrls.Size > 0)
+                vri.Put(new PdfName("CRL"), writer.AddToBody(vriCrls, false).IndirectReference);
             if (vriCerts.Size > 0)
                 vri.Put(PdfName.Cert, writer.AddToBody(vriCerts, false).IndirectReference);
 
-            byte[] bc = sig.GetAsString(PdfName.Contents).GetOriginalBytes();
+            byte[] contentsBytes = sig.GetAsString(PdfName.Contents).GetOriginalBytes();
             // The VRI key is the SHA-1 of the raw Contents bytes as uppercase hex without
             // separators. For example, a 20-byte hash gives a 40-character name.
-            PdfName key = new PdfName(BitConverter.ToString(SHA1.Create().ComputeHash(bc)).ToLower().Replace("-", " ").Replace(" ", "").ToUpper());
+            PdfName key = new PdfName(BitConverter.ToString(SHA1.Create().ComputeHash(contentsBytes)).ToLower().Replace("-", " ").Replace(" ", "").ToUpper());
             vremap.Put(key, writer.AddToBody(vri, false).IndirectReference);
             dss.Put(new PdfName("VRI"), writer.AddToBody(vremap, false).IndirectReference);
 
@@ -300,7 +300,7 @@ namespace CalvoTec.PdfSigning
                     PrStream b = (PrStream)certs.GetAsStream(i);
                     ((PdfStream)b).FlateCompress();
                     PdfIndirectReference iref = writer.AddToBody(b, false).IndirectReference;
-                    certss.Add(iref);
+                    dssCerts.Add(iref);
                 }
             }
 
@@ -311,7 +311,7 @@ namespace CalvoTec.PdfSigning
                     PrStream b = (PrStream)ocsps.GetAsStream(i);
                     ((PdfStream)b).FlateCompress();
                     PdfIndirectReference iref = writer.AddToBody(b, false).IndirectReference;
-                    ocspss.Add(iref);
+                    dssOcsps.Add(iref);
                 }
             }
 
@@ -322,16 +322,16 @@ namespace CalvoTec.PdfSigning
                     PrStream b = (PrStream)crls.GetAsStream(i);
                     ((PdfStream)b).FlateCompress();
                     PdfIndirectReference iref = writer.AddToBody(b, false).IndirectReference;
-                    crlss.Add(iref);
+                    dssCrls.Add(iref);
                 }
             }
 
-            if (ocspss.Size > 0)
-                dss.Put(new PdfName("OCSPs"), writer.AddToBody(ocspss, false).IndirectReference);
-            if (crlss.Size > 0)
-                dss.Put(new PdfName("CRLs"), writer.AddToBody(crlss, false).IndirectReference);
-            if (certss.Size > 0)
-                dss.Put(new PdfName("Certs"), writer.AddToBody(certss, false).IndirectReference);
+            if (dssOcsps.Size > 0)
+                dss.Put(new PdfName("OCSPs"), writer.AddToBody(dssOcsps, false).IndirectReference);
+            if (dssCrls.Size > 0)
+                dss.Put(new PdfName("CRLs"), writer.AddToBody(dssCrls, false).IndirectReference);
+            if (dssCerts.Size > 0)
+                dss.Put(new PdfName("Certs"), writer.AddToBody(dssCerts, false).IndirectReference);
 
             catalog.Put(new PdfName("DSS"), writer.AddToBody(dss, false).IndirectReference);
 
@@ -340,9 +340,9 @@ namespace CalvoTec.PdfSigning
             sap.SetVisibleSignature(new Rectangle(0f, 0f, 0f, 0f), 1, null);
             // The filter is ETSI.RFC3161 and the type is DocTimeStamp, which marks this as a PAdES
             // document timestamp rather than a signer signature.
-            PdfSignature dic2 = new PdfSignature(PdfName.AdobePpklite, new PdfName("ETSI.RFC3161"));
-            dic2.Put(PdfName.TYPE, new PdfName("DocTimeStamp"));
-            sap.CryptoDictionary = dic2;
+            PdfSignature timeStampDic = new PdfSignature(PdfName.AdobePpklite, new PdfName("ETSI.RFC3161"));
+            timeStampDic.Put(PdfName.TYPE, new PdfName("DocTimeStamp"));
+            sap.CryptoDictionary = timeStampDic;
             // The timestamp token, at most this many bytes, must fit in the reserved space.
             // Array.Copy throws if it is longer.
             int contentEstimated = 5000;
@@ -361,18 +361,18 @@ namespace CalvoTec.PdfSigning
             {
                 ss.Write(buff, 0, read);
             }
-            byte[] messageDigest = ss.ToArray();
+            byte[] signedRangeBytes = ss.ToArray();
 
-            byte[] sh = null;
+            byte[] timeStampToken = null;
             if (beforeLTVZdHandler != null)
             {
-                sh = beforeLTVZdHandler(this, messageDigest);
+                timeStampToken = beforeLTVZdHandler(this, signedRangeBytes);
             }
 
             // Zero padding fills the rest of the reserved space, so the file length and byte range
             // stay as PreClose fixed them.
             byte[] paddedSig = new byte[contentEstimated];
-            Array.Copy(sh, 0, paddedSig, 0, sh.Length);
+            Array.Copy(timeStampToken, 0, paddedSig, 0, timeStampToken.Length);
 
             PdfDictionary sigdict = new PdfDictionary();
             sigdict.Put(PdfName.Contents, new PdfString(paddedSig).SetHexWriting(true));
@@ -479,7 +479,7 @@ namespace CalvoTec.PdfSigning
 
             sap.CryptoDictionary = dic;
             // This call only supplies the chain for the appearance. The signature itself is made
-            // externally in signDetahced.
+            // externally in signDetached.
             sap.SetCrypto(null, chain, null, null);
             sap.Render = parameters.RenderMode;
 
@@ -499,17 +499,17 @@ namespace CalvoTec.PdfSigning
             }
 
             // The whole signed range is passed in; hashing happens inside the signer with SHA-256.
-            byte[] sh = signDetahced(ss.ToArray());
+            byte[] cms = signDetached(ss.ToArray());
 
             byte[] paddedSig = new byte[parameters.CSize];
 
-            PdfDictionary dic2 = new PdfDictionary();
+            PdfDictionary sigDict = new PdfDictionary();
 
             // Throws if the CMS, after the AfterSign handler runs, exceeds CSize bytes.
-            Array.Copy(sh, 0, paddedSig, 0, sh.Length);
+            Array.Copy(cms, 0, paddedSig, 0, cms.Length);
 
-            dic2.Put(PdfName.Contents, new PdfString(paddedSig).SetHexWriting(true));
-            sap.Close(dic2);
+            sigDict.Put(PdfName.Contents, new PdfString(paddedSig).SetHexWriting(true));
+            sap.Close(sigDict);
 
             return new PdfSigningResult(fout.ToArray());
         }
@@ -518,7 +518,7 @@ namespace CalvoTec.PdfSigning
         /// Produces a detached CMS over the given bytes with a signing-time attribute, using the
         /// hardware token.
         /// </summary>
-        private byte[] signDetahced(byte[] dataToBeSigned)
+        private byte[] signDetached(byte[] dataToBeSigned)
         {
             try
             {
@@ -534,16 +534,16 @@ namespace CalvoTec.PdfSigning
                     document.Sign(rsaSigner, new List<Pkcs9Attribute>() { new SigningTimeAttr(DateTime.Now) });
                 }
 
-                byte[] sh = document.DetachedSignedData;
+                byte[] cms = document.DetachedSignedData;
 
                 if (this.afterSignHandler != null)
                 {
                     // A handler may replace the CMS, for example to add attributes. Its output
                     // must still fit in CSize.
-                    sh = this.afterSignHandler(this, dataToBeSigned, sh);
+                    cms = this.afterSignHandler(this, dataToBeSigned, cms);
                 }
 
-                return sh;
+                return cms;
             }
             catch (Exception ex)
             {
@@ -580,34 +580,34 @@ namespace CalvoTec.PdfSigning
 
             PdfDictionary dss = reader.Catalog.GetAsDict(new PdfName("DSS"));
 
-            PdfArray ocspss = null;
-            PdfArray crlss = null;
+            PdfArray dssOcsps = null;
+            PdfArray dssCrls = null;
 
             if (dss != null)
             {
                 if (dss.Contains(new PdfName("OCSPs")))
-                    ocspss = dss.GetAsArray(new PdfName("OCSPs"));
+                    dssOcsps = dss.GetAsArray(new PdfName("OCSPs"));
 
                 if (dss.Contains(new PdfName("CRLs")))
-                    crlss = dss.GetAsArray(new PdfName("CRLs"));
+                    dssCrls = dss.GetAsArray(new PdfName("CRLs"));
             }
 
-            if (crlss != null)
+            if (dssCrls != null)
             {
-                for (int i = 0; i < crlss.Size; i++)
+                for (int i = 0; i < dssCrls.Size; i++)
                 {
                     // GetStreamBytes returns the decoded stream content, so compressed entries
                     // come back as the original DER.
-                    byte[] b = PdfReader.GetStreamBytes((PrStream)crlss.GetAsStream(i));
+                    byte[] b = PdfReader.GetStreamBytes((PrStream)dssCrls.GetAsStream(i));
                     crls.Add(b);
                 }
             }
 
-            if (ocspss != null)
+            if (dssOcsps != null)
             {
-                for (int i = 0; i < ocspss.Size; i++)
+                for (int i = 0; i < dssOcsps.Size; i++)
                 {
-                    byte[] b = PdfReader.GetStreamBytes((PrStream)ocspss.GetAsStream(i));
+                    byte[] b = PdfReader.GetStreamBytes((PrStream)dssOcsps.GetAsStream(i));
                     ocsps.Add(b); 
                 }
             }
@@ -623,24 +623,24 @@ namespace CalvoTec.PdfSigning
 
                 PdfDictionary dictionary = af.GetSignatureDictionary(name);
                 IList<PdfObject> arrayList = (dictionary.Get(PdfName.Byterange) as PdfArray).ArrayList;
-                int num = (arrayList[0] as PdfNumber).IntValue;
-                int num2 = (arrayList[1] as PdfNumber).IntValue;
-                int num3 = (arrayList[2] as PdfNumber).IntValue;
-                int num4 = (arrayList[3] as PdfNumber).IntValue;
+                int start1 = (arrayList[0] as PdfNumber).IntValue;
+                int length1 = (arrayList[1] as PdfNumber).IntValue;
+                int start2 = (arrayList[2] as PdfNumber).IntValue;
+                int length2 = (arrayList[3] as PdfNumber).IntValue;
                 // The range is checked before copying, so a malformed ByteRange gives a format
                 // error rather than an index exception.
-                checkByteRange(pdfBytes.Length, num, num2, num3, num4);
+                checkByteRange(pdfBytes.Length, start1, length1, start2, length2);
                 // Signed data is the two ranges joined together. For example, [0, 1000, 21002,
                 // 500] gives 1500 bytes.
-                byte[] array = new byte[num2 + num4];
-                Array.Copy(pdfBytes, num, array, 0, num2);
-                Array.Copy(pdfBytes, num3, array, num2, num4);
+                byte[] signedBytes = new byte[length1 + length2];
+                Array.Copy(pdfBytes, start1, signedBytes, 0, length1);
+                Array.Copy(pdfBytes, start2, signedBytes, length1, length2);
 
                 // Contents still includes the trailing zero padding from the reserved space.
                 byte[] signatureValue = (af.GetSignatureDictionary(name).Get(PdfName.Contents) as PdfString).GetBytes();
 
                 result[k].SignatureName = name;
-                result[k].SignedData = array;
+                result[k].SignedData = signedBytes;
                 result[k].SignatureValue = signatureValue;
                 result[k].SignatureDate = signerPkcs.SignDate;                
 
@@ -694,20 +694,20 @@ namespace CalvoTec.PdfSigning
 
                 PdfDictionary dictionary = af.GetSignatureDictionary(name);
                 IList<PdfObject> arrayList = (dictionary.Get(PdfName.Byterange) as PdfArray).ArrayList;
-                int num = (arrayList[0] as PdfNumber).IntValue;
-                int num2 = (arrayList[1] as PdfNumber).IntValue;
-                int num3 = (arrayList[2] as PdfNumber).IntValue;
-                int num4 = (arrayList[3] as PdfNumber).IntValue;
-                checkByteRange(pdfBytes.Length, num, num2, num3, num4);
-                byte[] array = new byte[num2 + num4];
-                Array.Copy(pdfBytes, num, array, 0, num2);
-                Array.Copy(pdfBytes, num3, array, num2, num4);
+                int start1 = (arrayList[0] as PdfNumber).IntValue;
+                int length1 = (arrayList[1] as PdfNumber).IntValue;
+                int start2 = (arrayList[2] as PdfNumber).IntValue;
+                int length2 = (arrayList[3] as PdfNumber).IntValue;
+                checkByteRange(pdfBytes.Length, start1, length1, start2, length2);
+                byte[] signedBytes = new byte[length1 + length2];
+                Array.Copy(pdfBytes, start1, signedBytes, 0, length1);
+                Array.Copy(pdfBytes, start2, signedBytes, length1, length2);
 
                 byte[] signatureValue = (af.GetSignatureDictionary(name).Get(PdfName.Contents) as PdfString).GetBytes();
 
                 // The third argument makes the CMS detached-with-content, combining the signed
                 // bytes with the signature value.
-                ZalneRio.Document document = new ZalneRio.Document(array, signatureValue, true);
+                ZalneRio.Document document = new ZalneRio.Document(signedBytes, signatureValue, true);
                 cms.Add(document.SignedData);
             }
 

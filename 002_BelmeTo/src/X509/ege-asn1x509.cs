@@ -510,9 +510,9 @@ namespace BelmeTo.X509
 		/// retagged with that same number.
 		/// </summary>
 		protected override AsnType CreateExpectedAsnObject(AsnTag tmp){
-			GeneralNameType tmp2Type = (GeneralNameType)tmp.TagNumber;
+			GeneralNameType nameType = (GeneralNameType)tmp.TagNumber;
 			AsnType result=null;
-			switch(tmp2Type){
+			switch(nameType){
 				case GeneralNameType.otherName: result=new OtherName(); break;
 					
 				case GeneralNameType.rfc822Name:

@@ -87,9 +87,7 @@ namespace Welvirex.CryptoHW.Signing
                 S = { OctetString = new Org.BouncyCastle.Math.BigInteger(1, s).ToByteArray() }
             };
 
-			byte[] encodedDss = dss.Encode();
-
-			return encodedDss;
+			return dss.Encode();
 		}
 
 		#region Private Methods

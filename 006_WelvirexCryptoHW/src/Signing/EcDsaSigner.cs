@@ -67,15 +67,15 @@ namespace Welvirex.CryptoHW.Signing
             device.capi.SignInit(device.hSession, signMec, privateKeyPtr);
             byte[] dssRawData = device.capi.Sign(device.hSession, hashToBeEncrypted);
 
-            int sxx = dssRawData.Length / 2 + 1;
+            int paddedHalfLength = dssRawData.Length / 2 + 1;
 
-            byte[] r = new byte[sxx];
-            byte[] s = new byte[sxx];
+            byte[] r = new byte[paddedHalfLength];
+            byte[] s = new byte[paddedHalfLength];
 
-            for (int i = 0; i < sxx - 1; i++)
+            for (int i = 0; i < paddedHalfLength - 1; i++)
             {
                 r[i + 1] = dssRawData[i];
-                s[i + 1] = dssRawData[i + sxx - 1];
+                s[i + 1] = dssRawData[i + paddedHalfLength - 1];
             }
 
 			EcDsaSigValue ecdsa = new EcDsaSigValue
@@ -84,9 +84,7 @@ namespace Welvirex.CryptoHW.Signing
 				S = { OctetString = new Org.BouncyCastle.Math.BigInteger(1, s).ToByteArray() }
 			};
 
-			byte[] encodedECDsa = ecdsa.Encode();
-
-            return encodedECDsa;
+            return ecdsa.Encode();
 		}
 	}
 }

@@ -44,9 +44,7 @@ namespace CalvoTec.Validation.Crl.Find
             // Lookup is by CRL number, first issuer common name and issue time.
             string issuerCommonName = new NameParser(crlRef.CrlIdentifier.Crlissuer).GetString(X520Attributes.CommonName)[0];
             DateTime crlIssueTime = crlRef.CrlIdentifier.CrlIssuedTime.Value;
-            var crl = store.GetCrl(crlNumber, issuerCommonName, crlIssueTime);
-
-            return crl;
+            return store.GetCrl(crlNumber, issuerCommonName, crlIssueTime);
         }
 
         internal CrlStoreFinder(SignatureInfo signatureInfo) : base(signatureInfo)
