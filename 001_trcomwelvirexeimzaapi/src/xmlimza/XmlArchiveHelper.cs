@@ -1115,7 +1115,7 @@ namespace tr.com.welvirex.eimza.api.xmlimza
             byte[] firstReferenceBytes = this.GetArchiveTimeStampReferenceBytes(xmlImza, nsMgr);
             byte[] secondReferenceBytes = this.GetArchiveTimeStampXMLDSIGBytes(xmlImza, nsMgr);
             byte[] thirdReferenceBytes = this.GetArchiveTimeStampUnsignedSignaturaPropertiesBytes(xmlImza, nsMgr);
-            byte[] forthReferenceBytes = this.GetArchiveTimeStampOtherObjectBytes(xmlImza, nsMgr);
+            byte[] fourthReferenceBytes = this.GetArchiveTimeStampOtherObjectBytes(xmlImza, nsMgr);
 
             // The four parts are written in this fixed order: referenced data,
             // SignedInfo/SignatureValue/KeyInfo, unsigned signature properties, then the other
@@ -1124,7 +1124,7 @@ namespace tr.com.welvirex.eimza.api.xmlimza
             ms.Write(firstReferenceBytes, 0, firstReferenceBytes.Length);
             ms.Write(secondReferenceBytes, 0, secondReferenceBytes.Length);
             ms.Write(thirdReferenceBytes, 0, thirdReferenceBytes.Length);
-            ms.Write(forthReferenceBytes, 0, forthReferenceBytes.Length);
+            ms.Write(fourthReferenceBytes, 0, fourthReferenceBytes.Length);
 
             ZamanDamgasiSonucu tst = ZamanDamgaci.ZamanDamgasiEkle(ms.ToArray(), zdp);
 

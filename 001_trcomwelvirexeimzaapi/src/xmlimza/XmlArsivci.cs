@@ -245,16 +245,16 @@ namespace tr.com.welvirex.eimza.api.xmlimza
                 result.AddInnerResult(new ZalneRio.Result(this, "Xml imzası kriptografik olarak geçerli",  ZalneRio.ResultCode.Success));
             }
 
-            ZalneRio.Result tmpr = null;
+            ZalneRio.Result kontrolSonucu = null;
             // Zamandamgalarının geçerliliği
             if (this.ImzaZamandamgalari != null)
             {
                 result.AddInnerResult(new ZalneRio.Result(this, "Xml İmza üzerindeki zamandamgaları doğrulanıyor...",  ZalneRio.ResultCode.Success));
                 foreach (ZamanDamgasi zaman in this.ImzaZamandamgalari)
                 {
-                    tmpr = zaman.GecerliliginiKontrolEt().Result;
-                    result.AddInnerResult(tmpr);
-                    if (tmpr.Code != ZalneRio.ResultCode.Success)
+                    kontrolSonucu = zaman.GecerliliginiKontrolEt().Result;
+                    result.AddInnerResult(kontrolSonucu);
+                    if (kontrolSonucu.Code != ZalneRio.ResultCode.Success)
                     {
                         result.Message = "Xml imzası doğrulanamadı!";
                         result.Code = ZalneRio.ResultCode.Error;
@@ -269,9 +269,9 @@ namespace tr.com.welvirex.eimza.api.xmlimza
 
             if (imzaliOzellikleriDogrula)
             {
-                tmpr = this.validateSignedProperties();
-                result.AddInnerResult(tmpr);
-                if (tmpr.Code != ZalneRio.ResultCode.Success)
+                kontrolSonucu = this.validateSignedProperties();
+                result.AddInnerResult(kontrolSonucu);
+                if (kontrolSonucu.Code != ZalneRio.ResultCode.Success)
                 {
                     result.Message = "Xml imzası doğrulanamadı!";
                     result.Code = ZalneRio.ResultCode.Error;
@@ -280,9 +280,9 @@ namespace tr.com.welvirex.eimza.api.xmlimza
             }
 
             // Sertifika Geçerliliği
-            tmpr = this.ImzaciSertifika.GecerliliginiKontrolEt(ImzalamaZamani, tr.com.welvirex.eimza.api.araclar.SertifikaTipi.ImzaciSertifika).Result;
-            result.AddInnerResult(tmpr);
-            if (tmpr.Code != ZalneRio.ResultCode.Success)
+            kontrolSonucu = this.ImzaciSertifika.GecerliliginiKontrolEt(ImzalamaZamani, tr.com.welvirex.eimza.api.araclar.SertifikaTipi.ImzaciSertifika).Result;
+            result.AddInnerResult(kontrolSonucu);
+            if (kontrolSonucu.Code != ZalneRio.ResultCode.Success)
             {
                 result.Message = "Xml imzası doğrulanamadı!";
                 result.Code = ZalneRio.ResultCode.Error;
@@ -297,9 +297,9 @@ namespace tr.com.welvirex.eimza.api.xmlimza
                     result.AddInnerResult(new ZalneRio.Result(this, "Xml İmza üzerindeki seri imzalar doğrulanıyor...",  ZalneRio.ResultCode.Success));
                     foreach (XmlImza imza in this.SeriImzalar)
                     {
-                        tmpr = imza.GecerliliginiKontrolEt().Result;
-                        result.AddInnerResult(tmpr);
-                        if (tmpr.Code != ZalneRio.ResultCode.Success)
+                        kontrolSonucu = imza.GecerliliginiKontrolEt().Result;
+                        result.AddInnerResult(kontrolSonucu);
+                        if (kontrolSonucu.Code != ZalneRio.ResultCode.Success)
                         {
                             result.Message = "Xml imzası doğrulanamadı!";
                             result.Code = ZalneRio.ResultCode.Error;
@@ -406,8 +406,8 @@ namespace tr.com.welvirex.eimza.api.xmlimza
             CalvoTec.XmlSignatureValidator xsv = new CalvoTec.XmlSignatureValidator(new ZalneRio.XmlSignatureInfo(ImzaciSertifika.CertificateInfo, ImzalamaZamani, XmlElement));
             tr.com.welvirex.eimza.api.araclar.ApiAyarlari.VarsayilanAyarlar.Config.SigningCertificateReferenceCheck = imzaliOzellikleriDogrula;
             xsv.Config = tr.com.welvirex.eimza.api.araclar.ApiAyarlari.VarsayilanAyarlar.Config;
-            ZalneRio.Result tmpr = xsv.Validate(new ZalveRia.VerificationProvider());
-            result.AddInnerResult(tmpr);
+            ZalneRio.Result kontrolSonucu = xsv.Validate(new ZalveRia.VerificationProvider());
+            result.AddInnerResult(kontrolSonucu);
             
             if (seriImzalariDogrula)
             {
@@ -417,9 +417,9 @@ namespace tr.com.welvirex.eimza.api.xmlimza
                     result.AddInnerResult(new ZalneRio.Result(this, "Xml İmza üzerindeki seri imzalar doğrulanıyor...", ZalneRio.ResultCode.Success));
                     foreach (XmlImza imza in this.SeriImzalar)
                     {
-                        tmpr = imza.GecerliliginiKontrolEt().Result;
-                        result.AddInnerResult(tmpr);
-                        if (tmpr.Code != ZalneRio.ResultCode.Success)
+                        kontrolSonucu = imza.GecerliliginiKontrolEt().Result;
+                        result.AddInnerResult(kontrolSonucu);
+                        if (kontrolSonucu.Code != ZalneRio.ResultCode.Success)
                         {
                             result.Message = "Xml imzası doğrulanamadı!";
                             result.Code = ZalneRio.ResultCode.Error;
@@ -433,7 +433,7 @@ namespace tr.com.welvirex.eimza.api.xmlimza
                 }
             }
 
-            if (tmpr.Code != ZalneRio.ResultCode.Success)
+            if (kontrolSonucu.Code != ZalneRio.ResultCode.Success)
             {
                 result.Message = "Xml imzası doğrulanamadı!";
                 result.Code = ZalneRio.ResultCode.Error;

@@ -34,8 +34,8 @@ namespace ZalneRio.Formating
 		{
 			// The buffer is as long as the key, e.g. 2048 bits gives 256 bytes, and it
 			// holds the padding, the prefix and the hash.
-			int en=keySize/8;
-			byte[] paddedData=new byte[en];
+			int keyLengthBytes=keySize/8;
+			byte[] paddedData=new byte[keyLengthBytes];
 			
 			paddedData[0]=0x00;
 			paddedData[1]=0x01;
@@ -47,7 +47,7 @@ namespace ZalneRio.Formating
 			int templatePosition=0;
 			// The three fixed bytes are 0x00, 0x01 and the 0x00 separator; e.g. 256 - 3 - 19 - 32 for
 			// SHA-256 gives 202 bytes of 0xFF.
-			numPadData=en-3-preBytes.Length-hash.Length;
+			numPadData=keyLengthBytes-3-preBytes.Length-hash.Length;
 			templatePosition=2;
 			for(i=0;i<numPadData;i++)
 			{
@@ -68,7 +68,7 @@ namespace ZalneRio.Formating
 				paddedData[i+templatePosition]=preBytes[i];
 			}
 
-			Array.Copy(hash, 0, paddedData, en - hash.Length, hash.Length);
+			Array.Copy(hash, 0, paddedData, keyLengthBytes - hash.Length, hash.Length);
 
 			return paddedData;
 		}

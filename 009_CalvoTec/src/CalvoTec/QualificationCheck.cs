@@ -48,11 +48,11 @@ namespace CalvoTec
 		/// <summary>
 		/// Returns the info of the first statement with the given id, or null.
 		/// </summary>
-		private AsnType getAttributeValue(QCStatements qcs, string p)
+		private AsnType getAttributeValue(QCStatements qcs, string statementOid)
 		{
 			foreach (QCStatement statement in qcs)
 			{
-				if (statement.StatementId.Value == p)
+				if (statement.StatementId.Value == statementOid)
 				{
 					return statement.StatementInfo;
 				}

@@ -15,18 +15,18 @@ namespace CalvoTec
         public override Result Process() {
             // Starts Ok; each per-response result is added, so one bad reference turns the whole
             // result non-Ok.
-            Result resmain = new Result(this, ResultCode.Ok);
-            resmain.Code = ResultCode.Ok;
+            Result result = new Result(this, ResultCode.Ok);
+            result.Code = ResultCode.Ok;
 
             // No OCSP responses only changes the message, which the next line overwrites anyway.
             if (signatureInfo.OcspValues == null || signatureInfo.OcspValues.Count == 0)
             {
-                resmain.Code = ResultCode.Ok;
-                resmain.Message = "İmza dahilinde ocsp cevabi yer almiyor.";
+                result.Code = ResultCode.Ok;
+                result.Message = "İmza dahilinde ocsp cevabi yer almiyor.";
 
             }
 
-            resmain.Message = "İmza dahilindeki ocsp cevaplarinin referanslari kontrol ediliyor...";
+            result.Message = "İmza dahilindeki ocsp cevaplarinin referanslari kontrol ediliyor...";
 
             #region OcspReferenceChecker ile kontrol
 
@@ -42,7 +42,7 @@ namespace CalvoTec
                 // Responses are numbered from 1 in the messages.
                 res.Message = string.Format("{0}. Ocsp cevabi icin referans kontrol ediliyor...",i++);
                 res.AddInnerResult( checker.Check(ocspVal.Encode()));
-                resmain.AddInnerResult(res);
+                result.AddInnerResult(res);
                 // Stops at the first response whose reference check is not Ok.
                 if (res.Code != ResultCode.Ok)
                 {
@@ -52,7 +52,7 @@ namespace CalvoTec
 
             #endregion
 
-            return resmain;
+            return result;
         }
     }
 }

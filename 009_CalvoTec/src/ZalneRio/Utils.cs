@@ -52,28 +52,28 @@ namespace ZalneRio
             String formatPattern = "";
 
             int noktaIndex = zaman.IndexOf(".");
-            int ziamanSonIndex = zaman.IndexOf("+");
-            if (ziamanSonIndex == -1)
+            int zamanSonIndex = zaman.IndexOf("+");
+            if (zamanSonIndex == -1)
             {
-                int tindex = zaman.IndexOf("T");
-                ziamanSonIndex = zaman.IndexOf("-", tindex);
+                int tIndex = zaman.IndexOf("T");
+                zamanSonIndex = zaman.IndexOf("-", tIndex);
             }
-            if (ziamanSonIndex == -1 && noktaIndex > -1)
-                ziamanSonIndex = zaman.IndexOf("-", noktaIndex);
+            if (zamanSonIndex == -1 && noktaIndex > -1)
+                zamanSonIndex = zaman.IndexOf("-", noktaIndex);
             if (zaman.EndsWith("Z"))
                 formatPattern = "Z";
-            else if (ziamanSonIndex > -1)
+            else if (zamanSonIndex > -1)
                 formatPattern = "zzz";
 
             if (noktaIndex > -1)
             {
-                if (ziamanSonIndex > -1)
-                    formatPattern = "." + pattern.Substring(0, ziamanSonIndex - noktaIndex - 1) + formatPattern;
+                if (zamanSonIndex > -1)
+                    formatPattern = "." + pattern.Substring(0, zamanSonIndex - noktaIndex - 1) + formatPattern;
                 else
                 {
-                    String sitirim = zaman.Substring(noktaIndex + 1);
-                    sitirim = sitirim.Replace("Z", "");
-                    formatPattern = "." + pattern.Substring(0, sitirim.Length) + formatPattern;
+                    String kesirKismi = zaman.Substring(noktaIndex + 1);
+                    kesirKismi = kesirKismi.Replace("Z", "");
+                    formatPattern = "." + pattern.Substring(0, kesirKismi.Length) + formatPattern;
                 }
             }
 

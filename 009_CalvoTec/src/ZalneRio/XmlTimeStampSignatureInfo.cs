@@ -662,11 +662,11 @@ namespace ZalneRio {
 
             byte[] refData = GetArchiveTimeStampReferenceBytes( xmlNode, nsMgr );
             byte[] xdData = GetArchiveTimeStampXMLDSIGBytes( xmlNode, nsMgr );
-            byte[] updata = GetArchiveTimeStampUnsignedSignaturePropertiesBytes( xmlNode, tsTime, nsMgr );
+            byte[] unsignedSignaturePropertiesBytes = GetArchiveTimeStampUnsignedSignaturePropertiesBytes( xmlNode, tsTime, nsMgr );
 
             fileAll.Write( refData, 0, refData.Length );
             fileAll.Write( xdData, 0, xdData.Length );
-            fileAll.Write( updata, 0, updata.Length );
+            fileAll.Write( unsignedSignaturePropertiesBytes, 0, unsignedSignaturePropertiesBytes.Length );
 
             return fileAll.ToArray();
         }

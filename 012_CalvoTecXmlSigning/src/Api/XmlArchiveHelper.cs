@@ -370,13 +370,13 @@ namespace CalvoTec.XmlSigning.Api
 
                 // This second check can run after the first one has already removed the
                 // certificate. A second Remove of an item no longer in the list does nothing.
-                string ss = HexaDecimalStringeCevir(xCert.RawData);
+                string refRawDataHex = HexaDecimalStringeCevir(xCert.RawData);
                 // A byte-for-byte match through the hex form against certificates already embedded
                 // in any TimeStampValidationData keeps duplicates out across successive time
                 // stamps.
                 foreach (byte[] bOld in certBytes)
                 {
-                    if (HexaDecimalStringeCevir(bOld).Equals(ss))
+                    if (HexaDecimalStringeCevir(bOld).Equals(refRawDataHex))
                     {
                         allRelevantCerts.Remove(xCert);
                         break;
@@ -408,10 +408,10 @@ namespace CalvoTec.XmlSigning.Api
                             break;
                         }
                     }
-                    string cS = HexaDecimalStringeCevir(encodedCrl);
+                    string refRawDataHex = HexaDecimalStringeCevir(encodedCrl);
                     foreach (byte[] bOld in crlBytes)
                     {
-                        if (HexaDecimalStringeCevir(bOld).Equals(cS))
+                        if (HexaDecimalStringeCevir(bOld).Equals(refRawDataHex))
                         {
                             allRelevantCrls.Remove(xCrl);
                             break;
@@ -447,10 +447,10 @@ namespace CalvoTec.XmlSigning.Api
                             break;
                         }
                     }
-                    string ocSp = HexaDecimalStringeCevir(encodedOcsp);
+                    string refRawDataHex = HexaDecimalStringeCevir(encodedOcsp);
                     foreach (byte[] bOld in ocspBytes)
                     {
-                        if (HexaDecimalStringeCevir(bOld).Equals(ocSp))
+                        if (HexaDecimalStringeCevir(bOld).Equals(refRawDataHex))
                         {
                             allRelevantOcsps.Remove(xOcsp);
                             break;
@@ -485,8 +485,8 @@ namespace CalvoTec.XmlSigning.Api
 
             foreach (XmlNode node in nodes)
             {
-                string st = ((XmlElement)node).InnerText;
-                list.Add(Convert.FromBase64String(st));
+                string base64 = ((XmlElement)node).InnerText;
+                list.Add(Convert.FromBase64String(base64));
             }
 
             return list.ToArray();
@@ -507,8 +507,8 @@ namespace CalvoTec.XmlSigning.Api
 
             foreach (XmlNode node in nodes)
             {
-                string st = ((XmlElement)node).InnerText;
-                list.Add(Convert.FromBase64String(st));
+                string base64 = ((XmlElement)node).InnerText;
+                list.Add(Convert.FromBase64String(base64));
             }
 
             return list.ToArray();
@@ -529,8 +529,8 @@ namespace CalvoTec.XmlSigning.Api
 
             foreach (XmlNode node in nodes)
             {
-                string st = ((XmlElement)node).InnerText;
-                list.Add(Convert.FromBase64String(st));
+                string base64 = ((XmlElement)node).InnerText;
+                list.Add(Convert.FromBase64String(base64));
             }
 
             return list.ToArray();
@@ -602,42 +602,42 @@ namespace CalvoTec.XmlSigning.Api
             {
                 XmlOCSPReferenceProxy proxy = new XmlOCSPReferenceProxy();
 
-                XmlNodeList xnl = node.SelectNodes("./xades:DigestAlgAndValue", nsMgr);
+                XmlNodeList nlDigestAlgAndValue = node.SelectNodes("./xades:DigestAlgAndValue", nsMgr);
 
-                if (xnl == null || xnl.Count < 1)
+                if (nlDigestAlgAndValue == null || nlDigestAlgAndValue.Count < 1)
                     return null;
 
-                XmlNode digestAlgAndValueNode = xnl[0];
+                XmlNode digestAlgAndValueNode = nlDigestAlgAndValue[0];
 
-                XmlNodeList xnl1 = digestAlgAndValueNode.SelectNodes("./ds:DigestMethod", nsMgr);
+                XmlNodeList nlDigestMethod = digestAlgAndValueNode.SelectNodes("./ds:DigestMethod", nsMgr);
 
-                if (xnl1 == null || xnl1.Count < 1)
+                if (nlDigestMethod == null || nlDigestMethod.Count < 1)
                     return null;
 
-                string signatureMethod = ((XmlElement)xnl1[0]).Attributes["Algorithm"].Value;
-                proxy.DigestAlgorithm = signatureMethod;
+                string digestMethod = ((XmlElement)nlDigestMethod[0]).Attributes["Algorithm"].Value;
+                proxy.DigestAlgorithm = digestMethod;
 
-                XmlNodeList xnl2 = digestAlgAndValueNode.SelectNodes("./ds:DigestValue", nsMgr);
+                XmlNodeList nlDigestValue = digestAlgAndValueNode.SelectNodes("./ds:DigestValue", nsMgr);
 
-                if (xnl2 == null || xnl2.Count < 1)
+                if (nlDigestValue == null || nlDigestValue.Count < 1)
                     return null;
 
-                string signatureValue = ((XmlElement)xnl2[0]).InnerText;
-                proxy.DigestValue = signatureValue;
+                string digestValue = ((XmlElement)nlDigestValue[0]).InnerText;
+                proxy.DigestValue = digestValue;
 
-                XmlNodeList xnl3 = node.SelectNodes("./xades:OCSPIdentifier", nsMgr);
+                XmlNodeList nlOcspIdentifier = node.SelectNodes("./xades:OCSPIdentifier", nsMgr);
 
-                if (xnl3 == null || xnl3.Count < 1)
+                if (nlOcspIdentifier == null || nlOcspIdentifier.Count < 1)
                     return null;
 
-                XmlNode ocspIdentifierNode = xnl3[0];
+                XmlNode ocspIdentifierNode = nlOcspIdentifier[0];
 
-                XmlNodeList xnl4 = ocspIdentifierNode.SelectNodes("./xades:ResponderID", nsMgr);
+                XmlNodeList nlResponderId = ocspIdentifierNode.SelectNodes("./xades:ResponderID", nsMgr);
 
-                if (xnl4 == null || xnl4.Count < 1)
+                if (nlResponderId == null || nlResponderId.Count < 1)
                     return null;
 
-                XmlNode responderIdNode = xnl4[0];
+                XmlNode responderIdNode = nlResponderId[0];
 
                 // ByName is preferred. ByKey is used only when ByName is absent, and a ResponderID
                 // with neither rejects the whole list.
@@ -689,36 +689,36 @@ namespace CalvoTec.XmlSigning.Api
             {
                 XmlCRLReferenceProxy proxy = new XmlCRLReferenceProxy();
 
-                XmlNodeList xnl = node.SelectNodes("./xades:DigestAlgAndValue", nsMgr);
+                XmlNodeList nlDigestAlgAndValue = node.SelectNodes("./xades:DigestAlgAndValue", nsMgr);
 
-                if (xnl == null || xnl.Count < 1)
+                if (nlDigestAlgAndValue == null || nlDigestAlgAndValue.Count < 1)
                     return null;
 
-                XmlNode digestAlgAndValueNode = xnl[0];
+                XmlNode digestAlgAndValueNode = nlDigestAlgAndValue[0];
 
-                XmlNodeList xnl1 = digestAlgAndValueNode.SelectNodes("./ds:DigestMethod", nsMgr);
+                XmlNodeList nlDigestMethod = digestAlgAndValueNode.SelectNodes("./ds:DigestMethod", nsMgr);
 
-                if (xnl1 == null || xnl1.Count < 1)
+                if (nlDigestMethod == null || nlDigestMethod.Count < 1)
                     return null;
 
-                string signatureMethod = ((XmlElement)xnl1[0]).Attributes["Algorithm"].Value;
-                proxy.DigestAlgorithm = signatureMethod;
+                string digestMethod = ((XmlElement)nlDigestMethod[0]).Attributes["Algorithm"].Value;
+                proxy.DigestAlgorithm = digestMethod;
 
-                XmlNodeList xnl2 = digestAlgAndValueNode.SelectNodes("./ds:DigestValue", nsMgr);
+                XmlNodeList nlDigestValue = digestAlgAndValueNode.SelectNodes("./ds:DigestValue", nsMgr);
 
-                if (xnl2 == null || xnl2.Count < 1)
+                if (nlDigestValue == null || nlDigestValue.Count < 1)
                     return null;
 
-                string signatureValue = ((XmlElement)xnl2[0]).InnerText;
-                proxy.DigestValue = signatureValue;
+                string digestValue = ((XmlElement)nlDigestValue[0]).InnerText;
+                proxy.DigestValue = digestValue;
 
 
-                XmlNodeList xnl3 = node.SelectNodes("./xades:CRLIdentifier", nsMgr);
+                XmlNodeList nlCrlIdentifier = node.SelectNodes("./xades:CRLIdentifier", nsMgr);
 
-                if (xnl3 == null || xnl3.Count < 1)
+                if (nlCrlIdentifier == null || nlCrlIdentifier.Count < 1)
                     return null;
 
-                XmlNode issuer_IssueTime_NumberNode = xnl3[0];
+                XmlNode issuer_IssueTime_NumberNode = nlCrlIdentifier[0];
 
                 XmlNodeList nlIssuer = issuer_IssueTime_NumberNode.SelectNodes("./xades:Issuer", nsMgr);
 
@@ -728,22 +728,22 @@ namespace CalvoTec.XmlSigning.Api
                 string issuer = ((XmlElement)nlIssuer[0]).InnerText;
                 proxy.Issuer = issuer;
 
-                XmlNodeList nlIste = issuer_IssueTime_NumberNode.SelectNodes("./xades:IssueTime", nsMgr);
+                XmlNodeList nlIssueTime = issuer_IssueTime_NumberNode.SelectNodes("./xades:IssueTime", nsMgr);
 
-                if (nlIste == null || nlIste.Count < 1)
+                if (nlIssueTime == null || nlIssueTime.Count < 1)
                     return null;
 
                 // IssueTime is read as an XML Schema dateTime, as ProducedAt is.
-                DateTime sT = XmlConvert.ToDateTime(((XmlElement)nlIste[0]).InnerText, XmlDateTimeSerializationMode.Local);
-                proxy.IssueTime = sT;
+                DateTime issueTime = XmlConvert.ToDateTime(((XmlElement)nlIssueTime[0]).InnerText, XmlDateTimeSerializationMode.Local);
+                proxy.IssueTime = issueTime;
 
                 XmlNodeList nlNo = issuer_IssueTime_NumberNode.SelectNodes("./xades:Number", nsMgr);
 
                 if (nlNo == null || nlNo.Count < 1)
                     return null;
 
-                string no = ((XmlElement)nlNo[0]).InnerText;
-                proxy.Number = no;
+                string number = ((XmlElement)nlNo[0]).InnerText;
+                proxy.Number = number;
 
                 list.Add(proxy);
             }
@@ -758,38 +758,38 @@ namespace CalvoTec.XmlSigning.Api
         {
             XmlCertificateReferenceProxy proxy = new XmlCertificateReferenceProxy();
 
-            XmlNodeList xnl = certRefNode.SelectNodes("./xades:CertDigest", nsMgr);
-            if (xnl == null || xnl.Count < 1)
+            XmlNodeList nlCertDigest = certRefNode.SelectNodes("./xades:CertDigest", nsMgr);
+            if (nlCertDigest == null || nlCertDigest.Count < 1)
                 return null;
-            XmlNode certDigestNode = xnl[0];
+            XmlNode certDigestNode = nlCertDigest[0];
 
-            XmlNodeList xnl1 = certDigestNode.SelectNodes("./ds:DigestMethod", nsMgr);
-            if (xnl1 == null || xnl1.Count < 1)
+            XmlNodeList nlDigestMethod = certDigestNode.SelectNodes("./ds:DigestMethod", nsMgr);
+            if (nlDigestMethod == null || nlDigestMethod.Count < 1)
                 return null;
-            string digestMethod = ((XmlElement)xnl1[0]).Attributes["Algorithm"].Value;
+            string digestMethod = ((XmlElement)nlDigestMethod[0]).Attributes["Algorithm"].Value;
             proxy.DigestMethod = digestMethod;
 
-            XmlNodeList xnl2 = certDigestNode.SelectNodes("./ds:DigestValue", nsMgr);
-            if (xnl2 == null || xnl2.Count < 1)
+            XmlNodeList nlDigestValue = certDigestNode.SelectNodes("./ds:DigestValue", nsMgr);
+            if (nlDigestValue == null || nlDigestValue.Count < 1)
                 return null;
-            string signatureValue = ((XmlElement)xnl2[0]).InnerText;
-            proxy.DigestValue = signatureValue;
+            string digestValue = ((XmlElement)nlDigestValue[0]).InnerText;
+            proxy.DigestValue = digestValue;
 
-            XmlNodeList xnl3 = certRefNode.SelectNodes("./xades:IssuerSerial", nsMgr);
-            if (xnl3 == null || xnl3.Count < 1)
+            XmlNodeList nlIssuerSerial = certRefNode.SelectNodes("./xades:IssuerSerial", nsMgr);
+            if (nlIssuerSerial == null || nlIssuerSerial.Count < 1)
                 return null;
-            XmlNode issuerSerialNode = xnl3[0];
+            XmlNode issuerSerialNode = nlIssuerSerial[0];
 
-            XmlNodeList xnl4 = issuerSerialNode.SelectNodes("./ds:X509IssuerName", nsMgr);
-            if (xnl4 == null || xnl4.Count < 1)
+            XmlNodeList nlX509IssuerName = issuerSerialNode.SelectNodes("./ds:X509IssuerName", nsMgr);
+            if (nlX509IssuerName == null || nlX509IssuerName.Count < 1)
                 return null;
-            string x509IssuerName = ((XmlElement)xnl4[0]).InnerText;
+            string x509IssuerName = ((XmlElement)nlX509IssuerName[0]).InnerText;
             proxy.X509IssuerName = x509IssuerName;
 
-            XmlNodeList xnl5 = issuerSerialNode.SelectNodes("./ds:X509SerialNumber", nsMgr);
-            if (xnl5 == null || xnl5.Count < 1)
+            XmlNodeList nlX509SerialNumber = issuerSerialNode.SelectNodes("./ds:X509SerialNumber", nsMgr);
+            if (nlX509SerialNumber == null || nlX509SerialNumber.Count < 1)
                 return null;
-            string x509SerialNumber = ((XmlElement)xnl5[0]).InnerText;
+            string x509SerialNumber = ((XmlElement)nlX509SerialNumber[0]).InnerText;
             proxy.X509SerialNumber = x509SerialNumber;
 
 
@@ -861,7 +861,7 @@ namespace CalvoTec.XmlSigning.Api
             }
 
             XmlElement ocspValuesNode = SelectOrAppendElement(revocationValuesNode, "OCSPValues", "http://uri.etsi.org/01903/v1.3.2#");
-            foreach (OCSPResponse xosp in ocspValues)
+            foreach (OCSPResponse ocspResponse in ocspValues)
             {
                 XmlElement encodedX509OcspValue = AppendElement(ocspValuesNode, "EncapsulatedOCSPValue", "http://uri.etsi.org/01903/v1.3.2#");
                 
@@ -869,7 +869,7 @@ namespace CalvoTec.XmlSigning.Api
                 encodingAttribute.Value="http://uri.etsi.org/01903/v1.2.2#DER";
                 
                 encodedX509OcspValue.Attributes.Append(encodingAttribute);
-                encodedX509OcspValue.InnerText=Convert.ToBase64String(xosp.Encode());
+                encodedX509OcspValue.InnerText=Convert.ToBase64String(ocspResponse.Encode());
             }
         }
 
@@ -1037,7 +1037,7 @@ namespace CalvoTec.XmlSigning.Api
             // new archive hash.
             AddArchiveReferencesForTheLastTimeStamp(xmlImza);
 
-            MemoryStream calculateMe = new MemoryStream();
+            MemoryStream ms = new MemoryStream();
             XmlNamespaceManager nsMgr = new XmlNamespaceManager(xmlImza.SignatureElement.OwnerDocument.NameTable);
 
             nsMgr.AddNamespace("ds", "http://www.w3.org/2000/09/xmldsig#");
@@ -1045,20 +1045,20 @@ namespace CalvoTec.XmlSigning.Api
             nsMgr.AddNamespace("xades141", "http://uri.etsi.org/01903/v1.4.1#");
 
 
-            byte[] x0 = GetArchiveTimeStampReferenceBytes(xmlImza, nsMgr);
-            byte[] x1 = GetArchiveTimeStampXMLDSIGBytes(xmlImza, nsMgr);
-            byte[] x2 = GetArchiveTimeStampUnsignedSignaturaPropertiesBytes(xmlImza, nsMgr);
-            byte[] x3 = GetArchiveTimeStampOtherObjectBytes(xmlImza, nsMgr);
+            byte[] firstReferenceBytes = GetArchiveTimeStampReferenceBytes(xmlImza, nsMgr);
+            byte[] secondReferenceBytes = GetArchiveTimeStampXMLDSIGBytes(xmlImza, nsMgr);
+            byte[] thirdReferenceBytes = GetArchiveTimeStampUnsignedSignaturaPropertiesBytes(xmlImza, nsMgr);
+            byte[] fourthReferenceBytes = GetArchiveTimeStampOtherObjectBytes(xmlImza, nsMgr);
 
             // Reordering these writes changes the hashed bytes and breaks verification of the
             // archive time stamp.
-            calculateMe.Write(x0, 0, x0.Length);
-            calculateMe.Write(x1, 0, x1.Length);
-            calculateMe.Write(x2, 0, x2.Length);
-            calculateMe.Write(x3, 0, x3.Length);
+            ms.Write(firstReferenceBytes, 0, firstReferenceBytes.Length);
+            ms.Write(secondReferenceBytes, 0, secondReferenceBytes.Length);
+            ms.Write(thirdReferenceBytes, 0, thirdReferenceBytes.Length);
+            ms.Write(fourthReferenceBytes, 0, fourthReferenceBytes.Length);
 
 
-            byte[] esasUzerindendamgasidegeri = calculateMe.ToArray();
+            byte[] esasUzerindendamgasidegeri = ms.ToArray();
             TimeStampResult tsresult = new TimeStamper(tsHandler, tsHandler.Digestor).GetTimeStampValue(esasUzerindendamgasidegeri);
 
             if (tsresult.Result.Code != ResultCode.OK)
@@ -1158,25 +1158,25 @@ namespace CalvoTec.XmlSigning.Api
                 doc.AppendChild(documentNode);
             }
 
-            string calculateMe = "";
-            calculateMe += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:SignatureTimeStamp/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:SignatureTimeStamp//@*";
-            calculateMe += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CounterSignature/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CounterSignature//@*";
-            calculateMe += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CompleteCertificateRefs/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CompleteCertificateRefs//@*";
-            calculateMe += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CompleteRevocationRefs/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CompleteRevocationRefs//@*";
-            calculateMe += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:AttributeCertificateRefs/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:AttributeCertificateRefs//@*";
-            calculateMe += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:AttributeRevocationRefs/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:AttributeRevocationRefs//@*";
-            calculateMe += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:SigAndRefsTimeStamp/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:SigAndRefsTimeStamp//@*";
-            calculateMe += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:RefsOnlyTimeStamp/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:RefsOnlyTimeStamp//@*";
-            calculateMe += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CertificateValues/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CertificateValues//@*";
-            calculateMe += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:RevocationValues/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:RevocationValues//@*";
-            calculateMe += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:AttrAuthoritiesCertValues/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:AttrAuthoritiesCertValues//@*";
-            calculateMe += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:AttributeRevocationValues/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:AttributeRevocationValues//@*";
+            string unsignedSignedPropertiesPath = "";
+            unsignedSignedPropertiesPath += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:SignatureTimeStamp/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:SignatureTimeStamp//@*";
+            unsignedSignedPropertiesPath += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CounterSignature/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CounterSignature//@*";
+            unsignedSignedPropertiesPath += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CompleteCertificateRefs/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CompleteCertificateRefs//@*";
+            unsignedSignedPropertiesPath += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CompleteRevocationRefs/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CompleteRevocationRefs//@*";
+            unsignedSignedPropertiesPath += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:AttributeCertificateRefs/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:AttributeCertificateRefs//@*";
+            unsignedSignedPropertiesPath += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:AttributeRevocationRefs/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:AttributeRevocationRefs//@*";
+            unsignedSignedPropertiesPath += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:SigAndRefsTimeStamp/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:SigAndRefsTimeStamp//@*";
+            unsignedSignedPropertiesPath += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:RefsOnlyTimeStamp/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:RefsOnlyTimeStamp//@*";
+            unsignedSignedPropertiesPath += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CertificateValues/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:CertificateValues//@*";
+            unsignedSignedPropertiesPath += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:RevocationValues/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:RevocationValues//@*";
+            unsignedSignedPropertiesPath += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:AttrAuthoritiesCertValues/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:AttrAuthoritiesCertValues//@*";
+            unsignedSignedPropertiesPath += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:AttributeRevocationValues/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades:AttributeRevocationValues//@*";
             // Earlier ArchiveTimeStamp elements are included in the new archive hash.
-            calculateMe += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades141:ArchiveTimeStamp/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades141:ArchiveTimeStamp//@*";
-            calculateMe += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades141:TimeStampValidationData/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades141:TimeStampValidationData//@*";
+            unsignedSignedPropertiesPath += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades141:ArchiveTimeStamp/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades141:ArchiveTimeStamp//@*";
+            unsignedSignedPropertiesPath += "|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades141:TimeStampValidationData/descendant-or-self::node()|./ds:Object/xades:QualifyingProperties/xades:UnsignedProperties/xades:UnsignedSignatureProperties/xades141:TimeStampValidationData//@*";
 
             // Substring(1) drops the leading "|" that the first concatenation left.
-            XmlNodeList nodes = documentNode.SelectNodes(calculateMe.Substring(1), nsMgr);
+            XmlNodeList nodes = documentNode.SelectNodes(unsignedSignedPropertiesPath.Substring(1), nsMgr);
             
             XmlDsigC14NTransform xform_ = new XmlDsigC14NTransform();
             xform_.LoadInput(nodes);
@@ -1210,10 +1210,10 @@ namespace CalvoTec.XmlSigning.Api
                 doc.AppendChild(documentNode);
             }
 
-            string x2= "./ds:SignedInfo/descendant-or-self::node()|./ds:SignedInfo//@*" +
+            string xpath= "./ds:SignedInfo/descendant-or-self::node()|./ds:SignedInfo//@*" +
                    "|./ds:SignatureValue/descendant-or-self::node()|./ds:SignatureValue//@*" +
                    "|./ds:KeyInfo/descendant-or-self::node()|./ds:KeyInfo//@*";
-            XmlNodeList nodes = documentNode.SelectNodes(x2, nsMgr);
+            XmlNodeList nodes = documentNode.SelectNodes(xpath, nsMgr);
 
             XmlDsigC14NTransform xform1 = new XmlDsigC14NTransform();
             xform1.LoadInput(nodes);
@@ -1227,11 +1227,11 @@ namespace CalvoTec.XmlSigning.Api
         /// </summary>
         byte[] GetArchiveTimeStampReferenceBytes(XmlArchiveManager xmlImza, XmlNamespaceManager nsMgr)
         {
-            XmlDsigC14NTransform j = new XmlDsigC14NTransform();
+            XmlDsigC14NTransform refTransform = new XmlDsigC14NTransform();
             XmlNodeList references = xmlImza.SignatureElement.SelectNodes("./ds:SignedInfo/ds:Reference", nsMgr);
 
 
-            MemoryStream s = new MemoryStream();
+            MemoryStream firstReference = new MemoryStream();
             foreach (XmlNode node in references)
             {
                 string xpath = "";
@@ -1246,10 +1246,10 @@ namespace CalvoTec.XmlSigning.Api
                 xpath += "//*[@Id=" + valueLiteral + "]" + "|" + "//*[@id=" + valueLiteral + "]" + "|" + "//*[@ID=" + valueLiteral + "]";
 
                 XmlNode vb = value.Length > 0 ? xmlImza.SignatureElement.OwnerDocument.SelectSingleNode(xpath, nsMgr) : xmlImza.SignatureElement.OwnerDocument.DocumentElement;
-                XmlDocument docc = new XmlDocument();
+                XmlDocument optimizedDocument = new XmlDocument();
 
-                docc.RemoveAll();
-                XmlNode clonedVB = docc.ImportNode(vb, true);
+                optimizedDocument.RemoveAll();
+                XmlNode clonedVB = optimizedDocument.ImportNode(vb, true);
 
                 // Root xmlns declarations are copied unless minimizing is on and the signature is
                 // the root.
@@ -1259,32 +1259,32 @@ namespace CalvoTec.XmlSigning.Api
                     {
                         if (attribute.Name.StartsWith("xmlns") && attribute.Name != (clonedVB.Prefix.Length == 0 ? "xmlns" : "xmlns:" + clonedVB.Prefix))
                         {
-                            XmlAttribute attributeClone = docc.CreateAttribute(attribute.Name);
+                            XmlAttribute attributeClone = optimizedDocument.CreateAttribute(attribute.Name);
                             attributeClone.Value = attribute.Value;
                             clonedVB.Attributes.Append(attributeClone);
                         }
                     }
                 }
-                docc.AppendChild(clonedVB);
+                optimizedDocument.AppendChild(clonedVB);
 
 
                 // For an enveloped-signature reference, this signature is removed from the copy
                 // before hashing, matching how the reference was digested when signed.
                 if (elNode.SelectSingleNode("./ds:Transforms/ds:Transform[@Algorithm='http://www.w3.org/2000/09/xmldsig#enveloped-signature']", nsMgr) != null)
                 {
-                    XmlNode q = docc.SelectSingleNode("//ds:Signature[@Id=" + ToXPathLiteral(xmlImza.SignatureElement.GetAttribute("Id")) + "]", nsMgr);
-                    if (q != null)
-                        q.ParentNode.RemoveChild(q);
+                    XmlNode sigNode = optimizedDocument.SelectSingleNode("//ds:Signature[@Id=" + ToXPathLiteral(xmlImza.SignatureElement.GetAttribute("Id")) + "]", nsMgr);
+                    if (sigNode != null)
+                        sigNode.ParentNode.RemoveChild(sigNode);
                 }
 
-                j.LoadInput(docc);
-                MemoryStream a = (MemoryStream)j.GetOutput(typeof(Stream));
+                refTransform.LoadInput(optimizedDocument);
+                MemoryStream a = (MemoryStream)refTransform.GetOutput(typeof(Stream));
 
-                s.Write(a.ToArray(), 0, (Int32)a.Length);
+                firstReference.Write(a.ToArray(), 0, (Int32)a.Length);
             }
 
 
-            return s.ToArray();
+            return firstReference.ToArray();
         }
 
 

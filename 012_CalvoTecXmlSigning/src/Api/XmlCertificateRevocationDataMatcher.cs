@@ -163,12 +163,12 @@ namespace CalvoTec.XmlSigning.Api
             var allCrls = new List<CertificateListLite>();
             foreach (var matcher in matcherList)
             {
-                foreach (var cl in matcher.GetCrls())
+                foreach (var crl in matcher.GetCrls())
                 {
                     bool found = false;
-                    foreach (var cll in allCrls)
+                    foreach (var knownCrl in allCrls)
                     {
-                        if (Convert.ToBase64String(cll.Encode()).Equals(Convert.ToBase64String(cl.Encode())))
+                        if (Convert.ToBase64String(knownCrl.Encode()).Equals(Convert.ToBase64String(crl.Encode())))
                         {
                             found = true;
                             break;
@@ -176,7 +176,7 @@ namespace CalvoTec.XmlSigning.Api
                     }
                     if (!found)
                     {
-                        allCrls.Add(cl);
+                        allCrls.Add(crl);
                     }
                 }
             }

@@ -57,7 +57,7 @@ namespace CalvoTec.XmlSigning.Api
 			XmlDsigC14NTransform trans = new XmlDsigC14NTransform();
 			trans.LoadInput(ms);
 
-			MemoryStream transms = (MemoryStream)trans.GetOutput();
+			MemoryStream transformOutput = (MemoryStream)trans.GetOutput();
 
 			// The device receives the digest of the canonical SignedInfo, so it must sign a
 			// precomputed hash rather than hash the data again.

@@ -45,11 +45,11 @@ namespace CalvoTec.XmlSigning.Api
 			XmlDsigC14NTransform trans = new XmlDsigC14NTransform();
 			trans.LoadInput(ms);
 
-			MemoryStream transms = (MemoryStream)trans.GetOutput();
+			MemoryStream transformOutput = (MemoryStream)trans.GetOutput();
 
 			// The canonical SignedInfo bytes, not their hash, are returned; the mobile side hashes
 			// and signs them.
-			signedInfoBytes = transms.ToArray();
+			signedInfoBytes = transformOutput.ToArray();
 			return signedInfoBytes;
 		}
 

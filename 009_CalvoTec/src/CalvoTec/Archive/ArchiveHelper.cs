@@ -335,10 +335,10 @@ namespace CalvoTec.Archive
         {
             // The raw response octets are decoded as a BasicOCSPResponse without checking the
             // response type.
-            byte[] brogResponseContent = ocspResponse.ResponseBytes.Response.Octet;
-            BasicOCSPResponse crogResponse = new BasicOCSPResponse();
-            crogResponse.Decode(brogResponseContent);
-            return crogResponse;
+            byte[] basicResponseBytes = ocspResponse.ResponseBytes.Response.Octet;
+            BasicOCSPResponse basicOcspResponse = new BasicOCSPResponse();
+            basicOcspResponse.Decode(basicResponseBytes);
+            return basicOcspResponse;
         }
 
 

@@ -143,18 +143,18 @@ namespace CalvoTec.Validation.Crl.Find
                         // later than it.
                         if (Utils.CompareDateTime(controlTime.Value, singleCrl.TbsCertList.NextUpdate.Value) < 0)
                         {
-                            bool elig = false;
+                            bool isEligible = false;
                             // A list published before or at the control time is always eligible.
                             if (Utils.CompareDateTime(controlTime.Value, singleCrl.TbsCertList.ThisUpdate.Value) >= 0)
-                                elig = true;
+                                isEligible = true;
                             else if (Utils.CompareDateTime(controlTime.Value, singleCrl.TbsCertList.ThisUpdate.Value) < 0
                                 && (config.AcceptLaterCRL || Utils.CompareDateTime(controlTime.Value.AddDays(1), singleCrl.TbsCertList.ThisUpdate.Value) > 0))
                             {
-                                elig = true;
+                                isEligible = true;
                             }
                             else if (certificate.IsSubOrMainRoot)
                             {
-                                elig = true;
+                                isEligible = true;
                             }
                             else
                             {
@@ -163,7 +163,7 @@ namespace CalvoTec.Validation.Crl.Find
                                 msg = "SİL'in geçerlilik Başlangıç Tarihi Kontrol Tarihine Uygun Değil";
                             }
 
-                            if (elig)
+                            if (isEligible)
                             {
                                 result.Data = singleCrl.Encode();
                                 result.Result.Code = ResultCode.Success;

@@ -22,10 +22,10 @@ namespace CalvoTec.Validation.Crl.Find
 
         public IFinder CreateFinder(SignatureInfo signatureInfo)
         {
-            ExternalCrlFinderFactory ecff = new ExternalCrlFinderFactory();
+            ExternalCrlFinderFactory externalFactory = new ExternalCrlFinderFactory();
             // The external factory takes this factory's config so the chain is built from the same
             // options.
-            WelvirexConfig.CopyConfig(this, ecff);
+            WelvirexConfig.CopyConfig(this, externalFactory);
 
             switch (signatureInfo.SignatureType)
             {
@@ -34,7 +34,7 @@ namespace CalvoTec.Validation.Crl.Find
                 case SignatureType.ESC:
                 case SignatureType.ESX_T1:
                 case SignatureType.ESX_T2:
-                    return ecff.CreateFinder(signatureInfo);
+                    return externalFactory.CreateFinder(signatureInfo);
 
                 case SignatureType.ESX_L:
                 case SignatureType.ESX_L_T1:
@@ -44,13 +44,13 @@ namespace CalvoTec.Validation.Crl.Find
                     // timestamp, which looks them up externally.
                     XmlTimeStampSignatureInfo tmpInfo = signatureInfo as XmlTimeStampSignatureInfo;
                     if (tmpInfo != null && tmpInfo.IsLastTS)
-                        return ecff.CreateFinder(signatureInfo);
+                        return externalFactory.CreateFinder(signatureInfo);
                     else
                         return new InternalCrlFinder(signatureInfo);
 
                 // Unlisted types also go to the external chain.
                 default:
-                    return ecff.CreateFinder(signatureInfo);
+                    return externalFactory.CreateFinder(signatureInfo);
             }
         }
     }
