@@ -152,7 +152,9 @@ namespace Welvirex.CryptoHW
 
 				// slotId and hSession are set before the login succeeds and are not reset when it
 				// fails.
-				closeCurrentSession();
+				// An earlier session is logged out and closed first.
+				if (hSession != 0)
+					Logout();
 				slotId = slot.Id;
 				hSession = capi.OpenSession(slot.Id, false);
 				capi.Login(hSession, CKU.USER, password);
@@ -185,7 +187,9 @@ namespace Welvirex.CryptoHW
 				else
 					loginErrors[slot.Id] = string.Empty;
 
-				closeCurrentSession();
+				// An earlier session is logged out and closed first.
+				if (hSession != 0)
+					Logout();
 				slotId = slot.Id;
 				hSession = capi.OpenSession(slot.Id, false);
 				// Logs in as crypto officer. useCryptoUser is not read, so the overload alone
@@ -217,7 +221,9 @@ namespace Welvirex.CryptoHW
 				else
 					loginErrors[slot.Id] = string.Empty;
 
-				closeCurrentSession();
+				// An earlier session is logged out and closed first.
+				if (hSession != 0)
+					Logout();
 				slotId = slot.Id;
 				hSession = capi.OpenSession(slot.Id, false);
 				// Logs in as crypto user. Neither bool argument is read.
@@ -263,16 +269,6 @@ namespace Welvirex.CryptoHW
 			slotId = 0;
 		}
 
-		private void closeCurrentSession()
-		{
-			if (hSession == 0)
-				return;
-			try { capi.Logout(hSession); }
-			catch { }
-			try { capi.CloseSession(hSession); }
-			catch { }
-			hSession = 0;
-		}
 		/// <summary>
 		/// TcKimlikNo numarasına göre sertifika arar
 		/// </summary>
