@@ -624,9 +624,15 @@ namespace ZalneRio
                 else
                 {
                     XmlNode imported = attachDoc.ImportNode(attachedNode, true);
-                    XmlAttribute xmlns = attachDoc.CreateAttribute("xmlns:xsi");
-                    xmlns.Value = "http://www.w3.org/2001/XMLSchema-instance";
-                    imported.Attributes.Append(xmlns);
+                    foreach (XmlAttribute attr in xmlImza.OwnerDocument.DocumentElement.Attributes)
+                    {
+                        if (attr.Name.StartsWith("xmlns") && attr.Name != (imported.Prefix.Length == 0 ? "xmlns" : "xmlns:" + imported.Prefix))
+                        {
+                            XmlAttribute xmlns = attachDoc.CreateAttribute(attr.Name);
+                            xmlns.Value = attr.Value;
+                            imported.Attributes.Append(xmlns);
+                        }
+                    }
 
                     attachDoc.AppendChild(imported);
                 }

@@ -86,6 +86,7 @@ namespace Security.Tests.P012
             signature.AddArchiveTimeStamp(tsa);
             signature = Reread(signature, SignatureType.ESA);
             AssertValid(signature, cfg, "A");
+            AssertTimeStampsMatch(signature, "A");
         }
 
         private static TsHandler Tsa()
