@@ -111,8 +111,7 @@ namespace BelmeTo.X509{
 			responseStatus=new OCSPResponseStatus();
 			responseBytes=new ResponseBytes();
 			
-			// Set as optional before tagging; PolicyConstraints makes the same pair of calls in
-			// the other order.
+			// Set as optional before tagging.
 			responseBytes.SetAsOptional();
 			responseBytes.SetExplicitTagged(AsnClass.Context_Specific,0);
 			

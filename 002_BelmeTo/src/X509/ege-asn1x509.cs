@@ -75,8 +75,7 @@ namespace BelmeTo.X509
 	}
 
 	/// <summary>
-	/// Both counts are optional; explicit tags keep the inner INTEGER tag inside a [0] or [1]
-	/// wrapper.
+	/// Both counts are optional; implicit tags put [0] or [1] in place of the INTEGER tag.
 	/// </summary>
 	public class PolicyConstraints : AsnSequence{
 		SkipCerts requireExplicitPolicy;
@@ -101,10 +100,9 @@ namespace BelmeTo.X509
 			requireExplicitPolicy.SetAsOptional();
 			inhibitPolicyMapping.SetAsOptional();
 
-			// Explicit, unlike NameConstraints, so changing these to implicit would alter the
-			// encoded bytes.
-			requireExplicitPolicy.SetExplicitTagged(AsnClass.Context_Specific,0);
-			inhibitPolicyMapping.SetExplicitTagged(AsnClass.Context_Specific,1);
+			// Implicit, as in NameConstraints: the module's tags are implicit.
+			requireExplicitPolicy.SetImplicitTagged(AsnClass.Context_Specific,0);
+			inhibitPolicyMapping.SetImplicitTagged(AsnClass.Context_Specific,1);
 
 			members.Add(requireExplicitPolicy);
 			members.Add(inhibitPolicyMapping);

@@ -163,9 +163,9 @@ namespace CalvoTec.XmlSigning.Api
 			// add Qualifying properties under the new document
 			XmlDocument xmlQPdoc = new XmlDocument();
 			XmlElement qpElement = xmlQPdoc.CreateElement("QualifyingProperties", "http://uri.etsi.org/01903/v1.3.2#");
-			// Target carries the bare signature id, so Signature.Id must be set before this method
-			// runs.
-			qpElement.SetAttribute("Target", signedXml.Signature.Id);
+			// Target points at the signature as a same-document reference ("#" + id), so
+			// Signature.Id must be set before this method runs.
+			qpElement.SetAttribute("Target", "#" + signedXml.Signature.Id);
 			xmlQPdoc.AppendChild(qpElement);
 
 			//*************************************************************************

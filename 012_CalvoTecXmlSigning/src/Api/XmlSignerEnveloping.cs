@@ -97,7 +97,7 @@ namespace CalvoTec.XmlSigning.Api
             XmlElement xQualifyingProperties = xDoc.CreateElement("QualifyingProperties", "http://uri.etsi.org/01903/v1.3.2#");
             // Target and both derived ids depend on Signature.Id, so the Id must be set before
             // this method is called.
-            xQualifyingProperties.SetAttribute("Target", signedXml.Signature.Id);
+            xQualifyingProperties.SetAttribute("Target", "#" + signedXml.Signature.Id);
             xDoc.AppendChild(xQualifyingProperties);
 
             XmlElement xSignedProperties = xDoc.CreateElement("SignedProperties", "http://uri.etsi.org/01903/v1.3.2#");

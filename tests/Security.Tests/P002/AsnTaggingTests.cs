@@ -97,6 +97,13 @@ namespace Security.Tests.P002
             aaControls.Decode(aaDer);
             Assert.Equal("2.5.4.72", aaControls.PermittedAttrs[0].Value);
             Assert.Equal(aaDer, aaControls.Encode());
+
+            // RFC 5280 PolicyConstraints: requireExplicitPolicy [0] IMPLICIT SkipCerts, inhibitPolicyMapping absent.
+            byte[] policyDer = new DerSequence(new DerTaggedObject(false, 0, new DerInteger(2))).GetEncoded(Asn1Encodable.Der);
+            var policyConstraints = new PolicyConstraints();
+            policyConstraints.Decode(policyDer);
+            Assert.Equal(2, policyConstraints.RequireExplicitPolicy.Value);
+            Assert.Equal(policyDer, policyConstraints.Encode());
         }
 
         [Fact]

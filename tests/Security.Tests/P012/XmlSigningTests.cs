@@ -102,6 +102,7 @@ namespace Security.Tests.P012
                 enveloped.AddTbsNode("", "", "", "", new XmlDsigEnvelopedSignatureTransform());
                 XmlElement signature = enveloped.Sign(xsp);
                 Assert.True(ApiSigner.CheckSignature(Reread(doc)));
+                AssertTargetsSignature(signature);
 
                 // A counter signature over the first SignatureValue, in its CounterSignature holder.
                 var ns = new XmlNamespaceManager(doc.NameTable);
@@ -129,7 +130,15 @@ namespace Security.Tests.P012
                 enveloping.AddDocument(new byte[] { 1, 2, 3, 4, 5 }, true, "doc1");
                 XmlElement envelopingSignature = enveloping.Sign(xsp);
                 Assert.True(ApiSigner.CheckSignature(envelopingSignature));
+                AssertTargetsSignature(envelopingSignature);
             }
+        }
+
+        /// <summary>QualifyingProperties/@Target is a same-document reference to the signature.</summary>
+        private static void AssertTargetsSignature(XmlElement signature)
+        {
+            var qualifyingProperties = (XmlElement)signature.GetElementsByTagName("QualifyingProperties", "http://uri.etsi.org/01903/v1.3.2#")[0];
+            Assert.Equal("#" + signature.GetAttribute("Id"), qualifyingProperties.GetAttribute("Target"));
         }
 
         /// <summary>The Api store signer, the mobile signer whose handler signs with a local key, and the two-step mobile signers (enveloped under a root with prefixed namespaces, and enveloping).</summary>
